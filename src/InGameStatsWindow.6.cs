@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-public class InGameStatsWindow : AbstractZenmevelWindow {
+public partial class InGameStatsWindow : AbstractZenmevelWindow {
 /// <summary>
 /// Rebuilds the whole objectives list from scratch on each call. It first scans AI players, core
 /// guard posts and every planet into lists, then emits sections in a fixed order. Every

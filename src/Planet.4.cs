@@ -101,7 +101,6 @@ public partial class Planet {
 
 
 
-    private bool haveAlreadyCalledSinceStart_EnsurePlanetHasAvailableBonusTypesIfHasAIControlledARS = false;
     /// <summary>
     /// Runs at most once per Planet instance. It counts AI-owned advanced research stations that
     /// are here or stored here, raises each of the 8 player unlock counts to at least that number,

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace Zenmevel.HotM.ExternalVis
-{
     public partial class Game
     {
         /// <summary>
@@ -2052,4 +2050,3 @@ namespace Zenmevel.HotM.ExternalVis
             }
         }
     }
-}

@@ -5,8 +5,6 @@ using System.Text;
 using Zenmevel.Universal;
 using Zenmevel.HotM.External;
 
-namespace Zenmevel.HotM.ExternalVoid
-{
     /// <summary>
     /// Singleton faction that once a minute adds to an exo counter and, when the counter reaches
     /// the next wave size, sends hero ships from each AI homeworld at the human home command
@@ -496,4 +494,3 @@ namespace Zenmevel.HotM.ExternalVoid
 		/// </summary>
 		private static readonly ZenmevelCharacterBuffer loggingBuffer = new ZenmevelCharacterBuffer();
 	}
-}

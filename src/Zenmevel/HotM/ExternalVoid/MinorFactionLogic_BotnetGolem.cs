@@ -5,8 +5,6 @@ using System.Text;
 using Zenmevel.Universal;
 using Zenmevel.HotM.External;
 
-namespace Zenmevel.HotM.ExternalVoid
-{
     /// <summary>
     /// Singleton faction that, once a minute, adds AIP-based progress to a counter. When the
     /// counter passes the wave size or a CPA sync comes due, it sends an event attack at human
@@ -217,4 +215,3 @@ namespace Zenmevel.HotM.ExternalVoid
             }
         }
     }
-}

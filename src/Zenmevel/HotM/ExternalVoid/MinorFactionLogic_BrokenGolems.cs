@@ -5,8 +5,6 @@ using System.Text;
 using Zenmevel.Universal;
 using Zenmevel.HotM.External;
 
-namespace Zenmevel.HotM.ExternalVoid
-{
     /// <summary>
     /// Singleton faction for golem exos. It also owns the CPA sync target second that the other
     /// factions read through CalculateIsSynchronizingWithCPA.
@@ -258,4 +256,3 @@ namespace Zenmevel.HotM.ExternalVoid
             return false;
         }
     }
-}

@@ -6,8 +6,6 @@ using System.Diagnostics.CodeAnalysis;
 using Zenmevel.HotM.External;
 using Zenmevel.HotM.ExternalVis;
 
-namespace Zenmevel.HotM.ForDynamic
-{
     //Methods...
     public partial class ForegroundObject
     {
@@ -449,4 +447,3 @@ namespace Zenmevel.HotM.ForDynamic
         #endregion Misc
 
     }
-}

@@ -6,8 +6,6 @@ using Steamworks;
 using System.Linq;
 using Zenmevel.HotM.External;
 
-namespace Zenmevel.HotM.ForDynamic
-{
     //Storing and retrieving from save files...
     public partial class ForegroundObject
     {
@@ -659,4 +657,3 @@ namespace Zenmevel.HotM.ForDynamic
             return true;
         }
     }
-}
