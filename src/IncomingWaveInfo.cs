@@ -12,32 +12,21 @@ public class IncomingWaveInfo
     public readonly Planet Planet;
     public readonly ZenmevelProcedureDelegate ClickDelegate;
     public readonly ZenmevelProcedureDelegate MouseoverDelegate;
-    public readonly ForegroundObjectType WaveSingleFleetShipType = ForegroundObjectType.None;
+    public readonly ForegroundObjectType WaveSingleFleetShipType;
     public readonly int MessageWidth;
-
-    public IncomingWaveInfo( string Message, Color MessageColor, Planet Planet )
-        : this( Message, MessageColor, Planet, null, null, ForegroundObjectType.None )
-    {
-    }
 
     public IncomingWaveInfo( string Message, Color MessageColor, ZenmevelProcedureDelegate ClickDelegate )
         : this( Message, MessageColor, null, ClickDelegate, null, ForegroundObjectType.None )
     {
     }
 
-    public IncomingWaveInfo( string Message, Color MessageColor, Planet Planet, ZenmevelProcedureDelegate MouseoverDelegate )
+    public IncomingWaveInfo( string Message, Color MessageColor, Planet Planet, ZenmevelProcedureDelegate MouseoverDelegate = null )
         : this( Message, MessageColor, Planet, null, MouseoverDelegate, ForegroundObjectType.None )
     {
     }
 
     public IncomingWaveInfo( string Message, GameImage TargetImage, GameImage TargetBorder, Color TargetColor, GameImage SourceImage, GameImage SourceBorder, Color SourceColor,
-        Planet Planet, Color MessageColor )
-        : this( Message, MessageColor, Planet, null, null, ForegroundObjectType.None )
-    {
-    }
-
-    public IncomingWaveInfo( string Message, GameImage TargetImage, GameImage TargetBorder, Color TargetColor, GameImage SourceImage, GameImage SourceBorder, Color SourceColor,
-        Planet Planet, Color MessageColor, ForegroundObjectType WaveSingleFleetShipType )
+        Planet Planet, Color MessageColor, ForegroundObjectType WaveSingleFleetShipType = ForegroundObjectType.None )
         : this( Message, MessageColor, Planet, null, null, WaveSingleFleetShipType )
     {
     }
