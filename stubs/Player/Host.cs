@@ -1,0 +1,231 @@
+// The host's part of the game engine (UnityEngine): builds the scene the game looks up, calls the
+// script messages the way the engine does, and runs the frames, driven by a script.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+public static class Host
+{
+    public const int ScreenWidth = 1920;
+    public const int ScreenHeight = 1080;
+    private const float FrameSeconds = 1f / 60f;
+
+    /// <summary>Exceptions that escaped a script message in the last run (the engine logs them and goes on).</summary>
+    public static readonly List<string> Errors = new List<string>();
+
+    private static int frame;
+    private static int frameLimit;
+    private static Vector2 mouse;
+    private static TextWriter output;
+    private static StringBuilder screenText;
+    private static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
+
+    /// <summary>
+    /// Starts the game and runs its frames until Application.Quit, the script's quit, or Frames
+    /// frames (no limit when negative). Script holds one command a line: wait N, click TEXT,
+    /// type TEXT, key NAME, screen, quit. Returns what the screen commands printed, which is also
+    /// written to Echo when given.
+    /// </summary>
+    public static string Run( string script, int frames = -1, TextWriter echo = null )
+    {
+        GameObject.Scene.Clear();
+        Application.Reset();
+        Time.Reset();
+        Input.Reset();
+        GUI.Reset();
+        Errors.Clear();
+        frame = 0;
+        frameLimit = frames;
+        mouse = new Vector2( 0f, 0f );
+        output = echo;
+        screenText = new StringBuilder();
+
+        BuildScene();
+        SendToAll( "OnEnable" );
+        SendToAll( "Start" );
+
+        foreach ( string rawLine in ( script ?? "" ).Split( '\n' ) )
+        {
+            string line = rawLine.Trim();
+            if ( line.Length == 0 )
+                continue;
+            if ( !RunCommand( line ) )
+                break;
+        }
+        while ( !IsDone() && Frame() ) { }
+
+        SendToAll( "OnApplicationQuit" );
+        return screenText.ToString();
+    }
+
+    private static void BuildScene()
+    {
+        new GameObject( "audio" ).AddComponent<AudioSource>();
+
+        GameObject cameraObject = new GameObject( "Main Camera" );
+        Camera camera = cameraObject.AddComponent<Camera>();
+        camera.pixelWidth = ScreenWidth;
+        camera.pixelHeight = ScreenHeight;
+        MainCameraLogic logic = cameraObject.AddComponent<MainCameraLogic>();
+        // The scene's settings for the script: a style for each text style and the skin.
+        foreach ( FieldInfo field in typeof( MainCameraLogic ).GetFields( BindingFlags.Public | BindingFlags.Instance ) )
+            if ( field.FieldType == typeof( GUIStyle ) )
+                field.SetValue( logic, new GUIStyle() );
+        GUIStyle[] customStyles = new GUIStyle[10];
+        for ( int i = 0; i < customStyles.Length; i++ )
+            customStyles[i] = new GUIStyle();
+        logic.CurrentSkin = new GUISkin { name = "Skin", customStyles = customStyles };
+    }
+
+    /// <summary>Runs one command; false once the run is over.</summary>
+    private static bool RunCommand( string line )
+    {
+        int space = line.IndexOf( ' ' );
+        string command = space < 0 ? line : line.Substring( 0, space );
+        string argument = space < 0 ? "" : line.Substring( space + 1 ).Trim();
+        switch ( command )
+        {
+            case "wait":
+                for ( int i = int.Parse( argument, CultureInfo.InvariantCulture ); i > 0; i-- )
+                    if ( !Frame() )
+                        return false;
+                return true;
+            case "click":
+                return Click( argument );
+            case "type":
+                List<UnityEngine.Event> typed = new List<UnityEngine.Event>();
+                foreach ( char c in argument )
+                    typed.Add( MakeEvent( EventType.KeyDown, KeyCode.None, c ) );
+                return Frame( typed.ToArray() );
+            case "key":
+                KeyCode key = (KeyCode)Enum.Parse( typeof( KeyCode ), argument );
+                Input.Press( key );
+                if ( !Frame( MakeEvent( EventType.KeyDown, key, '\0' ) ) )
+                    return false;
+                Input.Release( key );
+                return Frame( MakeEvent( EventType.KeyUp, key, '\0' ) );
+            case "screen":
+                Print( "screen (frame " + frame + ")" );
+                foreach ( GUI.DrawnControl control in GUI.Drawn )
+                    if ( control.Text.Length > 0 )
+                        Print( string.Format( CultureInfo.InvariantCulture, "  [{0},{1} {2}x{3}] {4}",
+                            control.Rect.x, control.Rect.y, control.Rect.width, control.Rect.height,
+                            control.Text.Replace( "\n", "\\n" ) ) );
+                return true;
+            case "quit":
+                Application.Quit();
+                return false;
+            default:
+                throw new ArgumentException( "unknown script command: " + line );
+        }
+    }
+
+    /// <summary>Moves the mouse to the centre of the control last drawn whose text contains Text,
+    /// then presses and releases the left button there, a frame each.</summary>
+    private static bool Click( string text )
+    {
+        int found = GUI.Drawn.FindLastIndex( c => c.Text.Contains( text ) );
+        if ( found < 0 )
+            throw new InvalidOperationException( "click: nothing on screen shows '" + text + "'" );
+        Rect r = GUI.Drawn[found].Rect;
+        mouse = new Vector2( r.x + r.width / 2f, r.y + r.height / 2f );
+        if ( !Frame() )
+            return false;
+        Input.Press( KeyCode.Mouse0 );
+        if ( !Frame( MakeEvent( EventType.MouseDown, KeyCode.None, '\0' ) ) )
+            return false;
+        Input.Release( KeyCode.Mouse0 );
+        return Frame( MakeEvent( EventType.MouseUp, KeyCode.None, '\0' ) );
+    }
+
+    private static UnityEngine.Event MakeEvent( EventType type, KeyCode key, char character )
+    {
+        UnityEngine.Event e = new UnityEngine.Event( type );
+        e.mousePosition = mouse;
+        e.keyCode = key;
+        e.character = character;
+        if ( type == EventType.MouseDown || type == EventType.MouseUp )
+            e.clickCount = 1;
+        return e;
+    }
+
+    /// <summary>One frame: Update, OnGUI for Layout, the given events and Repaint, then OnPostRender.
+    /// False once the run is over.</summary>
+    private static bool Frame( params UnityEngine.Event[] events )
+    {
+        if ( IsDone() )
+            return false;
+        Time.Advance( FrameSeconds );
+        Input.mousePosition = new Vector3( mouse.x, ScreenHeight - mouse.y, 0f );
+
+        SendToAll( "Update" );
+        OnGUI( MakeEvent( EventType.Layout, KeyCode.None, '\0' ) );
+        foreach ( UnityEngine.Event e in events )
+            OnGUI( e );
+        OnGUI( MakeEvent( EventType.Repaint, KeyCode.None, '\0' ) );
+        SendToAll( "OnPostRender" );
+
+        Input.EndFrame();
+        frame++;
+        return !IsDone();
+    }
+
+    private static void OnGUI( UnityEngine.Event e )
+    {
+        GUI.BeginPass( e, ScreenWidth, ScreenHeight );
+        SendToAll( "OnGUI" );
+    }
+
+    private static bool IsDone()
+    {
+        return Application.IsQuitting || ( frameLimit >= 0 && frame >= frameLimit );
+    }
+
+    /// <summary>Calls the parameterless message Name on every script in the scene that has it,
+    /// public or private. An exception is logged as the engine does, and the run goes on.</summary>
+    private static void SendToAll( string name )
+    {
+        foreach ( GameObject go in GameObject.Scene.ToArray() )
+            foreach ( Component component in go.Components.ToArray() )
+            {
+                if ( !( component is MonoBehaviour ) )
+                    continue;
+                MethodInfo method = FindMessage( component.GetType(), name );
+                if ( method == null )
+                    continue;
+                try
+                {
+                    method.Invoke( component, null );
+                }
+                catch ( TargetInvocationException e )
+                {
+                    Errors.Add( name + ": " + e.InnerException );
+                    Application.ReportException( e.InnerException );
+                }
+            }
+    }
+
+    private static MethodInfo FindMessage( Type type, string name )
+    {
+        string key = type.FullName + "." + name;
+        MethodInfo method;
+        if ( messages.TryGetValue( key, out method ) )
+            return method;
+        for ( Type t = type; t != null && method == null; t = t.BaseType )
+            method = t.GetMethod( name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
+                                  null, Type.EmptyTypes, null );
+        messages[key] = method;
+        return method;
+    }
+
+    private static void Print( string line )
+    {
+        screenText.AppendLine( line );
+        if ( output != null )
+            output.WriteLine( line );
+    }
+}
