@@ -17,6 +17,18 @@ namespace UnityEngine
         public static Color black { get { return new Color( 0f, 0f, 0f, 1f ); } }
         public static Color white { get { return new Color( 1f, 1f, 1f, 1f ); } }
 
+        /// <summary>Equal when the channels differ by a squared distance under 1e-10.</summary>
+        public static bool operator ==( Color x, Color y )
+        {
+            float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
+            return dr * dr + dg * dg + db * db + da * da < 1e-10f;
+        }
+
+        public static bool operator !=( Color x, Color y ) { return !( x == y ); }
+
+        public override bool Equals( object other ) { return other is Color c && r.Equals( c.r ) && g.Equals( c.g ) && b.Equals( c.b ) && a.Equals( c.a ); }
+        public override int GetHashCode() { return HashCode.Combine( r, g, b, a ); }
+
         public override string ToString()
         {
             return string.Format( CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a );
