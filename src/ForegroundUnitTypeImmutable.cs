@@ -473,7 +473,7 @@ public partial class ForegroundUnitTypeImmutable
 		{
 			// RiotTazer-staggered charges display one second less than AttackParalysisSeconds; 5
 			// seconds shows as 4.
-			AddAbility(string.Format(Language.CurrentShips.GetValue("Ability_AttackParalysisTime"), AttackParalysisSeconds - ((AreaOfEffectPlanetChargeStaggerType == AreaOfEffectStaggerType.RiotTazer) ? 1 : 0)));
+			AddAbility(string.Format(Language.CurrentShips.GetValue("Ability_AttackParalysisTime"), AttackParalysisSeconds - ((AreaOfEffectPlanetChargeStaggerType == AreaOfEffectPlanetChargeStaggerType.RiotTazer) ? 1 : 0)));
 		}
 		if (ReplicatesAtBuildPointCount > 0)
 		{
@@ -483,7 +483,7 @@ public partial class ForegroundUnitTypeImmutable
 		{
 			AddAbility(Language.CurrentShips.GetValue("Ability_GlobalAttackBonusAgainstThis") + GlobalAttackBonusAgainstThis.ToDoubleNonSim().ToString("##0.##"));
 		}
-		if (CanSpawnShipsAtIntragalacticWarpGate != SpawningPlanetAmount.None)
+		if (CanSpawnShipsAtIntragalacticWarpGate != ForegroundObjectType.None)
 		{
 			// The enum name plus "_Full" forms the localization key.
 			AddAbility(Language.CurrentShips.GetValue("Ability_CanSpawnShipsAt") + Language.CurrentShips.GetValue(CanSpawnShipsAtIntragalacticWarpGate + "_Full"));

@@ -1,0 +1,81 @@
+using System;
+
+public partial class ForegroundUnitTypeImmutable
+{
+	/// <summary>
+	/// Sets the type and runs the set-up helpers that apply to it: hero and fortress modules take
+	/// their mark, costs, images and prerequisites from their name; every other type takes its mark
+	/// and description type from its name, the minor faction ships their faction fields, and the
+	/// rest the ship type of the same name. Names and description come from the ship language
+	/// ("_Full", "_Short", "_Desc"); strength and the cap-scale alternatives are computed last.
+	/// </summary>
+	public ForegroundUnitTypeImmutable( ForegroundObjectType Type )
+	{
+		this.Type = Type;
+		LoadedNameType = Type;
+		LoadedDescriptionType = Type;
+		LoadedCloseZoomImageType = Type;
+		AttackAgainstHullTypeBonuses = new FInt[Enum.GetValues( typeof( HullType ) ).Length];
+		for ( int i = 0; i < AttackAgainstHullTypeBonuses.Length; i++ )
+			AttackAgainstHullTypeBonuses[i] = Mat.One;
+
+		string typeString = Type.ToString();
+		if ( ( typeString.StartsWith( "Hero" ) || typeString.StartsWith( "Fortress" ) ) && typeString.Contains( "Module" ) )
+			SetUpHeroOrFortressModuleFromTypeString( typeString );
+		else
+		{
+			SetShipLevelAndLoadedDescriptionTypeFromTypeString();
+			if ( ( typeString.Contains( "Starbase" ) || typeString.Contains( "CombatShip" ) || typeString.Contains( "CommandShip" ) ) && !typeString.Contains( "FreeAgent" ) )
+				SetShipTypeAndRelatedFields();
+			else
+				Enum.TryParse( LoadedDescriptionType.ToString(), out ShipType );
+			InitializePlayerTypeAnimator( "GalaxyView/" + LoadedCloseZoomImageType, 1, 0 );
+		}
+		ModuleTechLevel = ShipLevel;
+
+		TypeName = Language.CurrentShips.GetValue( LoadedNameType + "_Full" );
+		ShortName = Language.CurrentShips.GetValue( LoadedNameType + "_Short" );
+		StoreDescription = Language.CurrentShips.GetValue( LoadedDescriptionType + "_Desc" ) + DescriptionSuffix;
+		WaveName = TypeName;
+		ShipTypeName = ShipType.ToString();
+
+		LoneUnitRadius2X = LoneUnitRadius * 2;
+		LoneUnitRadiusTimes100 = LoneUnitRadius * 100;
+		LoneUnitRadiusCircle = Circle.Sizes[LoneUnitRadius];
+		AttackRangeQuarter = AttackRange / 4;
+		AttackRangeOuterAndRadius = AttackRange + LoneUnitRadius;
+		AttackRangeOuterAndRadius5X = AttackRangeOuterAndRadius * 5;
+		SetFarZoomCircle();
+
+		BaseStrength = ComputeStrength( true, out StrengthComputationType );
+		RelativeStrengthComputationType ignoringMarkComputation;
+		BaseStrengthIgnoringMark = ComputeStrength( false, out ignoringMarkComputation );
+		BaseNumberThatFitInOneStrengthIgnoringMark = GetNumberThatFitInOneStrengthIgnoringMark();
+		ComputeUnitScaleAlternates();
+	}
+
+	/// <summary>
+	/// A module's family is its name without the "Hero" or "Fortress" prefix and the mark suffix;
+	/// its Mk I hero and fortress versions and unlock techs are the members named after that family
+	/// (None where there is none), and level-1 hardpoint families are the small ones.
+	/// </summary>
+	private void SetUpHeroOrFortressModuleFromTypeString( string typeString )
+	{
+		int mark = GetMarkFromHeroOrModFortModuleTypeString( typeString );
+		string[] markSuffixes = { "", "II", "III", "IV", "V" };
+		int prefixLength = typeString.StartsWith( "Hero" ) ? "Hero".Length : "Fortress".Length;
+		string family = typeString.Substring( prefixLength, typeString.Length - prefixLength - markSuffixes[mark - 1].Length );
+
+		ForegroundObjectType heroVersion = ForegroundObjectType.None;
+		ForegroundObjectType fortressVersion = ForegroundObjectType.None;
+		Enum.TryParse( "Hero" + family, out heroVersion );
+		Enum.TryParse( "Fortress" + family, out fortressVersion );
+		TechType[] unlockTechs = new TechType[5];
+		for ( int i = 0; i < 5; i++ )
+			if ( !Enum.TryParse( "UnlockHero" + family + markSuffixes[i], out unlockTechs[i] ) )
+				unlockTechs[i] = TechType.None;
+		SpecialModuleType size = GetListOfLevel1HardpointModulesForHero( 5, true, true, true, true ).Contains( heroVersion ) ? SpecialModuleType.HeroSmall : SpecialModuleType.HeroLarge;
+
+		HeroAndFortressModuleHelper_SetMarkLevelAndOtherThingsFromType( heroVersion, fortressVersion, unlockTechs[0], unlockTechs[1], unlockTechs[2], unlockTechs[3], unlockTechs[4], size, 5 );
+	}
+}
