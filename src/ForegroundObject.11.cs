@@ -4,7 +4,7 @@ using System.IO;
 
 public partial class ForegroundObject
 {
-    public bool RunCollisionDetection(bool IsForRedirection, bool CollidesWithWormholes, bool UseCollisionPriorities, List<ForegroundObject> DoNotCollideWithThese)
+    public bool RunCollisionDetection(bool IsForRedirection, bool CollidesWithWormholes = false, bool UseCollisionPriorities = false, List<ForegroundObject> DoNotCollideWithThese = null)
     { //true if we did anything, so exit out
         // The cost is reset here and added to as units and wormholes are scanned, for the
         // throttling system to read after the call.
@@ -573,7 +573,7 @@ public partial class ForegroundObject
 
         // Exo-shield ships recompute the boost list around the object they guard and do not spend
         // any throttle.
-        if (UnitData.Immutable.ExoShieldShipType != FactionExoShieldShipType.None && GuardingObject != null)
+        if (UnitData.Immutable.ExoShieldShipType != ShipType.None && GuardingObject != null)
         {
             TryFindCloakingBoostTargets(GuardingObject);
             if (CloakingBoostObjects != null)

@@ -958,7 +958,7 @@ public partial class ForegroundObject
         int maximumRange = UnitData.Immutable.CloakingBoostRange;
 
         // Mass cloakers consider all allied units, not just those on the cloaking list.
-        bool isMass = UnitData.Immutable.HasSuperCloakingBooster || UnitData.Immutable.ExoShieldShipType != ExoShieldShipType.None;
+        bool isMass = UnitData.Immutable.HasSuperCloakingBooster || UnitData.Immutable.ExoShieldShipType != ShipType.None;
         bool ignoreSpeed = false;
         if (isMass)
             cbList = CurrentRollup.AlliedUnits;

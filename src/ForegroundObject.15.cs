@@ -247,7 +247,7 @@ public partial class ForegroundObject
                 continue;
             if ( this.UnitData.Immutable.UnhittableTypes[(int)p.UnitData.Immutable.Type] )
                 continue;
-            if ( p.UnitData.Immutable.ExoShieldShipType != GalacticScaleGame.ExoShieldShipType.None )
+            if ( p.UnitData.Immutable.ExoShieldShipType != ShipType.None )
                 continue;
             if ( this.UnitData.Immutable.ShotIsSniper && p.ProtectingCounterSniper != null )
                 continue;
@@ -719,7 +719,7 @@ public partial class ForegroundObject
                 i--;
                 continue;
             }
-            if ( Item.UnitData.Immutable.ExoShieldShipType != GalacticScaleGame.ExoShieldShipType.None )
+            if ( Item.UnitData.Immutable.ExoShieldShipType != ShipType.None )
             {
                 TargetList.RemoveAt( i );
                 i--;

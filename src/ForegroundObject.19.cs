@@ -11,7 +11,7 @@ public partial class ForegroundObject {
     /// HitPercentToUse below zero, or above zero with tractor beams, forces a fresh hit percent to
     /// be computed; otherwise it is used as is.
     /// </summary>
-    public void ChaseObjectToKill(int HitPercentToUse) {
+    public void ChaseObjectToKill(int HitPercentToUse = -1) {
         //only chase once per game second, for performance reasons
         if ( LastChaseObjectToKillGameSecond >= Game.Instance.GameSecond ) return;
 

@@ -101,18 +101,9 @@ public partial class ForegroundObject {
 	private readonly static List<ForegroundObject> tempList_TryFindCloakingBoostTargets = new List<ForegroundObject>();
 	private readonly static List<ForegroundObject> tempSortingTargetList = new List<ForegroundObject>();
 	/// <summary>
-	/// Orders units by tactic first, then by type ID compared ordinally so the order does not
-	/// depend on culture, then by the small chunk index of their planet.
+	/// Has no comparison of its own: SortSourceIntoDestOfMaxSize sets one before each use.
 	/// </summary>
-	private readonly static ZenmevelComparer<ForegroundObject> tempComparer = new ZenmevelComparer<ForegroundObject>( delegate( ForegroundObject a, ForegroundObject b ) {
-		int difference = (int)a.CurrentTactic - (int)b.CurrentTactic;
-		if ( difference != 0 ) return difference;
-		//if that is the same, then do a basic compare
-		int compareResult = string.CompareOrdinal( a.FrameworkUnitTypeID, b.FrameworkUnitTypeID );
-		if ( compareResult == 0 ) //equal? then we should sort by chunk
-			compareResult = (int)a.PlanetCurrentlyIn.SmallChunkIndex - (int)b.PlanetCurrentlyIn.SmallChunkIndex;
-		return compareResult;
-	} );
+	private readonly static ZenmevelComparer<ForegroundObject> tempComparer = new ZenmevelComparer<ForegroundObject>( null );
 	private readonly static List<Planet> ProcessMinorFactionNeinzulEnclaveMainThreadLogic_tempPlanetList = new List<Planet>();
 	private readonly static List<Planet> TryToFindHumanCommandStationToChase_tempList = new List<Planet>();
 

@@ -74,7 +74,7 @@ public partial class ForegroundObject
                 TransportObjects.RemoveAt( TransportObjects.Count - 1 );
                 transported.SetCurrentPlanet( cachedPlanet, true, true );
                 transported.LocationCenter = LocationCenter;
-                if ( CloakingLevel != CloakLevel.None )
+                if ( CloakingLevel != CloakingLevel.None )
                     transported.InheritTemporaryCloakingFromParentObject();
             }
         }

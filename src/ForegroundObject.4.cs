@@ -337,7 +337,7 @@ public partial class ForegroundObject
           // gets 1 + 1 more, ending at 5. The same type may be drawn twice, and its counts then
           // add.
           FInt numStrengthShips = lostStrengthFromMarkUpgrades / strength;
-          List<ForegroundObjectType> subTypes = this.UnitData.Player.AIBuyCategoriesBase[AIBuyCategoryType.DefenseAndOffenseStandard].SubTypes;
+          List<ForegroundObjectType> subTypes = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyCategory.DefenseAndOffenseStandard].SubTypes;
           ForegroundObjectType subType1 = subTypes[Game.Instance.GameRandomSim.Next( 0, subTypes.Count )];
           ForegroundObjectType subType2 = subTypes[Game.Instance.GameRandomSim.Next( 0, subTypes.Count )];
           ForegroundObjectType subType3 = subTypes[Game.Instance.GameRandomSim.Next( 0, subTypes.Count )];
@@ -423,7 +423,7 @@ public partial class ForegroundObject
   #endregion
 
 #region Movement and collision
-  public int SetHealth( int NewHealth, bool CanAngerSelf, bool CanAngerGuardedObject, bool DisallowChainEffects, ForegroundObject ShipResponsibleForChange )
+  public int SetHealth( int NewHealth, bool CanAngerSelf, bool CanAngerGuardedObject = false, bool DisallowChainEffects = false, ForegroundObject ShipResponsibleForChange = null )
   {
     int ignoredValue;
     // This overload drops the carrier damage figure.

@@ -307,7 +307,7 @@ public partial class ForegroundObject {
         return newFo;
     }
 
-    public void AddCommand(UnitCommand UC, bool IsFromUser, bool IsFromAIThread) {
+    public void AddCommand(UnitCommand UC, bool IsFromUser = false, bool IsFromAIThread = false) {
         bool DEBUG = AILoop.Debug_LogAILogicConcerningUnitID == FGObjectNumber;
         if (DEBUG) {
             Game.Instance.debugBuffer_LogAILogicConcerningUnitID
@@ -360,7 +360,7 @@ public partial class ForegroundObject {
         }
     }
 
-    public void ClearCommands(bool ClearCommandsThemselves, bool IsFromUser, bool IsFromAIThread, bool ClearAutoExplore) {
+    public void ClearCommands(bool ClearCommandsThemselves, bool IsFromUser, bool IsFromAIThread, bool ClearAutoExplore = true) {
         bool DEBUG = (AILoop.Debug_LogAILogicConcerningUnitID == FGObjectNumber && CurrentCommands != null && CurrentCommands.Count > 0) && ClearCommandsThemselves;
         if (DEBUG) {
             Game.Instance.debugBuffer_LogAILogicConcerningUnitID
@@ -490,7 +490,7 @@ public partial class ForegroundObject {
     }
 
 
-    public void SetObjectToKill(ForegroundObject Target, bool SetByPlayer, string Source, bool ClearDestination) {
+    public void SetObjectToKill(ForegroundObject Target, bool SetByPlayer, string Source, bool ClearDestination = true) {
         // A unit whose buy queue is off, or that has no supply, can only clear its target.
         if (!IsBuyQueueEnabled || !HasSupply) Target = null;
 

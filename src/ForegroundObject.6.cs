@@ -34,7 +34,7 @@ public partial class ForegroundObject
         ObjectToUnload.SetCurrentPlanet(this.CurrentPlanet, true, true);
         // A unit leaving a cloaked transport takes on temporary cloaking, so it is not exposed the
         // moment it leaves.
-        if (this.CloakingLevel != SpecialSupportLevel.No)
+        if (this.CloakingLevel != CloakingLevel.None)
             ObjectToUnload.InheritTemporaryCloakingFromParentObject();
 
         // The spread uses the simulation random source, so every peer picks the same angle. The

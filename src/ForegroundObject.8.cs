@@ -6,7 +6,7 @@ using UnityEngine;
 
 public partial class ForegroundObject
 {
-    public void DoRecalculations(bool RecalculateFull, bool IsDuringTheGameAndNotDuringLoad)
+    public void DoRecalculations(bool RecalculateFull, bool IsDuringTheGameAndNotDuringLoad = true)
     {
         if (RecalculateFull)
         {
@@ -1053,19 +1053,19 @@ public partial class ForegroundObject
                                 switch (tier)
                                 {
                                     case 1:
-                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyType.LightShips];
+                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyCategory.LightShips];
                                         break;
                                     case 2:
-                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyType.MediumShips];
+                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyCategory.MediumShips];
                                         break;
                                     case 3:
-                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyType.HeavyShips];
+                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyCategory.HeavyShips];
                                         break;
                                     case 4:
-                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyType.VeryHeavyShips];
+                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyCategory.VeryHeavyShips];
                                         break;
                                     default:
-                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyType.ReallyHeavyShips];
+                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyCategory.ReallyHeavyShips];
                                         break;
                                 }
                                 if (bc != null && bc.SubTypes.Count > 0)
@@ -1143,15 +1143,15 @@ public partial class ForegroundObject
                                         if (this.CurrentPlanet != null && this.AbilityRechargeSeconds <= 0)
                                         {
                                             //Build spawn list of all AI player owned planets
-                                            this.temp_EligibleSpawnTargets.Clear();
+                                            temp_EligibleSpawnTargets.Clear();
                                             Planet planet = null;
                                             for (int i = 0; i < Game.Instance.planets.Count; i++)
                                             {
                                                 planet = Game.Instance.planets[i];
                                                 if (planet.OrbitalCommandStation != null && planet.OrbitalCommandStation.CurrentPlanet != null && Player.AreSameTeam(this.UnitData.PlayerNumber, planet.OrbitalCommandStation.UnitData.PlayerNumber))
-                                                    this.temp_EligibleSpawnTargets.Add(planet.OrbitalCommandStation);
+                                                    temp_EligibleSpawnTargets.Add(planet.OrbitalCommandStation);
                                             }
-                                            if (this.temp_EligibleSpawnTargets.Count > 0)
+                                            if (temp_EligibleSpawnTargets.Count > 0)
                                             {
                                                 planet = this.CurrentPlanet;
                                                 Buy bc = null;
@@ -1166,19 +1166,19 @@ public partial class ForegroundObject
                                                 switch (tier)
                                                 {
                                                     case 1:
-                                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyType.LightShips];
+                                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyCategory.LightShips];
                                                         break;
                                                     case 2:
-                                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyType.MediumShips];
+                                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyCategory.MediumShips];
                                                         break;
                                                     case 3:
-                                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyType.HeavyShips];
+                                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyCategory.HeavyShips];
                                                         break;
                                                     case 4:
-                                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyType.VeryHeavyShips];
+                                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyCategory.VeryHeavyShips];
                                                         break;
                                                     case 5:
-                                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyType.ReallyHeavyShips];
+                                                        bc = this.UnitData.Player.AIBuyCategoriesBase[(int)BuyCategory.ReallyHeavyShips];
                                                         break;
                                                 }
                                                 if (bc != null && bc.SubTypes.Count > 0)
@@ -1199,7 +1199,7 @@ public partial class ForegroundObject
                                                     // One eligible command station is picked at random,
                                                     // and every ship in this batch spawns at that
                                                     // station.
-                                                    var spawnTarget = this.temp_EligibleSpawnTargets[Game.Instance.GameRandomSim.Next(0, this.temp_EligibleSpawnTargets.Count)];
+                                                    var spawnTarget = temp_EligibleSpawnTargets[Game.Instance.GameRandomSim.Next(0, temp_EligibleSpawnTargets.Count)];
                                                     for (int i = 0; i < spawnCount; i++)
                                                     {
                                                         if (Game.Instance.IsGameHostNonSim)
@@ -1212,7 +1212,7 @@ public partial class ForegroundObject
                                                     }
                                                 }
                                             }
-                                            this.temp_EligibleSpawnTargets.Clear();
+                                            temp_EligibleSpawnTargets.Clear();
                                             this.SetAbilityRecharge(false);
                                         }
                                         break;

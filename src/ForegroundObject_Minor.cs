@@ -589,7 +589,7 @@ public partial class ForegroundObject
                 {
                   ZenmevelPoint loc = oldPlanet.OrbitalCommandStation.LocationCenter;
 
-                  Buy buyToGetBackInTheQueueWith = oldPlanet.OrbitalCommandStation.UnitData.Player.AIBuyCategoriesBase[(int)BuyCategoryType.ZenithResourceDump];
+                  Buy buyToGetBackInTheQueueWith = oldPlanet.OrbitalCommandStation.UnitData.Player.AIBuyCategoriesBase[(int)BuyCategory.ZenithResourceDump];
                   //if the player owning the starbase has this buy category, and it has at least one entry in the buy
                   if (buyToGetBackInTheQueueWith.SubTypes.Count > 0 &&
                       //then roll 20 in a thousand
@@ -633,7 +633,7 @@ public partial class ForegroundObject
 
           // The unit emerges at the wormhole leading back to where it came from, or at the planet
           // centre if none exists. Anything it holds in tractor beams is moved with it.
-          ForegroundObject destinationWarp = this.GetWormholeToPlanet(oldPlanet);
+          OtherObject destinationWarp = this.GetWormholeToPlanet(oldPlanet);
           if (destinationWarp != null)
             this.LocationCenter = destinationWarp.LocationCenter;
           else
@@ -1475,7 +1475,7 @@ public partial class ForegroundObject
           this.FullRecalculateSkipCount = 0;
       }
 
-      ForegroundObject wormholeToHit = this.OtherObjectToMoveTowards;
+      OtherObject wormholeToHit = this.OtherObjectToMoveTowards;
       if (wormholeToHit != null && wormholeToHit.CurrentPlanet != this.CurrentPlanet)
       {
         wormholeToHit = null;//just in case someone set a bonkers wormhole

@@ -727,7 +727,7 @@ public class OtherObject
     #endregion ShotTargeting
 
     #region ShotHit
-    public void DoShotHit(bool AllowHitIfOnAnotherPlanet)
+    public void DoShotHit(bool AllowHitIfOnAnotherPlanet = false)
     {
         bool isOnAnotherPlanet = false;
         if (MobileData.ShotData.OtherObjectToKill != null)

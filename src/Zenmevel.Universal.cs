@@ -150,7 +150,7 @@ public partial class ForegroundObject
                 CursorIsOver = false;
                 return;
             }
-            else if ( Game.Instance.currentVisNonSim != PlayerVisibility.Visible )
+            else if ( Game.Instance.currentVisNonSim != FoWVisibilityType.Visible )
             {
                 // For a non-team unit that the local view cannot currently see, hover is allowed
                 // only for a stationary non-module unit. It must also have existed before the last
