@@ -917,7 +917,7 @@ public partial class ForegroundObject
     /// This function, as the name implies, will check for dying actions and call RunAfterKilled() on those that have one,
     /// ultimately leading to destroying the unit entirely.
     /// </summary>
-    public void Die( DeathCause Cause, ForegroundObject Killer )
+    public void Die( DeathCause Cause, ForegroundObject Killer = null )
     {
         if ( Cause.GetShouldCheckForRemoveFromColdStorage() )
         {
