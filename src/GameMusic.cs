@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using UnityEngine;
 
@@ -46,7 +47,7 @@ public class GameMusic
         } else if ( this.isPaused )
             this.source.UnPause();
         this.isPaused = false;
-        this.source.volume = Mathf.Min( fullVolume, this.source.volume + fullVolume * Time.deltaTime / this.fadeSeconds );
+        this.source.volume = Math.Min( fullVolume, this.source.volume + fullVolume * Time.deltaTime / this.fadeSeconds );
     }
 
     public void Pause( float FadeSeconds ) {

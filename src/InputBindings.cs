@@ -88,7 +88,6 @@ public class InputBindings
             game.OnKeyDownFirst( bind );
         }
         game.KeyBindsActivatedByGUIAliasLastFrame.Clear();
-        if ( Input.anyKeyDown ) game.OnAnyKeyDown();
     }
 
     /// <summary>
@@ -103,7 +102,7 @@ public class InputBindings
             BindingBeingEdited = null;
             Game.Instance.GameSettings.SaveToDisk();
         }
-        current.Use();
+        current.type = EventType.Used;
         return true;
     }
 
