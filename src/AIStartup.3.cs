@@ -623,7 +623,7 @@ public static partial class AIStartup
     }
 
     public static ForegroundObject AIBuyShip(ForegroundObjectType BuyType, int PlayerNumber, int PlanetNumber, ZenmevelPoint PlacementLocation,
-            int GuardingObjectNumber, AIBuyShipType AIBuyShipType)
+            int GuardingObjectNumber = -1, AIBuyShipType AIBuyShipType = AIBuyShipType.ExistedSinceStart)
     {
         ForegroundObject guardingObject = Game.Instance.TryGetFgObject(GuardingObjectNumber);
 
@@ -651,7 +651,7 @@ public static partial class AIStartup
         return newShip;
     }
 
-    private static void SetAICapture(Player player, ForegroundObjectType Type, AIBuyShipType Unused)
+    private static void SetAICapture(Player player, ForegroundObjectType Type, AIBuyShipType Unused = AIBuyShipType.ExistedSinceStart)
     {
         if (!player.AIUnitCapturablePopulation.Contains(Type))
             player.AIUnitCapturablePopulation.Add(Type);

@@ -32,7 +32,7 @@ public partial class OffroadScenario {
     private FInt GetBoostFromMissingStarbases( bool ForAllySide, Planet Planet, int MaxAllyBases, int MaxEnemyBases ) {
         return Mat.Zero;
     }
-    private static void DoStandardLargeStarbaseProductionSelection( OffroadScenarioObjectEntry StarbaseEntry,
+    private void DoStandardLargeStarbaseProductionSelection( OffroadScenarioObjectEntry StarbaseEntry,
         ForegroundObjectType BasicType, ForegroundObjectType AdvancedType, ForegroundObjectType CommandType,
         int LowRandomThreshold, int LowCommandCount, int LowAdvancedCount, int LowBasicCount, int LowTotalCost,
         int MediumRandomThreshold, int MediumCommandCount, int MediumAdvancedCount, int MediumBasicCount, int MediumTotalCost,
@@ -66,7 +66,7 @@ public partial class OffroadScenario {
             StarbaseEntry.AccumulatedQuasiBuildPointGoal = HighTotalCost;
         }
     }
-    private static void RemoveAllOfType( Planet FromPlanet, ForegroundObjectType TypeToRemove, bool DoExplosionsAndDyingActions ) {
+    private void RemoveAllOfType( Planet FromPlanet, ForegroundObjectType TypeToRemove, bool DoExplosionsAndDyingActions ) {
         for ( int i = 0; i < FromPlanet.FgPlayerUnits.Count; i++ ) {
             ForegroundObject FGO = FromPlanet.FgPlayerUnits[i];
             if ( FGO.ToBeRemoved ) continue;
@@ -78,7 +78,7 @@ public partial class OffroadScenario {
                 FGO.Die( DeathCause.OffroadScenario_RemoveAllOfType_NoExplosionAndDyingActions );
         }
     }
-    private static void MakeSureIsChasingNearestOfTypes( Planet OnPlanet, ForegroundObject Chaser, params ForegroundObjectType[] ChaseeTypes ) {
+    private void MakeSureIsChasingNearestOfTypes( Planet OnPlanet, ForegroundObject Chaser, params ForegroundObjectType[] ChaseeTypes ) {
         ForegroundObject Nearest = null;
         int NearestDist = 0;
         for ( int i = 0; i < OnPlanet.FgPlayerUnits.Count; i++ ) {
@@ -106,7 +106,7 @@ public partial class OffroadScenario {
             Chaser.TargetOfGalaxyWideChase = Nearest;
         }
     }
-    private static void Helper_PickSingleRandomShipType( OffroadScenarioObjectEntry ObjEntry, ForegroundObjectType LowType,
+    private void Helper_PickSingleRandomShipType( OffroadScenarioObjectEntry ObjEntry, ForegroundObjectType LowType,
         int lowRandomThreshold, int LowCost, ForegroundObjectType MediumType, int MediumRandomThreshold, int MediumCost,
         ForegroundObjectType HighType, int HighRandomThreshold, int HighCost ) {
         // A pending build is never replaced; a new type is picked only once the previous batch has
@@ -192,7 +192,7 @@ public partial class OffroadScenario {
                 return;
         }
     }
-    private static void Helper_SpawnMinorFactionOrFirstNormalPlayerUnit( Planet Planet, ZenmevelPoint Location, ForegroundObjectType UnitType, int Quantity ) {
+    private void Helper_SpawnMinorFactionOrFirstNormalPlayerUnit( Planet Planet, ZenmevelPoint Location, ForegroundObjectType UnitType, int Quantity ) {
         int SpawnWith = 0;
         ForegroundUnitType Type = DatabaseContent.UnitTypes[( int )UnitType];
         // CashToAdd and SpawnWith are passed as-is in the buy command; AI-allied units go to
