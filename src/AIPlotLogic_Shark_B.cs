@@ -77,10 +77,10 @@ public class AIPlotLogic_Shark_B {
       !MinorFactionLogic_ShowdownDevices.Instance.GetIsWarpGridShutDown() ) {
       FInt BaseValue = (FInt)Unit.UnitData.Immutable.OnDeathTriggersExoOfThisBudgetTimesAIPIfSharkPlotIsOn;
 
-      int AIP = Game.Instance.players[(int)Player.AIGood].AIProgressionLevelEffective;
+      int AIP = Game.Instance.players[(int)PlayerIndex.Player8].AIProgressionLevelEffective;
       // FromParts(0,500) is 0.5, so AIP 200 gives a factor of 100; a base of 3 with multiplier 1.5
       // then budgets 3*100*1.5 = 450.
-      FInt AIPFactor = Game.Instance.players[(int)Player.AIGood].AIProgressionLevelEffective * FInt.FromParts(0,500);
+      FInt AIPFactor = Game.Instance.players[(int)PlayerIndex.Player8].AIProgressionLevelEffective * FInt.FromParts(0,500);
       
       tempLogging_SharkBuffer.Add("Unit's OnDeathTriggersExoOfThisBudgetTimesAIPIfSharkPlotIsOn:").Add(BaseValue.IntValue).
         Add(", AIP:").Add(AIP).

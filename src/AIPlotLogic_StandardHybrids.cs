@@ -98,7 +98,7 @@ public class AIPlotLogic_StandardHybrids {
           Planet planet = Game.Instance.planets[i];
           // Skips planets whose controlling player number is below the AI player, as well as
           // obstacle and offroad planets; only home planets or core AI planets count.
-          if (planet.ControllingPlayer < (int)Player.AIGood || planet.IsObstacle || planet.IsOffroad)
+          if (planet.ControllingPlayer < (int)PlayerIndex.Player8 || planet.IsObstacle || planet.IsOffroad)
             continue;
           if (planet.PlayerHomePlanet >= 0 || planet.IsCoreAIPlanet) {
             if (FirstAIPlanet == null)

@@ -139,7 +139,7 @@ public class AIUnit
   /// strength by (1 + boost), so a boost of 0.5 turns 100 into 150. Contained unit strength is
   /// added only when it is positive, because -1 is the value before any sync.
   /// </summary>
-  public FInt GetCurrentStrength( bool IncludeMunitionsBoostingAndSimilar )
+  public FInt GetCurrentStrength( bool IncludeMunitionsBoostingAndSimilar = true )
   {
     if ( this.IsSelfBuilding ) //buildings that arent done yet can't really do much
       return Mat.Zero;

@@ -14,7 +14,7 @@ public struct GameCommand
     /// <summary>
     /// A static factory method for constructing GameCommand instances.
     /// </summary>
-    public static GameCommand Create( GameCommandType Type, bool IsForAI )
+    public static GameCommand Create( GameCommandType Type, bool IsForAI = false )
     {
         GameCommand retVal;
         retVal.Type = Type;

@@ -17,19 +17,20 @@ public class JournalEntry
         this.GameSecondCreated = Game.Instance.GameSecond;
     }
 
-    public static void GenerateNewJournalEntry( JournalEntryType Type )
+    public static JournalEntry GenerateNewJournalEntry( JournalEntryType Type )
     {
-        GenerateNewJournalEntry( Type, -1 );
+        return GenerateNewJournalEntry( Type, -1 );
     }
 
     /// <summary>
-    /// Adds the entry to the game's journal and marks it not yet read.
+    /// Adds the entry to the game's journal, marks it not yet read and returns it.
     /// </summary>
-    public static void GenerateNewJournalEntry( JournalEntryType Type, int RelatedPlanetNumber )
+    public static JournalEntry GenerateNewJournalEntry( JournalEntryType Type, int RelatedPlanetNumber )
     {
         JournalEntry entry = new JournalEntry( Type, RelatedPlanetNumber );
         Game.Instance.JournalEntries.Add( entry );
         InGameStatsWindow.Instance.JournalEntriesNotViewedYet.Add( entry );
+        return entry;
     }
 
     public static bool CheckForExistenceOfJournalEntry( JournalEntryType Type )

@@ -650,7 +650,7 @@ public partial class Planet
         }
     }
 
-    public void HitPlanetWithTachyon(ForegroundObject Object, int TachyonSeconds, bool FromCheat) //If object is NOT supplied, then we aren't going to create a "blame!" alert anywhere, and we will forget the planet we're going too.
+    public void HitPlanetWithTachyon(ForegroundObject Object, int TachyonSeconds, bool FromCheat = false) //If object is NOT supplied, then we aren't going to create a "blame!" alert anywhere, and we will forget the planet we're going too.
     {
         DoNuclearExplosion();
         HitShipListWithTachyon(FgPlayerUnits, TachyonSeconds);

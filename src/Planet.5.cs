@@ -194,7 +194,7 @@ public partial class Planet
     /// Creates the wormholes this planet is missing toward its non-nomad linked planets. For a nomad planet, the wormhole back
     /// from the linked planet is created as well if it is missing.
     /// </summary>
-    public void SpawnNecessaryWormholes( bool UseOldRandom, MersenneTwister MapRandomMajor, List<OtherObject> otherObjects, bool IsDuringMapgen )
+    public void SpawnNecessaryWormholes( bool UseOldRandom, MersenneTwister MapRandomMajor = null, List<OtherObject> otherObjects = null, bool IsDuringMapgen = false )
     {
         MersenneTwister Random = MapRandomMajor;
         // A nomad uses its own seeded generator, so its wormhole placement does not advance the

@@ -51,6 +51,14 @@ public partial class Planet
         return count;
     }
 
+    /// <summary>
+    /// Units of the ship types, whoever owns them.
+    /// </summary>
+    public int GetCountOfShipTypes( params ShipType[] ShipTypes )
+    {
+        return GetCountOfShipTypes( true, true, true, false, -1, ShipTypes );
+    }
+
     public int GetCountOfTypes( params ForegroundObjectType[] Types )
     {
         return GetCountOfTypes( (IList<ForegroundObjectType>)Types );

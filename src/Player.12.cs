@@ -608,7 +608,7 @@ public partial class Player {
         int LocalPlayer = Game.Instance.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
         if ( this.Number == Game.Instance.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ) )
             return true;
-        else if ( this.AreSameTeam( LocalPlayer, this.Number ) && this.GalaxySettings.AllowTeamControlOfShips )
+        else if ( AreSameTeam( LocalPlayer, this.Number ) && this.GalaxySettings.AllowTeamControlOfShips )
             return true;
         else if ( this.Number == Game.Instance.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessLoggedInAs ) )
             return true;
@@ -823,7 +823,7 @@ public partial class Player {
     public FInt GetBaseWaveStrength( ZenmevelCharacterBuffer LogTarget ) {
         // The budget starts from one fighter's base strength and then multiplies through, in
         // order: tech level, human plus extra homeworld count, effective progression and handicap.
-        FInt baseValue = this.DatabaseContent.ImmutableUnitTypes[ (int)ShipType.FighterWingShip ].BaseStrength;
+        FInt baseValue = DatabaseContent.ImmutableUnitTypes[ (int)ShipType.FighterWingShip ].BaseStrength;
         FInt FleetShipBudget = baseValue;
         if ( LogTarget != null ) {
             LogTarget.Add( Environment.NewLine ).Add( "FleetShipBudget = (base value, equivalent to a single mkI fighter on high caps) = " ).Add( FleetShipBudget.ReadableString );

@@ -69,7 +69,7 @@ public partial class Player
                 if ( fgo.CurrentPlanet == null ||
                     fgo.CurrentPlanet.OrbitalCommandStation == null ||
                     fgo.CurrentPlanet.OrbitalCommandStation.IsSelfBuilding ||
-                    !this.AreSameTeam( this.Number, fgo.CurrentPlanet.OrbitalCommandStation.UnitData.Player.Number ) )
+                    !AreSameTeam( this.Number, fgo.CurrentPlanet.OrbitalCommandStation.UnitData.Player.Number ) )
                 {
                     fgo.LastMetalProduced = 0;
                     continue; //cannot benefit the player while unpowered
@@ -153,7 +153,7 @@ public partial class Player
                 // cap.
                 bool isExhausted = this.KnowledgeFromPlanets[planetNumber] >= fgo.GetEffectiveMaxKnowledgeCanGather();
                 bool isEnemyPlanetRaid = fgo.CurrentPlanet.OrbitalCommandStation != null
-                        && !this.AreSameTeam( fgo.UnitData.PlayerNumber, fgo.CurrentPlanet.OrbitalCommandStation.UnitData.PlayerNumber );
+                        && !AreSameTeam( fgo.UnitData.PlayerNumber, fgo.CurrentPlanet.OrbitalCommandStation.UnitData.PlayerNumber );
                 // On a planet whose command station belongs to another team, only knowledge
                 // hackers may gather.
                 if ( isEnemyPlanetRaid && fgo.UnitData.Immutable.HackerType != HackerType.KnowledgeHacker )
@@ -466,18 +466,18 @@ public partial class Player
                     //now skirmish for units as a whole
                     if ( Game.Instance.GameSecond % ( 220 - ( this.AIDifficulty * 20 ).IntValue ) == 0 )
                     {
-                        this.temp_EligibleSpawnTargets.Clear();
+                        temp_EligibleSpawnTargets.Clear();
                         Planet onePlanet = null;
                         for ( int i = 0; i < Game.Instance.planets.Count; i++ )
                         {
                             onePlanet = Game.Instance.planets[i];
                             if ( onePlanet.OrbitalCommandStation != null && onePlanet.OrbitalCommandStation.CurrentPlanet != null &&
-                                 this.AreSameTeam( this.Number, onePlanet.OrbitalCommandStation.UnitData.PlayerNumber ) )
-                                this.temp_EligibleSpawnTargets.Add( onePlanet.OrbitalCommandStation );
+                                 AreSameTeam( this.Number, onePlanet.OrbitalCommandStation.UnitData.PlayerNumber ) )
+                                temp_EligibleSpawnTargets.Add( onePlanet.OrbitalCommandStation );
                         }
                         // Spawns go only to stations of this AI's own team. The list being empty
                         // skips the whole pass.
-                        if ( this.temp_EligibleSpawnTargets.Count > 0 ) //have to be at one human planet for this check
+                        if ( temp_EligibleSpawnTargets.Count > 0 ) //have to be at one human planet for this check
                         {
                             for ( int i = 0; i < Game.Instance.planets.Count; i++ )
                             {
@@ -512,7 +512,7 @@ public partial class Player
                                     if ( quantity < 1 )
                                         quantity = 1;
 
-                                    ForegroundObject target = this.temp_EligibleSpawnTargets[Game.Instance.GameRandomSim.Next( 0, this.temp_EligibleSpawnTargets.Count )];
+                                    ForegroundObject target = temp_EligibleSpawnTargets[Game.Instance.GameRandomSim.Next( 0, temp_EligibleSpawnTargets.Count )];
 
                                     // One buy command per ship, all at the same randomly chosen
                                     // station. Only the host sends them.
@@ -536,7 +536,7 @@ public partial class Player
                                 }
                             }
                         }
-                        this.temp_EligibleSpawnTargets.Clear();
+                        temp_EligibleSpawnTargets.Clear();
                     }
                 }
 
@@ -805,7 +805,7 @@ public partial class Player
                                                     Planet aPlanet = targetPlanet.LinkedPlanets[i3];
                                                     if ( aPlanet.OrbitalCommandStation == null )
                                                         continue;
-                                                    if ( !this.AreSameTeam( onePlanet.OrbitalCommandStation.UnitData.Player.Number, 
+                                                    if ( !AreSameTeam( onePlanet.OrbitalCommandStation.UnitData.Player.Number, 
                                                         aPlanet.OrbitalCommandStation.UnitData.Player.Number ) )
                                                         continue;
                                                     temp_EligiblePlanetIDs.Add( aPlanet.PlanetNumber );

@@ -491,7 +491,7 @@ public partial class Player {
 
             if (planet.OrbitalCommandStation != null)
             {
-                if (this.AreSameTeam(planet.ControllingPlayer, this.Number))
+                if (AreSameTeam(planet.ControllingPlayer, this.Number))
                 {
                     if (planet.OrbitalCommandStation.UnitData.Immutable.Type == ForegroundObjectType.OrbitalCommandStationHome)
                     {
@@ -641,7 +641,7 @@ public partial class Player {
                 // points from which distances are measured.
                 if( !pnTemp.WasOriginallyHomePlanet )
                 {
-                    if( !this.AreSameTeam( this.Number, pnTemp.ControllingPlayer ) )
+                    if( !AreSameTeam( this.Number, pnTemp.ControllingPlayer ) )
                         possiblePlayerPlanets.Add( pnTemp );
                     possibleTargetPlanets.Add( pnTemp );
                 }
@@ -767,7 +767,7 @@ public partial class Player {
                 // are not homeworlds or core planets and have tech level 2 or lower.
                 if (pnTemp.IsObstacle || pnTemp.IsOffroad || pnTemp.IsDestroyed || pnTemp.ControllingPlayer < 0)
                     continue;
-                if (!this.AreSameTeam(this.Number, pnTemp.ControllingPlayer))
+                if (!AreSameTeam(this.Number, pnTemp.ControllingPlayer))
                 {
                     otherAllPlanets.Add(pnTemp);
                     continue;
@@ -976,7 +976,7 @@ public partial class Player {
         WaveLogic.TriggerNormalWave(this, fgObjectTypeToUse, planetToUse, effectiveAnnouncementGameSecond, doWaveSplit, waveStrength, false, -1, "", WaveOverrideType.None);
 
         if (Game.Instance.Options.Campaign.IsDefender && Game.Instance.Options.Campaign.AIPPerWave > 0)
-            this.IncrementAIProgression(Game.Instance.Options.Campaign.AIPPerWave, Language.Current.GetValue(Number == 8 ? "AIPChangeDescription_DefenderCampaignAI1" : "AIPChangeDescription_DefenderCampaignAI2"));
+            IncrementAIProgression(Game.Instance.Options.Campaign.AIPPerWave, Language.Current.GetValue(Number == 8 ? "AIPChangeDescription_DefenderCampaignAI1" : "AIPChangeDescription_DefenderCampaignAI2"));
         this.NumberOfEntryPointsDetectedAfterAnnouncingLastWave = this.FindNumberOfWaveEligibleHumanPlanets();
         // FromParts(0,1) is read here as 0.001. For example, at difficulty 7 with a roll of 9, the
         // multiplier becomes 1.063.

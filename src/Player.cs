@@ -246,7 +246,7 @@ public partial class Player {
                 return 0;
 
             int flatDivisor;
-            FInt Difficulty = this.GetHighestAIPlayerDifficulty();
+            FInt Difficulty = GetHighestAIPlayerDifficulty();
             if ( Difficulty > 9 ) {
                 flatDivisor = (int)( this.aIProgressionLevelTotal / 3 );
             } else if ( Difficulty > 8 ) {
@@ -505,7 +505,7 @@ public partial class Player {
                     //first, let's assemble a list of any allied players that are allowed to recieve the overflow
                     if ( this.workingPlayers.Count == 0 ) {
                         foreach ( Player otherPlayer in Game.Instance.players ) {
-                            if ( !this.AreSameTeam( otherPlayer.Number, this.Number ) || otherPlayer.Number == this.Number ) continue;
+                            if ( !AreSameTeam( otherPlayer.Number, this.Number ) || otherPlayer.Number == this.Number ) continue;
                             if ( !otherPlayer.GetShouldGetResourceOverflowAllocation() ) continue;
                             // Allies already at their cap are skipped; the rest get an equal
                             // share. Each ally's own setter clamps again, so part of its share can

@@ -71,17 +71,17 @@ public class UnityRenderer
         ActualHeight = Game.Instance.ActualHeight;
         IsFarZoom = Game.Instance.GetIsFarZoom();
     }
-    public bool DrawImage(IGameImage Img, int X, int Y, DrawFrom DrawFrom, DrawLayer Layer)
+    public bool DrawImage(IGameImage Img, float X, float Y, DrawFrom DrawFrom, DrawLayer Layer)
     {
-        return DrawImage(Img, X, Y, Color.white, ShaderType.Normal, 0.0f, false, false, 0.0f, 0.0f, 0.0f, 0.0f, false, UVUseType.None, DrawFrom, Layer);
+        return DrawImage(Img, (int)X, (int)Y, Color.white, ShaderType.Normal, 0.0f, false, false, 0.0f, 0.0f, 0.0f, 0.0f, false, UVUseType.None, DrawFrom, Layer);
     }
     public bool DrawImage(IGameImage Img, int X, int Y, ShaderType ShaderType, float RotationDegrees, DrawFrom DrawFrom, DrawLayer Layer)
     {
         return DrawImage(Img, X, Y, Color.white, ShaderType, RotationDegrees, false, false, 0.0f, 0.0f, 0.0f, 0.0f, false, UVUseType.None, DrawFrom, Layer);
     }
-    public bool DrawImage(IGameImage Img, int X, int Y, Color DiffuseColor, ShaderType ShaderType, float RotationDegrees, DrawFrom DrawFrom, DrawLayer Layer)
+    public bool DrawImage(IGameImage Img, float X, float Y, Color DiffuseColor, ShaderType ShaderType, float RotationDegrees, DrawFrom DrawFrom, DrawLayer Layer)
     {
-        return DrawImage(Img, X, Y, DiffuseColor, ShaderType, RotationDegrees, false, false, 0.0f, 0.0f, 0.0f, 0.0f, false, UVUseType.None, DrawFrom, Layer);
+        return DrawImage(Img, (int)X, (int)Y, DiffuseColor, ShaderType, RotationDegrees, false, false, 0.0f, 0.0f, 0.0f, 0.0f, false, UVUseType.None, DrawFrom, Layer);
     }
     public bool DrawImage(IGameImage Img, int X, int Y, Color DiffuseColor, ShaderType ShaderType, float RotationDegrees, bool FlipX, bool FlipY, bool SkipEffectivePositioning, DrawFrom DrawFrom, DrawLayer Layer)
     {
@@ -803,7 +803,7 @@ public class UnityRenderer
         DelayedGUIText Obj = DelayedGUIText.GetNextFree();
         Obj.SetTextToDisplay(Text, X, Y, Width, Height, DiffuseColor, Type, GUIStyleIndex, false);
     }
-    public void DrawDelayedGUITextAutosized(string Text, int X, int Y, int MaxWidth, AnchorLocation Anchor, Color DiffuseColor, FontType Type, DrawIn DrawIn, int GUIStyleIndex)
+    public void DrawDelayedGUITextAutosized(string Text, int X, int Y, int MaxWidth, AnchorLocation Anchor, Color DiffuseColor, FontType Type, DrawIn DrawIn, int GUIStyleIndex = -1)
     {
         DrawDelayedGUITextAutosized(Text, X, Y, MaxWidth, Anchor, DiffuseColor, Type, DrawIn, GUIStyleIndex, false);
     }
