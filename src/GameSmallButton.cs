@@ -252,7 +252,7 @@ public class GameSmallButton : IGameButton {
     /// right-click check, so a right click still cancels flare, notes or priority mode even though
     /// it triggers nothing else.
     /// </summary>
-    public void DoTypeClicked( bool IsLeftClick, bool IsPlayerClick ) {
+    public void DoTypeClicked( bool IsLeftClick, bool IsPlayerClick = true ) {
         if ( !this.IsVisible || !this.IsEnabled ) {
             return;
         }

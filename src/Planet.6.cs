@@ -101,6 +101,23 @@ public partial class Planet
         return false;
     }
 
+    public bool HasAnyOfTypeWithinDistanceOfPoint( ForegroundObjectType Type, int Distance, ZenmevelPoint Point )
+    {
+        foreach ( ForegroundObject unit in FgPlayerUnits )
+            if ( unit.UnitData.Immutable.Type == Type && !unit.ToBeRemoved && Mat.ApproxDistanceBetweenPointsFast( unit.LocationCenter, Point, Distance ) <= Distance )
+                return true;
+        return false;
+    }
+
+    /// <summary>
+    /// A nuclear destruction of the planet: its ships and command station go too, except units
+    /// that avoid such destruction.
+    /// </summary>
+    public void DestroyPlanet( bool DestroyPlanetItself, bool DoNuclearExplosion )
+    {
+        DestroyPlanet( DestroyPlanetItself, DoNuclearExplosion, true, false, true );
+    }
+
     /// <summary>
     /// Whether a structure (a unit that cannot move), a wormhole or a resource spot lies within
     /// Distance of the point.

@@ -39,6 +39,41 @@ public class TutorialStep
     }
 
     /// <summary>
+    /// Runs the current step once a game second. When a step is complete the tutorial moves on
+    /// to the next: its messages are cleared and it is run at once, and a step that completes
+    /// silently (map setup) lets the one after it run in the same second. Past the last step the
+    /// tutorial stays complete.
+    /// </summary>
+    public void Process()
+    {
+        for ( int pass = 0; pass < 2; pass++ )
+        {
+            if ( IsComplete )
+            {
+                InternalStepNumber++;
+                IsComplete = false;
+                IsProcessing = false;
+                IsWaitingForEnterKey = false;
+                HasSetMessage = false;
+                ZenmevelGUIManager.Instance.LocalMessages.RemoveAll( line => line.Descriptor == "M" || line.Descriptor == "E" );
+            }
+            ProcessStep();
+            IsProcessing = true;
+            if ( !IsComplete || HasSetMessage )
+                return;
+        }
+    }
+
+    /// <summary>
+    /// Enter finishes the step once its conditions are met.
+    /// </summary>
+    public void OnEnterKeyPressed()
+    {
+        if ( IsWaitingForEnterKey )
+            IsComplete = true;
+    }
+
+    /// <summary>
     /// This is one dispatcher for every tutorial and step. It is built to be called repeatedly for
     /// the same step. One-time setup is therefore wrapped in !IsProcessing, or in a step 0 that
     /// sets IsComplete right away. The per-pass work re-reads game state and calls EndMessages with
