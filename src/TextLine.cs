@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// One line of text in a message log, tooltip or detail window: a descriptor that identifies the
 /// kind of line, the text (DrawnText plus a changing AddedText), its font and colour, and its
-/// measured size. Lines are measured when made, so the renderer must exist.
+/// measured size. Lines are measured when made; without a renderer (no UI) they stay unmeasured.
 /// </summary>
 public class TextLine
 {
@@ -66,6 +66,8 @@ public class TextLine
     /// </summary>
     public void SetLastActualWidth()
     {
+        if ( Game.Instance.renderer == null )
+            return;
         this.TextSize = Game.Instance.renderer.MeasureGUIText( this.DrawnText + this.AddedText, this.MaxWidth, this.DrawnFontType );
         this.LastActualWidth = this.TextSize.Width;
     }
