@@ -932,10 +932,10 @@ using System.Linq;
                             if ( Game.Instance.IsGameHostNonSim ) //write only on host client
                             {
                                 GameCommand command = GameCommand.Create( GameCommandType.AIBuyShip, false );
-                                command.Fill( (int)Audience.None, (int)SimCommand.BuyShip, (int)QueueToBuyShipAt.MyPlanetFocus, targetPlanet.PlanetNumber, //planet at which the unit is to be bought at
+                                command.Fill( -1, (int)ForegroundObjectType.MinorDefender_Mkz, this.Number, targetPlanet.PlanetNumber, //planet at which the unit is to be bought at
                                     Configuration.NonSimRandom.Next( 4000, 10000 ), //xOffset
                                     Configuration.NonSimRandom.Next( 4000, 10000 ), //yOffset
-                                    (int)ForegroundObjectType.MinorDefender_Mkz
+                                    -1
                                 );
                                 Game.Instance.RequestGameCommand( command );
                             }
