@@ -34,16 +34,10 @@ public class DailyTip
             if ( listOfAll == null )
             {
                 listOfAll = new List<DailyTip>();
-                for ( int i = 1; ; i++ )
-                {
-                    string key = "DailyTip" + i;
-                    string text = Language.Current.GetValue( key );
-                    if ( text == key && i > 1 )
-                        break;
-                    listOfAll.Add( new DailyTip( text ) );
-                    if ( text == key )
-                        break;
-                }
+                for ( int i = 1; Language.Current.GetValueIfExists( "DailyTip" + i ) != ""; i++ )
+                    listOfAll.Add( new DailyTip( Language.Current.GetValue( "DailyTip" + i ) ) );
+                if ( listOfAll.Count == 0 )
+                    listOfAll.Add( new DailyTip( Language.Current.GetValue( "DailyTip1" ) ) );
             }
             return listOfAll;
         }
