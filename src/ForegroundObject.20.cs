@@ -242,7 +242,7 @@ public partial class ForegroundObject
 
 		// Dropping on death happens only on the host and only when the caller allows it. The
 		// dropped unit goes to the dying unit's own player.
-		if (UnitData.Immutable.DropsOnDeath != ForegroundObjectType.NONE && Game.Instance.IsGameHostNonSim && CanDropOnDeath)
+		if (UnitData.Immutable.DropsOnDeath != ForegroundObjectType.None && Game.Instance.IsGameHostNonSim && CanDropOnDeath)
 		{
 			GameCommand command = GameCommand.Create(GameCommandType.AIBuyShip, false);
 			command.Fill(new object[]{-1, (int)UnitData.Immutable.DropsOnDeath, UnitData.PlayerNumber, CurrentPlanet.PlanetNumber, LocationCenter.X, LocationCenter.Y, -1});

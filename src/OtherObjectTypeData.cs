@@ -831,7 +831,7 @@ public class OtherObjectTypeData
             case ForegroundObjectType.BomberIII:
             case ForegroundObjectType.FortressII:
             case ForegroundObjectType.Sniper:
-            case ForegroundObjectType.ZinthStarship:
+            case ForegroundObjectType.ZenithStarship:
             case ForegroundObjectType.ColonyShip:
             case ForegroundObjectType.RaidStarship:
             case ForegroundObjectType.Flagship:

@@ -1,0 +1,10 @@
+public enum AIBehaviorType
+{
+    None,
+    Normal,
+    PlantaryRoamer,
+    StrategicReserve,
+    StandGround,
+    ThreatFleet,
+    SpecialForces
+}

@@ -1,0 +1,12 @@
+public enum AISubcommanderType
+{
+    None,
+    Normal,
+    Obstructionist,
+    KnifeFighter,
+    Lobber,
+    Bunkerer,
+    RudeGesture,
+    Paranoid,
+    Length
+}

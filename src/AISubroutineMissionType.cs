@@ -1,0 +1,19 @@
+public enum AISubroutineMissionType
+{
+    None,
+    AttackPlanet,
+    DefendPlanet,
+    BuildSubroutineFacility,
+    BuildDefensiveStructure,
+    ColonizePlanet,
+    ReplenishDrones,
+    RefitModules,
+    LevelUp,
+    ReinforcePlanet,
+    NukePlanet,
+    RecoverArtifact,
+    BuildDysonAntagonizer,
+    BuildDysonConverter,
+    BuildDysonAnnihilator,
+    Length
+}

@@ -1,0 +1,28 @@
+public enum AISubroutineType
+{
+    None,
+    Neophyte,
+    Attacker,
+    Defender,
+    Captain,
+    Besieger,
+    Admiral,
+    Annihilator,
+    Ninja,
+    DefenderOnOffense,
+    Stalwart,
+    StalwartOnOffense,
+    Champion,
+    ChampionOnOffense,
+    Builder,
+    Craftsman,
+    Nurturer,
+    Architect,
+    MasterBuilder,
+    Matron,
+    Queen,
+    SuperHybridInvestigator,
+    SuperHybridInvestigatorWithArtifact,
+    Normal,
+    Length
+}

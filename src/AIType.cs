@@ -1,0 +1,6 @@
+public enum AIType
+{
+    LocalPeaceful,
+    LocalCrappyVanilla,
+    Fortress_Baron
+}

@@ -1,0 +1,9 @@
+public enum AIVoiceCommand
+{
+    HumanPlanetLost,
+    AIPlanetLost,
+    HumanFailedAttack,
+    AIVictory,
+    ShowdownLaunch,
+    TypeCount
+}

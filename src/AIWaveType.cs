@@ -1,0 +1,7 @@
+public enum AIWaveType
+{
+    Normal,
+    Bomber,
+    Stealth,
+    Parasite
+}

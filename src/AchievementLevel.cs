@@ -1,0 +1,5 @@
+public enum AchievementLevel
+{
+    Silver,
+    Gold
+}

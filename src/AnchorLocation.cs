@@ -1,0 +1,12 @@
+public enum AnchorLocation
+{
+    Center,
+    Up,
+    Down,
+    Left,
+    Right,
+    UpLeft,
+    UpRight,
+    DownLeft,
+    DownRight
+}

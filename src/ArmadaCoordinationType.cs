@@ -1,0 +1,6 @@
+public enum ArmadaCoordinationType
+{
+    NoCoordination,
+    CoordinateAgainstAllTargets,
+    CoordinateAgainstAllButFirstTarget
+}

@@ -1,0 +1,5 @@
+public enum CampaignType
+{
+    Conquest,
+    Skirmish
+}

@@ -1,0 +1,6 @@
+public enum CheatType
+{
+    None,
+    Command,
+    Cheat
+}

@@ -1,0 +1,7 @@
+public enum ClickType
+{
+    Unrecognized,
+    Left,
+    Right,
+    Middle
+}

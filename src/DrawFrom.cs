@@ -1,0 +1,8 @@
+public enum DrawFrom
+{
+    Default,
+    UpperLeftScreen,
+    CenterScreen,
+    UpperLeftGameUnits,
+    CenterGameUnits
+}

@@ -1,0 +1,6 @@
+public enum DrawIn
+{
+    ScreenUnits,
+    GameUnits,
+    AbsoluteUnits
+}

@@ -1,0 +1,8 @@
+public enum EventAttackCompositionType
+{
+    Normal,
+    LeadShipHeavy,
+    SmallPicketForce,
+    TinyPicketForce,
+    NoPicketForce
+}

@@ -1,0 +1,10 @@
+public enum ExpansionsStatus
+{
+    None,
+    Available,
+    TrialOnly,
+    EvenIfChildrenOnly,
+    DisabledFull,
+    DisabledTrial,
+    Missing
+}

@@ -1,0 +1,12 @@
+public enum FinalShaderType
+{
+    PartialBlend,
+    Normal,
+    Additive,
+    AdditiveDouble,
+    InverseAdditive,
+    HSV,
+    HSVAdditive,
+    Experimental,
+    DontDrawAtAll
+}

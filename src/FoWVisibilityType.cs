@@ -1,0 +1,8 @@
+public enum FoWVisibilityType
+{
+    Normal,
+    WormholesOnly,
+    WormholesAndResources,
+    LocalPlayerObjects,
+    Visible
+}

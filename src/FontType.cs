@@ -1,0 +1,23 @@
+public enum FontType
+{
+    Normal,
+    NormalSmaller,
+    LightNormal,
+    LightNormalNowrap,
+    LightSmall,
+    MediumTooltip,
+    MediumInfo,
+    MediumSmallerInfo,
+    MediumBold,
+    SmallInfo,
+    SmallBold,
+    TinyBold,
+    TinyTiny,
+    SemiMiniscule,
+    BlackSmall,
+    BlackSemiSmall,
+    BlackBig,
+    IngameOverlay,
+    ChatText,
+    WinLossGiant
+}

@@ -1,0 +1,8 @@
+public enum GameButtonCategory
+{
+    Global,
+    BuyOrTech,
+    BuyQueue,
+    ShipSpecific,
+    Length
+}

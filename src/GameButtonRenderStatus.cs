@@ -1,0 +1,13 @@
+public enum GameButtonRenderStatus
+{
+    Normal,
+    Light,
+    DisabledLight,
+    DisabledFull,
+    Red,
+    Maroon,
+    LightHardpointBuy,
+    AdvancedLightHardpointBuy,
+    MediumHardpointBuy,
+    HeavyHardpointBuy
+}

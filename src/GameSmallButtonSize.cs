@@ -1,0 +1,5 @@
+public enum GameSmallButtonSize
+{
+    Normal,
+    Half
+}

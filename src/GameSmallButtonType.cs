@@ -1,0 +1,26 @@
+public enum GameSmallButtonType
+{
+    None,
+    Zoom0,
+    Zoom1,
+    Zoom2,
+    Zoom3,
+    Priority0,
+    Priority1,
+    Priority2,
+    Priority3,
+    Priority4,
+    Priority5,
+    Priority6,
+    Priority7,
+    Priority8,
+    Priority9,
+    Flare,
+    FlareGalaxy,
+    FindGalaxy,
+    NotesGalaxy,
+    Map,
+    DisplayMinimap,
+    MinimapPlus,
+    MinimapMinus
+}

@@ -1,0 +1,24 @@
+public enum Hacking_WildRollResultType
+{
+    InnocuousRoll,
+    SwitchToGravityGuardianSpawn,
+    SwitchToCombatGuardianSpawn,
+    ShortRangeWarpJump,
+    PickNeighboringAIPlanet,
+    AddStrength_PreRollStrengthTimesOne,
+    AddStrength_PreRollStrengthTimesTwo,
+    SwitchToZombieGuardianSpawn,
+    SwitchToRaidStarshipSpawn,
+    TachyonPulse,
+    AddStrength_PreRollStrengthTimesThree,
+    SwitchBackToNormalSpawn,
+    TriggerWaveOnPlanet,
+    TriggerNormalWave,
+    TriggerCounterWave,
+    TriggerMiniExo,
+    TriggerExo,
+    TriggerEMPPulse,
+    SwitchToSniperGuardianSpawn,
+    QueueAnotherSpawnAfterThisOne,
+    SuperterminalSurge
+}

@@ -1,0 +1,9 @@
+public enum InputMode
+{
+    Normal,
+    ShipPlacement,
+    FindShips,
+    PlanetPriority,
+    PlanetNotes,
+    Flare
+}

@@ -1,0 +1,12 @@
+public enum LobbyReadControlsIntoOptionsType
+{
+    None,
+    All,
+    Basics,
+    EnabledExpansions,
+    OptionalShipCategories,
+    MinorFactions,
+    AIMods,
+    AutoAIProgress,
+    AIPlots
+}

@@ -1,0 +1,7 @@
+public enum LobbySettingAccessibility
+{
+    Normal,
+    ShowButLock,
+    LockAndDoNotShow,
+    ShowNotAccessibleToggleOff
+}

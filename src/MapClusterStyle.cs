@@ -1,0 +1,8 @@
+public enum MapClusterStyle
+{
+    Simple,
+    Concentric,
+    Crosshatch,
+    ConcentricWithSimpleLayout,
+    CrosshatchWithSimpleLayout
+}

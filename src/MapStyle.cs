@@ -1,0 +1,28 @@
+public enum MapStyle
+{
+    Unknown,
+    Simple,
+    Realistic,
+    Simple_Hubs,
+    Realistic_Hubs,
+    EXP1_Spokes,
+    EXP1_Tree,
+    EXP1_Snake,
+    EXP1_Vines,
+    EXP1_Lattice,
+    EXP2_ConcentricCircles,
+    EXP2_XShaped,
+    EXP3_Grid,
+    EXP3_Crosshatch,
+    EXP3_MazeRecursiveBacktracker,
+    EXP3_MazeRecursiveBacktrackerEasy,
+    EXP3_MazeRecursiveBacktrackerAngled,
+    EXP3_MazeRecursiveBacktrackerAngledEasy,
+    EXP3_MazePrims,
+    EXP3_MazePrimsAngled,
+    EXP4_ClustersSimple,
+    EXP4_ClustersMicrocosm,
+    EXP5_Pie,
+    EXP5_Honeycomb,
+    EXP6_Cookie
+}

@@ -1,0 +1,8 @@
+public enum MiniMapDisplayMode
+{
+    Normal,
+    ResourcesAndWormholes,
+    MilitaryShips,
+    EnemyShips,
+    TOTAL
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// NONE is NeverAMinorFaction under another name.
+/// </summary>
+public enum MinorFactionStance
+{
+    NeverAMinorFaction,
+    EnemyToAll,
+    AIAlly,
+    PlayerAlly,
+    AllyToAll,
+    NONE = NeverAMinorFaction
+}

@@ -1,0 +1,7 @@
+public enum MultiStageProcessType
+{
+    None,
+    GameInit,
+    LoadSavegame,
+    StartGameFromLobby
+}

@@ -1,0 +1,9 @@
+public enum PlanetType
+{
+    None,
+    PlayablePlanetFast,
+    PlayablePlanetSlow,
+    AsteroidBelt,
+    InterstellarGas,
+    BlackHole
+}

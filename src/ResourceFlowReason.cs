@@ -1,0 +1,9 @@
+public enum ResourceFlowReason
+{
+    NormalOperation,
+    LowPowerOperation,
+    SelfBuilding,
+    Repairing,
+    Assisting,
+    BuyQueue
+}

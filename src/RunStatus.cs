@@ -1,0 +1,11 @@
+public enum RunStatus
+{
+    NotInited,
+    NotYetStarted,
+    NotRunning,
+    LobbyOnly,
+    Setup,
+    GameStart,
+    Running,
+    Paused
+}

@@ -1,0 +1,10 @@
+public enum ScrappedType
+{
+    NotScrapped,
+    Scrapped,
+    Replaced,
+    Decolonization,
+    ZeroHealthOnLoad,
+    DeathEffectsDisabled,
+    KilledByDevourerOrEnemyToAllEnclave
+}

@@ -1,0 +1,10 @@
+public enum ShaderType
+{
+    Invalid,
+    Normal,
+    Additive,
+    AdditiveDouble,
+    Experimental,
+    HSV,
+    HSVAdditive
+}

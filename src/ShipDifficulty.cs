@@ -1,0 +1,6 @@
+public enum ShipDifficulty
+{
+    Simple,
+    Normal,
+    Complex
+}

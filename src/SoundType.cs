@@ -1,0 +1,9 @@
+public enum SoundType
+{
+    Interface,
+    Alerts,
+    Voice,
+    Weapon,
+    Explosion,
+    ShipSounds
+}

@@ -1,0 +1,8 @@
+public enum SpecialModuleType
+{
+    None,
+    HeroSmall,
+    HeroLarge,
+    CorvetteSmall,
+    CorvetteLarge
+}

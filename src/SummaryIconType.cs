@@ -1,0 +1,7 @@
+public enum SummaryIconType
+{
+    FixedMilitary,
+    FixedNonMilitary,
+    MobileMilitary,
+    MobileNonMilitary
+}

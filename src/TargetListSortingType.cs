@@ -1,0 +1,9 @@
+public enum TargetListSortingType
+{
+    Normal,
+    PrioritizesEngineDamage,
+    PrioritizesParalysisDamage,
+    InstaKiller,
+    Reclamator,
+    AOE
+}

@@ -1,0 +1,10 @@
+public enum TextScenarioIntComparisonType
+{
+    None,
+    EqualTo,
+    NotEqualTo,
+    LessThan,
+    LessThanOrEqualTo,
+    GreaterThanOrEqualTo,
+    GreaterThan
+}

@@ -1,0 +1,8 @@
+public enum TextScenarioIntGamestateInputType
+{
+    None,
+    CurrentMinorFactionIntensity,
+    CurrentFirstPlayerAIPlotIntensity,
+    CurrentSecondPlayerAIPlotIntensity,
+    RandomInt
+}

@@ -1,0 +1,6 @@
+public enum TextScenarioIntOperatorType
+{
+    None,
+    Add,
+    Subtract
+}

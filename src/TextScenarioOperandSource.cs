@@ -1,0 +1,27 @@
+public enum TextScenarioOperandSource
+{
+    None,
+    Int1,
+    IntVariable1,
+    Int2,
+    IntVariable2,
+    GamestateInt1,
+    MapStyleLiteral,
+    CampaignTypeLiteral,
+    ShipDifficultyLiteral,
+    CombatStyleLiteral,
+    UnitCapScaleTypeLiteral,
+    FogOfWarTypeLiteral,
+    AITypeLiteral,
+    AIModifierLiteral,
+    OptionalShipCategoryLiteral,
+    MinorFactionLiteral,
+    AIPlotLiteral,
+    String1,
+    String2,
+    StringVariable1,
+    StringVariable2,
+    GamestateString1,
+    GamestateString2,
+    GamestateInt2
+}

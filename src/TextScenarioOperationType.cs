@@ -1,0 +1,15 @@
+public enum TextScenarioOperationType
+{
+    None,
+    DeclareAndInitializeVariable,
+    Loop,
+    IfElseBranch,
+    DeclareNamedSequenceOfOperations,
+    ChangeVariable,
+    ChangeLobby,
+    TerminateLoop,
+    GoBackToStartOfLoop,
+    ExecuteNamedSequenceOfOperations,
+    TerminateScript,
+    _Count
+}

@@ -1,0 +1,6 @@
+public enum TextScenarioStringComparisonType
+{
+    None,
+    EqualTo,
+    NotEqualTo
+}

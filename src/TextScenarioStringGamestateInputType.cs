@@ -1,0 +1,5 @@
+public enum TextScenarioStringGamestateInputType
+{
+    None,
+    EmptyString
+}

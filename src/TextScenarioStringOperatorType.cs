@@ -1,0 +1,5 @@
+public enum TextScenarioStringOperatorType
+{
+    None,
+    Concatenate
+}

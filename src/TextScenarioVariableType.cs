@@ -1,0 +1,6 @@
+public enum TextScenarioVariableType
+{
+    None,
+    Int,
+    String
+}

@@ -1,0 +1,6 @@
+public enum TextureLayerType
+{
+    CopyOver,
+    CopyOverColorMask,
+    Diffuse
+}

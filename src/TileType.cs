@@ -1,0 +1,5 @@
+public enum TileType
+{
+    None,
+    XY
+}

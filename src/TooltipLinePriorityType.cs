@@ -1,0 +1,5 @@
+public enum TooltipLinePriorityType
+{
+    Normal,
+    DropdownItem
+}

@@ -1,0 +1,8 @@
+public enum TutorialType
+{
+    Basic1,
+    Basic2,
+    Basic3,
+    Basic4,
+    Intermediate
+}

@@ -1,0 +1,7 @@
+public enum UVUseType
+{
+    None,
+    Basic,
+    ExtendedTiled,
+    ExtendedStretched
+}

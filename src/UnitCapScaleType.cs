@@ -1,0 +1,7 @@
+public enum UnitCapScaleType
+{
+    UltraLow,
+    Low,
+    Normal,
+    High
+}

@@ -1,0 +1,9 @@
+public enum UnitCommandType
+{
+    None,
+    Move,
+    Attack,
+    Assist,
+    Wormhole,
+    GetInTransport
+}

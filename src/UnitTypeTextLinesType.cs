@@ -1,0 +1,6 @@
+public enum UnitTypeTextLinesType
+{
+    Normal,
+    Buy,
+    IgnorePlayer
+}

@@ -1,0 +1,5 @@
+public enum WaveOverrideType
+{
+    None,
+    SalvageReprisal
+}
