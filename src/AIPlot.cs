@@ -1,7 +1,7 @@
 /// <summary>
-/// Indexes the per-AI plot intensity arrays (sized by _Max). Code reads slot 5 as the advanced hybrids plot
-/// and slots 0, 8, 9 and 11 by number, so the named plots keep clear of those; Length (no required plot) and _Max
-/// are the same sentinel.
+/// Indexes the per-AI plot intensity arrays (sized by _Max). Code reads some plots by number: 3 for the
+/// subroutine avatars, 5 for the advanced hybrids, 8 and 9 for the two shark plots, 0 and 11 for two plots it names
+/// nowhere else, so those slots are kept. Length (no required plot) and _Max are the same sentinel.
 /// </summary>
 public enum AIPlot
 {
@@ -9,8 +9,13 @@ public enum AIPlot
     AstroTrains,
     EXP2_Subroutines,
     EXP2_AdvancedSubroutines,
-    Plot5_AdvancedHybrids = 5,
+    Plot5_AdvancedHybrids,
     EXP3_Beachheads,
-    Length = 12,
+    HybridHives,
+    Shark,
+    Capitalist = 10,
+    AllowDecolonize = 12,
+    OfferDecolonize,
+    Length,
     _Max = Length
 }
