@@ -20,7 +20,9 @@ public enum CombatStyle
 {
     Classic,
     Normal,
-    Flow
+    Flow,
+    FastAndDangerous,
+    Blitz
 };
 
 public class CurrentOptions
@@ -152,7 +154,7 @@ public class CurrentOptions
     public readonly int[] FirstAIPlayerPlots = new int[(int)AIPlot._Max];
     public readonly int[] SecondAIPlayerPlots = new int[(int)AIPlot._Max];
 
-    public readonly int[] AIMinorFactions = new int[(int)AIMinorFaction._Max];
+    public readonly int[] AIMinorFactions = new int[(int)AIMinorFaction.Length];
 
     public readonly bool[] EnabledExpansions = new bool[(int)Expansion._Max];
 
@@ -541,8 +543,8 @@ public class CurrentOptions
         if (AIMods[(int)AIModifier.Humanoid])
         {
             AIMods[(int)AIModifier.Humanoid] = false;
-            AIMinorFactions[(int)AIMinorFaction.Mentorians] = 1;
-            AIMinorFactions[(int)AIMinorFaction.Pirates] = 1;
+            AIMinorFactions[(int)AIMinorFaction.HumanResistanceFighters] = 1;
+            AIMinorFactions[(int)AIMinorFaction.HumanMarauders] = 1;
         }
 
         // Goes last so the lobby sees the fully converted options.

@@ -1081,7 +1081,7 @@ private void RefreshObjectivesContent() {
 				EndCurrentObjectivesSection();
 			}
 			
-			if (Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.Showdown] > 0)
+			if (Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.ShowdownDevices] > 0)
 			{
 				BeginNewObjectivesSection("Objective_ShowdownDevices");
 				// Each step shows only when the ones before it are done: find devices, capture

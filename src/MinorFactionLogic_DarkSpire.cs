@@ -93,7 +93,7 @@ public class MinorFactionLogic_DarkSpire
         // Both the expansion and a positive Vengeance intensity are needed for the faction to act
         // at all.
         if ( !Game.Instance.Options.EnabledExpansions[(int)ExpansionSlot.EarlyAgeExpansion] ) return; //without this you will have a Dark Spire presence in the early age even without the expansion.
-        if ( Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.Vengeance ] <= 0 ) return;
+        if ( Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.DarkSpire ] <= 0 ) return;
 
         // The base list is rebuilt only while empty. It is emptied by PerformClearEntireGameLogic
         // and is not saved, so after a load it is rebuilt on the next tick.
@@ -290,7 +290,7 @@ public class MinorFactionLogic_DarkSpire
                 if ( Game.Instance.GameSettings.EnableAdvancedLogging )
                     loggingBuffer.Add( "isPlanetCausingSpawnMultiplier = (2 if the same planet as triggered this spawn, 1 otherwise) = " ).Add( isPlanetCausingSpawnMultiplier.ReadableString ).Add( Environment.NewLine );
 
-                FInt factionIntensityMultiplier = (FInt)Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.Vengeance ];
+                FInt factionIntensityMultiplier = (FInt)Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.DarkSpire ];
                 if ( Game.Instance.GameSettings.EnableAdvancedLogging )
                     loggingBuffer.Add( "factionIntensityMultiplier = " ).Add( factionIntensityMultiplier.ReadableString ).Add( Environment.NewLine );
 
@@ -452,7 +452,7 @@ public class MinorFactionLogic_DarkSpire
             this.TypesSpawnedByTrigger.Clear();
             this.NumberOfSpawnsThusFar++;
             if ( Game.Instance.GameSettings.EnableAdvancedLogging )
-                Configuration.WriteToInfoFile( "LogicLog_MinorFaction_DarkSpire.txt", "During on-death Dark Spire logic check, faction intensity set at " + Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.Vengeance ] + "; Game Time: " + Configuration.ToTimespanString( Game.Instance.GameSecond ) + Environment.NewLine + loggingBuffer.ToString() );
+                Configuration.WriteToInfoFile( "LogicLog_MinorFaction_DarkSpire.txt", "During on-death Dark Spire logic check, faction intensity set at " + Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.DarkSpire ] + "; Game Time: " + Configuration.ToTimespanString( Game.Instance.GameSecond ) + Environment.NewLine + loggingBuffer.ToString() );
         }
     }
 

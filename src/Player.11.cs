@@ -28,6 +28,14 @@ public enum PlayerType
 	/// on all the clients.
 	/// </summary>
 	AI = 1,
+	/// <summary>A lobby slot nobody has taken yet, and one that is shut.</summary>
+	Open = 2,
+	Closed = 3,
+	NeutralObservers = 4,
+	/// <summary>
+	/// Callers pass this as the player number of the AI team, so it is the first AI player's number.
+	/// </summary>
+	MajorAliens = 8,
 }
 
 #endregion
