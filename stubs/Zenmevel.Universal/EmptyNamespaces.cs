@@ -11,3 +11,9 @@ namespace Zenmevel.HotM.Core { }
 namespace Zenmevel.HotM.ExternalVis { }
 namespace ZenmevelTypes { }
 namespace ZenmevelDouble { }
+namespace Zenmevel.Universal.ZenmevelTypes { }
+namespace Zenmevel.Universal.Save { }
+namespace Zenmevel.Universal.Old { }
+namespace Zenmevel.Universal.Lightning { }
+namespace Zenmevel.Universal.FileParsing.Excel { }
+namespace Zenmevel.Universal.ExtraExtensions { }
