@@ -136,13 +136,12 @@ public class Mat
     {
         return ApproxDistanceBetweenPointsFast( P1, P2, -1 );
     }
-    /// <summary>Octagonal estimate of the distance, within about 3%. When the larger axis difference alone
-    /// already exceeds CutOff (-1: none), that difference is returned, which is still above CutOff.</summary>
-    public static int ApproxDistanceBetweenPointsFast( ZenmevelPoint P1, ZenmevelPoint P2, int CutOff )
+    /// <summary>Octagonal estimate of the distance, within about 3%. Callers pass the range they compare the
+    /// result with (-1: none); the estimate is the same either way.</summary>
+    public static int ApproxDistanceBetweenPointsFast( ZenmevelPoint P1, ZenmevelPoint P2, int RangeOfInterest )
     {
         long dx = Math.Abs( (long)P2.X - P1.X ), dy = Math.Abs( (long)P2.Y - P1.Y );
         long max = Math.Max( dx, dy ), min = Math.Min( dx, dy );
-        if ( CutOff >= 0 && max > CutOff ) return (int)max;
         long d = max * 1007 + min * 441;
         if ( max < min << 4 ) d -= max * 40;
         return (int)( ( d + 512 ) >> 10 );
