@@ -119,7 +119,7 @@ public class Mat
     public static FInt Sqrt( FInt Value ) { return FInt.Create( ISqrt( Value.RawValue << FInt.SHIFT_AMOUNT ), false ); }
     public static FInt Min( FInt A, FInt B ) { return A < B ? A : B; }
 
-    public static bool IsPointEmpty( ZenmevelPoint Point ) { return Point.X == 0 && Point.Y == 0; }
+    public static bool IsPointEmpty( ZenmevelPoint Point ) { return Point.IsPointEmpty(); }
 
     /// <summary>Exact distance, rounded down.</summary>
     public static int DistanceBetweenPoints( ZenmevelPoint P1, ZenmevelPoint P2 )

@@ -14,6 +14,9 @@ public struct ZenmevelPoint
         return result;
     }
 
+    /// <summary>(0,0) stands for "no point".</summary>
+    public bool IsPointEmpty() { return X == 0 && Y == 0; }
+
     public UnityEngine.Vector2 ToVector2() { return new UnityEngine.Vector2( X, Y ); }
 
     public static bool operator ==( ZenmevelPoint A, ZenmevelPoint B ) { return A.X == B.X && A.Y == B.Y; }

@@ -15,7 +15,7 @@ public class ZenmevelSparseLookup<K, V>
     private readonly List<ZenmevelSparseLookupPair<K, V>> pairs = new List<ZenmevelSparseLookupPair<K, V>>();
     private static readonly EqualityComparer<K> comparer = EqualityComparer<K>.Default;
 
-    private ZenmevelSparseLookup() { }
+    public ZenmevelSparseLookup() { }
     public static ZenmevelSparseLookup<K, V> Create() { return new ZenmevelSparseLookup<K, V>(); }
 
     private int IndexOf( K Key )
