@@ -136,7 +136,7 @@ public class Mat
     {
         return ApproxDistanceBetweenPointsFast( P1, P2, -1 );
     }
-    /// <summary>Octagonal estimate of the distance, within about 3%. Callers pass the range they compare the
+    /// <summary>Octagonal estimate of the distance, within about 4%. Callers pass the range they compare the
     /// result with (-1: none); the estimate is the same either way.</summary>
     public static int ApproxDistanceBetweenPointsFast( ZenmevelPoint P1, ZenmevelPoint P2, int RangeOfInterest )
     {
