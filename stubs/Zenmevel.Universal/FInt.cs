@@ -89,9 +89,6 @@ public struct FInt : IComparable<FInt>, IEquatable<FInt>
     public static implicit operator FInt( int Value ) { return Create( Value, true ); }
     public static explicit operator FInt( long Value ) { return Create( Value, true ); }
     public static explicit operator int( FInt Value ) { return Value.IntValue; }
-    public static explicit operator long( FInt Value ) { return Value.RawValue / OneRaw; }
-    public static explicit operator float( FInt Value ) { return Value.ToFloatNonSim(); }
-    public static explicit operator double( FInt Value ) { return Value.ToDoubleNonSim(); }
 
     public static FInt operator +( FInt A, FInt B ) { return Create( A.RawValue + B.RawValue, false ); }
     public static FInt operator -( FInt A, FInt B ) { return Create( A.RawValue - B.RawValue, false ); }
@@ -103,7 +100,6 @@ public struct FInt : IComparable<FInt>, IEquatable<FInt>
     /// <summary>The quotient is truncated toward zero.</summary>
     public static FInt operator /( FInt A, FInt B ) { return Create( ( A.RawValue << SHIFT_AMOUNT ) / B.RawValue, false ); }
     public static FInt operator /( FInt A, int B ) { return Create( A.RawValue / B, false ); }
-    public static FInt operator %( FInt A, FInt B ) { return Create( A.RawValue % B.RawValue, false ); }
     public static FInt operator >>( FInt A, int B ) { return Create( A.RawValue >> B, false ); }
     public static FInt operator <<( FInt A, int B ) { return Create( A.RawValue << B, false ); }
 
