@@ -6,7 +6,6 @@ namespace Steamworks
     {
         /// <summary>Always false: there is no platform client to connect to.</summary>
         public static bool Init() { return false; }
-        public static bool IsSteamRunning() { return false; }
         public static void RunCallbacks() { }
         public static void Shutdown() { }
     }
@@ -15,10 +14,5 @@ namespace Steamworks
     {
         /// <summary>No one is signed in, so there is no name.</summary>
         public static string GetPersonaName() { return ""; }
-    }
-
-    public static class SteamUtils
-    {
-        public static bool IsOverlayEnabled() { return false; }
     }
 }
