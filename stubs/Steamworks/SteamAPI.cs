@@ -1,5 +1,5 @@
 // Stands in for the platform service's client library (namespace Steamworks). The service is never
-// running here: Init fails, nobody is signed in, and the overlay is never shown.
+// running here: Init fails and nobody is signed in.
 namespace Steamworks
 {
     public static class SteamAPI
