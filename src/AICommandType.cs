@@ -1,0 +1,11 @@
+public enum AICommandType
+{
+    None,
+    Planet,
+    PlanetUpdate,
+    SetInitialMissionsForUnit,
+    RemoveUnit,
+    WormholeGridUpdate,
+    AITurn,
+    AddPlot
+}

@@ -1,0 +1,5 @@
+public enum GetLocalPlayerCallType
+{
+    WhichPlayerIsThisProcessLoggedInAs,
+    WhichPlayerIsThisProcessShowingTheUIFor
+}

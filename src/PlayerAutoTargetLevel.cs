@@ -1,0 +1,7 @@
+public enum PlayerAutoTargetLevel
+{
+    None,
+    Normal,
+    DirectOnly,
+    AccordingToPlayerOptionForTargetingCarriers
+}

@@ -1,0 +1,5 @@
+public enum TechGroup
+{
+    Amendment,
+    Tier3
+}
