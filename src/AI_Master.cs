@@ -58,7 +58,8 @@ public enum AIMinorFaction
     /// Length is not a faction. It sizes Dictionary and ends the Initialize loop, so every new
     /// faction must be added above it with the next number.
     /// </summary>
-    Length
+    Length,
+    _Max = Length
 }
 
 

@@ -154,7 +154,7 @@ public class CurrentOptions
     public readonly int[] FirstAIPlayerPlots = new int[(int)AIPlot._Max];
     public readonly int[] SecondAIPlayerPlots = new int[(int)AIPlot._Max];
 
-    public readonly int[] AIMinorFactions = new int[(int)AIMinorFaction.Length];
+    public readonly int[] AIMinorFactions = new int[(int)AIMinorFaction._Max];
 
     public readonly bool[] EnabledExpansions = new bool[(int)Expansion._Max];
 

@@ -1,12 +1,21 @@
+using UnityEngine;
+
 /// <summary>
-/// Name and description of one key bind for the bindings menu and context menus, read from the
-/// language table under "KeyBind_Name_" and "KeyBind_Desc_" followed by the enum name.
+/// Name, description, input context and default key of one key bind. Name and description come from
+/// the language table under "KeyBind_Name_" and "KeyBind_Desc_" followed by the enum name. The
+/// context follows the name: context-menu binds belong to their menu, hero abilities to a selected
+/// hero, galaxy display binds to the galaxy view, the modifier keys to any time, the rest to play.
+/// Only the binds named after a key (the arrows and the modifier keys) start bound to it; the others
+/// start unbound.
 /// </summary>
 public class KeyBindData
 {
     public readonly KeyBind Bind;
     public readonly string Name;
     public readonly string Description;
+    public readonly InputContext InputContext = InputContext.InGame;
+    public readonly KeyCode DefaultKey = KeyCode.None;
+    public readonly EventModifiers DefaultModifiers = EventModifiers.None;
 
     private static readonly System.Collections.Generic.Dictionary<KeyBind, KeyBindData> Dictionary = new System.Collections.Generic.Dictionary<KeyBind, KeyBindData>();
 
@@ -15,6 +24,37 @@ public class KeyBindData
         this.Bind = Bind;
         this.Name = Language.Current.GetValue("KeyBind_Name_" + Bind);
         this.Description = Language.Current.GetValue("KeyBind_Desc_" + Bind);
+
+        string name = Bind.ToString();
+        if (name.StartsWith("ContextMenu_ArcPlace_"))
+            this.InputContext = InputContext.ContextMenu_ArcPlace;
+        else if (name.StartsWith("ContextMenu_GiveResources_"))
+            this.InputContext = InputContext.ContextMenu_GiveResources;
+        else if (name.StartsWith("ContextMenu_Move_"))
+            this.InputContext = InputContext.ContextMenu_SpecialMove;
+        else if (name.StartsWith("ContextMenu_SwitchGalaxyLayout_"))
+            this.InputContext = InputContext.ContextMenu_SwitchGalaxyLayout;
+        else if (name.StartsWith("ContextMenu_TopLevel_"))
+            this.InputContext = InputContext.ContextMenu_TopLevel;
+        else if (name.StartsWith("SelectionContextMenuTop_"))
+            this.InputContext = InputContext.ContextMenu_Selection_TopLevel;
+        else if (name.StartsWith("SpecialUnload_"))
+            this.InputContext = InputContext.ContextMenu_SpecialUnload;
+        else if (name.EndsWith("HeroAbility"))
+            this.InputContext = InputContext.WithHeroSelected;
+        else if (name.StartsWith("SetGalaxyDisplayModeTo_") || name.StartsWith("SetGalaxyFilterTo_"))
+            this.InputContext = InputContext.GalaxyView;
+
+        switch (Bind)
+        {
+            case KeyBind.Up: this.DefaultKey = KeyCode.UpArrow; break;
+            case KeyBind.Down: this.DefaultKey = KeyCode.DownArrow; break;
+            case KeyBind.Left: this.DefaultKey = KeyCode.LeftArrow; break;
+            case KeyBind.Right: this.DefaultKey = KeyCode.RightArrow; break;
+            case KeyBind.Shift: this.DefaultKey = KeyCode.LeftShift; this.InputContext = InputContext.AnyTime; break;
+            case KeyBind.Ctrl: this.DefaultKey = KeyCode.LeftControl; this.InputContext = InputContext.AnyTime; break;
+            case KeyBind.Alt: this.DefaultKey = KeyCode.LeftAlt; this.InputContext = InputContext.AnyTime; break;
+        }
     }
 
     /// <summary>Each bind's entry is made the first time it is asked for and kept after that.</summary>
