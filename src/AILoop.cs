@@ -240,7 +240,7 @@ public sealed class AILoop
             // A running loop is stopped if this machine is no longer the non-sim host, if the game
             // is back in options or pregame, or if tutorial level 0 is active.
             if ( !( Game.Instance.IsGameHostNonSim &&
-                    Game.Instance.RunStatus != GameRunStatus.InOptionsChangeOrPregame )
+                    Game.Instance.RunStatus != RunStatus.GameStart )
                     || ( Game.Instance.CurrentTutorial != null && Game.Instance.CurrentTutorial.TutorialLevel == 0 ) )
             {
                 IsAIRunning = false;
@@ -253,7 +253,7 @@ public sealed class AILoop
             // and never while the game loop is frozen.
             if ( !( Game.Instance.IsGameHostNonSim &&
                 ( Game.Instance.CurrentTutorial == null || Game.Instance.CurrentTutorial.TutorialLevel != 0 ) &&
-                Game.Instance.RunStatus != GameRunStatus.InOptionsChangeOrPregame )
+                Game.Instance.RunStatus != RunStatus.GameStart )
                 || Game.Instance.FreezeGameLoop )
                 return;
 

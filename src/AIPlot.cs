@@ -14,7 +14,8 @@ public enum AIPlot
     HybridHives,
     Shark,
     Capitalist = 10,
-    AllowDecolonize = 12,
+    Plot_11_ReinforcementsFleetLevel,
+    AllowDecolonize,
     OfferDecolonize,
     Length,
     _Max = Length

@@ -85,8 +85,8 @@ public class AIPlotLogic_AstroTrains
 	public void PerformPerGameSecondMainThreadLogic()
 	{
 		tempLogging_AstroTrainBuffer.Clear();
-		int FirstPlayerIntensity = Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlots.AstroTrains];
-		int SecondPlayerIntensity = Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlots.AstroTrains];
+		int FirstPlayerIntensity = Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlot.AstroTrains];
+		int SecondPlayerIntensity = Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlot.AstroTrains];
 		if (FirstPlayerIntensity + SecondPlayerIntensity <= 0)
 			return;
 
@@ -218,12 +218,12 @@ public class AIPlotLogic_AstroTrains
 					int Counter;
 					if (Owner.Number == 8)
 					{
-						Intensity = Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlots.AstroTrains];
+						Intensity = Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlot.AstroTrains];
 						Counter = this.FirstPlayerCargoTrainDeliveryCounter;
 					}
 					else
 					{
-						Intensity = Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlots.AstroTrains];
+						Intensity = Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlot.AstroTrains];
 						Counter = this.SecondPlayerCargoTrainDeliveryCounter;
 					}
 					// This block only logs; Owner.Number other than 8 is treated as the second
@@ -353,7 +353,7 @@ public class AIPlotLogic_AstroTrains
 						for (int i = 0; i < IntensityToCheck >> 1; i++) TypesToSpawnForThreat.Add(ForegroundObjectType.CoreStarship);
 					}
 
-					if (Game.Instance.Options.EnabledExpansions[(int)ExpansionType.Expansion1])
+					if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant])
 					{
 						List<ForegroundObjectType> golemsToSpawn = new List<ForegroundObjectType>();
 						golemsToSpawn.Add(ForegroundObjectType.ArmoredGolemAIAdvanced);
@@ -488,8 +488,8 @@ public class AIPlotLogic_AstroTrains
 
 	public void CheckForAlertsToAdd(List<IncomingWaveInfo> AlertList)
 	{
-		Helper_CheckForAlertsToAddForPlayer(AlertList, Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlots.AstroTrains], 8, this.FirstPlayerCargoTrainDeliveryCounter);
-		Helper_CheckForAlertsToAddForPlayer(AlertList, Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlots.AstroTrains], 9, this.SecondPlayerCargoTrainDeliveryCounter);
+		Helper_CheckForAlertsToAddForPlayer(AlertList, Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlot.AstroTrains], 8, this.FirstPlayerCargoTrainDeliveryCounter);
+		Helper_CheckForAlertsToAddForPlayer(AlertList, Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlot.AstroTrains], 9, this.SecondPlayerCargoTrainDeliveryCounter);
 	}
 
 	private static void Helper_CheckForAlertsToAddForPlayer(List<IncomingWaveInfo> AlertList, int IntensityToCheck, int PlayerNumberToCheck, int CounterToCheck)

@@ -44,8 +44,8 @@ public class AIPlotLogic_Shark
 	public void PerformPerGameSecondMainThreadLogic()
 	{
 		tempLogging_SharkBuffer.Clear();
-		int FirstPlayerIntensity = Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlots.Shark];
-		int SecondPlayerIntensity = Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlots.Shark];
+		int FirstPlayerIntensity = Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlot.Shark];
+		int SecondPlayerIntensity = Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlot.Shark];
 		if (FirstPlayerIntensity + SecondPlayerIntensity <= 0)
 			return;
 
@@ -77,8 +77,8 @@ public class AIPlotLogic_Shark
 	public void ProcessDeathOf(ForegroundObject Unit)
 	{
 		tempLogging_SharkBuffer.Clear();
-		FInt FirstPlayerMultiplier = AIPlotData.Dictionary[(int)AIPlots.Shark].GetAIPlotIntensityMultiplier(8);
-		FInt SecondPlayerMultiplier = AIPlotData.Dictionary[(int)AIPlots.Shark].GetAIPlotIntensityMultiplier(9);
+		FInt FirstPlayerMultiplier = AIPlotData.Dictionary[(int)AIPlot.Shark].GetAIPlotIntensityMultiplier(8);
+		FInt SecondPlayerMultiplier = AIPlotData.Dictionary[(int)AIPlot.Shark].GetAIPlotIntensityMultiplier(9);
 		// Death of a unit raises progress once for each AI player whose plot multiplier is
 		// positive, so with both on the same death counts twice.
 		if (FirstPlayerMultiplier <= 0 && SecondPlayerMultiplier <= 0)
@@ -86,8 +86,8 @@ public class AIPlotLogic_Shark
 
 		if (Game.Instance.GameSettings.EnableAdvancedLogging)
 		{
-			tempLogging_SharkBuffer.Add("First AI Player Intensity:").Add(Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlots.Shark]).Add(" so has multiplier:").Add(FirstPlayerMultiplier.ReadableString).Add(".").Add(Environment.NewLine);
-			tempLogging_SharkBuffer.Add("Second AI Player Intensity:").Add(Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlots.Shark]).Add(" so has multiplier:").Add(SecondPlayerMultiplier.ReadableString).Add(".").Add(Environment.NewLine);
+			tempLogging_SharkBuffer.Add("First AI Player Intensity:").Add(Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlot.Shark]).Add(" so has multiplier:").Add(FirstPlayerMultiplier.ReadableString).Add(".").Add(Environment.NewLine);
+			tempLogging_SharkBuffer.Add("Second AI Player Intensity:").Add(Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlot.Shark]).Add(" so has multiplier:").Add(SecondPlayerMultiplier.ReadableString).Add(".").Add(Environment.NewLine);
 		}
 
 		if (Unit.UnitData.Immutable.OnDeathAIPIncreaseIfSharkPlotIsOn > 0)

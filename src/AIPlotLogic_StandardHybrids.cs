@@ -40,8 +40,8 @@ public class AIPlotLogic_StandardHybrids {
   public void PerformPerGameSecondMainThreadLogic() {
     if (!Game.Instance.Options.EnabledExpansions[(int)Expansion.Dusk]) return;
 
-    if (Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlotType.HybridHives] <= 0 &&
-      Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlotType.HybridHives] <= 0) {
+    if (Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlot.HybridHives] <= 0 &&
+      Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlot.HybridHives] <= 0) {
       return;
     }
     
@@ -54,17 +54,17 @@ public class AIPlotLogic_StandardHybrids {
     if (!Game.Instance.Options.EnabledExpansions[(int)Expansion.Dusk]) return;
     if (!Game.Instance.Options.EnabledExpansions[(int)Expansion.Dusk]) return;
 
-    if (Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlotType.HybridHives] <= 0 &&
-      Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlotType.HybridHives] <= 0) {
+    if (Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlot.HybridHives] <= 0 &&
+      Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlot.HybridHives] <= 0) {
       return;
     }
 
     // Only when both AI players have the Capitalist plot does the higher level scale the deposit
     // by 1 + 0.25 * level; level 2 turns 100 into 150, floored.
-    if (Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlotType.Capitalist] > 0 && Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlotType.Capitalist] > 0) {
-      int Level = Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlotType.Capitalist];
-      if (Level < Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlotType.Capitalist])
-        Level = Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlotType.Capitalist];
+    if (Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlot.Capitalist] > 0 && Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlot.Capitalist] > 0) {
+      int Level = Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlot.Capitalist];
+      if (Level < Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlot.Capitalist])
+        Level = Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlot.Capitalist];
       //funky math
       AmountToAdd = ( ((FInt)AmountToAdd) * (Mat.One + (FInt.FromParts(0,250) * Level)) ).IntValue;
     }

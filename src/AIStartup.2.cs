@@ -1611,7 +1611,7 @@ public static partial class AIStartup {
             doTypes.Add(ForegroundObjectType.AttritionEmitter);
             doTypes.Add(ForegroundObjectType.AITroopAccelerator);
             // The first expansion adds more optional types to the random list.
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins]) {//Raid Engines, Alarm Posts, etc!
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant]) {//Raid Engines, Alarm Posts, etc!
                 doTypes.Add(ForegroundObjectType.RaidEngine);
                 doTypes.Add(ForegroundObjectType.AlarmPost);
                 doTypes.Add(ForegroundObjectType.AlarmPostSpecialForces);
@@ -1633,7 +1633,7 @@ public static partial class AIStartup {
                 doTypes.Add(ForegroundObjectType.AICoProcessor);
                 doTypes.Add(ForegroundObjectType.AISuperTerminal);
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion5_Endgame]) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.Vengeance]) {
                 // Dire Guardian lairs need their option, difficulty 7 or more, and a new game or a
                 // save from version 6035 up. Older saves do not gain them when reloaded.
                 if (Game.Instance.Options.HasDireGuardianLairs && player.AIDifficulty >= 7 && (LoadingExistingGameOfVersion == -1 || LoadingExistingGameOfVersion >= 6035))
@@ -1787,7 +1787,7 @@ public static partial class AIStartup {
             }
             #endregion
             //Armored Golems
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins] && !Game.Instance.Options.Campaign.IsDefender && (Game.Instance.Options.AIMinorFactions[12] >= 1 || Game.Instance.Options.AIMinorFactions[13] >= 1 || Game.Instance.Options.AIMinorFactions[14] >= 1)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant] && !Game.Instance.Options.Campaign.IsDefender && (Game.Instance.Options.AIMinorFactions[12] >= 1 || Game.Instance.Options.AIMinorFactions[13] >= 1 || Game.Instance.Options.AIMinorFactions[14] >= 1)) {
                 if (!player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.ArmoredGolemBroken)) {
                     if (player.Number == 8) {
                         MapGenerator.FindDistancesFromOtherPlanetsSimOrNonSim(player.Number, false, false, false, originalPlanetsWithoutPossibliltyOfBeingCaptured.ToArray());
@@ -1872,7 +1872,7 @@ public static partial class AIStartup {
             }
             //end Armored Golems
             //Botnet Golems
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins] && !Game.Instance.Options.Campaign.IsDefender && (Game.Instance.Options.AIMinorFactions[18] >= 1 || Game.Instance.Options.AIMinorFactions[19] >= 1 || Game.Instance.Options.AIMinorFactions[20] >= 1)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant] && !Game.Instance.Options.Campaign.IsDefender && (Game.Instance.Options.AIMinorFactions[18] >= 1 || Game.Instance.Options.AIMinorFactions[19] >= 1 || Game.Instance.Options.AIMinorFactions[20] >= 1)) {
                 if (!player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.BotnetGolemBroken)) {
                     if (player.Number == 8) {
                         MapGenerator.FindDistancesFromOtherPlanetsSimOrNonSim(player.Number, false, false, false, originalPlanetsWithoutPossibliltyOfBeingCaptured.ToArray());
@@ -2089,7 +2089,7 @@ public static partial class AIStartup {
                     }
                 }
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion6_Genesis] && !(Game.Instance.Options.AIMinorFactions[23] < 1)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.DestroyerOfWorlds] && !(Game.Instance.Options.AIMinorFactions[23] < 1)) {
                 //Nomad Beacon Broken
                 if (!player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.NomadBeaconBroken)) {
                     if (player.Number == 8) {
@@ -2110,7 +2110,7 @@ public static partial class AIStartup {
                     SetAICapture(player, ForegroundObjectType.NomadBeaconBroken);
                 }
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins]) {//Mass Drivers
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant]) {//Mass Drivers
                 if (!player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.OrbitalMassDriver)) {
                     if (player.AIDifficulty >= 7) {
                         foreach (Planet planet in normalPlanets) {
@@ -2345,7 +2345,7 @@ public static partial class AIStartup {
                 }
                 SetAICapture(player, ForegroundObjectType.WormholeAI);
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.RaidEngine) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.RaidEngine)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.RaidEngine) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.RaidEngine)) {
                 Configuration.Randomize(normalPlanets, mapRandom);
                 Configuration.Randomize(normalPlanets, mapRandom);
                 Configuration.Randomize(normalPlanets, mapRandom);
@@ -2365,7 +2365,7 @@ public static partial class AIStartup {
                 }
                 SetAICapture(player, ForegroundObjectType.RaidEngine);
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.AlarmPost) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.AlarmPost)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.AlarmPost) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.AlarmPost)) {
                 MapGenerator.FindDistancesFromOtherPlanetsSimOrNonSim(player.Number, false, false, false, originalPlanetsWithoutPossibliltyOfBeingCaptured.ToArray());
                 foreach (Planet planet in normalPlanets) {
                     if (planet.OrbitalCommandStation == null)
@@ -2381,7 +2381,7 @@ public static partial class AIStartup {
                 }
                 SetAICapture(player, ForegroundObjectType.AlarmPost);
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.ArmoredGolem) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.ArmoredGolem)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.ArmoredGolem) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.ArmoredGolem)) {
                 List<ForegroundObjectType> golTypes = new List<ForegroundObjectType>();
                 golTypes.Add(ForegroundObjectType.ArmoredGolemAI);
                 golTypes.Add(ForegroundObjectType.ArtilleryGolemAI);
@@ -2411,7 +2411,7 @@ public static partial class AIStartup {
                 }
                 SetAICapture(player, ForegroundObjectType.ArmoredGolem);
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.RadarJammerII) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.RadarJammerII)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.RadarJammerII) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.RadarJammerII)) {
                 foreach (Planet planet in normalPlanets) {
                     if (planet.OrbitalCommandStation == null)
                         continue;//we're already gone
@@ -2423,7 +2423,7 @@ public static partial class AIStartup {
                 }
                 SetAICapture(player, ForegroundObjectType.RadarJammerII);
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.CoreWarheadInterceptor) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.CoreWarheadInterceptor)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.CoreWarheadInterceptor) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.CoreWarheadInterceptor)) {
                 foreach (Planet planet in normalPlanets) {
                     if (planet.OrbitalCommandStation == null)
                         continue;//we're already gone
@@ -2448,7 +2448,7 @@ public static partial class AIStartup {
                 }
                 SetAICapture(player, ForegroundObjectType.CoreWarheadInterceptor);
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.BlackHoleMachine) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.BlackHoleMachine)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.BlackHoleMachine) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.BlackHoleMachine)) {
                 foreach (Planet planet in normalPlanets) {
                     if (planet.OrbitalCommandStation == null)
                         continue;//we're already gone
@@ -2460,7 +2460,7 @@ public static partial class AIStartup {
                 }
                 SetAICapture(player, ForegroundObjectType.BlackHoleMachine);
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.PlanetaryShieldBooster) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.PlanetaryShieldBooster)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.PlanetaryShieldBooster) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.PlanetaryShieldBooster)) {
                 List<ForegroundObjectType> boosterTypes = new List<ForegroundObjectType>();
                 boosterTypes.Add(ForegroundObjectType.PlanetaryShieldBooster);
                 boosterTypes.Add(ForegroundObjectType.NewPlanetaryArmorInhibitor);
@@ -2475,7 +2475,7 @@ public static partial class AIStartup {
                 }
                 SetAICapture(player, ForegroundObjectType.PlanetaryShieldBooster);
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.GravityDrillStation) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.GravityDrillStation)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant] && player.AITypeData.ExtraStructureTypesToSeedInMapgen.Contains(ForegroundObjectType.GravityDrillStation) && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.GravityDrillStation)) {
                 MapGenerator.FindDistancesFromOtherPlanetsSimOrNonSim(player.Number, false, false, false, originalPlanetsWithoutPossibliltyOfBeingCaptured.ToArray());
                 Configuration.Randomize(normalPlanets, mapRandom);
                 Configuration.Randomize(normalPlanets, mapRandom);
@@ -2499,7 +2499,7 @@ public static partial class AIStartup {
                 }
                 SetAICapture(player, ForegroundObjectType.GravityDrillStation);
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins] && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.DevourerGolem)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant] && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.DevourerGolem)) {
                 if (Game.Instance.Options.AIMinorFactions[6] >= 1 && player.Number == 8 && viableProductionPlanetCount >= 30) {
                     MapGenerator.FindDistancesFromOtherPlanetsSimOrNonSim(player.Number, false, false, false, originalPlanetsWithoutPossibliltyOfBeingCaptured.ToArray());
                     Configuration.Randomize(normalPlanets, mapRandom);
@@ -2521,7 +2521,7 @@ public static partial class AIStartup {
                 }
                 SetAICapture(player, ForegroundObjectType.DevourerGolem);
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins] && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.ZenithTradeShip)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant] && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.ZenithTradeShip)) {
                 if (Game.Instance.Options.AIMinorFactions[3] >= 1 && player.Number == 8 && viableProductionPlanetCount >= 30) {
                     Configuration.Randomize(normalPlanets, mapRandom);
                     Configuration.Randomize(normalPlanets, mapRandom);
@@ -2540,7 +2540,7 @@ public static partial class AIStartup {
                 }
                 SetAICapture(player, ForegroundObjectType.ZenithTradeShip);
             }
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion1_Origins] && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.DysonSphereGolem)) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ZenithRemnant] && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.DysonSphereGolem)) {
                 if (Game.Instance.Options.AIMinorFactions[5] >= 1 && player.Number == 8 && viableProductionPlanetCount >= 30) {
                     // Distances here start from every production planet, AI homes and core planets
                     // included. The golem therefore lands 3 or more hops from all of them.
@@ -2569,7 +2569,7 @@ public static partial class AIStartup {
                 SetAICapture(player, ForegroundObjectType.DysonSphereGolem);
             }
             //Subroutines and Neinzuls
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion2_Invasion]) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.ChildrenOfNeinzul]) {
                 if (Game.Instance.Options.GetPlayerPlotIntensity(player.Number, AIPlot.EXP2_Subroutines) >= 1 && !player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.SubroutineAvatarSpawner)) {
                     // Density is difficulty times the role modifier divided by 2.75. Difficulty 8
                     // with modifier 1 gives about 2.9 per planet.
@@ -2984,7 +2984,7 @@ public static partial class AIStartup {
             }
             //End Neinzuls
             //Empires
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion3_Trials]) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.LightOfTheSpire]) {
                 if (Game.Instance.Options.AIMinorFactions[15] >= 1 || Game.Instance.Options.AIMinorFactions[16] >= 1 || Game.Instance.Options.AIMinorFactions[17] >= 1) {
 
                     if (!player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.Reptite)) {
@@ -3204,7 +3204,7 @@ public static partial class AIStartup {
             }
             //End Empires
             //Mad Science
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion4_Apocalypse]) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.AncientShadows]) {
                 if (!player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.DarkSpireVengeanceSpawner)) {
                     if (Game.Instance.Options.AIMinorFactions[21] >= 1 && player.Number == 8) {
                         // Two spawners per faction intensity level, kept off planets already
@@ -3237,7 +3237,7 @@ public static partial class AIStartup {
             }
             //End Mad Science
             //Showdown
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion5_Endgame]) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.Vengeance]) {
                 if (!player.AIUnitCapturablePopulation.Contains(ForegroundObjectType.ShowdownDevice)) {
                     if (Game.Instance.Options.AIMinorFactions[22] >= 1 && player.Number == 8 && viableProductionPlanetCount >= 30) {
                         int totalToSpawn = 4;
@@ -3277,7 +3277,7 @@ public static partial class AIStartup {
             //End Showdown
             //Genesis
             bool canToggle = false;
-            if (Game.Instance.Options.EnabledExpansions[(int)Expansions.Expansion6_Genesis]) {
+            if (Game.Instance.Options.EnabledExpansions[(int)Expansion.DestroyerOfWorlds]) {
                 if (Game.Instance.Options.AIMinorFactions[24] > 0 && player.Number == 8)
                     canToggle = true;
             }

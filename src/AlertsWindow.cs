@@ -93,7 +93,7 @@ public class AlertsWindow : AbstractZenmevelWindow
         if ( Game.Instance == null || 
             Game.Instance.InLobby || 
             Game.Instance.IsExportingUnitRelativeChart || 
-            Game.Instance.RunStatus == CampaignRunStatus.Unstarted || 
+            Game.Instance.RunStatus == RunStatus.GameStart || 
             ZenmevelGUIManager.Instance.GetHasOpenGameHUDSuppressingWindow() )
         {
             // Hide the panel whenever there is no running game, or another window suppresses the
@@ -446,7 +446,7 @@ public class AlertsWindow : AbstractZenmevelWindow
                 thisPlayer.CheckForAlertsToAdd( Game.Instance.incomingWaveInfo );
             }
 
-            if ( ! Game.Instance.Options.AIMods[(int)AIMod.HideAndDepthStrikes] )
+            if ( ! Game.Instance.Options.AIMods[(int)AIModifier.HideAndDepthStrikes] )
             {
 
                 if ( Game.Instance.InboundWavesSorted == null )

@@ -37,5 +37,6 @@ public enum FallenSpireStoryStage
     RecoverCoreShard,
     BuildExoGalacticTransceiver,
     EstablishExoGalacticTransit,
-    FinalShowdown
+    FinalShowdown,
+    FallenSpireCampaignFinished
 }

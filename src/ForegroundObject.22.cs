@@ -229,7 +229,7 @@ public partial class ForegroundObject {
             // Control-group badges appear only for the local player's own units, and only while
             // the ShowControlGroups key is held.
             if ( this.UnitData.PlayerNumber == Game.Instance.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ) &&
-                Game.Instance.ActiveKeyBinds[(int) KeyCommand.ShowControlGroups] ) {
+                Game.Instance.ActiveKeyBinds[(int) KeyBind.ShowControlGroups] ) {
 
                 //control group indicators
                 ShipLevelImagesToDraw.Clear();
@@ -260,7 +260,7 @@ public partial class ForegroundObject {
 
             // While ExcludeOverlayText is held, everything below is skipped. This includes labels,
             // countdowns, cargo counts and the rally marker.
-            if ( Game.Instance.ActiveKeyBinds[(int) KeyCommand.ExcludeOverlayText] )
+            if ( Game.Instance.ActiveKeyBinds[(int) KeyBind.ExcludeOverlayText] )
                 return;
 
 

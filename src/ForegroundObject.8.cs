@@ -1596,7 +1596,7 @@ public partial class ForegroundObject
                             // a level of 100 with setting 5 gives 100 * 5 / 4 = 125.
                             int maxGalaxyWideCount = Game.Instance.players[8].AIProgressionLevelEffective;
 
-                            switch (Game.Instance.Options.AIMinorFactions[(int)AIControlledMinorPlayerType.DysonConverterAntagonizer])
+                            switch (Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.ZenithDysonSphere])
                             {
                                 case 1: //Off
                                     // Higher settings spawn more often and allow more golem ships.

@@ -313,7 +313,7 @@ public class ForegroundUnitType
 
                         SupportingNumberOfShips += OffroadScenarioLogic.Instance.GetFoldoutCountControlledByPlayer(TypeToLookAt, this.Player);
 
-                        if (Game.Instance.Options.AIMinorFactions[(int)MinorFaction.RandomHybrid] > 0)
+                        if (Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.ChampionNemesis] > 0)
                         {
                             switch (TypeToLookAt)
                             {
@@ -325,7 +325,7 @@ public class ForegroundUnitType
                                     // With the random hybrid minor faction enabled, each listed
                                     // reward structure type counts as an extra third of a ship for
                                     // each point of that option's setting.
-                                    SupportingNumberOfShips += ((FInt)Game.Instance.Options.AIMinorFactions[(int)MinorFaction.RandomHybrid] / (FInt)3);
+                                    SupportingNumberOfShips += ((FInt)Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.ChampionNemesis] / (FInt)3);
                                     break;
                             }
                         }
@@ -1479,9 +1479,9 @@ public class ForegroundUnitType
         if ( Immutable.InternalRegenSecondsToTake > 0 )
             EnemiesWillOverkillBy += RegenPerSecond10X;
 
-        bool OasisCyberNode = Game.Instance.Options.AIMinorFactions[(int)MinorFaction.HumanOasis] >= 1;
-        bool BotnetCyberNode = Game.Instance.Options.AIMinorFactions[(int)MinorFaction.RandomMachine] >= 1;
-        bool Universal = Game.Instance.Options.AIMinorFactions[(int)MinorFaction.VirtualColossus] >= 1;
+        bool OasisCyberNode = Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.BrokenGolemsHard] >= 1;
+        bool BotnetCyberNode = Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.BotnetGolemHard] >= 1;
+        bool Universal = Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.BrokenGolemsModerate] >= 1;
 
         // Golem energy use and broken-golem metamorphosis AIP are set absolutely from base values,
         // tied to whether the matching minor faction is enabled, so running this again does not

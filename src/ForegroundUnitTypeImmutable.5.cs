@@ -418,7 +418,7 @@ public partial class ForegroundUnitTypeImmutable {
 				if ( PlayerDoingTheTargeting == null ) return true;
 				else if ( PlayerDoingTheTargeting.Type == PlayerType.AI ) return true;
 				else if ( ShipDoingTheTargetingOrNull == null ) return false; //we don't know who is doing the targeting, so no
-				else if ( ShipDoingTheTargetingOrNull.ActionStatus != ShipActionStatus.Normal ) return false; //reinforcements/repairs aren't auto targeting this
+				else if ( ShipDoingTheTargetingOrNull.ActionStatus != ActionStatus.Normal ) return false; //reinforcements/repairs aren't auto targeting this
 				else if ( PlayerDoingTheTargeting.GalaxySettings.AutoTargetCarriers ) return true;
 				else return false;
 			case PlayerAutoTargetLevel.DirectOnly:
@@ -426,7 +426,7 @@ public partial class ForegroundUnitTypeImmutable {
 				else {
 					// For DirectOnly, a human side's ship that is not in Normal status can still
 					// auto-target depending on that ship's own stance.
-					if ( ShipDoingTheTargetingOrNull != null && ShipDoingTheTargetingOrNull.ActionStatus != ShipActionStatus.Normal ) {
+					if ( ShipDoingTheTargetingOrNull != null && ShipDoingTheTargetingOrNull.ActionStatus != ActionStatus.Normal ) {
 						switch ( ShipDoingTheTargetingOrNull.UnitData.Immutable.MinorFactionStance ) {
 							case MinorFactionStance.AIAlly:
 								return true;

@@ -172,7 +172,7 @@ public partial class Game
         // The override is cleared each frame and set only while the galaxy view key is held and
         // the galaxy view is shown.
         miniMap.OverridePlanet = null;
-        if ( Instance.ActiveKeyBinds[ (int)KeyBindKeys.GalaxyView ] )
+        if ( Instance.ActiveKeyBinds[ (int)KeyBind.GalaxyView ] )
         {
             if ( Instance.ShowGalaxyView )
             {
@@ -586,8 +586,8 @@ public partial class Game
     //Called from the input static frame handler if relevant
     public void CheckZoom()
     {
-        bool wants_zoomin = ActiveKeyBinds[ (int)KeyBindKeys.Zoom_In ];
-        bool wants_zoomout = ActiveKeyBinds[ (int)KeyBindKeys.Zoom_Out ];
+        bool wants_zoomin = ActiveKeyBinds[ (int)KeyBind.Zoom_In ];
+        bool wants_zoomout = ActiveKeyBinds[ (int)KeyBind.Zoom_Out ];
         if ( wants_zoomin || wants_zoomout )
         {
             this.targetZoom = Mat.Zero;
@@ -597,11 +597,11 @@ public partial class Game
             FInt amount = GameSettings.KeyboardDirectZoomSpeed;
             if (GameSettings.ReverseZoomSpeed)
             {
-                if ( !ActiveKeyBinds[ (int)KeyBindKeys.FasterZoomSpeed ] ) amount *= 2;
+                if ( !ActiveKeyBinds[ (int)KeyBind.FasterZoomSpeed ] ) amount *= 2;
             }
             else
             {
-                if ( ActiveKeyBinds[ (int)KeyBindKeys.FasterZoomSpeed ] ) amount *= 2;
+                if ( ActiveKeyBinds[ (int)KeyBind.FasterZoomSpeed ] ) amount *= 2;
             }
             // Below half zoom the step shrinks in proportion to zoom, so at 0.25 a step of 0.1
             // becomes 0.05; this keeps far-out zooming from jumping across whole levels per key
@@ -627,7 +627,7 @@ public partial class Game
                 ZenmevelPoint originalCursorPoint = Instance.PointFromCursor( ZenmevelMouseInput.NonGUIInstance.ScreenPoint );
                 FInt newZoom = this.Zoom + amount;
                 SetZoomInner(newZoom);
-                if (GameSettings.ZoomInHotkeysCenterOnCursor && !ActiveKeyBinds[ (int)KeyBindKeys.Cancel ])
+                if (GameSettings.ZoomInHotkeysCenterOnCursor && !ActiveKeyBinds[ (int)KeyBind.Cancel ])
                 {
                     ZenmevelPoint postZoomCursorPoint = Instance.PointFromCursor( ZenmevelMouseInput.NonGUIInstance.ScreenPoint );
                     // The shift is the gap between the world point under the cursor before and
@@ -675,7 +675,7 @@ public partial class Game
                 }
                 // Cursor anchoring uses the screen point saved when the target zoom was set, not
                 // the cursor's current position.
-                if ( !this.isCenterZooming && !ActiveKeyBinds[ (int)KeyBindKeys.Cancel ] ) //don't change it if we are intentionally zooming around the cursor
+                if ( !this.isCenterZooming && !ActiveKeyBinds[ (int)KeyBind.Cancel ] ) //don't change it if we are intentionally zooming around the cursor
                 {
                     ZenmevelPoint postZoomCursorPoint = Instance.PointFromCursor( nonCenterZoomScreenPoint );
                     int newViewportCenterX = (this.viewportCenterX + ( originalCursorPoint.X - postZoomCursorPoint.X ));

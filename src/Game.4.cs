@@ -470,8 +470,8 @@ public partial class Game {
               // Shift-held multi-place: ships are placed every 300 ms or more while the left mouse
               // button is held on empty space, and never while the last placement showed as
               // invalid (red). SPAM5 and SPAM10 place 5 or 10 ships at once.
-              if ( Instance.ShipPlacementConstructionTemplate == Instance.DefaultSinglePlacementConstructionTemplate && !Instance.GameSettings.DisableHoldShiftToMultiPlace && this.IsMouseDownLeftOnEmpty && this.ActiveKeyBinds[ (int)KeyBindType.AllowMultiPlace ] && !this.LastShipPlacementModeRed && DateTime.Now.Subtract( this.LastShipPlacementModeTime ).TotalMilliseconds > 300) {
-                int number = this.ActiveKeyBinds[ (int)KeyBindType.SPAM5 ] ? 5 : this.ActiveKeyBinds[ (int)KeyBindType.SPAM10 ] ? 10 : 1;
+              if ( Instance.ShipPlacementConstructionTemplate == Instance.DefaultSinglePlacementConstructionTemplate && !Instance.GameSettings.DisableHoldShiftToMultiPlace && this.IsMouseDownLeftOnEmpty && this.ActiveKeyBinds[ (int)KeyBind.Shift ] && !this.LastShipPlacementModeRed && DateTime.Now.Subtract( this.LastShipPlacementModeTime ).TotalMilliseconds > 300) {
+                int number = this.ActiveKeyBinds[ (int)KeyBind.MetaIncreasedEffectBy5 ] ? 5 : this.ActiveKeyBinds[ (int)KeyBind.MetaIncreasedEffectBy10 ] ? 10 : 1;
                 ForegroundObjectType type = Instance.DefaultSinglePlacementConstructionTemplate.UnitPlacements[0].RightItem;
                 ForegroundUnitType unitData = null;
                 if ( DatabaseContent.UnitTypes[(int)(type)] != null ) unitData = DatabaseContent.UnitTypes[(int)(type)];
@@ -485,7 +485,7 @@ public partial class Game {
                   this.LastShipPlacementModeTime = DateTime.Now;
                   // Letting go of the multi-place key leaves placement mode and clears the chosen
                   // type.
-                  if ( !this.ActiveKeyBinds[ (int)KeyBindType.AllowMultiPlace ] ) {
+                  if ( !this.ActiveKeyBinds[ (int)KeyBind.Shift ] ) {
                     this.InputMode = InputMode.Normal;
                     Instance.DefaultSinglePlacementConstructionTemplate.UnitPlacements[0].RightItem = ForegroundObjectType.None;
                     Instance.ShipPlacementConstructionTemplate = Instance.DefaultSinglePlacementConstructionTemplate;

@@ -29,7 +29,7 @@ public partial class Game
         //Clear it every time, as we know an actual mouse down event happened!
         this.SkipNextMouseUp = false;
         
-        if (this.ActiveKeyBinds[(int) KeyBindType.k_MinimapView] && ClickType == ClickType.Right)
+        if (this.ActiveKeyBinds[(int) KeyBind.k_MinimapView] && ClickType == ClickType.Right)
         {
             ContextMenuWindow.Instance.ShowDefaultIfAny(ZenmevelMouseInput.NonGUIInstance.ScreenPoint.X, ZenmevelMouseInput.NonGUIInstance.ScreenPoint.Y, false);
             return;
@@ -83,10 +83,10 @@ public partial class Game
 
                 //click and drag is to do planet layout! Wee!
                 if (Game.Instance.IndexOfAlternateGalaxyLayoutViewInUseByLocalPlayer == Game.Instance.GetLocalPlayerNumber(GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor) &&
-                    (this.ActiveKeyBinds[(int)KeyBindType.k_RemoveSelection] || this.ActiveKeyBinds[(int)KeyBindType.k_SelectAll])
+                    (this.ActiveKeyBinds[(int)KeyBind.k_RemoveSelection] || this.ActiveKeyBinds[(int)KeyBind.k_SelectAll])
                     && ClickType == ClickType.Left)
                 {
-                    if (this.ActiveKeyBinds[(int)KeyBindType.k_SelectAll])
+                    if (this.ActiveKeyBinds[(int)KeyBind.k_SelectAll])
                         Game.Instance.PlanetCurrentlyBeingDragged = clickedPlanet;
 
                     //don't do the other logic
@@ -113,7 +113,7 @@ public partial class Game
                         this.RequestGameCommand(command);
 
                         //lots of control over it
-                        if (!this.ActiveKeyBinds[(int)KeyBindType.k_SelectAll])
+                        if (!this.ActiveKeyBinds[(int)KeyBind.k_SelectAll])
                         {
                             this.InputMode = InputMode.Normal;
                         }
@@ -138,7 +138,7 @@ public partial class Game
                             this.RequestGameCommand(gc);
 
                             //lots of control over it
-                            if (!this.ActiveKeyBinds[(int)KeyBindType.k_SelectAll])
+                            if (!this.ActiveKeyBinds[(int)KeyBind.k_SelectAll])
                             {
                                 this.InputMode = InputMode.Normal;
                             }
@@ -166,8 +166,8 @@ public partial class Game
                                 // 2 requires exact wormhole jumps, 1 avoids using the same ship as
                                 // the move base, and 0 is the default. Exact jumps win when both
                                 // keys are held.
-                                int wormholeRouteSpecificity = this.ActiveKeyBinds[(int)KeyBindType.k_RequireExactWormholeJumps] ? 2 :
-                                    this.ActiveKeyBinds[(int)KeyBindType.k_DontUseSameShipAsMoveBase] ? 1 : 0;
+                                int wormholeRouteSpecificity = this.ActiveKeyBinds[(int)KeyBind.k_RequireExactWormholeJumps] ? 2 :
+                                    this.ActiveKeyBinds[(int)KeyBind.k_DontUseSameShipAsMoveBase] ? 1 : 0;
                                 foreach (Planet planet in this.planets)
                                 {
                                     if (planet.FindCount <= 0 || !planet.IsFindSelected)
@@ -230,8 +230,8 @@ public partial class Game
                                 List<ForegroundObject> units;
                                 string lastIntendedPath = "";
                                 GameCommand command2;
-                                int wormholeRouteSpecificity = this.ActiveKeyBinds[(int)KeyBindType.k_RequireExactWormholeJumps] ? 2 :
-                                    this.ActiveKeyBinds[(int)KeyBindType.k_DontUseSameShipAsMoveBase] ? 1 : 0;
+                                int wormholeRouteSpecificity = this.ActiveKeyBinds[(int)KeyBind.k_RequireExactWormholeJumps] ? 2 :
+                                    this.ActiveKeyBinds[(int)KeyBind.k_DontUseSameShipAsMoveBase] ? 1 : 0;
                                 foreach (Planet planet in this.planets)
                                 {
                                     if (planet.FindCount <= 0 || !planet.IsFindSelected)
@@ -328,7 +328,7 @@ public partial class Game
                         Planet endpoint = null;
                         // Wormholes are only checked when this key is held. Without it, a click
                         // over a wormhole is handled as a plain map click.
-                        if (this.ActiveKeyBinds[(int)KeyBindType.k_RightClickOnWormholeStillSelectsUnits])
+                        if (this.ActiveKeyBinds[(int)KeyBind.k_RightClickOnWormholeStillSelectsUnits])
                         {
                             //Handle wormholes
                             foreach (OtherObject wormhole in this.LocalCurrentPlanetNonSim.FgWormholes)
@@ -435,7 +435,7 @@ public partial class Game
                                     this.SendWormholeCommand(endpoint, false);
                                 else if (hasEnemy)
                                     SendAttackCommand(ZenmevelMouseInput.NonGUIInstance.WorldPoint);
-                                else if (!this.ActiveKeyBinds[(int)KeyBindType.k_DontRightClickToMoveUnits])
+                                else if (!this.ActiveKeyBinds[(int)KeyBind.k_DontRightClickToMoveUnits])
                                     SendMoveCommand(ZenmevelMouseInput.NonGUIInstance.WorldPoint, directlyClickedOnFriendlyOrNeutral);
                             }
                         }
@@ -516,7 +516,7 @@ public partial class Game
                                             // Holding the remove-selection key deselects the
                                             // matching units instead of adding them. The sound
                                             // only plays when a unit's state actually changed.
-                                            unitType.IsSelectedNonSim = !this.ActiveKeyBinds[ (int)KeyBindType.k_RemoveSelection ];
+                                            unitType.IsSelectedNonSim = !this.ActiveKeyBinds[ (int)KeyBind.k_RemoveSelection ];
                                             if ( newValue != unitType.IsSelectedNonSim )
                                                 PlaySoundIfNotPlaying( "SelectUnits", SoundType.Interface );
                                         }
@@ -560,7 +560,7 @@ public partial class Game
                                 this.RequestGameCommand(command);
 
                                 //lots of control over it
-                                if (!this.ActiveKeyBinds[(int)KeyBindType.k_SelectAll])
+                                if (!this.ActiveKeyBinds[(int)KeyBind.k_SelectAll])
                                 {
                                     this.InputMode = InputMode.Normal;
                                 }
@@ -607,7 +607,7 @@ public partial class Game
             if (Game.Instance.GetLocalPlayer(GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor).GetMaySelectHomeworlds())
             {
 
-                if (this.ActiveKeyBinds[(int)KeyBindType.k_ApplyToAllStartingPositions])
+                if (this.ActiveKeyBinds[(int)KeyBind.k_ApplyToAllStartingPositions])
                 {
                     //[0, 1, 2] and -1 are valid locations; default to -999 so that we don't accidentally command planet 0
                     int controller = -999;
@@ -705,7 +705,7 @@ public partial class Game
                                 bool isFarZoom = this.GetIsFarZoom();
                                 bool isSelected;
                                 bool oneSelected = false;
-                                bool ctrl = this.ActiveKeyBinds[(int)KeyBindType.k_RemoveSelection];
+                                bool ctrl = this.ActiveKeyBinds[(int)KeyBind.k_RemoveSelection];
                                 for (int i = units.Count - 1; i >= 0; i--)
                                 {
                                     unit = units[i];
@@ -742,7 +742,7 @@ public partial class Game
                                         // unitsNewlySelected holds the first unit added. Without
                                         // any modifier, the selection is replaced by whatever was
                                         // hit.
-                                        if (this.ActiveKeyBinds[(int)KeyBindType.k_SelectAll])
+                                        if (this.ActiveKeyBinds[(int)KeyBind.k_SelectAll])
                                         {
                                             if (isSelected)
                                             {
@@ -778,7 +778,7 @@ public partial class Game
                                     // On a plain single click, only the selected unit nearest the
                                     // cursor stays selected. Every other unit in allUnitsSelected,
                                     // including ones selected before, ends up deselected.
-                                    if (allUnitsSelected.Count > 0 && !this.ActiveKeyBinds[(int)KeyBindType.k_SelectAll] && !ctrl)
+                                    if (allUnitsSelected.Count > 0 && !this.ActiveKeyBinds[(int)KeyBind.k_SelectAll] && !ctrl)
                                     {
                                         ForegroundObject closestUnit = null;
                                         int distance = -1;
@@ -868,8 +868,8 @@ public partial class Game
                             {
                                 // When both keys are held, the add-five key wins over add-ten.
                                 // Types marked DisallowMultiPlace always place exactly one.
-                                int addCount = this.ActiveKeyBinds[ (int)KeyBindType.k_AddFiveToPlacement ] ? 5 :
-                                    this.ActiveKeyBinds[ (int)KeyBindType.k_AddTenToPlacement ] ? 10 : 1;
+                                int addCount = this.ActiveKeyBinds[ (int)KeyBind.MetaIncreasedEffectBy5 ] ? 5 :
+                                    this.ActiveKeyBinds[ (int)KeyBind.MetaIncreasedEffectBy10 ] ? 10 : 1;
                                 ForegroundObjectType toAdd = Game.Instance.DefaultSinglePlacementConstructionTemplate.UnitPlacements[0].RightItem;
 
                                 ForegroundUnitType typeToAdd = null;
@@ -898,7 +898,7 @@ public partial class Game
                             this.LastShipPlacementModeTime = DateTime.Now.AddMinutes(-5);
 
                             //lots of control over it
-                            if (!this.ActiveKeyBinds[(int)KeyBindType.k_SelectAll])
+                            if (!this.ActiveKeyBinds[(int)KeyBind.k_SelectAll])
                             {
                                 this.InputMode = InputMode.Normal;
                                 Game.Instance.DefaultSinglePlacementConstructionTemplate.UnitPlacements[0].RightItem = ForegroundObjectType.None;
@@ -930,17 +930,17 @@ public partial class Game
         bool useLevelFilter = false;
 
         //galaxy class filter via hotkey
-        if (this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByLayer])
+        if (this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByLayer])
         {
             // The level filter applies only while the restrict key is held together with at least
             // one level key. Each held level key keeps its level, and every other level is
             // cleared.
-            if (this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByLayerA]
-                || this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByLayerC]
+            if (this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByLayerA]
+                || this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByLayerC]
                 || this.ActiveKeyBinds[(int)Game.LAYER_SECONDARY]
-                || this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByLayerE]
-                || this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByLayerF]
-                || this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByLayerD])
+                || this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByLayerE]
+                || this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByLayerF]
+                || this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByLayerD])
             {
                 useLevelFilter = true;
 
@@ -949,17 +949,17 @@ public partial class Game
                     filterLevels[i] = true;
 
                 //now set the filters flogged by the hotkey
-                if (this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByLayerA])
+                if (this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByLayerA])
                     filterLevels[0] = false;
-                if (this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByLayerC])
+                if (this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByLayerC])
                     filterLevels[1] = false;
                 if (this.ActiveKeyBinds[(int)Game.LAYER_SECONDARY])
                     filterLevels[2] = false;
-                if (this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByLayerE])
+                if (this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByLayerE])
                     filterLevels[3] = false;
-                if (this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByLayerF])
+                if (this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByLayerF])
                     filterLevels[4] = false;
-                if (this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByLayerD])
+                if (this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByLayerD])
                     filterLevels[5] = false;
             }
         }
@@ -976,8 +976,8 @@ public partial class Game
 
 
         //engine damage filter
-        if (this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByLayer]
-            && this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByEngine])
+        if (this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByLayer]
+            && this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByEngine])
         {
             foreach (ForegroundObject unit in NewlySelected)
             {
@@ -996,11 +996,11 @@ public partial class Game
 
         //health filter
         FInt healthRatioThreshold = Mat.Zero;
-        if (this.ActiveKeyBinds[(int)KeyBindType.k_RestrictSelectionByLayer])
+        if (this.ActiveKeyBinds[(int)KeyBind.k_RestrictSelectionByLayer])
         {
             if (this.ActiveKeyBinds[MAX_ONSCREEN_ALERTS])
                 healthRatioThreshold = FInt.FromParts(0, 333);
-            else if (this.ActiveKeyBinds[ (int)KeyBindType.k_RequireDamageAbove66 ])
+            else if (this.ActiveKeyBinds[ (int)KeyBind.k_RequireDamageAbove66 ])
                 healthRatioThreshold = FInt.FromParts(0, 666);
         }
         if (healthRatioThreshold > 0)
@@ -1017,7 +1017,7 @@ public partial class Game
 
         // A health filter or this key turns off the military-only narrowing, so damaged
         // non-military units are not removed a second time.
-        if (this.ActiveKeyBinds[(int)KeyBindType.k_RightClickOnAttackStillSelectsUnits])
+        if (this.ActiveKeyBinds[(int)KeyBind.k_RightClickOnAttackStillSelectsUnits])
             TryFilterToMilitary = false;
 
         if (healthRatioThreshold > 0)

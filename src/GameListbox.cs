@@ -182,7 +182,7 @@ public class GameListboxItem
                 ForegroundObject unit = (ForegroundObject)this.RelatedObject;
                 // Holding the batch-operation key toggles pause on the unit instead of jumping to
                 // it, and the box stays open so more units can be toggled.
-                if (Game.Instance.ActiveKeyBinds[(int)KeyBindActionType.Info_TriggerBatchOperation])
+                if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Info_TriggerBatchOperation])
                 {
                     unit.InputHelper_TogglePauseOnUnit();
                     return false;
@@ -210,7 +210,7 @@ public class GameListboxItem
                     // are not selected are never changed.
                     if (IsLeftClick)
                     {
-                        if (Game.Instance.ActiveKeyBinds[(int)KeyBindActionType.Info_TriggerBatchOperation] && fut != null)
+                        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Info_TriggerBatchOperation] && fut != null)
                         {
                             if (obj.IsSelectedNonSim && obj.UnitData.Immutable.ShipType != fut.Immutable.ShipType)
                                 obj.IsSelectedNonSim = false;
@@ -229,7 +229,7 @@ public class GameListboxItem
                 }
                 // With the batch key held, the popup is emptied, the spawning button's action runs
                 // again, and false is returned so the now-empty box is not cleared a second time.
-                if (Game.Instance.ActiveKeyBinds[(int)KeyBindActionType.Info_TriggerBatchOperation])
+                if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Info_TriggerBatchOperation])
                 {
                     Game.Instance.PopupListbox.IsVisible = false;
                     Game.Instance.PopupListbox.Title = "";

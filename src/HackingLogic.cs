@@ -857,7 +857,7 @@ public class HackingLogic
     /// </summary>
     public FInt GetHackingProgressEarned( bool IsFromSim )
     {
-        FInt Result = (FInt)Game.Instance.players[(int)NexusOutwardManager.PlayerIndex.AI].AIProgressionLevelTotal;
+        FInt Result = (FInt)Game.Instance.players[(int)PlayerIndex.Player8].AIProgressionLevelTotal;
 
         if ( Game.Instance.GameSettings.EnableAdvancedLogging && debug_GetTotalHackingAntagonism )
         {

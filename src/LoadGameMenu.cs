@@ -36,7 +36,7 @@ public class LoadGameMenu : AbstractZenmevelWindow
                 {
                     // With several items selected, a plain click without Shift or Control
                     // collapses the selection to the clicked item.
-                    if ( !Game.Instance.ActiveKeyBinds[(int)KeyBindType.Shift] && !Game.Instance.ActiveKeyBinds[(int)KeyBindType.Control] )
+                    if ( !Game.Instance.ActiveKeyBinds[(int)KeyBind.Shift] && !Game.Instance.ActiveKeyBinds[(int)KeyBind.Ctrl] )
                     { saveGameToggleSet.ClearSelection(); saveGameToggleSet.AddSelectedItem( Item ); }
                 }
             } );

@@ -114,7 +114,7 @@ public class LobbyAIPlayerControlSet
         this.PlayerSecondaryAITypeSelect.SetItemMouseoverDelegate(delegate(AITypeData Item)
         {
             // No tooltip when the secondary control is hidden or the fifth expansion is off.
-            if (!PlayerSecondaryAITypeSelect.IsVisible || !Game.Instance.Options.EnabledExpansions[(int)ExpansionLevel.Expansion5]) return;
+            if (!PlayerSecondaryAITypeSelect.IsVisible || !Game.Instance.Options.EnabledExpansions[(int)Expansion.Vengeance]) return;
             if (ZenmevelGUIManager.Instance.ExpandedDropdown == null || ZenmevelGUIManager.Instance.ExpandedDropdown == this.PlayerSecondaryAITypeSelect)
             {
                 string tooltip = "";
@@ -312,7 +312,7 @@ public class LobbyAIPlayerControlSet
             player.AITypeData = AITypeData.Dictionary[(int)AIType.LocalCrappyVanilla];
             PlayerAITypeSelect.SetSelectionToFirstItemIfCurrentlyNull();
         }
-        if (Game.Instance.Options.EnabledExpansions[(int)ExpansionLevel.Expansion5])
+        if (Game.Instance.Options.EnabledExpansions[(int)Expansion.Vengeance])
         {
             AITypeData selectedSecondaryAIType = this.PlayerSecondaryAITypeSelect.GetSelectedItem();
             if (selectedSecondaryAIType != null)
@@ -339,7 +339,7 @@ public class LobbyAIPlayerControlSet
 
     public void UpdatePositionForPreRender()
     {
-        bool shouldBeVisible = Game.Instance.Options.EnabledExpansions[(int)ExpansionLevel.Expansion5];
+        bool shouldBeVisible = Game.Instance.Options.EnabledExpansions[(int)Expansion.Vengeance];
 
         //static positions require us to move this each time
         if (this.PlayerNumber == 9)

@@ -177,7 +177,7 @@ public class LobbyHumanPlayerControlSet
                                 result += Language.Current.GetValue("TrialPlayer");
                             return result;
                         }
-                        else if (Game.Instance.Options.EnabledExpansions[(int)ExpansionLevel.Expansion4] && !IsForExpandedList)
+                        else if (Game.Instance.Options.EnabledExpansions[(int)Expansion.AncientShadows] && !IsForExpandedList)
                             return Language.Current.GetValue("SlotOpenCanAddChampion");
                         else
                             return Language.Current.GetValue("SlotOpen");

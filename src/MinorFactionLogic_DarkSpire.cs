@@ -92,7 +92,7 @@ public class MinorFactionLogic_DarkSpire
     {
         // Both the expansion and a positive Vengeance intensity are needed for the faction to act
         // at all.
-        if ( !Game.Instance.Options.EnabledExpansions[(int)ExpansionSlot.EarlyAgeExpansion] ) return; //without this you will have a Dark Spire presence in the early age even without the expansion.
+        if ( !Game.Instance.Options.EnabledExpansions[(int)Expansion.AncientShadows] ) return; //without this you will have a Dark Spire presence in the early age even without the expansion.
         if ( Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.DarkSpire ] <= 0 ) return;
 
         // The base list is rebuilt only while empty. It is emptied by PerformClearEntireGameLogic
@@ -376,7 +376,7 @@ public class MinorFactionLogic_DarkSpire
                     if ( Game.Instance.IsGameHostNonSim )
                     {
                         GameCommand command2 = GameCommand.Create( GameCommandType.AIBuyShip, false );
-                        command2.Fill( -1, (int)type, (int)0, planetToSpawnAt.PlanetNumber, spawnAt.X, spawnAt.Y, (int)AIFaction.Vengeance );
+                        command2.Fill( -1, (int)type, (int)0, planetToSpawnAt.PlanetNumber, spawnAt.X, spawnAt.Y, -97 );
                         Game.Instance.RequestGameCommand( command2 );
                     }
 

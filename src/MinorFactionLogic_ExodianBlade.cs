@@ -123,7 +123,7 @@ public class MinorFactionLogic_ExodianBlade
     {
         if ( !Game.Instance.Options.EnabledExpansions[6] )
             return;
-        if ( Game.Instance.Options.AIMinorFactions[(int)MinorFactionType.Minor_ExodianBlade_Index24] <= 0 )
+        if ( Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.ExodianBlade] <= 0 )
             return;
 
 

@@ -85,7 +85,7 @@ public class MinorFactionLogic_NomadPlanets
     {
         if ( !Game.Instance.Options.EnabledExpansions[6] )
             return;
-        if ( Game.Instance.Options.AIMinorFactions[(int)MinorFactionType.Minor_NomadPlanets_Index23] <= 0 )
+        if ( Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.NomadPlanets] <= 0 )
             return;
 
         if ( !JournalEntry.CheckForExistenceOfJournalEntry( JournalEntryType.NomadPlanets_Start ) )

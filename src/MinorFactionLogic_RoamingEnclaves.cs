@@ -172,7 +172,7 @@ public class MinorFactionLogic_RoamingEnclaves
         if (!Game.Instance.Options.EnabledExpansions[2])
             return;
 
-        if (Game.Instance.Options.AIMinorFactions[(int)MinorFaction.RoamingEnclaves] <= 0)
+        if (Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.NeinzulRoamingEnclaves] <= 0)
             return;
 
         temp_Units.Clear();
@@ -821,7 +821,7 @@ public class MinorFactionLogic_RoamingEnclaves
 
         if (this.loggingBuffer.GetLength() > 0 && Game.Instance.GameSettings.EnableAdvancedLogging)
             Configuration.WriteToInfoFile("LogicLog_MinorFaction_RoamingEnclaves.txt", "During on-death logic check, faction intensity set at " +
-                Game.Instance.Options.AIMinorFactions[(int)MinorFaction.RoamingEnclaves] + "; Game Time: " + Configuration.ToTimespanString(Game.Instance.GameSecond) + Environment.NewLine + this.loggingBuffer.ToString());
+                Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.NeinzulRoamingEnclaves] + "; Game Time: " + Configuration.ToTimespanString(Game.Instance.GameSecond) + Environment.NewLine + this.loggingBuffer.ToString());
     }
 
     /// <summary>
@@ -1089,7 +1089,7 @@ public class MinorFactionLogic_RoamingEnclaves
 
         FInt retVal = (FInt) systemCount;
 
-        switch(Game.Instance.Options.AIMinorFactions[(int)MinorFaction.RoamingEnclaves])
+        switch(Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.NeinzulRoamingEnclaves])
         {
             case 1:
                 retVal *= FInt.FromParts(0, 500);

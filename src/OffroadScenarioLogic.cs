@@ -88,7 +88,7 @@ public class OffroadScenarioLogic
         // alternate progress is on.
         if ( Instance.GetDoesGameHaveAnyChampionPlayers() )
         {
-            if ( Game.Instance.Options.AIMinorFactions[ (int)MinorFactionType.AlternateProgress ] > 0 )
+            if ( Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.ChampionAltProgress ] > 0 )
             {
                 if ( JournalEntry.CheckForExistenceOfJournalEntry( JournalEntryType.Flavor_StartingWithAShadowShip_Alternate ) == false )
                     JournalEntry.GenerateNewJournalEntry( JournalEntryType.Flavor_StartingWithAShadowShip_Alternate, -1 );
@@ -188,7 +188,7 @@ public class OffroadScenarioLogic
     /// </summary>
     public bool GetDoesGameHaveAnyChampionPlayers()
     {
-        if ( Game.Instance.Options.EnabledExpansions[ (int)GameOptionExpansionType.AncientShadows ] == false )
+        if ( Game.Instance.Options.EnabledExpansions[ (int)Expansion.AncientShadows ] == false )
             return false;
 
         for ( int i = 0; i < Game.Instance.players.Length; i++ )
@@ -478,14 +478,14 @@ public class OffroadScenarioLogic
 
         // The level is captured before XP is given, so every level crossed in a single grant gets
         // its reward, not only the last one.
-        if ( Game.Instance.Options.AIMinorFactions[ (int)MinorFactionType.AlternateProgress ] > 0 )
+        if ( Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.ChampionAltProgress ] > 0 )
             this.AltProgress_CheckForLevelUpReward( previousLevel );
     }
 
     private void AltProgress_CheckForLevelUpReward( int previousLevel )
     {
         int newLevel = this.GetHighestLevelOfChampion();
-        int colonyShipsSetting = Game.Instance.Options.AIMinorFactions[ (int)MinorFactionType.AlternateProgress ];
+        int colonyShipsSetting = Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.ChampionAltProgress ];
         // Each level from previousLevel+1 up to newLevel runs its case, so skipping several levels
         // still pays out every milestone in order. Levels without a case grant nothing.
         for ( int level = previousLevel+1; level <= newLevel; level++ )
@@ -605,8 +605,8 @@ public class OffroadScenarioLogic
         // Under alternate progress, knowledge is mirrored as champion XP scaled by the option
         // value. For example, 500 knowledge at setting 3 gives 1500 XP, and that can in turn
         // trigger level-up rewards.
-        if ( Game.Instance.Options.AIMinorFactions[ (int)MinorFactionType.AlternateProgress ] > 0 )
-            Instance.GrantBonusExperienceToAllChampions( Knowledge * Game.Instance.Options.AIMinorFactions[ (int)MinorFactionType.AlternateProgress ] );
+        if ( Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.ChampionAltProgress ] > 0 )
+            Instance.GrantBonusExperienceToAllChampions( Knowledge * Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.ChampionAltProgress ] );
     }
 
     public void AltProgress_TryGrantHullRace( int ForLevel )

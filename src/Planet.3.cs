@@ -319,7 +319,7 @@ public partial class Planet {
                         // Only undamaged units of the viewer count on the viewer side; the allied
                         // list below has no such status check.
                         for (int i = 0; i < ForegroundObjects.Count; i++) {
-                            if (ForegroundObjects[i].ActionStatus != UnitActionStatus.Undamaged)
+                            if (ForegroundObjects[i].ActionStatus != ActionStatus.Normal)
                                 continue;
                             if (IsCombat)
                                 myFirepowerOrCount += ForegroundObjects[i].GetCurrentStrength();

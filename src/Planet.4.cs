@@ -216,7 +216,7 @@ public partial class Planet {
             tertiary = ShipType.Fighter;
         } else {
             Player player = Game.Instance.players[ControllingPlayer];
-            Buy buy = player.AIBuyCategoriesBase[(int)AIBuyCategory.InboundWaves];
+            Buy buy = player.AIBuyCategoriesBase[(int)BuyCategory.InboundWaves];
 
             List<ShipType> allTypes = new List<ShipType>();
             List<ShipType> antiBombers = new List<ShipType>();

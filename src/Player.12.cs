@@ -309,7 +309,7 @@ public partial class Player {
         case HumanPlayerRole.FreeAgent:
         case HumanPlayerRole.NormalAndFreeAgent: {
             int required = 0;
-            if ( Game.Instance.Options.AIMinorFactions[ (int)MFactionType.TheBugs ] > 0 ) {
+            if ( Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.ChampionAltProgress ] > 0 ) {
                 for ( int i = 0; i < this.ExperienceLevel; i++ ) {
                     required += 5000;
                 }
@@ -346,7 +346,7 @@ public partial class Player {
         case HumanPlayerRole.FreeAgent:
         case HumanPlayerRole.NormalAndFreeAgent: {
             int required = 0;
-            if ( Game.Instance.Options.AIMinorFactions[ (int)MFactionType.TheBugs ] > 0 ) {
+            if ( Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.ChampionAltProgress ] > 0 ) {
                 for ( int i = 0; i < this.ExperienceLevel - 1; i++ ) {
                     required += 5000;
                 }
@@ -639,7 +639,7 @@ public partial class Player {
         if ( this.Type == PlayerType.AI ) {
             // Only AI types with a positive exo-attack multiplier get this countdown, and only
             // when the TheBugs AI mod is off.
-            if ( this.AITypeData.UsesExoAttacksInsteadOfWavesWithThisMultiplier > Mat.Zero && !Game.Instance.Options.AIMods[ (int)MAIMod.TheBugs ] ) {
+            if ( this.AITypeData.UsesExoAttacksInsteadOfWavesWithThisMultiplier > Mat.Zero && !Game.Instance.Options.AIMods[ (int)AIModifier.TheBugs ] ) {
                 FInt strength = this.GetNormalWaveStrength( null );
                 FInt strengthGoal = strength - this.AccumulatedStrengthForNextWave;
                 FInt strengthGain = this.GetNormalWaveStrengthGainedPerSecond();

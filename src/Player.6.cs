@@ -11,7 +11,7 @@ using System.Linq;
         private void CheckForSalvageReprisalWave()
         {
             //if invasion mode, skip us
-            if (Game.Instance.Options.AIMods[(int)AIModType.InvasionsOnly] && !Game.Instance.Options.Campaign.IsDefender)
+            if (Game.Instance.Options.AIMods[(int)AIModifier.InvasionsOnly] && !Game.Instance.Options.Campaign.IsDefender)
                 return;
 
             //not salvaging anything? don't do anything!
@@ -321,7 +321,7 @@ using System.Linq;
             // The wave must be registered both on the target planet and in the global list.
             wave.ToPlanet.InboundWaves.Add(wave);
             Game.Instance.InboundWaves.Add(wave);
-            if ( !Game.Instance.Options.AIMods[ (int)AIModType.PlayersControlAI ] )
+            if ( !Game.Instance.Options.AIMods[ (int)AIModifier.HideAndDepthStrikes ] )
                 Game.Instance.PlaySoundIfNotPlaying("IncomingWaveAdded", SoundType.Interface);
 
             // The timer and a freshly rolled interval are reset only when a wave is actually
@@ -595,13 +595,13 @@ using System.Linq;
         {
             bool marauderForceSpawn = this.ForceMarauderSpawnOnNextCheck;
             this.ForceMarauderSpawnOnNextCheck = false;
-            if ( Game.Instance.Options.AIMinorFactions[(int)MinorFactionType.EnemyNonAligned] >= 1
+            if ( Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.HumanMarauders] >= 1
                 || marauderForceSpawn )
             {
                 int frequency = 80;
                 // Intensity 1 to 10 maps to a check period from 320 down to 20 seconds. Any other
                 // value keeps 80.
-                switch ( Game.Instance.Options.AIMinorFactions[(int)MinorFactionType.EnemyNonAligned] )
+                switch ( Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.HumanMarauders] )
                 {
                     case 1: frequency = 320; break;
                     case 2: frequency = 240; break;
@@ -721,11 +721,11 @@ using System.Linq;
         {
             bool resistanceForceSpawn = this.ForceResistanceSpawnOnNextCheck;
             this.ForceResistanceSpawnOnNextCheck = false;
-            if ( Game.Instance.Options.AIMinorFactions[(int)MinorFactionType.EnemyRestrictive] >= 1
+            if ( Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.HumanResistanceFighters] >= 1
                 || resistanceForceSpawn )
             {
                 int frequency = 80;
-                switch ( Game.Instance.Options.AIMinorFactions[(int)MinorFactionType.EnemyRestrictive] )
+                switch ( Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.HumanResistanceFighters] )
                 {
                     case 1: frequency = 320; break;
                     case 2: frequency = 240; break;
@@ -864,11 +864,11 @@ using System.Linq;
         private void CheckForPreservationWardenSpawn()
         {
             bool preservationWardenForceSpawn = false;
-            if ( Game.Instance.Options.AIMinorFactions[(int)MinorFactionType.NeutralDefensive] >= 1
+            if ( Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.NeinzulPreservationWardens] >= 1
                 || preservationWardenForceSpawn )
             {
                 int frequency = 25;
-                switch ( Game.Instance.Options.AIMinorFactions[(int)MinorFactionType.NeutralDefensive] )
+                switch ( Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.NeinzulPreservationWardens] )
                 {
                     case 1: frequency = 100; break;
                     case 2: frequency = 75; break;
@@ -963,10 +963,10 @@ using System.Linq;
         {
             bool roamingEnclaveForceSpawn = this.ForceRoamingEnclaveSpawnOnNextCheck;
             this.ForceRoamingEnclaveSpawnOnNextCheck = false;
-            if ( Game.Instance.Options.AIMinorFactions[(int)MinorFactionType.NeutralPve] >= 1
+            if ( Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.NeinzulRoamingEnclaves] >= 1
                 || roamingEnclaveForceSpawn )
             {
-                int faction = Game.Instance.Options.AIMinorFactions[(int)MinorFactionType.NeutralPve];
+                int faction = Game.Instance.Options.AIMinorFactions[(int)AIMinorFaction.NeinzulRoamingEnclaves];
                 int frequency = 75;
                 switch ( faction )
                 {

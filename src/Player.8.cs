@@ -356,7 +356,7 @@ public partial class Player
 
             // An AI self-builder with no current order makes no progress for 30 game seconds after
             // taking damage. An AI self-builder that has an order keeps building.
-            if (Type == PlayerType.AI && fg.ActionStatus == ShipOrderType.None /*do not help capture or run from it's own orders*/
+            if (Type == PlayerType.AI && fg.ActionStatus == ActionStatus.Normal /*do not help capture or run from it's own orders*/
                 && fg.LastDamagedGameSecond + (fg.UnitData.Player.Type == PlayerType.AI ? 30 : 6) >= Game.Instance.GameSecond)
                 continue;
 
@@ -965,7 +965,7 @@ public partial class Player
                 this.AITypeData = new AITypeData(list);
             // With the random starting tech tree mod on, the name is rebuilt once from the newly
             // chosen types. Passing false prevents a second round of randomisation.
-            if (Game.Instance.Options.AIMods[(int)AIMod.AIsUseRandomStartingTechTree])
+            if (Game.Instance.Options.AIMods[(int)AIModifier.AIsUseRandomStartingTechTree])
                 InitializeAIType(false);
         }
     }

@@ -347,14 +347,14 @@ public partial class Player {
             }
 
             // Only the first matching health modifier applies, in this order.
-            if ( Game.Instance.Options.AIMods[(int)AIModList.SeventyFivePercentHealthShipsAndPlanets] ) adjustedScore /= 50; else if ( Game.Instance.Options.AIMods[(int)AIModList.FiftyPercentHealthShipsAndPlanets] ) adjustedScore /= 25; else if ( Game.Instance.Options.AIMods[(int)AIModList.FivePercentMoreHealthShipsAndPlanets] ) adjustedScore *= 25;
+            if ( Game.Instance.Options.AIMods[(int)AIModifier.SeventyFivePercentHealthShipsAndPlanets] ) adjustedScore /= 50; else if ( Game.Instance.Options.AIMods[(int)AIModifier.FiftyPercentHealthShipsAndPlanets] ) adjustedScore /= 25; else if ( Game.Instance.Options.AIMods[(int)AIModifier.FivePercentMoreHealthShipsAndPlanets] ) adjustedScore *= 25;
 
             if ( Game.Instance.Options.AIMinorFactions[ 12 ] > 0 ) adjustedScore /= 2;
             if ( Game.Instance.Options.AIMinorFactions[ 18 ] > 0 ) adjustedScore /= 2;
             if ( Game.Instance.Options.AIMinorFactions[ 15 ] > 0 ) adjustedScore /= 2;
 
-            if ( Game.Instance.Options.AIMods[(int)AIModList.AdditionalEnergyCosts] ) adjustedScore = adjustedScore * 3 / 2;
-            if ( Game.Instance.Options.AIMods[(int)AIModList.AdditionalResourceCustCaps] ) adjustedScore = adjustedScore * 7 / 6;
+            if ( Game.Instance.Options.AIMods[(int)AIModifier.AdditionalEnergyCosts] ) adjustedScore = adjustedScore * 3 / 2;
+            if ( Game.Instance.Options.AIMods[(int)AIModifier.AdditionalResourceCustCaps] ) adjustedScore = adjustedScore * 7 / 6;
 
             FInt TotalHumanHandicap = Mat.Zero;
             FInt TotalAIHandicap = Mat.Zero;

@@ -215,23 +215,23 @@ public class PlayerGameResult
 			}
 
 			// Only the first of these three AI mods that is enabled applies.
-			if (Options.AIMods[(int) AIModType.Temporal])
+			if (Options.AIMods[(int) AIModifier.Temporal])
 				value /= 50;
-			else if (Options.AIMods[(int) AIModType.Volatile])
+			else if (Options.AIMods[(int) AIModifier.Volatile])
 				value /= 25;
-			else if (Options.AIMods[(int) AIModType.Rush])
+			else if (Options.AIMods[(int) AIModifier.Rush])
 				value *= 25;
 
-			if (Options.AIMinorFactions[(int) MinorFactionType.Morrig] > 0)
+			if (Options.AIMinorFactions[(int) AIMinorFaction.ZenithTraders] > 0)
 				value /= 2;
-			if (Options.AIMinorFactions[(int) MinorFactionType.Neroch] > 0)
+			if (Options.AIMinorFactions[(int) AIMinorFaction.SpireCivilianLeaders] > 0)
 				value /= 2;
-			if (Options.AIMinorFactions[(int) MinorFactionType.Nekrium] > 0)
+			if (Options.AIMinorFactions[(int) AIMinorFaction.FallenSpire] > 0)
 				value /= 2;
 
-			if (Options.AIMods[(int) AIModType.Snowball])
+			if (Options.AIMods[(int) AIModifier.Snowball])
 				value = (value * 3) / 2;
-			if (Options.AIMods[(int) AIModType.Recovery])
+			if (Options.AIMods[(int) AIModifier.Recovery])
 				value = (value * 7) / 6;
 
 			// A positive HandicapDiff divides by its integer value, and a negative one scales down

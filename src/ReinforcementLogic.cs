@@ -354,9 +354,9 @@ public static class ReinforcementLogic
             // Player 8 reads the first AI's plot settings, and every other player number reads the
             // second AI's.
             if (player.Number == 8)
-                baseReinforcementAITechLevel = Game.Instance.Options.FirstAIPlayerPlots[SubPlot.Plot_11_ReinforcementsFleetLevel];
+                baseReinforcementAITechLevel = Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlot.Plot_11_ReinforcementsFleetLevel];
             else
-                baseReinforcementAITechLevel = Game.Instance.Options.SecondAIPlayerPlots[SubPlot.Plot_11_ReinforcementsFleetLevel];
+                baseReinforcementAITechLevel = Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlot.Plot_11_ReinforcementsFleetLevel];
 
             FInt strengthToAddToPlanetReinforceBalanceForEachReinforcementStacks;
             // This is the fraction of a reinforcement credit each built ship adds. Levels outside

@@ -569,14 +569,14 @@ public class ShipTypeSummary : IBoundedSelfRenderer {
 			string message = "";
 			Color color;
 			bool hasMagnitude = false;
-			if ( Game.Instance.ActiveKeyBinds[(int)ExtraKeyBinds.ShowComparisons] && Game.Instance.objectWithCursorOver != null ) {
+			if ( Game.Instance.ActiveKeyBinds[(int)KeyBind.ShowComparisons] && Game.Instance.objectWithCursorOver != null ) {
 				// No matchup is computed for control groups, group identifier 10 or missing
 				// prototypes; the text stays empty.
 				if ( IsControlGroup || GroupIdentifierNumber == 10 || this.GlobalProtoType == null ) {
 					message = "";
 					color = ColorMath.White;
 				} else {
-					InGameStatsWindow.ReferenceCombatMatchupLineItem matchup = InGameStatsWindow.ReferenceCombatMatchupLineItem.Create( this.GlobalProtoType.UnitData, Game.Instance.objectWithCursorOver.UnitData, Game.Instance.ActiveKeyBinds[(int)ExtraKeyBinds.ReferenceShipStatsDifferent] ? InGameStatsWindow.ReferenceComparisonType.DurabilityMultipliedByOffenseWithFullModifiers : InGameStatsWindow.ReferenceComparisonType.CostWithFullModifiers );
+					InGameStatsWindow.ReferenceCombatMatchupLineItem matchup = InGameStatsWindow.ReferenceCombatMatchupLineItem.Create( this.GlobalProtoType.UnitData, Game.Instance.objectWithCursorOver.UnitData, Game.Instance.ActiveKeyBinds[(int)KeyBind.ReferenceShipStatsDifferent] ? InGameStatsWindow.ReferenceComparisonType.DurabilityMultipliedByOffenseWithFullModifiers : InGameStatsWindow.ReferenceComparisonType.CostWithFullModifiers );
 
 					message = Language.Current.GetValue( "ReferenceComparisonResultType_" + matchup.ResultType );
 					// Mat.NegativeOne means there is no magnitude; when there is one, a second

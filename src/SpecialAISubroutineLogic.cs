@@ -504,7 +504,7 @@ public static class SpecialAISubroutineLogic
         for ( int i = 0; i < AILoop.Instance.globalPlanetsList.Count; i ++ )
         {
             AIPlanet planet = AILoop.Instance.globalPlanetsList[ i ];
-            AIUnitRollup avatarRollup = planet.TeamUnits[(int) PlayerTeamType.Avatar_9];
+            AIUnitRollup avatarRollup = planet.TeamUnits[(int) planetUnitRollupIndex.ForAI];
             if ( avatarRollup != null )
                 BuildCurrentOngoingMissionData_Inner( avatarRollup );
         }
@@ -724,7 +724,7 @@ public static class SpecialAISubroutineLogic
             return;
         
         //variable setup
-        AIUnitRollup Rollup = SubroutineControlledUnit.CurrentPlanet.TeamUnits[PlayerTeamType.Avatar_9.AsIndex()];
+        AIUnitRollup Rollup = SubroutineControlledUnit.CurrentPlanet.TeamUnits[(int)planetUnitRollupIndex.ForAI];
         if ( Rollup == null )
             return; //eh?
 
@@ -1255,7 +1255,7 @@ public static class SpecialAISubroutineLogic
                             FInt ourStrikeforceModulesStrengthOnPlanetsAdjacentToTheTarget = Mat.Zero;
                             FInt ourStrikeforceDronesStrengthOnPlanetsAdjacentToTheTarget = Mat.Zero;
                             FInt alliedStrengthOnTheTargetPlanet = Mat.Zero;
-                            AIUnitRollup planetRollup = SubroutineControlledUnit.CurrentPlanet.TeamUnits[(int)PlayerTeamType.Avatar_9];
+                            AIUnitRollup planetRollup = SubroutineControlledUnit.CurrentPlanet.TeamUnits[(int)planetUnitRollupIndex.ForAI];
 
                             // Drones are counted only when they are coordinated by a guarded
                             // object whose owner is one of the attackers on a planet next to the
@@ -1957,7 +1957,7 @@ public static class SpecialAISubroutineLogic
         AIUnitRollup allyRollup = null;
         if ( Planet.ControllingPlayer >= 0 )
             allyRollup = Planet.TeamUnits[AIPlayer.PlayerToTeam( Planet.ControllingPlayer )];
-        AIUnitRollup enemyRollup = Planet.TeamUnits[PlayerTeamType.Avatar_9.AsIndex()];
+        AIUnitRollup enemyRollup = Planet.TeamUnits[(int)planetUnitRollupIndex.ForAI];
 
         // An unowned planet, or an owner whose team has no rollup, falls back to the avatar rollup
         // for the counts.

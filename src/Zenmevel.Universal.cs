@@ -236,7 +236,7 @@ public partial class ForegroundObject
         // were on the local team.
         if ( Game.Instance.TestMode )
         {
-            if ( Game.Instance.ActiveKeyBinds[(int)KeyboardMapping.HighlightMinorFactions] ) pretendToBeOnTeam = true;
+            if ( Game.Instance.ActiveKeyBinds[(int)KeyBind.HighlightMinorFactions] ) pretendToBeOnTeam = true;
         }
         if ( localCloak == CloakingLevel.Full && !pretendToBeOnTeam )
         {

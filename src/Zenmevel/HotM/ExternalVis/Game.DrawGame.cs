@@ -148,8 +148,8 @@ using UnityEngine;
 
                     List<ForegroundObject>[] allUnitLists = this.LocalCurrentPlanetNonSim.AllUnitLists;
                     PlanetUnitRollup team0 = this.LocalCurrentPlanetNonSim.TeamUnits[ 0 ];
-                    bool showRanges = this.ActiveKeyBinds[ KeyBindLayer.ShowRanges ];
-                    bool showRangesOfOthers = this.ActiveKeyBinds[ KeyBindLayer.SelectionRectangle ];
+                    bool showRanges = this.ActiveKeyBinds[ (int)KeyBind.ShowRanges ];
+                    bool showRangesOfOthers = this.ActiveKeyBinds[ (int)KeyBind.SelectionRectangle ];
                     ForegroundObject.ResetRangeDrawingData();
 
                     #region Counter-shot ranges
@@ -165,7 +165,7 @@ using UnityEngine;
                             // unit when the show-all key is not held.
                             if ( !isPlacingShips )
                             {
-                                if ( this.ActiveKeyBinds[ KeyBindLayer.ShowAllAppliedRanges ] )
+                                if ( this.ActiveKeyBinds[ (int)KeyBind.ShowAllAppliedRanges ] )
                                 {
                                     if ( !obj.IsSelectedNonSim )
                                         continue;
@@ -244,9 +244,9 @@ using UnityEngine;
                         }
                     }
 
-                    bool doAIAbove = this.ActiveKeyBinds[ KeyBindLayer.TemporarilyRevealAIVisual ];
+                    bool doAIAbove = this.ActiveKeyBinds[ (int)KeyBind.TemporarilyRevealAIVisual ];
                     // Holding the reveal key lifts wormhole glows onto the layer above.
-                    DrawLayer topGlowAddLayer = this.ActiveKeyBinds[ KeyBindLayer.TemporarilyRevealAIVisual ] ? DrawLayer.SpaceTrashBySeriesSortedAbove : DrawLayer.SpaceTrashBySeriesSorted;
+                    DrawLayer topGlowAddLayer = this.ActiveKeyBinds[ (int)KeyBind.TemporarilyRevealAIVisual ] ? DrawLayer.SpaceTrashBySeriesSortedAbove : DrawLayer.SpaceTrashBySeriesSorted;
                     // The setting inverts the key here as well. With it on, wormhole text moves to
                     // the late HUD pass unless the key is held.
                     if ( this.GameSettings.AlwaysDisplayWormholeNamesTopmost )
@@ -386,7 +386,7 @@ using UnityEngine;
                                 for ( int i = 0; i < fgObjects.Count; i++ )
                                 {
                                     ForegroundObject obj = fgObjects[i];
-                                    if ( this.ActiveKeyBinds[ KeyBindLayer.ShowAllAppliedRanges ] )
+                                    if ( this.ActiveKeyBinds[ (int)KeyBind.ShowAllAppliedRanges ] )
                                     {
                                         // With show-all held, only selected units and modules of
                                         // selected ships show ranges. Hovering does not count.
@@ -479,7 +479,7 @@ using UnityEngine;
                                         // An off-screen unit is still kept while the
                                         // instant-waypoint key is held, if it is allied and has a
                                         // destination with x of 0 or more.
-                                        if ( ( bounds.Right < ViewportX || bounds.Bottom < ViewportY || bounds.X > viewportMaxX || bounds.Y > viewportMaxY ) && !( this.ActiveKeyBinds[ KeyBindLayer.InstantWaypoint ] && obj.DestinationPoint.X >= 0 && Player.AreSameTeam( obj.UnitData.PlayerNumber, Instance.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ) ) ) )
+                                        if ( ( bounds.Right < ViewportX || bounds.Bottom < ViewportY || bounds.X > viewportMaxX || bounds.Y > viewportMaxY ) && !( this.ActiveKeyBinds[ (int)KeyBind.InstantWaypoint ] && obj.DestinationPoint.X >= 0 && Player.AreSameTeam( obj.UnitData.PlayerNumber, Instance.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ) ) ) )
                                             continue;
                                     }
                                 }
@@ -586,7 +586,7 @@ using UnityEngine;
                                         ZenmevelRectangle bounds = obj.CalculateDisplayBounds();
                                         // An off-screen unit stays in while show-all-destinations
                                         // is held, if it is allied and has a destination.
-                                        if ( !( bounds.Right < ViewportX || bounds.Bottom < ViewportY || bounds.X > viewportMaxX || bounds.Y > viewportMaxY ) || ( this.ActiveKeyBinds[ KeyBindLayer.ShowAllDestinations ] && obj.DestinationPoint.X >= 0 && Player.AreSameTeam( obj.UnitData.PlayerNumber, Instance.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ) ) ) )
+                                        if ( !( bounds.Right < ViewportX || bounds.Bottom < ViewportY || bounds.X > viewportMaxX || bounds.Y > viewportMaxY ) || ( this.ActiveKeyBinds[ (int)KeyBind.ShowAllDestinations ] && obj.DestinationPoint.X >= 0 && Player.AreSameTeam( obj.UnitData.PlayerNumber, Instance.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ) ) ) )
                                         { //even if not on screen, show units with pending destinations
                                         }
                                         else
@@ -786,7 +786,7 @@ using UnityEngine;
 
                     #region On-top-of-everything-else stuff
 
-                    if ( this.LocalCurrentPlanetNonSim.Flares.Count > 0 && !this.ActiveKeyBinds[ KeyBindLayer.DisableAllFlares ] )
+                    if ( this.LocalCurrentPlanetNonSim.Flares.Count > 0 && !this.ActiveKeyBinds[ (int)KeyBind.DisableAllFlares ] )
                     {
                         this.ApplyNoZoomTransform();
                         foreach ( Flare flare in this.LocalCurrentPlanetNonSim.Flares )
@@ -1267,7 +1267,7 @@ using UnityEngine;
                         planet.RenderGalaxyViewCircle( this.renderer, false );
                     }
 
-                    if ( this.HoverPlanetPathNonSim.Count > 0 && !this.ActiveKeyBinds[ KeyBindLayer.DisplayPropertiesOfUnhighlitedUnits ] && this.inputMode != InputMode.FindShips )
+                    if ( this.HoverPlanetPathNonSim.Count > 0 && !this.ActiveKeyBinds[ (int)KeyBind.DisplayPropertiesOfUnhighlitedUnits ] && this.inputMode != InputMode.FindShips )
                     {
                         Planet lastPlanet = null;
                         bool fullPathLink = true;
@@ -1301,7 +1301,7 @@ using UnityEngine;
                         // The adjacent links are shown only in the branch where no hover path is
                         // drawn: for the current planet, while the properties key is held, or in
                         // find-ships mode.
-                        if ( this.HoverPlanet != null && ( this.HoverPlanet == this.LocalCurrentPlanetNonSim || this.ActiveKeyBinds[ KeyBindLayer.DisplayPropertiesOfUnhighlitedUnits ] || this.inputMode == InputMode.FindShips ) )
+                        if ( this.HoverPlanet != null && ( this.HoverPlanet == this.LocalCurrentPlanetNonSim || this.ActiveKeyBinds[ (int)KeyBind.DisplayPropertiesOfUnhighlitedUnits ] || this.inputMode == InputMode.FindShips ) )
                         {
                             foreach ( Planet adjacent in this.HoverPlanet.LinkedPlanets )
                             {
@@ -1310,7 +1310,7 @@ using UnityEngine;
                             }
                         }
                     }
-                    if ( this.ActiveKeyBinds[ KeyBindLayer.DisplayPropertiesOfUnhighlitedUnits ] && this.selectedObjs.Count > 0 )
+                    if ( this.ActiveKeyBinds[ (int)KeyBind.DisplayPropertiesOfUnhighlitedUnits ] && this.selectedObjs.Count > 0 )
                     {
                         if ( this.lastPlanetPaths == null )
                             this.lastPlanetPaths = new Dictionary<Planet, List<Planet>>();
@@ -1404,7 +1404,7 @@ using UnityEngine;
 
                     Planet hoverPlanetThisGalaxyViewFrame = null;
                     //planet names go above the diffusion
-                    bool alwaysShowNeutrals = this.ActiveKeyBinds[ KeyBindLayer.DisplayPlanetNames ];
+                    bool alwaysShowNeutrals = this.ActiveKeyBinds[ (int)KeyBind.DisplayPlanetNames ];
                     // The game setting flips the meaning of the key. With the setting on, holding
                     // the key hides the names instead of showing them.
                     if ( this.GameSettings.AlwaysShowPlanetNames )
