@@ -610,7 +610,7 @@ public class CurrentOptions
         string Return = "";
         if (AIPlots != null)
         {
-            for (int i = 0; i < AIPlot.Length; i++)
+            for (int i = 0; i < (int)AIPlot.Length; i++)
             {
                 if (AIPlots[i] <= 0)
                     continue;

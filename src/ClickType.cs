@@ -1,7 +1,0 @@
-public enum ClickType
-{
-    Unrecognized,
-    Left,
-    Right,
-    Middle
-}
