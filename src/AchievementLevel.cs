@@ -1,5 +1,6 @@
 public enum AchievementLevel
 {
+    Bronze,
     Silver,
     Gold
 }
