@@ -1,6 +1,6 @@
 /// <summary>
 /// Story order, as SpecialLogic_FallenSpire's city hub switch lists it; that file compares stage numbers
-/// (10, 27, 31, 32, 33), so the values must stay in this order.
+/// (10, 27, 31, 32, 33), so the values must stay in this order. FallenSpireCampaignFinished comes after the last stage.
 /// </summary>
 public enum FallenSpireStoryStage
 {
