@@ -20,7 +20,9 @@ public enum CombatStyle
 {
     Classic,
     Normal,
-    Flow
+    Flow,
+    FastAndDangerous,
+    Blitz
 };
 
 public class CurrentOptions
@@ -541,8 +543,8 @@ public class CurrentOptions
         if (AIMods[(int)AIModifier.Humanoid])
         {
             AIMods[(int)AIModifier.Humanoid] = false;
-            AIMinorFactions[(int)AIMinorFaction.Mentorians] = 1;
-            AIMinorFactions[(int)AIMinorFaction.Pirates] = 1;
+            AIMinorFactions[(int)AIMinorFaction.HumanResistanceFighters] = 1;
+            AIMinorFactions[(int)AIMinorFaction.HumanMarauders] = 1;
         }
 
         // Goes last so the lobby sees the fully converted options.
@@ -608,7 +610,7 @@ public class CurrentOptions
         string Return = "";
         if (AIPlots != null)
         {
-            for (int i = 0; i < AIPlots.Length; i++)
+            for (int i = 0; i < (int)AIPlot.Length; i++)
             {
                 if (AIPlots[i] <= 0)
                     continue;
