@@ -60,14 +60,14 @@ public class EventAttackLogic
     }
 
     /// <summary>
-    /// Buys random affordable types from Types until the budget (or the population) runs out.
+    /// Buys random affordable types from Types until the budget or the population left runs out;
+    /// gives back the budget left.
     /// </summary>
-    private static int SpendOnRandomTypes( ZenmevelSparseLookup<ForegroundObjectType, int> Result, List<ForegroundUnitType> Types, int Budget, int MaxPopulation,
+    private static int SpendOnRandomTypes( ZenmevelSparseLookup<ForegroundObjectType, int> Result, List<ForegroundUnitType> Types, int Budget, ref int PopulationLeft,
         Func<ForegroundUnitType, int> CostOf, MersenneTwister Random )
     {
         List<ForegroundUnitType> affordable = new List<ForegroundUnitType>( Types );
-        int bought = 0;
-        while ( bought < MaxPopulation )
+        while ( PopulationLeft > 0 )
         {
             affordable.RemoveAll( t => CostOf( t ) > Budget || CostOf( t ) <= 0 );
             if ( affordable.Count == 0 )
@@ -75,7 +75,7 @@ public class EventAttackLogic
             ForegroundUnitType pick = affordable[Random.Next( 0, affordable.Count )];
             Result[pick.Immutable.Type]++;
             Budget -= CostOf( pick );
-            bought++;
+            PopulationLeft--;
         }
         return Budget;
     }
@@ -83,21 +83,28 @@ public class EventAttackLogic
     /// <summary>
     /// Picket forces are the cheapest types: a quarter of the budget for a normal armada, an
     /// eighth or a sixteenth for the small and tiny kinds. A lead-ship-heavy armada spends half on
-    /// its dearest type first.
+    /// its dearest type first. No more than MaxPopulation units are bought. Costs are exo costs
+    /// unless CostOf says otherwise.
     /// </summary>
-    private static ZenmevelSparseLookup<ForegroundObjectType, int> ComposeArmada( int Budget, EventAttackCompositionType CompositionType, MersenneTwister Random )
+    private static ZenmevelSparseLookup<ForegroundObjectType, int> ComposeArmada( int Budget, EventAttackCompositionType CompositionType, MersenneTwister Random,
+        int MaxPopulation = int.MaxValue, Func<ForegroundUnitType, int> CostOf = null )
     {
+        if ( CostOf == null )
+            CostOf = GetExoCost;
         ZenmevelSparseLookup<ForegroundObjectType, int> result = ZenmevelSparseLookup<ForegroundObjectType, int>.Create();
         List<ForegroundUnitType> types = GetExoEligibleTypes();
-        if ( types.Count == 0 )
+        types.Sort( ( a, b ) => CostOf( a ).CompareTo( CostOf( b ) ) );
+        if ( types.Count == 0 || MaxPopulation <= 0 )
             return result;
+        int populationLeft = MaxPopulation;
 
-        if ( CompositionType == EventAttackCompositionType.LeadShipHeavy )
+        if ( CompositionType == EventAttackCompositionType.LeadShipHeavy && CostOf( types[types.Count - 1] ) > 0 )
         {
             ForegroundUnitType lead = types[types.Count - 1];
-            int leadCount = Math.Max( 1, ( Budget / 2 ) / GetExoCost( lead ) );
+            int leadCount = Math.Min( populationLeft, Math.Max( 1, ( Budget / 2 ) / CostOf( lead ) ) );
             result[lead.Immutable.Type] += leadCount;
-            Budget -= leadCount * GetExoCost( lead );
+            Budget -= leadCount * CostOf( lead );
+            populationLeft -= leadCount;
         }
 
         int picketShare = 0;
@@ -116,26 +123,20 @@ public class EventAttackLogic
         }
         if ( picketShare > 0 )
         {
-            List<ForegroundUnitType> pickets = types.FindAll( t => GetExoCost( t ) == GetExoCost( types[0] ) );
-            Budget -= picketShare - SpendOnRandomTypes( result, pickets, picketShare, int.MaxValue, GetExoCost, Random );
+            List<ForegroundUnitType> pickets = types.FindAll( t => CostOf( t ) == CostOf( types[0] ) );
+            Budget -= picketShare - SpendOnRandomTypes( result, pickets, picketShare, ref populationLeft, CostOf, Random );
         }
-        SpendOnRandomTypes( result, types, Budget, int.MaxValue, GetExoCost, Random );
+        SpendOnRandomTypes( result, types, Budget, ref populationLeft, CostOf, Random );
         return result;
     }
 
     /// <summary>
-    /// An exo-like set of units, of up to MaxPopulation units and about StrengthBudget strength,
-    /// for a carrier whose contents must be thinned. BaseType is always among the choices.
+    /// An exo-like set of units of the given composition, of up to MaxPopulation units and about
+    /// StrengthBudget strength, for a carrier whose contents must be thinned.
     /// </summary>
-    public ZenmevelSparseLookup<ForegroundObjectType, int> GetQuasiExoArmadaContents( int MaxPopulation, int StrengthBudget, ForegroundObjectType BaseType, MersenneTwister Random )
+    public ZenmevelSparseLookup<ForegroundObjectType, int> GetQuasiExoArmadaContents( int MaxPopulation, int StrengthBudget, EventAttackCompositionType CompositionType, MersenneTwister Random )
     {
-        ZenmevelSparseLookup<ForegroundObjectType, int> result = ZenmevelSparseLookup<ForegroundObjectType, int>.Create();
-        List<ForegroundUnitType> types = GetExoEligibleTypes();
-        ForegroundUnitType baseUnitType = DatabaseContent.UnitTypes[(int)BaseType];
-        if ( baseUnitType != null && !types.Contains( baseUnitType ) )
-            types.Add( baseUnitType );
-        SpendOnRandomTypes( result, types, StrengthBudget, MaxPopulation, t => t.Strength.IntValue, Random );
-        return result;
+        return ComposeArmada( StrengthBudget, CompositionType, Random, MaxPopulation, t => t.Strength.IntValue );
     }
     #endregion
 

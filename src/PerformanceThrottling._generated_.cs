@@ -126,7 +126,7 @@ public static class PerformanceThrottling
     /// Records the current scan position as the point to resume after, then charges Amount. The
     /// balance can go below zero, and that still blocks further permits.
     /// </summary>
-    public static void DeductFromThrottle( int PlayerNumber, ActionThrottlingCategory Throttle, int Amount )
+    public static void DeductFromThrottle( int PlayerNumber, ActionThrottlingCategory Throttle, int Amount = 1 )
     {
         int points = PlayerNumber*THROTTLES_PER_PLAYER + (int)Throttle;
         PlanetIDAtWhichToResumeByPlayerAndCategory[points] = CurrentPlanetIndex;

@@ -820,7 +820,7 @@ public partial class Player {
     /// <summary>
     /// LogTarget may be null here
     /// </summary>
-    public FInt GetBaseWaveStrength( ZenmevelCharacterBuffer LogTarget ) {
+    public FInt GetBaseWaveStrength( ZenmevelCharacterBuffer LogTarget = null ) {
         // The budget starts from one fighter's base strength and then multiplies through, in
         // order: tech level, human plus extra homeworld count, effective progression and handicap.
         FInt baseValue = DatabaseContent.ImmutableUnitTypes[ (int)ShipType.FighterWingShip ].BaseStrength;

@@ -340,7 +340,7 @@ public partial class Player
         }
     }
 
-    public static int PlayerToTeam(int PlayerNumber, bool AllowNullTeam)
+    public static int PlayerToTeam(int PlayerNumber, bool AllowNullTeam = false)
     {
         // Player numbers 8 and above are team 1.
         if (PlayerNumber >= 8)

@@ -68,7 +68,7 @@ public static class ShipModuleFunctions
         }
         return LowestNum == -1 ? 0 : LowestNum;
     }
-    public static int GetNumberOfAttachmentPointsAvailableForModuleType(ForegroundObject parentShip, ForegroundObjectType moduleType, bool countPointsThatWouldBeUsedByModulesInBuyQueue)
+    public static int GetNumberOfAttachmentPointsAvailableForModuleType(ForegroundObject parentShip, ForegroundObjectType moduleType, bool countPointsThatWouldBeUsedByModulesInBuyQueue = false)
     {
         if (parentShip.UnitData.Immutable.ShipAttachmentPoints == null ||
             parentShip.UnitData.Immutable.ShipAttachmentPoints.Length == 0 ||
