@@ -49,6 +49,8 @@ public class AITypeData
     public bool IsCowardly;
     public bool IsVengeful;
     public bool KitesWithEverything;
+    public bool MostlyRestrictedtoSpireTypes;
+    public bool MostlyRestrictedToZenithTypes;
     public bool NeverGetsMoreThanOneWormholePostPerWormhole;
     public bool PicksOnHighestScorePlayer;
     public bool PicksOnLowestScorePlayer;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml.Schema;
 using ZenmevelTypes = Zenmevel.Universal.ZenmevelTypes;
-using Mat = Zenmevel.Universal.ZenmevelMath;
 using Zenmevel.Universal;
 
 

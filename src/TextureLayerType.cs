@@ -1,6 +1,0 @@
-public enum TextureLayerType
-{
-    CopyOver,
-    CopyOverColorMask,
-    Diffuse
-}
