@@ -131,30 +131,30 @@ public partial class Game
     {
         //If these image fields are null, we should load them, this prevents us from loading them for the main menu
         //  since images are one of the major things that can only be allocated/deallocated on the main thread
-        if ( this.metalImageSmall == null) this.metalImageSmall = this.GetGameImage( "MetalSmall", TextureWrapMode.Clamp );
-        if ( this.aiLevelImageSmall == null) this.aiLevelImageSmall = this.GetGameImage( "AILevelSmall", TextureWrapMode.Clamp );
-        if ( this.knowledgeImageSmall == null) this.knowledgeImageSmall = this.GetGameImage( "KnowledgeSmall", TextureWrapMode.Clamp );
-        if ( this.hackingImageSmall == null) this.hackingImageSmall = this.GetGameImage( "HackingSmall", TextureWrapMode.Clamp );
+        if ( metalImageSmall == null) metalImageSmall = this.GetGameImage( "MetalSmall", TextureWrapMode.Clamp );
+        if ( aiLevelImageSmall == null) aiLevelImageSmall = this.GetGameImage( "AILevelSmall", TextureWrapMode.Clamp );
+        if ( knowledgeImageSmall == null) knowledgeImageSmall = this.GetGameImage( "KnowledgeSmall", TextureWrapMode.Clamp );
+        if ( hackingImageSmall == null) hackingImageSmall = this.GetGameImage( "HackingSmall", TextureWrapMode.Clamp );
         // Any missing frame causes the whole set to be loaded again, since the counters rotate
         // through every index.
-        if (this.energyImages == null || this.energyImages[ 0 ] == null || this.energyImages[ 1 ] == null || this.energyImages[ 2 ] == null)
+        if (energyImages == null || energyImages[ 0 ] == null || energyImages[ 1 ] == null || energyImages[ 2 ] == null)
         {
             //these two need special processing because of how they rotate
-            this.energyImages = new GameImage[3];
-            this.energyImages[ 0 ] = this.GetGameImage( "Energy1", TextureWrapMode.Clamp );
-            this.energyImages[ 1 ] = this.GetGameImage( "Energy2", TextureWrapMode.Clamp );
-            this.energyImages[ 2 ] = this.GetGameImage( "Energy3", TextureWrapMode.Clamp );
+            energyImages = new GameImage[3];
+            energyImages[ 0 ] = this.GetGameImage( "Energy1", TextureWrapMode.Clamp );
+            energyImages[ 1 ] = this.GetGameImage( "Energy2", TextureWrapMode.Clamp );
+            energyImages[ 2 ] = this.GetGameImage( "Energy3", TextureWrapMode.Clamp );
         }
-        if (this.gatherPointImages == null || this.gatherPointImages[ 0 ] == null || this.gatherPointImages[ 1 ] == null ||
-		    this.gatherPointImages[ 2 ] == null || this.gatherPointImages[ 3 ] == null || this.gatherPointImages[ 4 ] == null)
+        if (gatherPointImages == null || gatherPointImages[ 0 ] == null || gatherPointImages[ 1 ] == null ||
+		    gatherPointImages[ 2 ] == null || gatherPointImages[ 3 ] == null || gatherPointImages[ 4 ] == null)
         {
             //these two need special processing because of how they rotate
-            this.gatherPointImages = new GameImage[5];
-            this.gatherPointImages[ 0 ] = this.GetGameImage( "Resources/GatherPoint/1", TextureWrapMode.Clamp );
-            this.gatherPointImages[ 1 ] = this.GetGameImage( "Resources/GatherPoint/2", TextureWrapMode.Clamp );
-            this.gatherPointImages[ 2 ] = this.GetGameImage( "Resources/GatherPoint/3", TextureWrapMode.Clamp );
-            this.gatherPointImages[ 3 ] = this.GetGameImage( "Resources/GatherPoint/4", TextureWrapMode.Clamp );
-            this.gatherPointImages[ 4 ] = this.GetGameImage( "Resources/GatherPoint/5", TextureWrapMode.Clamp );
+            gatherPointImages = new GameImage[5];
+            gatherPointImages[ 0 ] = this.GetGameImage( "Resources/GatherPoint/1", TextureWrapMode.Clamp );
+            gatherPointImages[ 1 ] = this.GetGameImage( "Resources/GatherPoint/2", TextureWrapMode.Clamp );
+            gatherPointImages[ 2 ] = this.GetGameImage( "Resources/GatherPoint/3", TextureWrapMode.Clamp );
+            gatherPointImages[ 3 ] = this.GetGameImage( "Resources/GatherPoint/4", TextureWrapMode.Clamp );
+            gatherPointImages[ 4 ] = this.GetGameImage( "Resources/GatherPoint/5", TextureWrapMode.Clamp );
         }
 
     }
@@ -574,7 +574,7 @@ public partial class Game
     {
         // A frame is only forced when the value really changes; after this, zoom is clamped
         // between MaxZoom and one.
-        if ( zoom != value ) this.IsThereAnyReasonToDrawAFrameRightNow = true; //force draw if we're actually zooming
+        if ( zoom != value ) IsThereAnyReasonToDrawAFrameRightNow = true; //force draw if we're actually zooming
         this.zoom = value;
         // One is the closest zoom allowed, and MaxZoom, the smaller value, is the farthest out.
         if ( this.zoom > Mat.One )
@@ -709,7 +709,7 @@ public partial class Game
 
     public void SetViewportCenter( int CenterX, int CenterY )
     {
-        if ( viewportCenterX != CenterX || viewportCenterY != CenterY ) this.IsThereAnyReasonToDrawAFrameRightNow = true;
+        if ( viewportCenterX != CenterX || viewportCenterY != CenterY ) IsThereAnyReasonToDrawAFrameRightNow = true;
         this.viewportCenterX = CenterX;
         this.viewportCenterY = CenterY;
         RecalculateViewport();
@@ -844,7 +844,7 @@ public partial class Game
     public void RunFrame()
     {
         this.IsRunningCycle = true;
-        this.IsThereAnyReasonToDrawAFrameRightNow = true;
+        IsThereAnyReasonToDrawAFrameRightNow = true;
 
         //We want to know how much time actually elapsed between frames, so we keep track of how much time has passed
         //Between all calls, and if it has been some fractional part of a second, we accumulate it until it is a full second

@@ -1863,7 +1863,7 @@ public partial class Game {
                 string whatWeSendToOtherPlayersThisRoundActually;
                 this.tempGameCommandBuffer.Clear();
                 if ( ServerCommands.Count > 0 ) {
-                  GameCommand command = null;
+                  GameCommand command;
                   // Queued server commands are written one per line, then GZip compressed; with no
                   // commands the field is empty.
                   do {

@@ -632,7 +632,7 @@ public partial class Game
     {
         // Edge panning is skipped while the window acts unfocused, so a mouse resting at the
         // screen edge does not drag the view.
-        if (this.GetApplicationShouldActAsIfItDoesNotHaveFocus(false,false))
+        if (GetApplicationShouldActAsIfItDoesNotHaveFocus(false,false))
             return; 
         StringBuilder thingToShow = null;
         if (Game.Instance.GameSettings.EnableEdgeScrollingDebugging &&

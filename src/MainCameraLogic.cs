@@ -340,7 +340,7 @@ public class MainCameraLogic : MonoBehaviour
         }
         try
         {
-            if ( Game.Instance.CurrentMultiStageProcess != MultiStageProcess.None )
+            if ( Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None )
             {
                 if (Game.Instance.currentMusic != null) Game.Instance.currentMusic.Pause( 0.2f );
                 return;
@@ -628,7 +628,7 @@ public class MainCameraLogic : MonoBehaviour
         {
             return false;
         }
-        if ( Game.Instance.CurrentMultiStageProcess != MultiStageProcess.None )
+        if ( Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None )
         {
             Game.Instance.ContinueMultiStageProcess();
             return false;

@@ -487,7 +487,7 @@ using UnityEngine;
                             }
                         }
 
-                        this.FarZoomIconCombination.ResetIconGroupDataForNextCycle( this.LocalCurrentPlanetNonSim.PlanetNumber );
+                        FarZoomIconCombination.ResetIconGroupDataForNextCycle( this.LocalCurrentPlanetNonSim.PlanetNumber );
                         FarZoomIconCombination.UpdateIconGroups( allUnitLists );
                         FarZoomIconCombination.GetSelectionCountsByAllegiance( selectionRectangleHasWidth );
                     }
@@ -605,7 +605,7 @@ using UnityEngine;
                     {
                         this.RenderShipToShipLines( allUnitLists );
 
-                        this.FarZoomIconCombination.RenderIconGroups( this.renderer );
+                        FarZoomIconCombination.RenderIconGroups( this.renderer );
                     }
                     else
                     {
@@ -699,7 +699,7 @@ using UnityEngine;
                     {
                         if ( this.renderer.IsFarZoom && Instance.GameSettings.IconGroupingDistance != 0 )
                         {
-                            this.FarZoomIconCombination.RenderIconGroupHealthBars( this.renderer );
+                            FarZoomIconCombination.RenderIconGroupHealthBars( this.renderer );
                         }
                         else
                         {
@@ -1321,7 +1321,7 @@ using UnityEngine;
                         {
                             // Asks for a further frame, so the rebuilt paths get drawn even when
                             // nothing else changed.
-                            this.IsThereAnyReasonToDrawAFrameRightNow = true;
+                            IsThereAnyReasonToDrawAFrameRightNow = true;
                             this.LastPlanetPathsGameSecond = this.GameSecond;
                             this.lastPlanetPaths.Clear();
 
@@ -1580,36 +1580,36 @@ using UnityEngine;
                         // Trial expiry takes the place of the win/loss and disconnect messages.
                         if ( this.IsTrialModeEffective && this.GameSecond >= this.Options.Campaign.MaxTrialTime && this.CurrentTutorial == null )
                         {
-                            this.renderer.DrawDelayedGUITextAutosized( Language.TrialExpired, ViewportBaseWidth / 2, messageY + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, this.energyImage == this.energyImages[ 0 ] ? ColorMath.Red : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
+                            this.renderer.DrawDelayedGUITextAutosized( Language.TrialExpired, ViewportBaseWidth / 2, messageY + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, energyImage == energyImages[ 0 ] ? ColorMath.Red : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
                             messageYOffset += this.renderer.MeasureGUIText( Language.TrialExpired, FontType.Normal ).Height;
                         }
                         else if ( this.IsGameOver )
                         {
                             if ( Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).HasWon )
                             {
-                                this.renderer.DrawDelayedGUITextAutosized( Language.Win, ViewportBaseWidth / 2, 70 + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, this.energyImage == this.energyImages[ 0 ] ? ColorMath.Green : ColorMath.LightGreen, FontType.WinLossGiant, DrawIn.ScreenUnits, -1 );
+                                this.renderer.DrawDelayedGUITextAutosized( Language.Win, ViewportBaseWidth / 2, 70 + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, energyImage == energyImages[ 0 ] ? ColorMath.Green : ColorMath.LightGreen, FontType.WinLossGiant, DrawIn.ScreenUnits, -1 );
                                 messageYOffset += this.renderer.MeasureGUIText( Language.Win, FontType.WinLossGiant ).Height;
                             }
                             else
                             {
-                                this.renderer.DrawDelayedGUITextAutosized( Language.Lost, ViewportBaseWidth / 2, 70 + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, this.energyImage == this.energyImages[ 0 ] ? ColorMath.Red : ColorMath.LightRed, FontType.WinLossGiant, DrawIn.ScreenUnits, -1 );
+                                this.renderer.DrawDelayedGUITextAutosized( Language.Lost, ViewportBaseWidth / 2, 70 + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, energyImage == energyImages[ 0 ] ? ColorMath.Red : ColorMath.LightRed, FontType.WinLossGiant, DrawIn.ScreenUnits, -1 );
                                 messageYOffset += this.renderer.MeasureGUIText( Language.Lost, FontType.WinLossGiant ).Height;
                             }
                         }
                         else if ( this.DisconnectedFromServer )
                         {
-                            this.renderer.DrawDelayedGUITextAutosized( Language.ConnectionLost, ViewportBaseWidth / 2, messageY + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, this.energyImage == this.energyImages[ 0 ] ? ColorMath.Red : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
+                            this.renderer.DrawDelayedGUITextAutosized( Language.ConnectionLost, ViewportBaseWidth / 2, messageY + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, energyImage == energyImages[ 0 ] ? ColorMath.Red : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
                             messageYOffset += this.renderer.MeasureGUIText( Language.ConnectionLost, FontType.Normal ).Height;
                         }
 
                         if ( this.IsPausing )
                         {
-                            this.renderer.DrawDelayedGUITextAutosized( Language.Pausing, ViewportBaseWidth / 2, messageY + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, this.energyImage == this.energyImages[ 0 ] ? ColorMath.Red : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
+                            this.renderer.DrawDelayedGUITextAutosized( Language.Pausing, ViewportBaseWidth / 2, messageY + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, energyImage == energyImages[ 0 ] ? ColorMath.Red : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
                             messageYOffset += this.renderer.MeasureGUIText( Language.Pausing, FontType.Normal ).Height;
                         }
                         else if ( this.RunStatus == RunStatus.Paused )
                         {
-                            this.renderer.DrawDelayedGUITextAutosized( Language.Paused, ViewportBaseWidth / 2, messageY + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, this.energyImage == this.energyImages[ 0 ] ? ColorMath.Red : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
+                            this.renderer.DrawDelayedGUITextAutosized( Language.Paused, ViewportBaseWidth / 2, messageY + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, energyImage == energyImages[ 0 ] ? ColorMath.Red : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
                             messageYOffset += this.renderer.MeasureGUIText( Language.Paused, FontType.Normal ).Height;
                         }
                         else
@@ -1654,20 +1654,20 @@ using UnityEngine;
                                 }
 
                                 string text = this.HasHadDesync ? Language.WaitingDesync : Language.WaitingNoDesync;
-                                this.renderer.DrawDelayedGUITextAutosized( text, ViewportBaseWidth / 2, messageY + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, this.energyImage == this.energyImages[ 0 ] ? ColorMath.Red : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
+                                this.renderer.DrawDelayedGUITextAutosized( text, ViewportBaseWidth / 2, messageY + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, energyImage == energyImages[ 0 ] ? ColorMath.Red : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
                                 messageYOffset += this.renderer.MeasureGUIText( text, FontType.Normal ).Height;
                             }
                         }
 
                         if ( this.CurrentTutorial != null && this.CurrentTutorial.IsComplete )
                         {
-                            this.renderer.DrawDelayedGUITextAutosized( Language.TutorialEnd, ViewportBaseWidth / 2, messageY + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, this.energyImage == this.energyImages[ 0 ] ? ColorMath.Cyan : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
+                            this.renderer.DrawDelayedGUITextAutosized( Language.TutorialEnd, ViewportBaseWidth / 2, messageY + this.LastMessageYOffset + messageYOffset, 10000, AnchorLocation.Down, energyImage == energyImages[ 0 ] ? ColorMath.Cyan : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
                             messageYOffset += this.renderer.MeasureGUIText( Language.TutorialEnd, FontType.Normal ).Height;
                         }
 
                         if ( MapButtonContextMenuItemSet.Instance.ForcingMinimapOpen )
                         {
-                            this.renderer.DrawDelayedGUITextAutosized( Language.ShowingMinimap, ViewportBaseWidth / 2, Instance.ActualHeight - 120, 10000, AnchorLocation.Down, this.energyImage == this.energyImages[ 0 ] ? ColorMath.Red : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
+                            this.renderer.DrawDelayedGUITextAutosized( Language.ShowingMinimap, ViewportBaseWidth / 2, Instance.ActualHeight - 120, 10000, AnchorLocation.Down, energyImage == energyImages[ 0 ] ? ColorMath.Red : ColorMath.White, FontType.Normal, DrawIn.ScreenUnits, 6 );
                         }
                     }
 
@@ -1692,7 +1692,7 @@ using UnityEngine;
 
                     if ( !this.ShowGalaxyView && this.IsHUDEnabled )
                     {
-                        if ( this.planetarySummary != null )
+                        if ( planetarySummary != null )
                         {
                             if ( this.AddedNetworkCycles > 0 )
                                 this.renderer.DrawDelayedGUIText( "Network +" + this.AddedNetworkCycles, (int)PlanetarySummaryWindow.Instance.Bounds.x - 80, (int)PlanetarySummaryWindow.Instance.Bounds.y + 42, ColorMath.White, FontType.SmallInfo, DrawIn.ScreenUnits );
@@ -1716,7 +1716,7 @@ using UnityEngine;
                         this.UnloadButton.IsEnabled = false;
 
                         this.SelectedChangedNonSim = false;
-                        this.IsThereAnyReasonToDrawAFrameRightNow = true;
+                        IsThereAnyReasonToDrawAFrameRightNow = true;
                     }
                     if ( this.ShipPauseChangedNonSim )
                     {
@@ -1945,7 +1945,7 @@ using UnityEngine;
                     //flare display under cursor
                     if ( this.InputMode == InputMode.Flare )
                     {
-                        this.renderer.DrawImage( HotM.ExternalVis.Flare.flareImageTiny, ZenmevelMouseInput.NonGUIInstance.ScreenPoint.X - 16, ZenmevelMouseInput.NonGUIInstance.ScreenPoint.Y - 16, ShaderType.Normal, Circle.RotationDegreesFloatNonSim, DrawFrom.UpperLeftScreen, DrawLayer.JustUnderMouseCursor );
+                        this.renderer.DrawImage( Flare.flareImageTiny, ZenmevelMouseInput.NonGUIInstance.ScreenPoint.X - 16, ZenmevelMouseInput.NonGUIInstance.ScreenPoint.Y - 16, ShaderType.Normal, Circle.RotationDegreesFloatNonSim, DrawFrom.UpperLeftScreen, DrawLayer.JustUnderMouseCursor );
                     }
                 }
 
