@@ -564,7 +564,7 @@ public partial class Game
 
         // A minor faction type that can never be non-minor is switched from Normal to MinorFaction
         // status.
-        if (obj.UnitData.Immutable.MinorFactionStance != MinorFactionStanceType.None && obj.ActionStatus == ActionStatus.Normal && obj.UnitData.Immutable.CannotBeNonMinorFaction)
+        if (obj.UnitData.Immutable.MinorFactionStance != MinorFactionStance.NeverAMinorFaction && obj.ActionStatus == ActionStatus.Normal && obj.UnitData.Immutable.CannotBeNonMinorFaction)
             obj.ActionStatus = ActionStatus.MinorFaction;
 
         if (parentShip != null && parentShipSlotIndex != -1)

@@ -80,7 +80,7 @@ public partial class Game {
     public Planet PlanetCurrentlyBeingDragged = null;
     public int PlanetPriorityLevel = 0;
     public readonly Dictionary<int, ForegroundObject> globalFgObjectsInternal = new Dictionary<int, ForegroundObject>();
-    private readonly ZenmevelSparseLookup<ForegroundObjectType, int> galaxyWideUnitTypeCountsForSpecialTypesOnly = new ZenmevelSparseLookup<ForegroundObjectType, int>();
+    private ZenmevelSparseLookup<ForegroundObjectType, int> galaxyWideUnitTypeCountsForSpecialTypesOnly = new ZenmevelSparseLookup<ForegroundObjectType, int>();
     public int GlobalLastFGObjectNumber = 0;
     public int GlobalShipCount = 0;
     public int AggregateShipHash = 0;
@@ -226,7 +226,7 @@ public partial class Game {
     /// <summary>
     /// The farthest out the camera can zoom; one is the closest.
     /// </summary>
-    public readonly FInt MaxZoom = FInt.FromParts( 0, 20 );
+    public readonly FInt MaxZoom = FInt.FromParts( 0, 15 );
     /// <summary>
     /// The zoom a game opens at, before it zooms in to one.
     /// </summary>
