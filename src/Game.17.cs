@@ -15,6 +15,9 @@ public partial class Game {
         return ZenmevelPoint.Create( Mathf.RoundToInt( ( WorldPoint.X - this.ViewportX ) * zoomFloat ),
                                      Mathf.RoundToInt( ( WorldPoint.Y - this.ViewportY ) * zoomFloat ) );
     }
+    public ZenmevelPoint PointToCursor( int X, int Y ) {
+        return this.PointToCursor( ZenmevelPoint.Create( X, Y ) );
+    }
     /// <summary>
     /// The point of the planet view drawn at a screen point.
     /// </summary>
