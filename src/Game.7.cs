@@ -161,10 +161,10 @@ public partial class Game
                 {
                     // Decolonizing is offered if either AI player's plot settings allow or offer
                     // it. A command station must also be among the selected scrappable ships.
-                    if (Instance.Options.FirstAIPlayerPlots[(int)PlotType.AllowDecolonize] > 0 ||
-                        Instance.Options.FirstAIPlayerPlots[(int)PlotType.OfferDecolonize] > 0 ||
-                        Instance.Options.SecondAIPlayerPlots[(int)PlotType.AllowDecolonize] > 0 ||
-                        Instance.Options.SecondAIPlayerPlots[(int)PlotType.OfferDecolonize] > 0)
+                    if (Instance.Options.FirstAIPlayerPlots[(int)AIPlot.AllowDecolonize] > 0 ||
+                        Instance.Options.FirstAIPlayerPlots[(int)AIPlot.OfferDecolonize] > 0 ||
+                        Instance.Options.SecondAIPlayerPlots[(int)AIPlot.AllowDecolonize] > 0 ||
+                        Instance.Options.SecondAIPlayerPlots[(int)AIPlot.OfferDecolonize] > 0)
                         return true;
                 }
             }
