@@ -15,7 +15,7 @@ public partial class Game {
         this.MainThread = System.Threading.Thread.CurrentThread;
         this.renderer = new UnityRenderer();
         this.spriteObjectList = new SpriteObjectList();
-        this.SetRunStatus( RunStatus.GameStart, false );
+        this.RunStatus = RunStatus.GameStart;
         this.CircularShipPostionOffsets = CreateCircularShipPositionOffsets();
     }
 

@@ -239,6 +239,9 @@ public partial class Game {
         foreach ( Player player in this.players )
             player.HasDesync = false;
         this.HasHadDesync = false;
+        // The players reseed from the state they are sent, so the host takes the same seed.
+        if ( this.GameRandomSim != null )
+            this.GameRandomSim.ReinitializeWithSeed( this.MapRandomSeed + this.GameSecond );
         List<string> messages = this.CreateWorldStateMessages( BeginGameAfterSync );
         for ( int i = 0; i < messages.Count; i++ ) {
             if ( ToPlayerNumber >= 0 )
@@ -344,7 +347,7 @@ public partial class Game {
             case "Start":
                 this.loadingFgVersion = Convert.ToInt32( state.Split( '|' )[1] );
                 this.FreezeGameLoop = true;
-                this.ClearEntireGame( false, false );
+                this.ClearEntireGame( true, false );
                 break;
             case "Options":
                 this.Options.ReadStateString( state, false );
@@ -426,9 +429,12 @@ public partial class Game {
         }
         this.ClientReceivingData_tempParentToModuleFGNumberMappings.Clear();
         ReinitializeRawIndicesPostFullSync();
-        // Each turn reseeds this from the host; until the first turn a seed every peer knows is used.
+        // Each turn reseeds this from the host; until the next turn the seed DoFullSync gives the
+        // host is used.
         if ( this.GameRandomSim == null )
             this.GameRandomSim = new MersenneTwister( this.MapRandomSeed + this.GameSecond );
+        else
+            this.GameRandomSim.ReinitializeWithSeed( this.MapRandomSeed + this.GameSecond );
         if ( BeginGame )
             LobbyPlayer.Instance.BeginGameAfterFullSync();
     }

@@ -147,15 +147,16 @@ public partial class Game {
                             AIStartup.CheckPlayerPopulation( player, GameVersion );
                     break;
                 default:
-                    // Players on other processes get the whole galaxy, then everyone starts turn 1.
+                    // Players on other processes get the whole galaxy.
                     bool hasRemotePlayers = false;
                     foreach ( Player player in this.players )
                         if ( player.Type == PlayerType.Player && player.Number != this.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessLoggedInAs ) )
                             hasRemotePlayers = true;
-                    if ( hasRemotePlayers )
-                        this.DoFullSync( false, false, -1, true );
                     this.InLobby = false;
                     LobbyPlayer.Instance.BeginGameFromLobby();
+                    // Sent after the host has begun turn 1, so the players begin the same turn.
+                    if ( hasRemotePlayers )
+                        this.DoFullSync( false, false, -1, true );
                     return false;
             }
         } catch ( Exception e ) {
