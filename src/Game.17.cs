@@ -96,10 +96,16 @@ public partial class Game {
     }
 
     /// <summary>
-    /// True while a window other than the palette style game bars is open.
+    /// True while a menu is open: a window that hides the game's HUD, such as the in-game menu or
+    /// the settings.
     /// </summary>
     public bool IsMenuShowing {
-        get { return ZenmevelGUIManager.Instance.GetHasOpenWindow( false, true, true ); }
+        get {
+            foreach ( AbstractZenmevelWindow window in ZenmevelGUIManager.Instance.AllWindows )
+                if ( window.ShouldBeDrawnNextGUIFrame && window.SuppressesGameHUD )
+                    return true;
+            return false;
+        }
     }
     #endregion
 
