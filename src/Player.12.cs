@@ -309,7 +309,7 @@ public partial class Player {
         case HumanPlayerRole.FreeAgent:
         case HumanPlayerRole.NormalAndFreeAgent: {
             int required = 0;
-            if ( Game.Instance.Options.AIMinorFactions[ (int)MFactionType.TheBugs ] > 0 ) {
+            if ( Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.ChampionAltProgress ] > 0 ) {
                 for ( int i = 0; i < this.ExperienceLevel; i++ ) {
                     required += 5000;
                 }
@@ -346,7 +346,7 @@ public partial class Player {
         case HumanPlayerRole.FreeAgent:
         case HumanPlayerRole.NormalAndFreeAgent: {
             int required = 0;
-            if ( Game.Instance.Options.AIMinorFactions[ (int)MFactionType.TheBugs ] > 0 ) {
+            if ( Game.Instance.Options.AIMinorFactions[ (int)AIMinorFaction.ChampionAltProgress ] > 0 ) {
                 for ( int i = 0; i < this.ExperienceLevel - 1; i++ ) {
                     required += 5000;
                 }
@@ -608,7 +608,7 @@ public partial class Player {
         int LocalPlayer = Game.Instance.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
         if ( this.Number == Game.Instance.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ) )
             return true;
-        else if ( this.AreSameTeam( LocalPlayer, this.Number ) && this.GalaxySettings.AllowTeamControlOfShips )
+        else if ( AreSameTeam( LocalPlayer, this.Number ) && this.GalaxySettings.AllowTeamControlOfShips )
             return true;
         else if ( this.Number == Game.Instance.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessLoggedInAs ) )
             return true;
@@ -639,7 +639,7 @@ public partial class Player {
         if ( this.Type == PlayerType.AI ) {
             // Only AI types with a positive exo-attack multiplier get this countdown, and only
             // when the TheBugs AI mod is off.
-            if ( this.AITypeData.UsesExoAttacksInsteadOfWavesWithThisMultiplier > Mat.Zero && !Game.Instance.Options.AIMods[ (int)MAIMod.TheBugs ] ) {
+            if ( this.AITypeData.UsesExoAttacksInsteadOfWavesWithThisMultiplier > Mat.Zero && !Game.Instance.Options.AIMods[ (int)AIModifier.TheBugs ] ) {
                 FInt strength = this.GetNormalWaveStrength( null );
                 FInt strengthGoal = strength - this.AccumulatedStrengthForNextWave;
                 FInt strengthGain = this.GetNormalWaveStrengthGainedPerSecond();
@@ -820,10 +820,10 @@ public partial class Player {
     /// <summary>
     /// LogTarget may be null here
     /// </summary>
-    public FInt GetBaseWaveStrength( ZenmevelCharacterBuffer LogTarget ) {
+    public FInt GetBaseWaveStrength( ZenmevelCharacterBuffer LogTarget = null ) {
         // The budget starts from one fighter's base strength and then multiplies through, in
         // order: tech level, human plus extra homeworld count, effective progression and handicap.
-        FInt baseValue = this.DatabaseContent.ImmutableUnitTypes[ (int)ShipType.FighterWingShip ].BaseStrength;
+        FInt baseValue = DatabaseContent.ImmutableUnitTypes[ (int)ShipType.FighterWingShip ].BaseStrength;
         FInt FleetShipBudget = baseValue;
         if ( LogTarget != null ) {
             LogTarget.Add( Environment.NewLine ).Add( "FleetShipBudget = (base value, equivalent to a single mkI fighter on high caps) = " ).Add( FleetShipBudget.ReadableString );

@@ -246,7 +246,7 @@ public partial class Player {
                 return 0;
 
             int flatDivisor;
-            FInt Difficulty = this.GetHighestAIPlayerDifficulty();
+            FInt Difficulty = GetHighestAIPlayerDifficulty();
             if ( Difficulty > 9 ) {
                 flatDivisor = (int)( this.aIProgressionLevelTotal / 3 );
             } else if ( Difficulty > 8 ) {
@@ -347,14 +347,14 @@ public partial class Player {
             }
 
             // Only the first matching health modifier applies, in this order.
-            if ( Game.Instance.Options.AIMods[(int)AIModList.SeventyFivePercentHealthShipsAndPlanets] ) adjustedScore /= 50; else if ( Game.Instance.Options.AIMods[(int)AIModList.FiftyPercentHealthShipsAndPlanets] ) adjustedScore /= 25; else if ( Game.Instance.Options.AIMods[(int)AIModList.FivePercentMoreHealthShipsAndPlanets] ) adjustedScore *= 25;
+            if ( Game.Instance.Options.AIMods[(int)AIModifier.SeventyFivePercentHealthShipsAndPlanets] ) adjustedScore /= 50; else if ( Game.Instance.Options.AIMods[(int)AIModifier.FiftyPercentHealthShipsAndPlanets] ) adjustedScore /= 25; else if ( Game.Instance.Options.AIMods[(int)AIModifier.FivePercentMoreHealthShipsAndPlanets] ) adjustedScore *= 25;
 
             if ( Game.Instance.Options.AIMinorFactions[ 12 ] > 0 ) adjustedScore /= 2;
             if ( Game.Instance.Options.AIMinorFactions[ 18 ] > 0 ) adjustedScore /= 2;
             if ( Game.Instance.Options.AIMinorFactions[ 15 ] > 0 ) adjustedScore /= 2;
 
-            if ( Game.Instance.Options.AIMods[(int)AIModList.AdditionalEnergyCosts] ) adjustedScore = adjustedScore * 3 / 2;
-            if ( Game.Instance.Options.AIMods[(int)AIModList.AdditionalResourceCustCaps] ) adjustedScore = adjustedScore * 7 / 6;
+            if ( Game.Instance.Options.AIMods[(int)AIModifier.AdditionalEnergyCosts] ) adjustedScore = adjustedScore * 3 / 2;
+            if ( Game.Instance.Options.AIMods[(int)AIModifier.AdditionalResourceCustCaps] ) adjustedScore = adjustedScore * 7 / 6;
 
             FInt TotalHumanHandicap = Mat.Zero;
             FInt TotalAIHandicap = Mat.Zero;
@@ -505,7 +505,7 @@ public partial class Player {
                     //first, let's assemble a list of any allied players that are allowed to recieve the overflow
                     if ( this.workingPlayers.Count == 0 ) {
                         foreach ( Player otherPlayer in Game.Instance.players ) {
-                            if ( !this.AreSameTeam( otherPlayer.Number, this.Number ) || otherPlayer.Number == this.Number ) continue;
+                            if ( !AreSameTeam( otherPlayer.Number, this.Number ) || otherPlayer.Number == this.Number ) continue;
                             if ( !otherPlayer.GetShouldGetResourceOverflowAllocation() ) continue;
                             // Allies already at their cap are skipped; the rest get an equal
                             // share. Each ally's own setter clamps again, so part of its share can
