@@ -104,6 +104,8 @@ public partial class Game {
             switch ( CurrentMultiStageProcessStep ) {
                 case 0:
                     FreezeGameLoop = true;
+                    // The starting units already draw from the sim random; each turn reseeds it.
+                    this.GameRandomSim = new MersenneTwister( this.MapRandomSeed );
                     this.CopyGameSetupFromCurrentOptionsToGameSettingsLastLobbyValues();
                     DatabaseContent.RecalculateCurrentBonusShipTypes();
                     this.Options.OriginalStartingHumanPlayers = 0;
@@ -198,20 +200,23 @@ public partial class Game {
         }
         if ( aiPlayers.Count == 0 ) return;
         Dictionary<Planet, int> nearestDistance = new Dictionary<Planet, int>();
+        Dictionary<Planet, Player> nearestAI = new Dictionary<Planet, Player>();
         foreach ( Player player in aiPlayers ) {
-            Planet home = null;
-            foreach ( Planet planet in homes )
-                if ( planet.PlayerHomePlanet == player.Number )
-                    home = planet;
-            MapGenerator.FindDistancesFromOtherPlanetsNeutral( home );
+            foreach ( Planet home in homes )
+                if ( home.PlayerHomePlanet == player.Number )
+                    MapGenerator.FindDistancesFromOtherPlanetsNeutral( home );
             foreach ( Planet planet in this.planets ) {
                 if ( planet.IsObstacle || planet.IsOffroad || planet.IsNomad || planet.WasOriginallyHomePlanet || planet.DistanceFromOtherPlanet < 0 ) continue;
                 if ( nearestDistance.ContainsKey( planet ) && nearestDistance[planet] <= planet.DistanceFromOtherPlanet ) continue;
                 nearestDistance[planet] = planet.DistanceFromOtherPlanet;
-                planet.SetControllingPlayer( player.Number );
-                planet.IsCoreAIPlanet = planet.DistanceFromOtherPlanet == 1;
-                planet.AIStrengthLevel = 100;
+                nearestAI[planet] = player;
             }
+        }
+        foreach ( Planet planet in this.planets ) {
+            if ( !nearestAI.ContainsKey( planet ) ) continue;
+            planet.SetControllingPlayer( nearestAI[planet].Number );
+            planet.IsCoreAIPlanet = nearestDistance[planet] == 1;
+            planet.AIStrengthLevel = 100;
         }
     }
 
