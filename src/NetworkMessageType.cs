@@ -7,6 +7,7 @@ public enum NetworkMessageType
     None,
     C_ChangeNetwork,
     C_ChatMessage,
+    C_FullSync,
     C_KickPlayer,
     C_LoadProgress,
     C_LobbyChatMessage,

@@ -71,6 +71,10 @@ public class UnityRenderer
         ActualHeight = Game.Instance.ActualHeight;
         IsFarZoom = Game.Instance.GetIsFarZoom();
     }
+    public bool DrawImage(Texture2D Texture, int X, int Y, DrawFrom DrawFrom, DrawLayer Layer)
+    {
+        return DrawImage(new GameImage(Texture), X, Y, DrawFrom, Layer);
+    }
     public bool DrawImage(IGameImage Img, float X, float Y, DrawFrom DrawFrom, DrawLayer Layer)
     {
         return DrawImage(Img, (int)X, (int)Y, Color.white, ShaderType.Normal, 0.0f, false, false, 0.0f, 0.0f, 0.0f, 0.0f, false, UVUseType.None, DrawFrom, Layer);

@@ -136,6 +136,10 @@ public class Mat
     {
         return ApproxDistanceBetweenPointsFast( P1, P2, -1 );
     }
+    public static int ApproxDistanceBetweenPointsFast( int X1, int Y1, int X2, int Y2, int RangeOfInterest )
+    {
+        return ApproxDistanceBetweenPointsFast( ZenmevelPoint.Create( X1, Y1 ), ZenmevelPoint.Create( X2, Y2 ), RangeOfInterest );
+    }
     /// <summary>Octagonal estimate of the distance, within about 4%. Callers pass the range they compare the
     /// result with (-1: none); the estimate is the same either way.</summary>
     public static int ApproxDistanceBetweenPointsFast( ZenmevelPoint P1, ZenmevelPoint P2, int RangeOfInterest )
