@@ -34,7 +34,7 @@ public partial class ForegroundUnitTypeImmutable
 	public bool AutoCreatesOutsideInsteadProducesDysonPulse;
 	public ForegroundObjectType[] AutoCreatesOutsidePossibilities;
 	public AIPlot AutoCreatesOutsideRequiresAIPlot = AIPlot.Length;
-	public bool AutoCreatesOutsideRequiresAIPlotMagnitude;
+	public int AutoCreatesOutsideRequiresAIPlotMagnitude;
 	public bool AutoCreatesOutsideSpawningHasPopulationCap;
 	public int AutoCreatesShipsOfThisTechLevelForHybridHives;
 	public ForegroundObjectType BecomesAtFullHealth = ForegroundObjectType.None;

@@ -16,5 +16,8 @@ namespace UnityEngine
         public bool isPlaying { get { return false; } }
 
         public void Play() { }
+        public void Pause() { }
+        public void UnPause() { }
+        public void Stop() { }
     }
 }

@@ -31,6 +31,20 @@ namespace UnityEngine
             pixels = (Color[])colors.Clone();
         }
 
+        /// <summary>Takes the size from a PNG file's header; the pixels stay blank, since nothing is
+        /// drawn. False for data that is not a PNG file.</summary>
+        public bool LoadImage( byte[] data )
+        {
+            byte[] signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
+            if ( data == null || data.Length < 24 ) return false;
+            for ( int i = 0; i < signature.Length; i++ )
+                if ( data[i] != signature[i] ) return false;
+            width = ( data[16] << 24 ) | ( data[17] << 16 ) | ( data[18] << 8 ) | data[19];
+            height = ( data[20] << 24 ) | ( data[21] << 16 ) | ( data[22] << 8 ) | data[23];
+            pixels = new Color[width * height];
+            return true;
+        }
+
         /// <summary>There is no graphics card to upload to.</summary>
         public void Apply() { }
 

@@ -154,7 +154,11 @@ public class Mat
     /// <summary>The sum of the axis differences: never below the true distance.</summary>
     public static int VeryBasicWrongRange( ZenmevelPoint P1, ZenmevelPoint P2 )
     {
-        return Math.Abs( P2.X - P1.X ) + Math.Abs( P2.Y - P1.Y );
+        return VeryBasicWrongRange( P1.X, P1.Y, P2.X, P2.Y );
+    }
+    public static int VeryBasicWrongRange( int X1, int Y1, int X2, int Y2 )
+    {
+        return Math.Abs( X2 - X1 ) + Math.Abs( Y2 - Y1 );
     }
 
     /// <summary>True when both axis differences are within Range (a square, not a circle).</summary>

@@ -32,6 +32,7 @@ public static class ZenmevelDebugging
         }
     }
 
+    public static void ZenmevelDebugLog( Exception Error ) { ZenmevelDebugLog( Error.ToString() ); }
     public static void ZenmevelDebugLog( string Message ) { ZenmevelDebugLog( Message, DebugLogDestination.MainLog, Verbosity.Displayed ); }
     public static void ZenmevelDebugLog( string Message, Verbosity Verbosity ) { ZenmevelDebugLog( Message, DebugLogDestination.MainLog, Verbosity ); }
     public static void ZenmevelDebugLog( string Message, DebugLogDestination Destination, Verbosity Verbosity )

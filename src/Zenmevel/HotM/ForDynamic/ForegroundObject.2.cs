@@ -347,7 +347,7 @@ using Zenmevel.HotM.ExternalVis;
         #endregion Rotation
         #region AttackStrength
         
-        public FInt GetCurrentStrength( bool IncludeMunitionsBoostingAndSimilar )
+        public FInt GetCurrentStrength( bool IncludeMunitionsBoostingAndSimilar = true )
         {
             return GetCurrentStrength(IncludeMunitionsBoostingAndSimilar, true);
         }
