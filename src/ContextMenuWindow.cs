@@ -74,7 +74,7 @@ public class ContextMenuWindow : AbstractZenmevelWindow
         this.subclassExplanationLabel = this.AddLabel( 400, 40, "" );
         // The label is limited to its initial 400 pixel width, so autosizing wraps the text
         // instead of widening the window.
-        this.subclassExplanationLabel.MaximumWidthForAutosizeToText = (int)this.subclassExplanationLabel.childBounds.x;
+        this.subclassExplanationLabel.MaximumWidthForAutosizeToText = (int)this.subclassExplanationLabel.childBounds.width;
         this.buttonSet = this.AddButtonSet<ContextMenuItem>( 400, 520, 26, null,
             delegate( ContextMenuItem Item, bool IsDoubleClick ) //item clicked
             {

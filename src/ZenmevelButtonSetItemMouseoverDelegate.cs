@@ -1,0 +1,1 @@
+public delegate void ZenmevelButtonSetItemMouseoverDelegate<T>( T Item );

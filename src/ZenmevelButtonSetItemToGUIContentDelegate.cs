@@ -1,0 +1,1 @@
+public delegate ZenmevelGUIContent ZenmevelButtonSetItemToGUIContentDelegate<T>( T Item );

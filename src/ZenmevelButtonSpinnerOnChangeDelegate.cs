@@ -1,0 +1,1 @@
+public delegate void ZenmevelButtonSpinnerOnChangeDelegate<T>( T Item, int NewValue );

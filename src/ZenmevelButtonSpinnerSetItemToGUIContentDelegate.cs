@@ -1,0 +1,1 @@
+public delegate ZenmevelGUIContent ZenmevelButtonSpinnerSetItemToGUIContentDelegate<T>( T Item, int SelectionState );

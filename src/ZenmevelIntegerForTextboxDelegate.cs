@@ -1,0 +1,1 @@
+public delegate int ZenmevelIntegerForTextboxDelegate( ZenmevelTextbox Textbox );

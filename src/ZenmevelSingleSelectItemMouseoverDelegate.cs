@@ -1,0 +1,1 @@
+public delegate void ZenmevelSingleSelectItemMouseoverDelegate<T>( T Item );

@@ -1,0 +1,1 @@
+public delegate void ZenmevelSingleSelectSelectionChangedDelegate<T>( T NewSelection, T OldSelection );
