@@ -18,6 +18,10 @@ public abstract class AbstractZenmevelControl
     /// </summary>
     public int RestrictExpandedDropdownToBeAboveThisY = -1;
     private ZenmevelProcedureDelegate mouseoverDelegate = null;
+    /// <summary>
+    /// A style with nothing set, which draws no background.
+    /// </summary>
+    public static readonly GUIStyle NoBackgroundStyle = new GUIStyle();
 
     /// <summary>
     /// The control's rect in the same coordinates as ParentBounds.

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -151,7 +152,7 @@ public abstract class AbstractZenmevelWindow
         this.HandleDragging( MousePosition );
         ZenmevelGUIManager.Instance.QueueWindowDisplay( this.bounds,
             this.IsCenteredDarkness ? WindowOrderTier.CenteredDarkness : this.OrderTier,
-            this.IsWindowBackgroundDrawn ? MainCameraLogic.Instance.CurrentSkin.window : GUIStyle.none,
+            this.IsWindowBackgroundDrawn ? MainCameraLogic.Instance.CurrentSkin.window : AbstractZenmevelControl.NoBackgroundStyle,
             this.RenderContent, this, this.ShouldEnforceStrictEventHandlingByZOrderIfMouseIsInsideThisWindow );
     }
 
@@ -240,8 +241,8 @@ public abstract class AbstractZenmevelWindow
             AbstractZenmevelControl control = this.controls[i];
             if ( !control.IsVisible )
                 continue;
-            width = Mathf.Max( width, control.childBounds.xMax );
-            height = Mathf.Max( height, control.childBounds.yMax );
+            width = Math.Max( width, control.childBounds.xMax );
+            height = Math.Max( height, control.childBounds.yMax );
         }
         this.bounds.width = width + MARGIN;
         this.bounds.height = height + MARGIN;
@@ -306,14 +307,14 @@ public abstract class AbstractZenmevelWindow
             x = this.cursorX;
             y = this.groupY;
             this.groupY += Height + SPACING;
-            this.groupWidth = Mathf.Max( this.groupWidth, Width );
+            this.groupWidth = Math.Max( this.groupWidth, Width );
         }
         else if ( this.isInRow )
         {
             x = this.cursorX;
             y = this.cursorY;
             this.cursorX += Width + SPACING;
-            this.rowHeight = Mathf.Max( this.rowHeight, Height );
+            this.rowHeight = Math.Max( this.rowHeight, Height );
         }
         else
         {
@@ -322,8 +323,8 @@ public abstract class AbstractZenmevelWindow
             this.cursorY += Height + SPACING;
         }
         Control.childBounds = new Rect( x, y, Width, Height );
-        this.columnMaxX = Mathf.Max( this.columnMaxX, x + Width );
-        this.layoutMaxY = Mathf.Max( this.layoutMaxY, y + Height );
+        this.columnMaxX = Math.Max( this.columnMaxX, x + Width );
+        this.layoutMaxY = Math.Max( this.layoutMaxY, y + Height );
         this.controls.Add( Control );
         return Control;
     }
@@ -363,7 +364,7 @@ public abstract class AbstractZenmevelWindow
             return;
         this.isInVerticalGroup = false;
         this.cursorX += this.groupWidth + SPACING;
-        this.rowHeight = Mathf.Max( this.rowHeight, this.groupY - SPACING - this.cursorY );
+        this.rowHeight = Math.Max( this.rowHeight, this.groupY - SPACING - this.cursorY );
     }
 
     /// <summary>

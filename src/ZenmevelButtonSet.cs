@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -80,7 +81,7 @@ public class ZenmevelButtonSet<ItemType> : AbstractZenmevelControl
         Rect actualLocation = this.GetBounds( ParentBounds );
         float usableWidth = actualLocation.width - ( this.NeverShowScrollbar ? 0 : 20 );
         float itemWidth = this.widthPerItem > 0 ? this.widthPerItem : usableWidth;
-        int perRow = Mathf.Max( 1, (int)( usableWidth / itemWidth ) );
+        int perRow = Math.Max( 1, (int)( usableWidth / itemWidth ) );
 
         // Inside a scroll view items are placed in the view's own coordinates; without one they
         // are placed on the screen directly.
@@ -89,7 +90,7 @@ public class ZenmevelButtonSet<ItemType> : AbstractZenmevelControl
         if ( !this.NeverShowScrollbar )
         {
             int rows = ( this.items.Count + perRow - 1 ) / perRow;
-            Rect viewRect = new Rect( 0, 0, usableWidth, Mathf.Max( rows * this.heightPerItem, actualLocation.height ) );
+            Rect viewRect = new Rect( 0, 0, usableWidth, Math.Max( rows * this.heightPerItem, actualLocation.height ) );
             this.scrollPosition = GUI.BeginScrollView( actualLocation, this.scrollPosition, viewRect, false, this.AlwaysShowScrollbar );
         }
         else
@@ -107,7 +108,7 @@ public class ZenmevelButtonSet<ItemType> : AbstractZenmevelControl
             ZenmevelGUIContent content = this.itemToGUIContentDelegate != null ? this.itemToGUIContentDelegate( item ) : ZenmevelGUIContent.GetNextFree( item.ToString() );
             GUIStyle style = this.getGUIStyleForItemDelegate != null ? this.getGUIStyleForItemDelegate( item ) : null;
             if ( style == null && this.NoButtonBackgrounds )
-                style = GUIStyle.none;
+                style = NoBackgroundStyle;
             bool clicked = style == null ? GUI.Button( location, "" ) : GUI.Button( location, "", style );
             if ( clicked && this.IsEnabled )
             {

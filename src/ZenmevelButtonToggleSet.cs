@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -118,9 +119,9 @@ public class ZenmevelButtonToggleSet<ItemType> : AbstractZenmevelControl
     {
         Rect actualLocation = this.GetBounds( ParentBounds );
         float usableWidth = actualLocation.width - 20;
-        int perRow = Mathf.Max( 1, (int)( usableWidth / Mathf.Max( 1, this.sizePerItem.Width ) ) );
+        int perRow = Math.Max( 1, (int)( usableWidth / Math.Max( 1, this.sizePerItem.Width ) ) );
         int rows = ( this.items.Count + perRow - 1 ) / perRow;
-        Rect viewRect = new Rect( 0, 0, usableWidth, Mathf.Max( rows * this.sizePerItem.Height, actualLocation.height ) );
+        Rect viewRect = new Rect( 0, 0, usableWidth, Math.Max( rows * this.sizePerItem.Height, actualLocation.height ) );
         this.scrollPosition = GUI.BeginScrollView( actualLocation, this.scrollPosition, viewRect, false, false );
 
         GUIStyle highlightStyle = GUI.skin.customStyles[8];

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -75,7 +76,7 @@ public class ZenmevelGrid : AbstractZenmevelControl
         float spare = AvailableWidth - total;
         for ( int i = 0; i < widths.Length && spare > 0; i++ )
         {
-            float growth = Mathf.Min( spare, this.Columns[i].MaximumWidth - widths[i] );
+            float growth = Math.Min( spare, this.Columns[i].MaximumWidth - widths[i] );
             if ( growth <= 0 )
                 continue;
             widths[i] += growth;
@@ -95,9 +96,9 @@ public class ZenmevelGrid : AbstractZenmevelControl
             if ( string.IsNullOrEmpty( cell.Text ) )
                 continue;
             float textHeight = ZenmevelGUIManager.Instance.MeasureTextViaRenderer( cell.Text, GetFont( cell ), (int)Widths[i] - 4 ).Height * this.OverallSizeShrinkageHack;
-            height = Mathf.Max( height, textHeight );
+            height = Math.Max( height, textHeight );
         }
-        return Mathf.Min( height, Row.MaximumHeight );
+        return Math.Min( height, Row.MaximumHeight );
     }
 
     private static FontType GetFont( ZenmevelGridCell Cell )
@@ -108,8 +109,8 @@ public class ZenmevelGrid : AbstractZenmevelControl
     public override void Render( Rect ParentBounds, Vector2 EffectiveScrollPosition, Vector3 MousePositionFromTopLeft )
     {
         Rect bounds = this.GetBounds( ParentBounds );
-        if ( !this.DisableDrawingOfBackground )
-            GUI.Box( bounds, "" );
+        if ( !this.DisableDrawingOfBackground && Game.IsLastOnGUICallBeforeActualRepaint )
+            Game.Instance.renderer.DrawGUITexture( ColorMath.GetSolidColorTexture_SideLength16_Alpha1( ColorMath.Black ), bounds );
         float[] widths = this.GetColumnWidths( bounds.width - 20 );
         float[] heights = new float[this.Rows.Count];
         for ( int i = 0; i < heights.Length; i++ )
@@ -128,7 +129,7 @@ public class ZenmevelGrid : AbstractZenmevelControl
         float contentHeight = 0;
         for ( int i = firstScrolledRow; i < heights.Length; i++ )
             contentHeight += heights[i];
-        this.scrollPosition = GUI.BeginScrollView( scrollArea, this.scrollPosition, new Rect( 0, 0, bounds.width - 20, Mathf.Max( contentHeight, scrollArea.height ) ), false, false );
+        this.scrollPosition = GUI.BeginScrollView( scrollArea, this.scrollPosition, new Rect( 0, 0, bounds.width - 20, Math.Max( contentHeight, scrollArea.height ) ), false, false );
         // Rows inside the scroll view are placed in its coordinates; this offset takes them back to
         // the screen for the mouseover test.
         Vector2 screenOffset = new Vector2( scrollArea.x - this.scrollPosition.x, scrollArea.y - this.scrollPosition.y );
@@ -178,7 +179,7 @@ public class ZenmevelGrid : AbstractZenmevelControl
                     this.OverallMouseoverDelegate( RowIndex, columnIndex );
             }
         }
-        if ( !this.DisableDrawingOfDividers )
-            GUI.Box( new Rect( X, Y + Height - 1, x - X, 1 ), "" );
+        if ( !this.DisableDrawingOfDividers && Game.IsLastOnGUICallBeforeActualRepaint )
+            Game.Instance.renderer.DrawGUITexture( ColorMath.GetSolidColorTexture_SideLength16_Alpha1( ColorMath.DarkerGray ), new Rect( X, Y + Height - 1, x - X, 1 ) );
     }
 }

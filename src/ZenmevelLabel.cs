@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 /// <summary>
@@ -70,7 +71,7 @@ public class ZenmevelLabel : AbstractZenmevelControl
         {
             // The scrollbar takes 20 pixels of the width; the text wraps in what is left.
             ZenmevelSize size = ZenmevelGUIManager.Instance.MeasureTextViaRenderer( this.text, this.font, (int)bounds.width - 20 );
-            Rect viewRect = new Rect( 0, 0, bounds.width - 20, Mathf.Max( size.Height, bounds.height ) );
+            Rect viewRect = new Rect( 0, 0, bounds.width - 20, Math.Max( size.Height, bounds.height ) );
             if ( this.ScrollToBottomOnNextDraw )
             {
                 this.scrollPosition = new Vector2( 0, viewRect.height );
