@@ -1,6 +1,7 @@
 /// <summary>
 /// Shown while this process waits on the server it joined; the game loop hides it as soon as turns
-/// arrive, and it hides itself once the lobby is reached. Cancel drops the connection.
+/// arrive, and it hides itself once the lobby is reached or the connection is gone. Cancel drops
+/// the connection.
 /// </summary>
 public class ConnectionStatusWindow : AbstractZenmevelWindow
 {
@@ -32,7 +33,7 @@ public class ConnectionStatusWindow : AbstractZenmevelWindow
 
     protected override bool SubclassPreRender()
     {
-        if ( Game.Instance.InLobby )
+        if ( Game.Instance.InLobby || !NetworkClientWrapper.Instance.IsClientRunning )
         {
             this.ShouldBeDrawnNextGUIFrame = false;
             return false;
