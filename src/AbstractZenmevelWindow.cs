@@ -436,8 +436,14 @@ public abstract class AbstractZenmevelWindow
 
     public ZenmevelLabel AddLabel( int Width, int Height, string Text, FontType Font )
     {
+        return this.AddLabel( Width, Height, Text, Font, false );
+    }
+
+    public ZenmevelLabel AddLabel( int Width, int Height, string Text, FontType Font, bool CenterText )
+    {
         ZenmevelLabel label = new ZenmevelLabel();
         label.SetText( Text, Font );
+        label.CenterText = CenterText;
         return this.Place( label, Width, Height );
     }
 

@@ -409,7 +409,7 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow
                 // Prefers the per-player unit type of the player whose UI this process shows. If
                 // that player has none for this type, the detail window shows the general type
                 // instead.
-                UnitTypeForPlayer uTFP = localPlayer.UnitTypes[(int)Item.Immutable.Type];
+                ForegroundUnitType uTFP = localPlayer.UnitTypes[(int)Item.Immutable.Type];
                 if ( uTFP != null )
                 {
                     BuyTypeDetailWindow.Instance.Show( uTFP, true );

@@ -812,7 +812,7 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow
 
                 this.statsShipsByPlayerData.Clear();
 
-                for (ForegroundObjectType i = 0; i < player.UnitTypes.Length; i++)
+                for (ForegroundObjectType i = 0; (int)i < player.UnitTypes.Length; i++)
                 {
                     // Null entries are unit types the player does not have.
                     if (player.UnitTypes[(int)i] == null)
@@ -884,7 +884,7 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow
                 Player player = this.liveDataGridPlayerSelect.GetSelectedItem();
 
                 this.statsTypesByPlayerData.Clear();
-                for (ForegroundObjectType i = 0; i < player.UnitTypes.Length; i++)
+                for (ForegroundObjectType i = 0; (int)i < player.UnitTypes.Length; i++)
                 {
                     if (player.UnitTypes[(int)i] == null)
                         continue;

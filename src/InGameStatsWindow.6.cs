@@ -12,7 +12,7 @@ private void RefreshObjectivesContent() {
 		objectivesTextlineSet.ClearItems();
 		// When a tutorial numbered below 2 is active, the list is cleared and left empty. No
 		// sections are opened, so nothing needs closing.
-		if (Game.Instance.CurrentTutorial != null && Game.Instance.CurrentTutorial.InternalTutorialNumber < 2) {
+		if (Game.Instance.CurrentTutorial != null && (int)Game.Instance.CurrentTutorial.InternalTutorialNumber < 2) {
 			//Don't show anything until the first *real* tutorial is available
 		}
 		else {
@@ -101,7 +101,7 @@ private void RefreshObjectivesContent() {
 					addedFabricatorTypes.Add( fabricator.UnitData.Immutable.Type );
 			}
 			
-			for ( int i = 0; i < Game.Instance.players.Count; i++ )
+			for ( int i = 0; i < Game.Instance.players.Length; i++ )
 			{
 				Player aiPlayer = Game.Instance.players[i];
 				if ( aiPlayer.Type != PlayerType.AI )

@@ -15,6 +15,10 @@ public class ZenmevelLabel : AbstractZenmevelControl
     public Color InnerColor = ColorMath.AlmostWhite;
     public GUIStyle CustomBoxStyle = null;
     /// <summary>
+    /// Centers the text both ways within the label.
+    /// </summary>
+    public bool CenterText = false;
+    /// <summary>
     /// Zero or less means AutosizeToText does not wrap.
     /// </summary>
     public int MaximumWidthForAutosizeToText = 0;
@@ -82,7 +86,7 @@ public class ZenmevelLabel : AbstractZenmevelControl
             GUI.EndScrollView();
         }
         else if ( !string.IsNullOrEmpty( this.text ) )
-            ZenmevelGUIManager.Instance.DrawTextViaRenderer( bounds, this.text, this.font, false, false, this.InnerColor );
+            ZenmevelGUIManager.Instance.DrawTextViaRenderer( bounds, this.text, this.font, this.CenterText, this.CenterText, this.InnerColor );
         this.TryMouseoverEvent( bounds, MousePositionFromTopLeft );
     }
 }
