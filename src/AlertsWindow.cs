@@ -93,7 +93,7 @@ public class AlertsWindow : AbstractZenmevelWindow
         if ( Game.Instance == null || 
             Game.Instance.InLobby || 
             Game.Instance.IsExportingUnitRelativeChart || 
-            Game.Instance.RunStatus == CampaignRunStatus.Unstarted || 
+            Game.Instance.RunStatus == RunStatus.GameStart || 
             ZenmevelGUIManager.Instance.GetHasOpenGameHUDSuppressingWindow() )
         {
             // Hide the panel whenever there is no running game, or another window suppresses the

@@ -63,7 +63,7 @@ public class GameSmallButtonWindow : AbstractZenmevelWindow
         if ( Game.Instance == null
              || Game.Instance.InLobby
              || Game.Instance.IsExportingUnitRelativeChart
-             || Game.Instance.RunStatus == GameRunStatus.New
+             || Game.Instance.RunStatus == RunStatus.GameStart
              || ZenmevelGUIManager.Instance.GetHasOpenGameHUDSuppressingWindow()
              || !Game.Instance.ShowGalaxyView )
             ShouldBeDrawnNextGUIFrame = false;

@@ -1071,7 +1071,7 @@ private void RefreshObjectivesContent() {
 				// Before the campaign ends, transceivers must be defended. After it ends and
 				// before the player wins, they assist the victory. After a win, the section is
 				// marked complete.
-				if ( SpecialLogic_FallenSpire.Instance.Stage < FallenSpireLogicStage.FallenSpireCampaignFinished )
+				if ( SpecialLogic_FallenSpire.Instance.Stage < FallenSpireStoryStage.FallenSpireCampaignFinished )
 					Helper_DoStandardSingleObjectiveForEachFromUnitList( scoutedExogalacticTransceiver, "Objective_DefendExogalacticTransceiver" );
 				else if ( !player.HasWon )
 					Helper_DoStandardSingleObjectiveForEachFromUnitList( scoutedExogalacticTransceiver, "Objective_AssistImperialVictory" );

@@ -41,7 +41,7 @@ public class MessageLogButtonWindow : AbstractZenmevelWindow
         if ( Game.Instance == null
              || Game.Instance.InLobby
              || Game.Instance.IsExportingUnitRelativeChart
-             || Game.Instance.RunStatus == GameRunStatus.New
+             || Game.Instance.RunStatus == RunStatus.GameStart
              || ZenmevelGUIManager.Instance.GetHasOpenGameHUDSuppressingWindow() )
             ShouldBeDrawnNextGUIFrame = false;
         else

@@ -88,7 +88,7 @@ public class MessagesWindow : AbstractZenmevelWindow
         if ( Game.Instance == null
              || Game.Instance.InLobby
              || Game.Instance.IsExportingUnitRelativeChart
-             || Game.Instance.RunStatus == GameRunStatus.New
+             || Game.Instance.RunStatus == RunStatus.GameStart
              || ZenmevelGUIManager.Instance.GetHasOpenGameHUDSuppressingWindow()
              || Game.Instance.ActiveKeyBinds[(int)KeyBind.HUDToggle] )
         {

@@ -357,7 +357,7 @@ public class ResourceWindow : AbstractZenmevelWindow
     {
         if ( Game.Instance == null ||
              Game.Instance.InLobby ||
-             Game.Instance.RunStatus == GameRunStatus.Setup ||
+             Game.Instance.RunStatus == RunStatus.Setup ||
              Game.Instance.IsExportingUnitRelativeChart )
         {
             this.ShouldBeDrawnNextGUIFrame = false;
@@ -379,7 +379,7 @@ public class ResourceWindow : AbstractZenmevelWindow
     /// </summary>
     protected override bool SubclassPreRender()
     {
-        if ( Game.Instance.RunStatus != GameRunStatus.Setup )
+        if ( Game.Instance.RunStatus != RunStatus.Setup )
         {
             #region time and planet label
             bool showTime = false;

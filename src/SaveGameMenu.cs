@@ -105,7 +105,7 @@ public class SaveGameMenu : AbstractZenmevelWindow
 		}
 		string savePath = Configuration.CurrentDirectory + "Save/" + filename + ".sav";
 		// No save is made while the game is still starting, and the window stays open.
-		if (Game.Instance.RunStatus != GameRunStatus.Starting)
+		if (Game.Instance.RunStatus != RunStatus.GameStart)
 		{
 			this.ShouldBeDrawnNextGUIFrame = false;
 			Game.Instance.DoSaveGame(savePath, true);

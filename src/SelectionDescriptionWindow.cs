@@ -104,7 +104,7 @@ public class SelectionDescriptionWindow : AbstractZenmevelWindow
     {
         // The panel hides when there is nothing selected, before the game starts, in the lobby, in
         // galaxy view, or behind a window that suppresses the HUD.
-        if (Game.Instance == null || Game.Instance.InLobby || Game.Instance.RunStatus == GameRunStatus.BeforeGameStarted || Game.Instance.selectedObjs == null || Game.Instance.selectedObjs.Count == 0 || ZenmevelGUIManager.Instance.GetHasOpenGameHUDSuppressingWindow() ||  Game.Instance.ShowGalaxyView)
+        if (Game.Instance == null || Game.Instance.InLobby || Game.Instance.RunStatus == RunStatus.GameStart || Game.Instance.selectedObjs == null || Game.Instance.selectedObjs.Count == 0 || ZenmevelGUIManager.Instance.GetHasOpenGameHUDSuppressingWindow() ||  Game.Instance.ShowGalaxyView)
             this.ShouldBeDrawnNextGUIFrame = false;
         else
         {

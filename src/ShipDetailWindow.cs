@@ -327,7 +327,7 @@ public class ShipDetailWindow : AbstractZenmevelWindow
                     if (Game.Instance.objectWithCursorOver.ProtectingDecoyMissile != null) debugInfoForTooltipBuffer.Add(" [C-DM]");
                     if (Game.Instance.objectWithCursorOver.ProtectingDecoyLaser != null) debugInfoForTooltipBuffer.Add(" [C-DL]");
                     if (Game.Instance.objectWithCursorOver.ProtectingLaserReducer != null) debugInfoForTooltipBuffer.Add(" [C-LR]");
-                    if (Game.Instance.objectWithCursorOver.SubroutineType != SubroutineType.None)
+                    if (Game.Instance.objectWithCursorOver.SubroutineType != AISubroutineType.None)
                     {
                         debugInfoForTooltipBuffer.Add(" [Subroutine ").Add(Game.Instance.objectWithCursorOver.SubroutineType.ToString()).Add(',').Add(Game.Instance.objectWithCursorOver.SubroutineMaturityExperiencePoints).Add(']');
                         if (Game.Instance.objectWithCursorOver.SubroutineMissions != null)
