@@ -246,7 +246,7 @@ public class ContextMenuWindow : AbstractZenmevelWindow
         this.ShouldBeDrawnNextGUIFrame = true;
     }
 
-    public void ShowDefaultIfAny( int DesiredX, int DesiredY, bool PositionIsForBottomLeft )
+    public void ShowDefaultIfAny( int DesiredX, int DesiredY, bool PositionIsForBottomLeft = false )
     {
         // A menu that is already open is not replaced. The next mouse-up is skipped so the opening
         // click does not also act on the game.
