@@ -5,7 +5,8 @@
 /// co-processor count (503), the mining golem and rebel colony spawns (562, 566), the mark I hunter killer (901) and
 /// the Spire ships the shipyard allows (953, 996, 1077, 1078); the other numbers it uses (17, 99, 275, 282, 318, 1365)
 /// stay free of names. Names carry their meaning: DatabaseContent flags the types whose names contain Zenith or Spire,
-/// and AISubcommanderTypeData finds the marks of a guard post by adding II to V to its name.
+/// and AISubcommanderTypeData finds the marks of a guard post by adding II to V to its name. A marked type's name
+/// without its mark names a type too (ForegroundUnitTypeImmutable parses it), and the arrays indexed by type hold 2291.
 /// </summary>
 public enum ForegroundObjectType
 {
@@ -1443,6 +1444,20 @@ public enum ForegroundObjectType
     ZenithStarshipV,
     ZenithTradeShip,
     WormholeOffroad = 1448,
-    Length,
+    AIFortress,
+    AIGuardianBeam,
+    AIGuardianFlak,
+    AIGuardianLightning,
+    AIGuardianSniper,
+    AIGuardianTractor,
+    BulletproofFighter,
+    Flagship_Is_CloakCostSubstituted,
+    HeavyBeamCannonModule,
+    IonCannon,
+    RiotControlStarship,
+    UnusedControlNodeAutoBuildEngineer,
+    UnusedControlNode_SinglePlanet_AutoBuildEngineer,
+    ZenithReserveShips,
+    Length = 2291,
     MAX = Length
 }

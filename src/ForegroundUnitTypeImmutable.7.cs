@@ -12,6 +12,8 @@ public partial class ForegroundUnitTypeImmutable
 	public ForegroundUnitTypeImmutable( ForegroundObjectType Type )
 	{
 		this.Type = Type;
+		LoneUnitRadius = 20;
+		BaseMaxHealth = 1000;
 		LoadedNameType = Type;
 		LoadedDescriptionType = Type;
 		LoadedCloseZoomImageType = Type;
@@ -29,7 +31,7 @@ public partial class ForegroundUnitTypeImmutable
 				SetShipTypeAndRelatedFields();
 			else
 				Enum.TryParse( LoadedDescriptionType.ToString(), out ShipType );
-			InitializePlayerTypeAnimator( "GalaxyView/" + LoadedCloseZoomImageType, 1, 0 );
+			LoadStaticImagesIfNotLoadedAndInitialize( "Ships/" + LoadedCloseZoomImageType + "/", "GalaxyView/" + LoadedCloseZoomImageType, 64, false, 32, false, Mat.Zero, true, true );
 		}
 		ModuleTechLevel = ShipLevel;
 
@@ -52,6 +54,7 @@ public partial class ForegroundUnitTypeImmutable
 		BaseStrengthIgnoringMark = ComputeStrength( false, out ignoringMarkComputation );
 		BaseNumberThatFitInOneStrengthIgnoringMark = GetNumberThatFitInOneStrengthIgnoringMark();
 		ComputeUnitScaleAlternates();
+		IsInitialized = true;
 	}
 
 	/// <summary>

@@ -819,10 +819,10 @@ public partial class Game
             if (GameImage.GameImagesRepeat.ContainsKey(TextureLookupName))
                 return GameImage.GameImagesRepeat[TextureLookupName];
         }
-        return null;
+        return LoadImage(TextureLookupName, true, CompressionType.AlwaysCompressed, WrapMode);
     }
     /// <summary>
-    /// Only returns images already cached. A missing name gives null rather than creating one.
+    /// Returns the cached image, loading it first when no one has yet.
     /// </summary>
     public GameImage GetGameImage(string TextureLookupName, bool LoadImmediately, TextureWrapMode WrapMode)
     {
@@ -846,7 +846,7 @@ public partial class Game
                 return img;
             }
         }
-        return null;
+        return LoadImage(TextureLookupName, LoadImmediately, CompressionType.AlwaysCompressed, WrapMode);
     }
 
 

@@ -141,7 +141,7 @@ public class MainMenu : AbstractZenmevelWindow
     /// </summary>
     public override void PerformPreGUILogic()
     {
-        if ( Game.Instance.InLobby || Game.Instance.RunStatus != RunStatus.Running || Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None )
+        if ( Game.Instance.InLobby || Game.Instance.RunStatus != RunStatus.GameStart || Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None )
         {
             //always reset the main menu story scroll progress to zero if we aren't in the main menu, to make sure it is
             //fresh when someone hits the main menu again.
