@@ -38,8 +38,11 @@ namespace UnityEngine
 
         internal static string FocusedControlName { get { return focusedControlName; } }
 
+        /// <summary>The text is recorded where it shows: a line longer than the rect runs on past its right edge.</summary>
         public static void Label( Rect position, string text, GUIStyle style )
         {
+            if ( style != null )
+                position.width = Math.Max( position.width, style.CalcSize( new GUIContent { text = text } ).x );
             Control( position, text );
         }
 
@@ -59,9 +62,10 @@ namespace UnityEngine
             return Button( position, text );
         }
 
+        /// <summary>The check box is recorded as "[x]" or "[ ]" before the text.</summary>
         public static bool Toggle( Rect position, bool value, string text )
         {
-            Control( position, text );
+            Control( position, ( value ? "[x] " : "[ ] " ) + text );
             return TakeClick( position ) ? !value : value;
         }
 
