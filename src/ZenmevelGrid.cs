@@ -55,8 +55,8 @@ public class ZenmevelGrid : AbstractZenmevelControl
     }
 
     /// <summary>
-    /// Columns start at their minimum widths; spare width is handed out in order up to each
-    /// maximum, and a shortfall shrinks all columns in proportion.
+    /// Columns start at their minimum widths; spare width is shared out up to each maximum, and a
+    /// shortfall shrinks all columns in proportion.
     /// </summary>
     private float[] GetColumnWidths( float AvailableWidth )
     {
@@ -73,14 +73,26 @@ public class ZenmevelGrid : AbstractZenmevelControl
                 widths[i] *= AvailableWidth / total;
             return widths;
         }
+        // Spare width is shared evenly among the columns still below their maximum, again and
+        // again until it is used up or every column is at its maximum.
         float spare = AvailableWidth - total;
-        for ( int i = 0; i < widths.Length && spare > 0; i++ )
+        while ( spare > 0.5f )
         {
-            float growth = Math.Min( spare, this.Columns[i].MaximumWidth - widths[i] );
-            if ( growth <= 0 )
-                continue;
-            widths[i] += growth;
-            spare -= growth;
+            int growable = 0;
+            for ( int i = 0; i < widths.Length; i++ )
+                if ( widths[i] < this.Columns[i].MaximumWidth )
+                    growable++;
+            if ( growable == 0 )
+                break;
+            float share = spare / growable;
+            for ( int i = 0; i < widths.Length; i++ )
+            {
+                float growth = Math.Min( share, this.Columns[i].MaximumWidth - widths[i] );
+                if ( growth <= 0 )
+                    continue;
+                widths[i] += growth;
+                spare -= growth;
+            }
         }
         return widths;
     }
