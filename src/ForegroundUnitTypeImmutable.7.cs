@@ -34,6 +34,9 @@ public partial class ForegroundUnitTypeImmutable
 			LoadStaticImagesIfNotLoadedAndInitialize( "Ships/" + LoadedCloseZoomImageType + "/", "GalaxyView/" + LoadedCloseZoomImageType, 64, false, 32, false, Mat.Zero, true, true );
 		}
 		ModuleTechLevel = ShipLevel;
+		// The triangle (fighters, bombers, cruisers) and the bonus ship types make up the fleet.
+		IsTriangleOrBonusFleetShip = ShipType == ShipType.Fighter || ShipType == ShipType.Bomber || ShipType == ShipType.Cruiser ||
+			Array.IndexOf( DatabaseContent.AllBonusShipTypes, ShipType ) >= 0;
 
 		TypeName = Language.CurrentShips.GetValue( LoadedNameType + "_Full" );
 		ShortName = Language.CurrentShips.GetValue( LoadedNameType + "_Short" );

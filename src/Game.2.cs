@@ -156,6 +156,7 @@ public partial class Game
             gatherPointImages[ 3 ] = this.GetGameImage( "Resources/GatherPoint/4", TextureWrapMode.Clamp );
             gatherPointImages[ 4 ] = this.GetGameImage( "Resources/GatherPoint/5", TextureWrapMode.Clamp );
         }
+        Planet.InitializeImages();
 
     }
 

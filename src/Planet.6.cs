@@ -173,4 +173,25 @@ public partial class Planet
         R.DrawImage( galaxyViewCircleImage, DisplayOnly_EffectiveGalaxyLocationCenter.X, DisplayOnly_EffectiveGalaxyLocationCenter.Y, color, ShaderType.Normal, 0f,
             DrawFrom.CenterScreen, DrawLayer.GalaxyViewPlanetCirclesBySeries );
     }
+
+    /// <summary>
+    /// Loads the galaxy map's planet images once, on the main thread (see the fields in Planet.5).
+    /// </summary>
+    public static void InitializeImages()
+    {
+        if ( GalaxyImage != null )
+            return;
+        GalaxyMaskImage = Game.Instance.GetGameImage( "GalaxyView/Planet/Mask", TextureWrapMode.Clamp );
+        GalaxyHomeImage = Game.Instance.GetGameImage( "GalaxyView/Planet/Home", TextureWrapMode.Clamp );
+        GalaxyHomeMaskImage = Game.Instance.GetGameImage( "GalaxyView/Planet/HomeMask", TextureWrapMode.Clamp );
+        GalaxySmallImage = Game.Instance.GetGameImage( "GalaxyView/Planet/Small", TextureWrapMode.Clamp );
+        GalaxyOffroadImage = Game.Instance.GetGameImage( "GalaxyView/Planet/Offroad", TextureWrapMode.Clamp );
+        GalaxyOffroadSmallImage = Game.Instance.GetGameImage( "GalaxyView/Planet/OffroadSmall", TextureWrapMode.Clamp );
+        GalaxyNomadImage = Game.Instance.GetGameImage( "GalaxyView/Planet/Nomad", TextureWrapMode.Clamp );
+        GalaxyNomadMaskImage = Game.Instance.GetGameImage( "GalaxyView/Planet/NomadMask", TextureWrapMode.Clamp );
+        GalaxyNomadSmallImage = Game.Instance.GetGameImage( "GalaxyView/Planet/NomadSmall", TextureWrapMode.Clamp );
+        GalaxyDestroyedImage = Game.Instance.GetGameImage( "GalaxyView/Planet/Destroyed", TextureWrapMode.Clamp );
+        WarpIconImage = Game.Instance.GetGameImage( "GalaxyView/Planet/WarpIcon", TextureWrapMode.Clamp );
+        GalaxyImage = Game.Instance.GetGameImage( "GalaxyView/Planet/Planet", TextureWrapMode.Clamp );
+    }
 }
