@@ -291,7 +291,7 @@ public partial class Game {
     #endregion
 
     #region input, selection and buttons
-    public readonly bool[] ActiveKeyBinds = new bool[249];
+    public readonly bool[] ActiveKeyBinds = new bool[(int)KeyBind.DisplayPlanetNames + 1]; // one for each bind, the last included
     public readonly bool[] ActiveKeyboardKeyCodes = new bool[512];
     public readonly List<KeyBind> KeyBindsActivatedByGUIAliasLastFrame = new List<KeyBind>();
     private readonly Dictionary<KeyBind, DateTime> lastButtonDownFirst = new Dictionary<KeyBind, DateTime>();

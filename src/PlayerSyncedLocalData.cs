@@ -38,7 +38,7 @@ public class PlayerSyncedLocalData
 		retval.Append(PlanetNumber.ToString()).Append (",");
 		retval.Append(ViewportCenterX.ToString()).Append (",");
 		retval.Append(ViewportCenterY.ToString()).Append (",");
-		retval.Append(ZoomLevel.ToString());
+		retval.Append(ZoomLevel.RawValue.ToString());
 		return retval.ToString();
 	}
 

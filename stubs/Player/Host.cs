@@ -27,7 +27,7 @@ public static class Host
     /// <summary>
     /// Starts the game and runs its frames until Application.Quit, the script's quit, or Frames
     /// frames (no limit when negative). Script holds one command a line: wait N, click TEXT,
-    /// type TEXT, key NAME, screen, quit. Returns what the screen commands printed, which is also
+    /// clickat X Y, type TEXT, key NAME, screen, quit. Returns what the screen commands printed, which is also
     /// written to Echo when given.
     /// </summary>
     public static string Run( string script, int frames = -1, TextWriter echo = null )
@@ -96,6 +96,9 @@ public static class Host
                 return true;
             case "click":
                 return Click( argument );
+            case "clickat":
+                string[] xy = argument.Split( ' ' );
+                return ClickAt( new Vector2( float.Parse( xy[0], CultureInfo.InvariantCulture ), float.Parse( xy[1], CultureInfo.InvariantCulture ) ) );
             case "type":
                 List<UnityEngine.Event> typed = new List<UnityEngine.Event>();
                 foreach ( char c in argument )
@@ -132,7 +135,14 @@ public static class Host
         if ( found < 0 )
             throw new InvalidOperationException( "click: nothing on screen shows '" + text + "'" );
         Rect r = GUI.Drawn[found].Rect;
-        mouse = new Vector2( r.x + r.width / 2f, r.y + r.height / 2f );
+        return ClickAt( new Vector2( r.x + r.width / 2f, r.y + r.height / 2f ) );
+    }
+
+    /// <summary>Moves the mouse to Point (screen pixels from the top left), then presses and
+    /// releases the left button there, a frame each.</summary>
+    private static bool ClickAt( Vector2 point )
+    {
+        mouse = point;
         if ( !Frame() )
             return false;
         Input.Press( KeyCode.Mouse0 );
