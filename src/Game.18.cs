@@ -407,12 +407,13 @@ public partial class Game {
     /// <summary>
     /// Planets are linked from the numbers they were read with, their deposits, rocks and
     /// wormholes are placed again at the saved points, and each unit gets back the units and
-    /// commands it referred to by number.
+    /// commands it referred to by number. Each planet keeps its links in the saved order, since
+    /// its saved wormhole points go by the place of their planet among them.
     /// </summary>
     private void FinishReadingWorldState( bool BeginGame ) {
         foreach ( Planet planet in this.planets ) {
             foreach ( int planetNumber in planet.LinkedPlanetIds )
-                planet.AddLinkedPlanet( this.planets[planetNumber] );
+                planet.LinkedPlanets.Add( this.planets[planetNumber] );
             planet.LinkedPlanetIds.Clear();
         }
         this.PopulateJunk( true, 1 );

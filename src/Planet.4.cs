@@ -865,13 +865,13 @@ public partial class Planet {
             this.DistanceFromHiddenExodianBladeIsKnownToHumans = Configuration.ReadBool( parts[i++] );
             this.HasBeenCheckedForRevealingDistanceFromHiddenExodianBladeOnCapture = Configuration.ReadBool( parts[i++] );
         }
-        // Energy capsule and wormhole positions go only into the OnLoadOnly lists. A list stays
-        // null when its count is 0.
+        // Energy capsule and wormhole positions go only into the OnLoadOnly lists. The wormhole
+        // list stays null when its count is 0; the capsule list is made even then, so that a
+        // planet saved with no capsules is not given new ones.
         if ( versionNumber >= PLANET_DATA_VERSION ) {
             int pointCountx = Convert.ToInt32( parts[i++] );
+            this.OnLoadOnly_MetalDepositPoints = new List<ZenmevelPoint>();
             for ( int j = 0; j < pointCountx; j++ ) {
-                if ( this.OnLoadOnly_MetalDepositPoints == null )
-                    this.OnLoadOnly_MetalDepositPoints = new List<ZenmevelPoint>();
                 this.OnLoadOnly_MetalDepositPoints.Add( ZenmevelPoint.Create( Convert.ToInt32( parts[i++] ), Convert.ToInt32( parts[i++] ) ) );
             }
             pointCountx = Convert.ToInt32( parts[i++] );
