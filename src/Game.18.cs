@@ -380,7 +380,8 @@ public partial class Game {
             case "Fg":
                 ForegroundObject fg = new ForegroundObject();
                 if ( fg.ReadStateString( state, this.loadingFgVersion ) ) {
-                    fg.SetCurrentPlanet( fg.OnlyForDuringLoadingData.LoadedPlanet, true, true );
+                    // Without the resets of a move, which would drop the orders just read.
+                    fg.SetCurrentPlanet( fg.OnlyForDuringLoadingData.LoadedPlanet, false, true );
                     this.AddFgObject( fg );
                 }
                 break;

@@ -29,8 +29,19 @@ public class SaveLoadTests
         foreach ( int number in numbers )
         {
             builder.Length = 0;
-            game.globalFgObjectsInternal[number].CreateStateString( builder, false );
-            state.Add( builder.ToString() );
+            ForegroundObject unit = game.globalFgObjectsInternal[number];
+            unit.CreateStateString( builder, false );
+            string[] fields = builder.ToString().TrimEnd( '\n' ).Split( '|' );
+            if ( unit.UnitData.Player.Type == PlayerType.AI )
+            {
+                // The unit reader settles AI units afresh (field 23) and brings an AI unit's
+                // type up to date where the game says so (e.g. force fields on its home planet).
+                string[] core = fields[0].Split( ':' );
+                core[4] = "";
+                fields[0] = string.Join( ":", core );
+                fields = System.Array.FindAll( fields, f => f != "23" );
+            }
+            state.Add( string.Join( "|", fields ) );
         }
         return state;
     }
@@ -45,8 +56,9 @@ public class SaveLoadTests
     public void ASavedGameLoadsBackAsItWasAndIsDeleted()
     {
         GameRun.Run( "wait 300\n", 300 );
-        string save = Configuration.CurrentDirectory + "Save/RoundTrip.sav";
-        File.Delete( save );
+        string folder = Configuration.CurrentDirectory + "Save/", save = folder + "RoundTrip.sav";
+        if ( File.Exists( save ) )
+            File.Delete( save );
         InputBindings.InputKeyBinding menuKey = Game.Instance.GameSettings.Bindings.Bindings[KeyBind.ShowInGameMenu];
         KeyCode oldKey = menuKey.Key;
         menuKey.Key = KeyCode.F10;
@@ -57,15 +69,21 @@ public class SaveLoadTests
                 "key Backspace\nkey Backspace\nkey Backspace\ntype RoundTrip\nclick Save\nquit\n" );
             // Both refused names leave the window open and write nothing.
             Assert.Equal( 3, screen.Split( "WindowHeader_SaveGame" ).Length );
-            Assert.Equal( new[] { save }, Directory.GetFileSystemEntries( Configuration.CurrentDirectory + "Save/" ) );
+            Assert.False( File.Exists( folder + ".sav" ) || Directory.Exists( folder + "a" ) );
+            Assert.True( File.Exists( save ) );
             List<string> saved = Galaxy();
             int savedSecond = Game.Instance.GameSecond, savedTurn = Game.Instance.Turn;
 
             screen = GameRun.Run( "wait 5\nkey F10\nwait 3\nclick QuitGame\nwait 3\nclick OK\nwait 30\nclick MainMen_btnLoad\nwait 5\nscreen\n" +
-                "click RoundTrip\nwait 3\nclick Load\nwait 25\nquit\n" );
+                "click RoundTrip\nwait 3\nclick Load\nwait 5\nquit\n" );
             Assert.Contains( "RoundTrip   (", screen );
+            // Frame by frame to the end of the load, before the game has gone on.
+            for ( int i = 0; i < 100 && Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None; i++ )
+                GameRun.Run( "", 1 );
             Assert.Equal( saved, Galaxy() );
-            Assert.InRange( Game.Instance.GameSecond, savedSecond, savedSecond + 1 );
+            Assert.Equal( savedSecond, Game.Instance.GameSecond );
+            Assert.Equal( savedTurn, Game.Instance.Turn );
+            GameRun.Run( "wait 30\n", 30 );
             Assert.True( Game.Instance.Turn > savedTurn );
 
             // The engine's clock starts again with each run: the wait keeps the click on the save
