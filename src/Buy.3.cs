@@ -100,7 +100,7 @@ public partial class Buy
 		bool human = name.Contains( "Human" ), zenith = name.Contains( "Zenith" ), neinzul = name.Contains( "Neinzul" ), spire = name.Contains( "Spire" );
 
 		if ( Group == "Fleet" )
-			AddMatching( im => im.IsTriangleOrBonusFleetShip && im.ShipLevel == ( Type == BuyCategory.Core ? 5 : mark ) );
+			AddMatching( im => im.IsTriangleOrBonusFleetShip && im.ShipLevel == ( Type == BuyCategory.Core ? 5 : Array.IndexOf( new[] { BuyCategory.I, BuyCategory.II, BuyCategory.III, BuyCategory.IV }, Type ) + 1 ) );
 		else if ( keyword == "Starship" )
 			CtorHelperAddStarshipConstructorTypesForMarks( Type == BuyCategory.StarshipCore ? 5 : mark, Type == BuyCategory.StarshipCore ? 5 : mark, ShipType.None );
 		else if ( keyword == "Neinzul" )
@@ -134,13 +134,36 @@ public partial class Buy
 				case BuyCategory.Defense:
 					AddMatching( im => !im.IsTurret && im.BaseMoveSpeed <= 0 && ( im.CreatesForceField || im.ShipType == ShipType.Mine ) );
 					break;
+				case BuyCategory.AIGuardPostsI:
+				case BuyCategory.AIGuardPostsII:
+				case BuyCategory.AIGuardPostsIII:
+				case BuyCategory.AIGuardPostsIV:
+				case BuyCategory.AIGuardPostsV:
+					// Every AI guard post family at the category's mark (AIShortRangeGuardPostII, AIGuardPost_SpiderII...).
+					AddMatching( im => im.Type.ToString().StartsWith( "AI" ) && im.Type.ToString().Contains( "GuardPost" ) && im.ShipLevel == mark );
+					break;
 				case BuyCategory.CommandBuildingCommand:
 					AddMatching( im => im.ShipType == ShipType.Command_Station );
 					break;
 				case BuyCategory.Omnipotent:
 					AddMatching( im => true );
 					break;
+				case (BuyCategory)72:
+					// The guard posts of the AI home planets, which the legacy core command posts
+					// also become (ForegroundObject.23): the AI guard posts at the core mark.
+					AddMatching( im => im.Type.ToString().StartsWith( "AI" ) && im.Type.ToString().Contains( "GuardPost" ) && im.ShipLevel == 5 );
+					break;
+				case (BuyCategory)127:
+				case (BuyCategory)134:
+					// The special posts only home-style planets get, eyes among them, and the AI's eyes
+					// (AIStartup): the AI core guard posts and the eyes.
+					AddMatching( im => ( im.Type.ToString().StartsWith( "AICore" ) && im.Type.ToString().Contains( "GuardPost" ) && Type == (BuyCategory)127 ) ||
+						( im.Type.ToString().EndsWith( "Eye" ) ) );
+					break;
 				default:
+					// A category known only by its number names no unit.
+					if ( char.IsDigit( name[0] ) )
+						break;
 					string singular = keyword.TrimEnd( 's' );
 					AddMatching( im => im.Type.ToString().IndexOf( singular, StringComparison.OrdinalIgnoreCase ) >= 0 && ( mark == 0 || im.ShipLevel == mark ) );
 					break;

@@ -29,14 +29,30 @@ public partial class ForegroundUnitTypeImmutable
 			SetShipLevelAndLoadedDescriptionTypeFromTypeString();
 			if ( ( typeString.Contains( "Starbase" ) || typeString.Contains( "CombatShip" ) || typeString.Contains( "CommandShip" ) ) && !typeString.Contains( "FreeAgent" ) )
 				SetShipTypeAndRelatedFields();
-			else
-				Enum.TryParse( LoadedDescriptionType.ToString(), out ShipType );
+			else if ( Enum.IsDefined( typeof( ShipType ), LoadedDescriptionType.ToString() ) )
+				ShipType = (ShipType)Enum.Parse( typeof( ShipType ), LoadedDescriptionType.ToString() );
+			// A fleet ship's core version (CoreFighter) is its mark V.
+			else if ( typeString.StartsWith( "Core" ) && Enum.IsDefined( typeof( ShipType ), typeString.Substring( 4 ) ) )
+			{
+				ShipType = (ShipType)Enum.Parse( typeof( ShipType ), typeString.Substring( 4 ) );
+				ShipLevel = 5;
+			}
+			// The orbital and AI command stations hold their planets (not their remains, the
+			// guard posts named after them, or the mobile builder's foldout).
+			else if ( typeString.Contains( "CommandStation" ) && !typeString.Contains( "Remains" ) && !typeString.Contains( "GuardPost" ) && !typeString.Contains( "Foldout" ) )
+				ShipType = ShipType.Command_Station;
 			LoadStaticImagesIfNotLoadedAndInitialize( "Ships/" + LoadedCloseZoomImageType + "/", "GalaxyView/" + LoadedCloseZoomImageType, 64, false, 32, false, Mat.Zero, true, true );
 		}
 		ModuleTechLevel = ShipLevel;
 		// The triangle (fighters, bombers, cruisers) and the bonus ship types make up the fleet.
 		IsTriangleOrBonusFleetShip = ShipType == ShipType.Fighter || ShipType == ShipType.Bomber || ShipType == ShipType.Cruiser ||
 			Array.IndexOf( DatabaseContent.AllBonusShipTypes, ShipType ) >= 0;
+		// The ship types DatabaseContent counts as mobile military move, at the least speed the AI's
+		// ships get at normal combat pace (ForegroundObject.7); everything else stays where it is.
+		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] )
+			BaseMoveSpeed = 100;
+		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
+		IsAIHomeCommandStation = LoadedDescriptionType == ForegroundObjectType.OrbitalCommandStationHomeCore;
 
 		TypeName = Language.CurrentShips.GetValue( LoadedNameType + "_Full" );
 		ShortName = Language.CurrentShips.GetValue( LoadedNameType + "_Short" );

@@ -83,8 +83,12 @@ public partial class Game {
         VoiceCommands.ResetAIVoiceHistory();
 
         if ( ResetPlayers ) {
-            foreach ( Player player in this.players )
+            foreach ( Player player in this.players ) {
                 player.Reset( true );
+                // The last two slots are the AI players (the lobby's AI controls are for 8 and 9).
+                if ( player.Number >= 8 )
+                    player.Type = PlayerType.AI;
+            }
             ZenmevelGUIManager.Instance.ReinitializeForNewGame();
         }
         if ( ResetOptions )
