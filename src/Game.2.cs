@@ -157,6 +157,7 @@ public partial class Game
             gatherPointImages[ 4 ] = this.GetGameImage( "Resources/GatherPoint/5", TextureWrapMode.Clamp );
         }
         Planet.InitializeImages();
+        ForegroundObject.InitializeImages();
 
     }
 
