@@ -51,6 +51,8 @@ public partial class ForegroundUnitTypeImmutable
 		// ships get at normal combat pace (ForegroundObject.7); everything else stays where it is.
 		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] )
 			BaseMoveSpeed = 100;
+		// The AI's warp gate (AIStartup puts them on its planets) lets both waves and reinforcements in.
+		IsWarpGateWave = IsWarpGateReinforce = Type == ForegroundObjectType.WarpGate;
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
 		IsAIHomeCommandStation = LoadedDescriptionType == ForegroundObjectType.OrbitalCommandStationHomeCore;
 

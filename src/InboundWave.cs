@@ -162,7 +162,7 @@ public class InboundWave
 
     /// <summary>
     /// Saved in the planet's state string and sent in the AddInboundWave command, so it holds no
-    /// '|' or ':'.
+    /// '|', ':', ';' or '#'.
     /// </summary>
     public string GetCommaString()
     {
@@ -185,7 +185,7 @@ public class InboundWave
         {
             ZenmevelSparseLookupPair<ForegroundObjectType, int> pair = Lookup.GetPairByIndex( i );
             if ( i > 0 )
-                Builder.Append( ';' );
+                Builder.Append( '/' );
             Builder.Append( (int)pair.Key ).Append( '=' ).Append( pair.Value );
         }
     }
@@ -194,7 +194,7 @@ public class InboundWave
     {
         if ( Value.Length == 0 )
             return;
-        foreach ( string entry in Value.Split( ';' ) )
+        foreach ( string entry in Value.Split( '/' ) )
         {
             string[] parts = entry.Split( '=' );
             Lookup.AddPair( (ForegroundObjectType)Convert.ToInt32( parts[0] ), Convert.ToInt32( parts[1] ) );
