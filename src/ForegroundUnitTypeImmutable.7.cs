@@ -14,6 +14,12 @@ public partial class ForegroundUnitTypeImmutable
 		this.Type = Type;
 		LoneUnitRadius = 20;
 		BaseMaxHealth = 1000;
+		// No balance table ships: every type fires the basic shot, a tenth of that health, at the
+		// least range the AI places its posts from what they cover (AISubcommanderTypeData).
+		ShotType = ForegroundObjectType.ShotBasic;
+		BaseAttackPower = 100;
+		AttackRange = 1000;
+		SelfExplosionTypes = new ForegroundObjectType[] { ForegroundObjectType.ExplosionSmall };
 		LoadedNameType = Type;
 		LoadedDescriptionType = Type;
 		LoadedCloseZoomImageType = Type;
