@@ -130,7 +130,7 @@ public class ManagePlayersMenu : AbstractZenmevelWindow
 				}
 				// The autosave runs before any player field changes, so the file holds the state
 				// from before the edit.
-				Game.Instance.DoSaveGame(Configuration.GetLocalApplicationDataFolder() + "\\Save\\" + Language.Current.GetValue("Autosave") + "_" + Language.Current.GetValue("Autosave_PrePlayerEdit") + ".sav", true);
+				Game.Instance.DoSaveGame(Configuration.GetLocalApplicationDataFolder() + "Save/" + Language.Current.GetValue("Autosave") + "_" + Language.Current.GetValue("Autosave_PrePlayerEdit") + ".sav", true);
 				for (int l = 0; l < this.lineItems.Count; l++)
 				{
 					playerByIndex_Unsafe = Game.Instance.players[l];

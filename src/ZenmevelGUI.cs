@@ -687,8 +687,12 @@ public class ZenmevelTextbox : AbstractZenmevelControl
     }
 
 
+    /// <summary>
+    /// Makes this the active textbox and gives it the keyboard on its next draw.
+    /// </summary>
     public void SetFocus()
     {
+        this.SetAsActiveTextbox();
         this.ShouldSetFocusOnNextRender = true;
     }
 

@@ -92,11 +92,14 @@ namespace UnityEngine
             focusedControlName = name;
         }
 
-        /// <summary>Controls drawn until EndScrollView are placed at Position, shifted by ScrollPosition,
-        /// and only what falls inside Position is seen or clicked.</summary>
+        /// <summary>Controls drawn until EndScrollView are placed at Position, shifted by ScrollPosition
+        /// (kept between 0 and the part of ViewRect that does not fit), and only what falls inside
+        /// Position is seen or clicked.</summary>
         public static Vector2 BeginScrollView( Rect position, Vector2 scrollPosition, Rect viewRect,
                                                bool alwaysShowHorizontal, bool alwaysShowVertical )
         {
+            scrollPosition.x = Math.Max( 0f, Math.Min( scrollPosition.x, viewRect.width - position.width ) );
+            scrollPosition.y = Math.Max( 0f, Math.Min( scrollPosition.y, viewRect.height - position.height ) );
             Rect onScreen = ToScreen( position );
             offsets.Push( new Vector2( onScreen.x - scrollPosition.x, onScreen.y - scrollPosition.y ) );
             clips.Push( Intersect( onScreen, clips.Peek() ) );
