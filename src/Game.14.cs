@@ -254,7 +254,7 @@ public partial class Game {
     public FoWVisibilityType currentVisNonSim = FoWVisibilityType.Normal;
     public GalaxyDisplayMode GalaxyDisplay;
     public GalaxyDisplayFilter GalaxyFilter;
-    public ForegroundObjectType GalaxyDisplay_CustomObjectType = ForegroundObjectType.None;
+    public ForegroundObjectType GalaxyDisplay_CustomObjectType = ForegroundObjectType.Fighter;
     public ShipType GalaxyDisplay_CustomShipType = ShipType.None;
     public int IndexOfAlternateGalaxyLayoutViewInUseByLocalPlayer = -1;
     public MiniMapDisplayMode MiniMapDisplay = MiniMapDisplayMode.Normal;

@@ -27,7 +27,7 @@ public static class Host
     /// <summary>
     /// Starts the game and runs its frames until Application.Quit, the script's quit, or Frames
     /// frames (no limit when negative). Script holds one command a line: wait N, click TEXT,
-    /// clickat X Y, type TEXT, key NAME, screen, quit. Returns what the screen commands printed, which is also
+    /// clickat X Y, move X Y (the mouse, for a frame), type TEXT, key NAME, screen, quit. Returns what the screen commands printed, which is also
     /// written to Echo when given.
     /// </summary>
     public static string Run( string script, int frames = -1, TextWriter echo = null )
@@ -97,8 +97,13 @@ public static class Host
             case "click":
                 return Click( argument );
             case "clickat":
+            case "move":
                 string[] xy = argument.Split( ' ' );
-                return ClickAt( new Vector2( float.Parse( xy[0], CultureInfo.InvariantCulture ), float.Parse( xy[1], CultureInfo.InvariantCulture ) ) );
+                Vector2 point = new Vector2( float.Parse( xy[0], CultureInfo.InvariantCulture ), float.Parse( xy[1], CultureInfo.InvariantCulture ) );
+                if ( command == "clickat" )
+                    return ClickAt( point );
+                mouse = point;
+                return Frame();
             case "type":
                 List<UnityEngine.Event> typed = new List<UnityEngine.Event>();
                 foreach ( char c in argument )
