@@ -43,6 +43,8 @@ public partial class Game {
     public void InitializeGame() {
         if ( this.HasStartedInit ) return;
         this.HasStartedInit = true;
+        // The mouse's world point is the point of the planet view under the cursor.
+        ZenmevelMouseInput.ScreenToWorldPoint = this.PointFromCursor;
         this.SetRunStatus( RunStatus.GameStart, false );
         this.StartMultiStageProcess( MultiStageProcessType.GameInit );
         this.CurrentMultiStageProcessMessage = Language.Current.GetValue( "Start_Loading" );
