@@ -117,7 +117,7 @@ public partial class ForegroundUnitTypeImmutable
 	public bool IsDestroyedWhenNoGuardPosts;
 	public bool IsDestroyedWithCommandStation;
 	public bool IsDestroyedWithConstructionOfEnemyCommandStation;
-	public bool IsEligibleForHomogenousWave = true;
+	public bool IsEligibleForHomogenousWave;
 	public bool IsFastDroneLauncher;
 	public bool IsGuardedUnit;
 	public bool IsHumanWarpGate;

@@ -20,6 +20,7 @@ public partial class ForegroundUnitTypeImmutable
 		BaseAttackPower = 100;
 		AttackRange = 1000;
 		SelfExplosionTypes = new ForegroundObjectType[] { ForegroundObjectType.ExplosionSmall };
+		IsEligibleForHomogenousWave = true;
 		LoadedNameType = Type;
 		LoadedDescriptionType = Type;
 		LoadedCloseZoomImageType = Type;
