@@ -361,6 +361,8 @@ public sealed class AILoop
                 ProfilingStopwatchSet.StartRecordingAgainstSample( "Wait Half A Second; index= " + AIActionIndex );
 
                 Thread.Sleep( 500 );
+                // This runtime cannot abort a thread, so a thread the loop no longer holds ends here.
+                if ( aiThread != Thread.CurrentThread ) return;
 
                 ProfilingStopwatchSet.StopRecordingAgainstCurrentSample( "Wait Half A Second; index= " + AIActionIndex );
 
