@@ -62,6 +62,11 @@ public partial class ForegroundUnitTypeImmutable
 		IsWarpGateWave = IsWarpGateReinforce = Type == ForegroundObjectType.WarpGate;
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
 		IsAIHomeCommandStation = LoadedDescriptionType == ForegroundObjectType.OrbitalCommandStationHomeCore;
+		// Every type takes its owner's orders; the command stations build what the code names as
+		// theirs.
+		CanBeIssuedPlayerCommands = true;
+		if ( ShipType == ShipType.Command_Station )
+			BuyCategories = defaultCommandStationBuyCategories;
 
 		TypeName = Language.CurrentShips.GetValue( LoadedNameType + "_Full" );
 		ShortName = Language.CurrentShips.GetValue( LoadedNameType + "_Short" );

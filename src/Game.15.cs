@@ -45,6 +45,8 @@ public partial class Game {
         this.HasStartedInit = true;
         // The mouse's world point is the point of the planet view under the cursor.
         ZenmevelMouseInput.ScreenToWorldPoint = this.PointFromCursor;
+        // A press over a shown window is the window's, not the game's.
+        ZenmevelMouseInput.IsPointInsideGUIWindow = ZenmevelGUIManager.Instance.GetIsZenmevelPointWithinAShownWindow;
         this.SetRunStatus( RunStatus.GameStart, false );
         this.StartMultiStageProcess( MultiStageProcessType.GameInit );
         this.CurrentMultiStageProcessMessage = Language.Current.GetValue( "Start_Loading" );

@@ -1,5 +1,6 @@
 // Stands in for the maker's mouse tracker outside the GUI: the game feeds it the cursor's screen point
-// each frame (Update), reads it back as a screen or world point, keeps the held-button flags, and
+// each frame (Update), reads it back as a screen or world point and whether it is over a GUI window,
+// keeps the held-button flags, and
 // asks which button the current engine mouse event is for (UnityEngine.Event).
 using System;
 
@@ -22,8 +23,12 @@ public class ZenmevelMouseInput
     public ZenmevelPoint ScreenPoint = ZenmevelPoint.Create( 0, 0 );
     public ZenmevelPoint WorldPoint { get { return ScreenToWorldPoint == null ? ScreenPoint : ScreenToWorldPoint( ScreenPoint ); } }
 
-    /// <summary>Set by the GUI while the cursor is over one of its windows; Update moves it into
-    /// PreviousUpdateWasInsideGUIWindow and clears it for the next frame.</summary>
+    /// <summary>Tells whether a screen point is over a shown GUI window; the game sets it to its GUI's
+    /// own test. While it is unset, no point is.</summary>
+    public static Func<ZenmevelPoint, bool> IsPointInsideGUIWindow = null;
+
+    /// <summary>Whether the cursor was over a shown GUI window at the last Update; Update moves the
+    /// previous answer into PreviousUpdateWasInsideGUIWindow.</summary>
     public bool InsideGUIWindow = false;
     public bool PreviousUpdateWasInsideGUIWindow = false;
 
@@ -35,7 +40,7 @@ public class ZenmevelMouseInput
     {
         ScreenPoint = ZenmevelPoint.Create( ScreenX, ScreenY );
         PreviousUpdateWasInsideGUIWindow = InsideGUIWindow;
-        InsideGUIWindow = false;
+        InsideGUIWindow = IsPointInsideGUIWindow != null && IsPointInsideGUIWindow( ScreenPoint );
     }
 
     /// <summary>The button of the engine's current mouse event: 0 left, 1 right, 2 middle.</summary>
