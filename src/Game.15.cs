@@ -112,7 +112,8 @@ public partial class Game {
 
     /// <summary>
     /// Row 0 holds the buy or tech, give, unload and production pause buttons. Rows 1 to 7 hold 20
-    /// slots each for the categories, the shop items and the build queue below them.
+    /// slots each for the categories, the shop items and the build queue below them. Row 8 holds
+    /// the global buttons.
     /// </summary>
     private void CreateButtonRows() {
         if ( this.ButtonRows.Count > 0 ) return;
@@ -121,12 +122,26 @@ public partial class Game {
         this.UnloadButton = new GameButton( 0, 2, GameButtonType.Blank );
         this.ProductionPlayPauseButton = new GameButton( 0, 3, GameButtonType.Blank );
         this.ButtonRows.Add( new GameButton[] { this.BuyTechButton, this.GiveButton, this.UnloadButton, this.ProductionPlayPauseButton } );
-        for ( int row = 1; row < 8; row++ ) {
+        for ( int row = 1; row < 9; row++ ) {
             GameButton[] buttons = new GameButton[20];
             for ( int col = 0; col < buttons.Length; col++ )
                 buttons[col] = new GameButton( row, col, GameButtonType.None );
             this.ButtonRows.Add( buttons );
         }
+        this.SetGlobalButtonRow();
+    }
+
+    /// <summary>
+    /// The last row takes the global buttons (GameButtonTypeData's Global category) in type order.
+    /// A buy or tech menu clears every row after the first, so the planet view sets them again
+    /// each frame.
+    /// </summary>
+    private void SetGlobalButtonRow() {
+        GameButton[] row = this.ButtonRows[this.ButtonRows.Count - 1];
+        int col = 0;
+        foreach ( GameButtonTypeData data in GameButtonTypeData.Dictionary )
+            if ( data != null && data.Category == GameButtonCategory.Global )
+                row[col++].Type = data.Type;
     }
 
     /// <summary>

@@ -1826,6 +1826,7 @@ using UnityEngine;
                         this.GiveButton.Type = this.GiveButton.IsEnabled ? GameButtonType.Give : GameButtonType.Blank;
                         this.ProductionPlayPauseButton.Type = this.ProductionPlayPauseButton.IsEnabled ? GameButtonType.ProductionPause : GameButtonType.Blank;
                         this.UnloadButton.Type = this.UnloadButton.IsEnabled ? GameButtonType.Unload : GameButtonType.Blank;
+                        this.SetGlobalButtonRow();
 
                         //label the buy button of the type currently being placed
                         if ( this.IsHUDEnabled )
