@@ -27,7 +27,7 @@ public static class Host
     /// <summary>
     /// Starts the game and runs its frames until Application.Quit, the script's quit, or Frames
     /// frames (no limit when negative). Script holds one command a line: wait N, click TEXT,
-    /// clickat X Y, move X Y (the mouse, for a frame), type TEXT, key NAME, screen, quit. Returns what the screen commands printed, which is also
+    /// clickat X Y [right], move X Y (the mouse, for a frame), type TEXT, key NAME, screen, quit. Returns what the screen commands printed, which is also
     /// written to Echo when given.
     /// </summary>
     public static string Run( string script, int frames = -1, TextWriter echo = null )
@@ -101,7 +101,7 @@ public static class Host
                 string[] xy = argument.Split( ' ' );
                 Vector2 point = new Vector2( float.Parse( xy[0], CultureInfo.InvariantCulture ), float.Parse( xy[1], CultureInfo.InvariantCulture ) );
                 if ( command == "clickat" )
-                    return ClickAt( point );
+                    return ClickAt( point, xy.Length > 2 && xy[2] == "right" ? 1 : 0 );
                 mouse = point;
                 return Frame();
             case "type":
@@ -144,17 +144,21 @@ public static class Host
     }
 
     /// <summary>Moves the mouse to Point (screen pixels from the top left), then presses and
-    /// releases the left button there, a frame each.</summary>
-    private static bool ClickAt( Vector2 point )
+    /// releases Button there (0 left, 1 right), a frame each.</summary>
+    private static bool ClickAt( Vector2 point, int button = 0 )
     {
         mouse = point;
         if ( !Frame() )
             return false;
-        Input.Press( KeyCode.Mouse0 );
-        if ( !Frame( MakeEvent( EventType.MouseDown, KeyCode.None, '\0' ) ) )
+        Input.Press( KeyCode.Mouse0 + button );
+        UnityEngine.Event down = MakeEvent( EventType.MouseDown, KeyCode.None, '\0' );
+        down.button = button;
+        if ( !Frame( down ) )
             return false;
-        Input.Release( KeyCode.Mouse0 );
-        return Frame( MakeEvent( EventType.MouseUp, KeyCode.None, '\0' ) );
+        Input.Release( KeyCode.Mouse0 + button );
+        UnityEngine.Event up = MakeEvent( EventType.MouseUp, KeyCode.None, '\0' );
+        up.button = button;
+        return Frame( up );
     }
 
     private static UnityEngine.Event MakeEvent( EventType type, KeyCode key, char character )
