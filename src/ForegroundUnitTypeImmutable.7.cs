@@ -21,6 +21,9 @@ public partial class ForegroundUnitTypeImmutable
 		AttackRange = 1000;
 		SelfExplosionTypes = new ForegroundObjectType[] { ForegroundObjectType.ExplosionSmall };
 		IsEligibleForHomogenousWave = true;
+		// A cap of 0 or more limits a type per planet (Helper_SetMainCombatTurretStuff sets one for
+		// the turrets); the rest have none.
+		HumanPerPlanetShipCap = -1;
 		LoadedNameType = Type;
 		LoadedDescriptionType = Type;
 		LoadedCloseZoomImageType = Type;
@@ -67,6 +70,13 @@ public partial class ForegroundUnitTypeImmutable
 		CanBeIssuedPlayerCommands = true;
 		if ( ShipType == ShipType.Command_Station )
 			BuyCategories = defaultCommandStationBuyCategories;
+		// The space dock builds the fleet ships, marks I to IV (the marks waves pick from,
+		// WaveLogic), from its queue.
+		else if ( Type == ForegroundObjectType.SpaceDock )
+		{
+			HasBuildQueue = true;
+			BuyCategories = new BuyCategory[] { BuyCategory.I, BuyCategory.II, BuyCategory.III, BuyCategory.IV };
+		}
 
 		TypeName = Language.CurrentShips.GetValue( LoadedNameType + "_Full" );
 		ShortName = Language.CurrentShips.GetValue( LoadedNameType + "_Short" );

@@ -5,9 +5,9 @@ using UnityEngine;
 /// the language table under "KeyBind_Name_" and "KeyBind_Desc_" followed by the enum name. The
 /// context follows the name: context-menu binds belong to their menu, hero abilities to a selected
 /// hero, galaxy display binds to the galaxy view, the modifier keys to any time, the rest to play.
-/// Only the binds named after a key (the arrows and the modifier keys) start bound to it, and the
-/// chat box to Return, the key a tutorial is advanced with (MessagesWindow), which is why chat never
-/// opens during a tutorial (Game.OnKeyDownFirst); the others start unbound.
+/// Only the binds named after a key (the arrows, the modifier keys, pause, the speed's plus and minus)
+/// start bound to it, and the chat box to Return, the key a tutorial is advanced with (MessagesWindow),
+/// which is why chat never opens during a tutorial (Game.OnKeyDownFirst); the others start unbound.
 /// </summary>
 public class KeyBindData
 {
@@ -56,6 +56,9 @@ public class KeyBindData
             case KeyBind.Ctrl: this.DefaultKey = KeyCode.LeftControl; this.InputContext = InputContext.AnyTime; break;
             case KeyBind.Alt: this.DefaultKey = KeyCode.LeftAlt; this.InputContext = InputContext.AnyTime; break;
             case KeyBind.OpenChatPopup: this.DefaultKey = KeyCode.Return; break;
+            case KeyBind.InitiateTogglePauseGame: this.DefaultKey = KeyCode.Pause; break;
+            case KeyBind.SimSpeedPlus: this.DefaultKey = KeyCode.Plus; break;
+            case KeyBind.SimSpeedMinus: this.DefaultKey = KeyCode.Minus; break;
         }
     }
 

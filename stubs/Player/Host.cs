@@ -27,7 +27,7 @@ public static class Host
     /// <summary>
     /// Starts the game and runs its frames until Application.Quit, the script's quit, or Frames
     /// frames (no limit when negative). Script holds one command a line: wait N, click TEXT,
-    /// clickat X Y [right], move X Y (the mouse, for a frame), type TEXT, key NAME, screen, quit. Returns what the screen commands printed, which is also
+    /// clickat X Y [right], move X Y (the mouse, for a frame), drag X1 Y1 X2 Y2 (the left button), type TEXT, key NAME, screen, quit. Returns what the screen commands printed, which is also
     /// written to Echo when given.
     /// </summary>
     public static string Run( string script, int frames = -1, TextWriter echo = null )
@@ -104,6 +104,9 @@ public static class Host
                     return ClickAt( point, xy.Length > 2 && xy[2] == "right" ? 1 : 0 );
                 mouse = point;
                 return Frame();
+            case "drag":
+                float[] ends = Array.ConvertAll( argument.Split( ' ' ), v => float.Parse( v, CultureInfo.InvariantCulture ) );
+                return ClickAt( new Vector2( ends[0], ends[1] ), 0, new Vector2( ends[2], ends[3] ) );
             case "type":
                 List<UnityEngine.Event> typed = new List<UnityEngine.Event>();
                 foreach ( char c in argument )
@@ -144,8 +147,9 @@ public static class Host
     }
 
     /// <summary>Moves the mouse to Point (screen pixels from the top left), then presses and
-    /// releases Button there (0 left, 1 right), a frame each.</summary>
-    private static bool ClickAt( Vector2 point, int button = 0 )
+    /// releases Button there (0 left, 1 right), a frame each; with ReleaseAt, the mouse is dragged
+    /// there for a frame before the release.</summary>
+    private static bool ClickAt( Vector2 point, int button = 0, Vector2? releaseAt = null )
     {
         mouse = point;
         if ( !Frame() )
@@ -154,6 +158,9 @@ public static class Host
         UnityEngine.Event down = MakeEvent( EventType.MouseDown, KeyCode.None, '\0' );
         down.button = button;
         if ( !Frame( down ) )
+            return false;
+        mouse = releaseAt ?? point;
+        if ( releaseAt.HasValue && !Frame() )
             return false;
         Input.Release( KeyCode.Mouse0 + button );
         UnityEngine.Event up = MakeEvent( EventType.MouseUp, KeyCode.None, '\0' );
