@@ -50,6 +50,10 @@ public partial class Buy
 			this.Group = "Starship";
 		else if ( Type == BuyCategory.I || Type == BuyCategory.II || Type == BuyCategory.III || Type == BuyCategory.IV || Type == BuyCategory.Core )
 			this.Group = "Fleet";
+		// The command station's categories (ForegroundUnitTypeImmutable) share its menu, one shown
+		// at a time.
+		else if ( Type >= BuyCategory.Economy && Type <= BuyCategory.CommandBuildingCommand )
+			this.Group = "CommandStation";
 		else
 			this.Group = SplitMark( name, out int mark );
 	}

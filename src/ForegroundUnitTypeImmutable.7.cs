@@ -61,6 +61,13 @@ public partial class ForegroundUnitTypeImmutable
 		// ships get at normal combat pace (ForegroundObject.7); everything else stays where it is.
 		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] )
 			BaseMoveSpeed = 100;
+		// What stays where it is is placed where the player clicks and builds itself there, in the
+		// least time a queue gives a unit (ForegroundUnitType).
+		else
+		{
+			BuiltViaDirectPlacement = true;
+			SelfBuildTime = 1;
+		}
 		// The AI's warp gate (AIStartup puts them on its planets) lets both waves and reinforcements in.
 		IsWarpGateWave = IsWarpGateReinforce = Type == ForegroundObjectType.WarpGate;
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
