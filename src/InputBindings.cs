@@ -24,8 +24,10 @@ public class InputBindings
             this.Modifiers = Modifiers;
         }
 
-        // Binds of a context menu close the menu once they have acted.
-        public bool TriesToAutoCloseContextMenu { get { return this.InputContext.ToString().StartsWith( "ContextMenu_" ); } }
+        // Binds of a top-level context menu close the menu once they have acted, unless they open
+        // another menu; a sub-menu (special move, arc placement...) stays open through its
+        // toggles, steps and points until its order is given.
+        public bool TriesToAutoCloseContextMenu { get { return this.InputContext.ToString().EndsWith( "TopLevel" ) && !this.Bind.ToString().EndsWith( "ContextMenu" ); } }
 
         /// <summary>
         /// For example "Ctrl+Shift+A"; empty when nothing is bound.
@@ -74,14 +76,18 @@ public class InputBindings
         for ( int i = 0; i < game.ActiveKeyboardKeyCodes.Length; i++ )
             game.ActiveKeyboardKeyCodes[i] = Input.GetKey( (KeyCode)i );
         EventModifiers held = GetHeldModifiers();
+        // Every held bind is logged before any acts, so a bind sees the binds held with it.
+        List<KeyBind> pressed = new List<KeyBind>();
         foreach ( InputKeyBinding binding in this.Bindings.Values ) {
             if ( binding.Key == KeyCode.None || !ActiveInputContexts[(int)binding.InputContext] || !Input.GetKey( binding.Key ) ) continue;
-            // A modifier key is a bind of its own; any other key needs exactly its modifiers, so
-            // Ctrl+A does not also fire the bind on A.
-            if ( !IsModifierKey( binding.Key ) && binding.Modifiers != held ) continue;
+            // A modifier key is a bind of its own; any other key needs its modifiers held, and fires
+            // while other binds' modifiers are held too (a control group's number while Ctrl sets it).
+            if ( !IsModifierKey( binding.Key ) && ( binding.Modifiers & ~held ) != 0 ) continue;
             game.LogKeyDown( binding.Bind );
-            if ( Input.GetKeyDown( binding.Key ) ) game.OnKeyDownFirst( binding.Bind );
+            if ( Input.GetKeyDown( binding.Key ) ) pressed.Add( binding.Bind );
         }
+        foreach ( KeyBind bind in pressed )
+            game.OnKeyDownFirst( bind );
         // Menu items that stand for a bind were clicked during the last GUI frame.
         foreach ( KeyBind bind in game.KeyBindsActivatedByGUIAliasLastFrame ) {
             game.LogKeyDown( bind );

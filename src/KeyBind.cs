@@ -1,7 +1,7 @@
 /// <summary>
-/// Indexes Game.ActiveKeyBinds. Code reads some binds by number: 129 as Shift, 141 and 142 as the add-5 and
-/// add-10 modifiers, which are kept; the other numbers it reads (5, 8, 9, 23, 50-55, 111, 112, 120, 126-128,
-/// 130-136, 140, 151-153, 160, 189) stay free of names.
+/// Indexes Game.ActiveKeyBinds. Code reads some binds by number: 126 as the one held to set a control group,
+/// 129 as Shift, 141 and 142 as the add-5 and add-10 modifiers, which are kept; the other numbers it reads (5,
+/// 8, 9, 23, 50-55, 111, 112, 120, 127, 128, 130-136, 140, 151-153, 160, 189) stay free of names.
 /// </summary>
 public enum KeyBind
 {
@@ -118,6 +118,7 @@ public enum KeyBind
     SelectAllIdleMilitaryUnits,
     Stop,
     SelectionContextMenuTop_Stop,
+    SetControlGroup = 126,
     Shift = 129,
     AutoLoad = 137,
     SelectionContextMenuTop_AutoLoad,

@@ -5,8 +5,9 @@ using UnityEngine;
 /// the language table under "KeyBind_Name_" and "KeyBind_Desc_" followed by the enum name. The
 /// context follows the name: context-menu binds belong to their menu, hero abilities to a selected
 /// hero, galaxy display binds to the galaxy view, the modifier keys to any time, the rest to play.
-/// Only the binds named after a key (the arrows, the modifier keys, pause, the speed's plus and minus)
-/// start bound to it, and the chat box to Return, the key a tutorial is advanced with (MessagesWindow),
+/// Only the binds named after a key (the arrows, the modifier keys, pause, the speed's plus and minus,
+/// the context menu's menu key, the control groups' digits) start bound to it, with Ctrl held to set a
+/// control group, and the chat box to Return, the key a tutorial is advanced with (MessagesWindow),
 /// which is why chat never opens during a tutorial (Game.OnKeyDownFirst); the others start unbound.
 /// </summary>
 public class KeyBindData
@@ -46,6 +47,8 @@ public class KeyBindData
         else if (name.StartsWith("SetGalaxyDisplayModeTo_") || name.StartsWith("SetGalaxyFilterTo_"))
             this.InputContext = InputContext.GalaxyView;
 
+        if (name.StartsWith("ControlGroup_"))
+            this.DefaultKey = KeyCode.Alpha0 + (name[name.Length - 1] - '0');
         switch (Bind)
         {
             case KeyBind.Up: this.DefaultKey = KeyCode.UpArrow; break;
@@ -59,6 +62,8 @@ public class KeyBindData
             case KeyBind.InitiateTogglePauseGame: this.DefaultKey = KeyCode.Pause; break;
             case KeyBind.SimSpeedPlus: this.DefaultKey = KeyCode.Plus; break;
             case KeyBind.SimSpeedMinus: this.DefaultKey = KeyCode.Minus; break;
+            case KeyBind.OpenDefaultContextMenu: this.DefaultKey = KeyCode.Menu; break;
+            case KeyBind.SetControlGroup: this.DefaultKey = KeyCode.LeftControl; this.InputContext = InputContext.AnyTime; break;
         }
     }
 

@@ -27,7 +27,7 @@ public static class Host
     /// <summary>
     /// Starts the game and runs its frames until Application.Quit, the script's quit, or Frames
     /// frames (no limit when negative). Script holds one command a line: wait N, click TEXT,
-    /// clickat X Y [right], move X Y (the mouse, for a frame), drag X1 Y1 X2 Y2 (the left button), type TEXT, key NAME, screen, quit. Returns what the screen commands printed, which is also
+    /// clickat X Y [right], move X Y (the mouse, for a frame), drag X1 Y1 X2 Y2 (the left button), type TEXT, key NAME[+NAME...], screen, quit. Returns what the screen commands printed, which is also
     /// written to Echo when given.
     /// </summary>
     public static string Run( string script, int frames = -1, TextWriter echo = null )
@@ -113,11 +113,20 @@ public static class Host
                     typed.Add( MakeEvent( EventType.KeyDown, KeyCode.None, c ) );
                 return Frame( typed.ToArray() );
             case "key":
-                KeyCode key = (KeyCode)Enum.Parse( typeof( KeyCode ), argument );
+                // NAME+NAME holds the first keys down from a frame before the last is pressed
+                // (LeftControl+Alpha1).
+                KeyCode[] keys = Array.ConvertAll( argument.Split( '+' ), k => (KeyCode)Enum.Parse( typeof( KeyCode ), k ) );
+                KeyCode key = keys[keys.Length - 1];
+                foreach ( KeyCode held in keys )
+                    if ( held != key )
+                        Input.Press( held );
+                if ( keys.Length > 1 && !Frame() )
+                    return false;
                 Input.Press( key );
                 if ( !Frame( MakeEvent( EventType.KeyDown, key, '\0' ) ) )
                     return false;
-                Input.Release( key );
+                foreach ( KeyCode held in keys )
+                    Input.Release( held );
                 return Frame( MakeEvent( EventType.KeyUp, key, '\0' ) );
             case "screen":
                 Print( "screen (frame " + frame + ")" );
