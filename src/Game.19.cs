@@ -120,7 +120,10 @@ public partial class Game {
                         if ( player.Type == PlayerType.Player )
                             this.Options.OriginalStartingHumanPlayers++;
                     }
-                    // The planets the humans chose in the lobby are their homeworlds.
+                    // The planets the humans chose in the lobby are their homeworlds; a tutorial is
+                    // played from planet 0 (TutorialStep.PrimaryPlanet).
+                    if ( this.CurrentTutorial != null )
+                        this.planets[0].SetControllingPlayer( this.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessLoggedInAs ) );
                     foreach ( Planet planet in this.planets ) {
                         if ( planet.ControllingPlayer < 0 || this.players[planet.ControllingPlayer].Type != PlayerType.Player ) continue;
                         planet.PlayerHomePlanet = planet.ControllingPlayer;
@@ -137,7 +140,8 @@ public partial class Game {
                     }
                     foreach ( Planet planet in this.planets ) {
                         if ( planet.ControllingPlayer < 0 ) continue;
-                        AIStartup.CreateStartingUnits( planet.ControllingPlayer, planet, StartGameFromLobby_mapRandom, false, false );
+                        AIStartup.CreateStartingUnits( planet.ControllingPlayer, planet, StartGameFromLobby_mapRandom, this.CurrentTutorial != null,
+                            this.CurrentTutorial != null && this.CurrentTutorial.InternalTutorialNumber == TutorialType.Intermediate );
                     }
                     break;
                 case 3:
@@ -177,7 +181,8 @@ public partial class Game {
     /// <summary>
     /// Each AI player takes as home the free planet farthest from the homeworlds placed so far.
     /// Every other free planet goes to the AI whose home is nearest by links, and the planets next
-    /// to an AI home are its core planets.
+    /// to an AI home are its core planets. In a tutorial the AI holds only its homes: the tutorial's
+    /// first step puts the AI on the free planets it needs (TutorialStep).
     /// </summary>
     private void SeedAIPlanets() {
         List<Planet> homes = new List<Planet>();
@@ -202,7 +207,7 @@ public partial class Game {
             homes.Add( best );
             aiPlayers.Add( player );
         }
-        if ( aiPlayers.Count == 0 ) return;
+        if ( aiPlayers.Count == 0 || this.CurrentTutorial != null ) return;
         Dictionary<Planet, int> nearestDistance = new Dictionary<Planet, int>();
         Dictionary<Planet, Player> nearestAI = new Dictionary<Planet, Player>();
         foreach ( Player player in aiPlayers ) {

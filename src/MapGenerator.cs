@@ -680,6 +680,21 @@ public class MapGenerator
         // Names are drawn from mapRandom, so the same seed gives the same names.
         foreach ( Planet p in planets ) p.SetRandomName( mapRandom, false );
 
+        // A tutorial reads its planets by number (TutorialStep: 0 the home, 1 and 2 beside it, the
+        // enemy 1 or 8), and the placement above puts the obstacles among the first numbers: in a
+        // tutorial the planets are numbered by links from the first starting planet, obstacles last.
+        if ( Game.Instance.CurrentTutorial != null )
+        {
+            FindDistancesFromFirstPlanet( lastPlanetStarting );
+            planets.Sort( delegate ( Planet p1, Planet p2 )
+            {
+                if ( p1.IsObstacle != p2.IsObstacle ) return p1.IsObstacle.CompareTo( p2.IsObstacle );
+                if ( p1.DistanceFromFirstPlanet != p2.DistanceFromFirstPlanet ) return p1.DistanceFromFirstPlanet.CompareTo( p2.DistanceFromFirstPlanet );
+                return p1.PlanetNumber.CompareTo( p2.PlanetNumber );
+            } );
+            for ( int i = 0; i < planets.Count; i++ ) planets[i].PlanetNumber = i;
+        }
+
         //seed bonus neutral types
         {
             Dictionary<ShipType, bool> seenTypes = new Dictionary<ShipType, bool>();
