@@ -88,6 +88,7 @@ public class LobbyPlayer : AbstractZenmevelWindow
             AddButton(100, 40, Language.Current.GetValue("Exit"), delegate
             {
                 Game.Instance.IsGameHostNonSim = false;
+                Game.Instance.CurrentTutorial = null;
 
                 Game.Instance.InLobby = false;
                 LobbyOptions.Instance.SetAllAccessibilityToNormal();
@@ -322,6 +323,7 @@ public class LobbyPlayer : AbstractZenmevelWindow
                 break;
             case KeyCode.Escape:
                 Game.Instance.IsGameHostNonSim = false;
+                Game.Instance.CurrentTutorial = null;
 
                 Game.Instance.InLobby = false;
                 LobbyOptions.Instance.SetAllAccessibilityToNormal();

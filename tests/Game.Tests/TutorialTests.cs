@@ -4,8 +4,9 @@ using Xunit;
 public class TutorialTests
 {
     /// <summary>
-    /// The first basic tutorial, picked in the tutorials window, starts a game from the lobby on
-    /// planet 0, with its neighbours 1 and 2 and the AI on its homes only; step 0 leaves the home
+    /// A tutorial whose lobby is left ends there. The first basic tutorial, picked in the tutorials
+    /// window, starts a game from the lobby on planet 0, with its neighbours 1 and 2 and the AI on
+    /// its homes only; step 0 leaves the home
     /// command station and one scout, step 1 welcomes and waits for Enter (its completion line,
     /// clicked), step 2 asks for the home command station.
     /// </summary>
@@ -14,7 +15,11 @@ public class TutorialTests
     {
         try
         {
-            string screen = GameRun.Run( "wait 300\nclick MainMen_btnTutorial\nwait 5\nclick Tutorial_Basic1\nwait 30\nclickat 1002 573\nwait 10\n" +
+            // A tutorial whose lobby is left is over: the next game is no tutorial.
+            GameRun.Run( "wait 300\nclick MainMen_btnTutorial\nwait 5\nclick Tutorial_Basic2\nwait 30\nclickat 1002 573\nwait 10\nkey Escape\nwait 30\nquit\n" );
+            Assert.Null( Game.Instance.CurrentTutorial );
+
+            string screen = GameRun.Run( "wait 5\nclick MainMen_btnTutorial\nwait 5\nclick Tutorial_Basic1\nwait 30\n" +
                 "click StartGame\nwait 120\nscreen\nclick All_Cmplt\nwait 60\nscreen\nquit\n" );
 
             string[] screens = screen.Split( "screen (" );
