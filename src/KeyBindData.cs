@@ -6,8 +6,9 @@ using UnityEngine;
 /// context follows the name: context-menu binds belong to their menu, hero abilities to a selected
 /// hero, galaxy display binds to the galaxy view, the modifier keys to any time, the rest to play.
 /// Only the binds named after a key (the arrows and the modifier keys) start bound to it, and the
-/// chat box to Return, the key a tutorial is advanced with (MessagesWindow), which is why chat never
-/// opens during a tutorial (Game.OnKeyDownFirst); the others start unbound.
+/// chat box and the tutorial's advance to Return, the key a tutorial is advanced with
+/// (TutorialStep.OnEnterKeyPressed), which is why chat never opens during a tutorial
+/// (Game.OnKeyDownFirst); the others start unbound.
 /// </summary>
 public class KeyBindData
 {
@@ -56,6 +57,7 @@ public class KeyBindData
             case KeyBind.Ctrl: this.DefaultKey = KeyCode.LeftControl; this.InputContext = InputContext.AnyTime; break;
             case KeyBind.Alt: this.DefaultKey = KeyCode.LeftAlt; this.InputContext = InputContext.AnyTime; break;
             case KeyBind.OpenChatPopup: this.DefaultKey = KeyCode.Return; break;
+            case KeyBind.AdvanceTutorial: this.DefaultKey = KeyCode.Return; break;
         }
     }
 

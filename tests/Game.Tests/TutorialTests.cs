@@ -1,27 +1,39 @@
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class TutorialTests
 {
+    /// <summary>The click on the unit of that type on planet 0, where the view is; a run starts with
+    /// the mouse in the corner, which scrolls the view, so the click comes first.</summary>
+    private static string ClickOn( ForegroundObjectType Type )
+    {
+        ForegroundObject unit = Game.Instance.planets[0].FgPlayerUnits.First( u => u.UnitData.Immutable.Type == Type );
+        ZenmevelPoint point = Game.Instance.PointToCursor( unit.LocationCenter );
+        return "clickat " + point.X + " " + point.Y + "\nwait 60\n";
+    }
+
     /// <summary>
     /// A tutorial whose lobby is left ends there. The first basic tutorial, picked in the tutorials
     /// window, starts a game from the lobby on planet 0, with its neighbours 1 and 2 and the AI on
-    /// its homes only; step 0 leaves the home
-    /// command station and one scout, step 1 welcomes and waits for Enter (its completion line,
-    /// clicked), step 2 asks for the home command station.
+    /// its homes only; step 0 leaves the home command station and one scout, step 1 welcomes and
+    /// waits for Enter, step 2 for the home command station to be selected and Enter, step 3 for the
+    /// scout.
     /// </summary>
     [Fact]
     public void ATutorialFromTheTutorialsWindowStartsAGameAndItsStepsAdvance()
     {
+        GameRun.Run( "wait 300\nclick MainMen_btnTutorial\nwait 5\nclick Tutorial_Basic2\nwait 30\nclickat 1002 573\nwait 10\nkey Escape\nwait 30\nquit\n" );
+        Assert.Null( Game.Instance.CurrentTutorial );
+
+        // Enter, the tutorial's key by default.
+        InputBindings.InputKeyBinding advance = Game.Instance.GameSettings.Bindings.Bindings[KeyBind.AdvanceTutorial];
+        KeyCode oldAdvance = advance.Key;
+        advance.Key = KeyBindData.GetDataForBind( KeyBind.AdvanceTutorial ).DefaultKey;
         try
         {
-            // A tutorial whose lobby is left is over: the next game is no tutorial.
-            GameRun.Run( "wait 300\nclick MainMen_btnTutorial\nwait 5\nclick Tutorial_Basic2\nwait 30\nclickat 1002 573\nwait 10\nkey Escape\nwait 30\nquit\n" );
-            Assert.Null( Game.Instance.CurrentTutorial );
-
             string screen = GameRun.Run( "wait 5\nclick MainMen_btnTutorial\nwait 5\nclick Tutorial_Basic1\nwait 30\n" +
-                "click StartGame\nwait 120\nscreen\nclick All_Cmplt\nwait 60\nscreen\nquit\n" );
-
+                "click StartGame\nwait 120\nscreen\nkey Return\nwait 60\nscreen\nquit\n" );
             string[] screens = screen.Split( "screen (" );
             Assert.Contains( "Bas_1Wel_1", screens[1] );
             Assert.Contains( "All_Cmplt", screens[1] );
@@ -30,7 +42,6 @@ public class TutorialTests
             Assert.DoesNotContain( "Bas_1Wel_1", screens[2] );
 
             Game game = Game.Instance;
-            Assert.Equal( 2, game.CurrentTutorial.InternalStepNumber );
             Planet home = game.planets[0];
             Assert.Equal( 0, home.PlayerHomePlanet );
             Assert.Equal( new[] { ForegroundObjectType.ArmoredScout, ForegroundObjectType.OrbitalCommandStationHome }.OrderBy( t => t ),
@@ -40,11 +51,24 @@ public class TutorialTests
             foreach ( Planet planet in game.planets.Where( p => p.ControllingPlayer >= 8 ) )
                 Assert.Equal( planet.ControllingPlayer, planet.PlayerHomePlanet );
             Assert.True( game.planets.Count( p => p.ControllingPlayer >= 8 ) >= 1 );
+
+            screen = GameRun.Run( ClickOn( ForegroundObjectType.OrbitalCommandStationHome ) + "screen\nkey Return\nwait 60\nscreen\nquit\n" );
+            screens = screen.Split( "screen (" );
+            Assert.Contains( "Bas_Home_1", screens[1] );
+            Assert.Contains( "All_Cmplt", screens[1] );
+            Assert.Contains( "Bas_SelScout_1", screens[2] );
+            Assert.Contains( "All_Incmplt", screens[2] );
+
+            screen = GameRun.Run( ClickOn( ForegroundObjectType.ArmoredScout ) + "key Return\nwait 60\nscreen\nquit\n" );
+            Assert.Contains( "Bas_ZoomOut_1", screen );
+            Assert.Equal( 4, game.CurrentTutorial.InternalStepNumber );
             Assert.False( game.IsGameOver );
         }
         finally
         {
             Game.Instance.ShutdownGame( false, true );
+            advance.Key = oldAdvance;
+            Game.Instance.GameSettings.SaveToDisk();
         }
     }
 }
