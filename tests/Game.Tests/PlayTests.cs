@@ -1,0 +1,159 @@
+using System;
+using System.Linq;
+using Xunit;
+
+public class PlayTests
+{
+    /// <summary>Hosts a game on the 40-planet map of seed 12345 from Aosgen, whose planet view
+    /// shows the command station at 960,540 and the space dock at 1760,540.</summary>
+    private const string HostAndStart =
+        "wait 300\nclick MainMen_btnHost\nwait 30\nclickat 1002 573\nwait 5\nclickat 287 928\nclick 40\nwait 5\nclickat 219 1013\n" +
+        "key Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\n" +
+        "type 12345\nwait 5\nclick GenerateMap\nwait 10\nclickat 768 333\nwait 10\nclick StartGame\nwait 120\n";
+
+    /// <summary>The selected builder's first category shows its first item at 40,896 (the space
+    /// dock's fighter, the command station's space dock).</summary>
+    private const string BuyFirstItem = "wait 10\nclickat 40 896\nwait 10\n";
+
+    private static Player Human { get { return Game.Instance.players[0]; } }
+
+    private static ForegroundObject[] UnitsOf( ForegroundObjectType Type )
+    {
+        return Game.Instance.globalFgObjectsInternal.Values.Where( u => u.UnitData.PlayerNumber == 0 && u.UnitData.Immutable.Type == Type ).ToArray();
+    }
+
+    /// <summary>Goes on with the running game. Each run starts with the mouse at the top left,
+    /// where it would scroll the planet view, so it is brought to the middle first.</summary>
+    private static void Play( string Script, int Frames = -1 )
+    {
+        GameRun.Run( "move 960 540\n" + Script, Frames );
+    }
+
+    /// <summary>Lets the game run until Done holds; the simulation keeps real time, so frames alone
+    /// say little about how far it got.</summary>
+    private static void RunUntil( Func<bool> Done )
+    {
+        for ( int i = 0; i < 40 && !Done(); i++ )
+            Play( "", 60 );
+        Assert.True( Done() );
+    }
+
+    private static ZenmevelPoint WorldAt( int X, int Y )
+    {
+        return Game.Instance.PointFromCursor( ZenmevelPoint.Create( X, Y ) );
+    }
+
+    private static bool IsNear( ForegroundObject Unit, ZenmevelPoint Point )
+    {
+        return Math.Abs( Unit.LocationCenter.X - Point.X ) <= 30 && Math.Abs( Unit.LocationCenter.Y - Point.Y ) <= 30;
+    }
+
+    /// <summary>
+    /// The space dock's buy button queues a fighter, which the dock builds for a metal; the command
+    /// station's buy button places a space dock where clicked, which builds itself there.
+    /// </summary>
+    [Fact]
+    public void TheHomeworldBuildsAShipFromItsDockAndAStructureWhereItIsPlaced()
+    {
+        try
+        {
+            GameRun.Run( HostAndStart + "clickat 1760 540\n" + BuyFirstItem + "quit\n" );
+            FInt metal = Human.StoredMetal;
+            ForegroundObject dock = UnitsOf( ForegroundObjectType.SpaceDock ).Single();
+            Assert.Equal( ForegroundObjectType.Fighter, dock.BuyQueue.Single().TypeToBuild );
+            RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
+            Assert.Empty( dock.BuyQueue );
+            Assert.Equal( metal - Mat.One, Human.StoredMetal );
+
+            Play( "clickat 960 540\n" + BuyFirstItem + "quit\n" );
+            // The click that starts a placement places nothing for 300 ms (real time).
+            System.Threading.Thread.Sleep( 400 );
+            Play( "clickat 1400 800\nwait 5\nquit\n" );
+            RunUntil( () => UnitsOf( ForegroundObjectType.SpaceDock ).Length == 2 );
+            ForegroundObject placed = UnitsOf( ForegroundObjectType.SpaceDock ).Single( d => d != dock );
+            Assert.Equal( WorldAt( 1400, 800 ), placed.LocationCenter );
+            RunUntil( () => !placed.IsSelfBuilding );
+        }
+        finally
+        {
+            Game.Instance.ShutdownGame( false, true );
+        }
+    }
+
+    /// <summary>
+    /// A ship taken in a box goes where the right button points; Ctrl and a digit make the
+    /// selection a control group that the digit brings back; the selection's menu sends it on an
+    /// attack move to a point set on the map; the pause key stops the game's clock and starts it
+    /// again, and plus speeds it up.
+    /// </summary>
+    [Fact]
+    public void ASelectedShipGoesWhereOrderedAndTheGamePausesResumesAndSpeedsUp()
+    {
+        try
+        {
+            GameRun.Run( HostAndStart + "clickat 1760 540\n" + BuyFirstItem + "quit\n" );
+            // Settings saved before these binds had keys keep them unbound.
+            foreach ( KeyBind bind in new[] { KeyBind.InitiateTogglePauseGame, KeyBind.SimSpeedPlus, KeyBind.OpenDefaultContextMenu, KeyBind.SetControlGroup, KeyBind.ControlGroup_1 } )
+                Game.Instance.GameSettings.Bindings.Bindings[bind].Key = KeyBindData.GetDataForBind( bind ).DefaultKey;
+            RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
+            ForegroundObject fighter = UnitsOf( ForegroundObjectType.Fighter ).Single();
+
+            Play( "drag 1650 450 1850 650\nwait 5\nclickat 1000 300 right\nwait 5\nquit\n" );
+            Assert.True( fighter.IsSelectedNonSim );
+            RunUntil( () => IsNear( fighter, WorldAt( 1000, 300 ) ) );
+
+            Play( "key LeftControl+Alpha1\nwait 5\nclickat 300 300\nwait 5\nquit\n" );
+            Assert.Empty( Game.Instance.selectedObjs );
+            Assert.Contains( fighter, Human.HumanControlGroups[1] );
+            // A second press within 350 ms (real time) of the first would centre on the group instead.
+            System.Threading.Thread.Sleep( 400 );
+            Play( "key Alpha1\nwait 5\nquit\n" );
+            Assert.True( fighter.IsSelectedNonSim );
+
+            Play( "move 1000 300\nkey Menu\nwait 5\nclick ContextMenu_SpecialMove\nwait 5\nclick ContextMenu_FireWhileMoving\nwait 5\n" +
+                "click ContextMenu_SetDestination\nwait 5\nclickat 900 700\nwait 5\nclick ContextMenu_Execute\nwait 5\nquit\n" );
+            RunUntil( () => IsNear( fighter, WorldAt( 900, 700 ) ) );
+            Assert.True( fighter.IsAttackMoving );
+
+            Play( "key Pause\nwait 5\nquit\n" );
+            RunUntil( () => Game.Instance.RunStatus == RunStatus.Paused );
+            int second = Game.Instance.GameSecond;
+            Play( "", 300 );
+            Assert.Equal( second, Game.Instance.GameSecond );
+            Play( "key Pause\nwait 5\nkey Plus\nwait 5\nquit\n" );
+            RunUntil( () => Game.Instance.GameSecond > second && Game.Instance.GameSpeed == 1 );
+        }
+        finally
+        {
+            Game.Instance.ShutdownGame( false, true );
+        }
+    }
+
+    /// <summary>
+    /// A tech asked for as the tech buttons ask (ResearchTech) is unlocked for its knowledge, once;
+    /// one that costs hero unlock points the player lacks stays locked.
+    /// </summary>
+    [Fact]
+    public void ResearchingATechSpendsItsKnowledgeOnceAndNeedsWhatItCosts()
+    {
+        try
+        {
+            GameRun.Run( HostAndStart + "quit\n" );
+            FInt knowledge = Human.StoredKnowledge;
+            foreach ( TechType tech in new[] { TechType.UnlockEngineerDroneII, TechType.UnlockEngineerDroneII, TechType.UnlockHeroFlakModule } )
+            {
+                GameCommand command = GameCommand.Create( GameCommandType.ResearchTech, false );
+                command.Fill( (int)tech, Game.Instance.relatedPlayer );
+                Game.Instance.RequestGameCommand( command );
+            }
+            RunUntil( () => Human.UnlockedTechTypes.Contains( TechType.UnlockEngineerDroneII ) );
+            Play( "", 120 );
+            Assert.Equal( knowledge - DatabaseContent.TechPrototypes[(int)TechType.UnlockEngineerDroneII].PurchaseCost, Human.StoredKnowledge );
+            Assert.DoesNotContain( TechType.UnlockHeroFlakModule, Human.UnlockedTechTypes );
+        }
+        finally
+        {
+            Game.Instance.ShutdownGame( false, true );
+        }
+    }
+}
