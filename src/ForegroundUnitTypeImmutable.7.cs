@@ -58,9 +58,13 @@ public partial class ForegroundUnitTypeImmutable
 		IsTriangleOrBonusFleetShip = ShipType == ShipType.Fighter || ShipType == ShipType.Bomber || ShipType == ShipType.Cruiser ||
 			Array.IndexOf( DatabaseContent.AllBonusShipTypes, ShipType ) >= 0;
 		// The ship types DatabaseContent counts as mobile military move, at the least speed the AI's
-		// ships get at normal combat pace (ForegroundObject.7); everything else stays where it is.
+		// ships get at normal combat pace (ForegroundObject.7), and through wormholes; everything else
+		// stays where it is.
 		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] )
+		{
 			BaseMoveSpeed = 100;
+			CanGoThroughWormholes = true;
+		}
 		// What stays where it is is placed where the player clicks and builds itself there, in the
 		// least time a queue gives a unit (ForegroundUnitType).
 		else

@@ -130,6 +130,38 @@ public class PlayTests
     }
 
     /// <summary>
+    /// A ship sent to a neighbouring AI planet from the galaxy map goes through the wormhole, and
+    /// the right button on an enemy there makes it that ship's target.
+    /// </summary>
+    [Fact]
+    public void AShipSentThroughAWormholeAttacksTheEnemyPointedAt()
+    {
+        try
+        {
+            GameRun.Run( HostAndStart + "clickat 1760 540\n" + BuyFirstItem + "quit\n" );
+            RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
+            ForegroundObject fighter = UnitsOf( ForegroundObjectType.Fighter ).Single();
+            // The global bar's third button opens the map menu; Asce shows at 729,448 on the galaxy map.
+            Play( "drag 1650 450 1850 650\nwait 5\nclickat 120 1029\nwait 5\nclick ContextMenu_OpenGalaxyMap\nwait 5\nclickat 729 448 right\nwait 5\nquit\n" );
+            Planet asce = Game.Instance.planets.Single( p => p.Name == "Asce" );
+            RunUntil( () => fighter.CurrentPlanet == asce );
+
+            Play( "clickat 729 448\nwait 5\ndrag 900 480 1020 600\nwait 5\nquit\n" );
+            Assert.Same( asce, Game.Instance.LocalCurrentPlanetNonSim );
+            Assert.True( fighter.IsSelectedNonSim );
+            ForegroundObject enemy = asce.FgPlayerUnits.Where( u => u.UnitData.PlayerNumber != 0 && u.UnitData.MoveSpeed == 0 ).First();
+            // The view is brought over the enemy, as the player would scroll it.
+            Game.Instance.SetViewportCenter( enemy.LocationCenter.X, enemy.LocationCenter.Y );
+            Play( "clickat 960 540 right\nwait 5\nquit\n" );
+            RunUntil( () => fighter.CurrentCommands != null && fighter.CurrentCommands.Any( c => c.Type == UnitCommandType.Attack && c.TargetObject == enemy ) );
+        }
+        finally
+        {
+            Game.Instance.ShutdownGame( false, true );
+        }
+    }
+
+    /// <summary>
     /// A tech asked for as the tech buttons ask (ResearchTech) is unlocked for its knowledge, once;
     /// one that costs hero unlock points the player lacks stays locked.
     /// </summary>
