@@ -85,7 +85,9 @@ public partial class Game {
                     parts = Message.Split( new char[] { '|' }, 3 );
                     this.IsGameHostNonSim = false;
                     this.SetLoggedInLocalPlayerNumberAs( Convert.ToInt32( parts[0] ) );
-                    this.Options.ReadStateString( parts[2], true );
+                    // The lobby's controls are made when it first shows, and it then asks the host
+                    // for everything again.
+                    this.Options.ReadStateString( parts[2], LobbyOptions.Instance.HasInitialized );
                     this.InLobby = true;
                     NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.S_LobbyPlayerInit,
                         ColorMath.SerializeToInt( this.GameSettings.CurrentProfile.PreferredColor ) + "|" + this.GameSettings.CurrentPlayerName + "|" +
@@ -111,7 +113,8 @@ public partial class Game {
                 case NetworkMessageType.C_LobbyReadinessUpdate:
                     parts = Message.Split( '|' );
                     this.players[Convert.ToInt32( parts[0] )].IsReadyToStart = Convert.ToBoolean( parts[1] );
-                    LobbyPlayer.Instance.UpdatePlayerReadinessFromData( Convert.ToInt32( parts[0] ) );
+                    if ( LobbyPlayer.Instance.HasInitialized )
+                        LobbyPlayer.Instance.UpdatePlayerReadinessFromData( Convert.ToInt32( parts[0] ) );
                     break;
                 case NetworkMessageType.C_LobbyMapUpdate:
                     if ( this.IsGameHostNonSim ) break;
@@ -166,7 +169,8 @@ public partial class Game {
                         NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.S_RequestFullSync, "" );
                     break;
                 case NetworkMessageType.C_FullSync:
-                    this.ReadWorldStateMessage( Message );
+                    foreach ( string part in Message.Split( '\n' ) )
+                        this.ReadWorldStateMessage( part );
                     break;
                 default:
                     Configuration.WriteToErrorFile( "ClientReceivingData.txt", "Unknown client message type", Type + "|" + Message );
@@ -202,7 +206,9 @@ public partial class Game {
         player.HideHandicapOnGalaxyStats = Convert.ToBoolean( Parts[10] );
         player.HumanPlayerRole = (HumanPlayerRole)Convert.ToInt32( Parts[11] );
         player.SlotIsReservedInLobby = Convert.ToBoolean( Parts[12] );
-        LobbyPlayer.Instance.UpdatePlayerDisplayFromData( player.Number );
+        // Before the lobby first shows it has no slots to show this in; it asks again then.
+        if ( LobbyPlayer.Instance.HasInitialized )
+            LobbyPlayer.Instance.UpdatePlayerDisplayFromData( player.Number );
     }
 
     /// <summary>
@@ -242,13 +248,12 @@ public partial class Game {
         // The players reseed from the state they are sent, so the host takes the same seed.
         if ( this.GameRandomSim != null )
             this.GameRandomSim.ReinitializeWithSeed( this.MapRandomSeed + this.GameSecond );
-        List<string> messages = this.CreateWorldStateMessages( BeginGameAfterSync );
-        for ( int i = 0; i < messages.Count; i++ ) {
-            if ( ToPlayerNumber >= 0 )
-                NetworkServerWrapper.Instance.SendPerPlayerMessage( false, NetworkMessageType.C_FullSync, messages[i], ToPlayerNumber );
-            else
-                NetworkServerWrapper.Instance.SendGlobalMessage( SendToSelf, NetworkMessageType.C_FullSync, messages[i] );
-        }
+        // One message, a part a line, so a player reads the whole game in one frame.
+        string message = string.Join( "\n", this.CreateWorldStateMessages( BeginGameAfterSync ) );
+        if ( ToPlayerNumber >= 0 )
+            NetworkServerWrapper.Instance.SendPerPlayerMessage( false, NetworkMessageType.C_FullSync, message, ToPlayerNumber );
+        else
+            NetworkServerWrapper.Instance.SendGlobalMessage( SendToSelf, NetworkMessageType.C_FullSync, message );
         if ( AlsoDoFullAISync )
             this.DoFullAISync();
     }

@@ -67,6 +67,8 @@ public partial class Game {
         this.LastCurrentPlanetShipTypesGameSecond = -1;
         this.CurrentAISyncCycleNonSim = 0;
         this.PutIntoColdStorageCycle = 0;
+        // The budgets carry over from turn to turn, so every peer's game starts them afresh.
+        PerformanceThrottling.Initialize();
 
         ThreatFleetLogic.Instance.PerformClearEntireGameLogic();
         HackingLogic.Instance.PerformClearEntireGameLogic();
@@ -160,9 +162,10 @@ public partial class Game {
                             hasRemotePlayers = true;
                     this.InLobby = false;
                     LobbyPlayer.Instance.BeginGameFromLobby();
-                    // Sent after the host has begun turn 1, so the players begin the same turn.
+                    // Sent after the host has begun turn 1, so the players begin the same turn. The
+                    // host loads it too, so every peer begins from the same loaded state.
                     if ( hasRemotePlayers )
-                        this.DoFullSync( false, false, -1, true );
+                        this.DoFullSync( true, false, -1, true );
                     return false;
             }
         } catch ( Exception e ) {

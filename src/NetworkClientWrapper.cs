@@ -13,6 +13,7 @@ using System.Collections.Generic;
 public class NetworkClientWrapper
 {
     public static readonly NetworkClientWrapper Instance = new NetworkClientWrapper();
+    private const int ConnectTimeoutMilliseconds = 5000;
 
     private NetworkServerWrapper.Connection server = null;
     private string lastAddress = null;
@@ -35,9 +36,12 @@ public class NetworkClientWrapper
         this.ShutDown( false );
         TcpClient client = new TcpClient();
         try {
-            client.Connect( Address, Game.Instance.GameSettings.NetworkPort );
-        } catch ( SocketException ex ) {
-            Game.Instance.ClientDisconnectedFromServer( ex.Message );
+            // An address that never answers fails after a few seconds rather than hanging the game.
+            if ( !client.ConnectAsync( Address, Game.Instance.GameSettings.NetworkPort ).Wait( ConnectTimeoutMilliseconds ) )
+                throw new SocketException( (int)SocketError.TimedOut );
+        } catch ( Exception ex ) when ( ex is SocketException || ex is AggregateException ) {
+            client.Close();
+            Game.Instance.ClientDisconnectedFromServer( ( ex.InnerException ?? ex ).Message );
             return;
         }
         this.server = new NetworkServerWrapper.Connection( client, 0 );

@@ -26,7 +26,7 @@ public static class Host
 
     /// <summary>
     /// Starts the game and runs its frames until Application.Quit, the script's quit, or Frames
-    /// frames (no limit when negative). Script holds one command a line: wait N, click TEXT,
+    /// frames (no limit when negative). Script holds one command a line: wait N, waitfor SECONDS TEXT, click TEXT,
     /// clickat X Y, type TEXT, key NAME, screen, quit. Returns what the screen commands printed, which is also
     /// written to Echo when given.
     /// </summary>
@@ -93,6 +93,19 @@ public static class Host
                 for ( int i = int.Parse( argument, CultureInfo.InvariantCulture ); i > 0; i-- )
                     if ( !Frame() )
                         return false;
+                return true;
+            case "waitfor":
+                // waitfor N TEXT: frames until a control showing TEXT is drawn, at most N seconds of
+                // real time (another program may be what it waits on); each frame leaves the
+                // processor a few milliseconds.
+                int split = argument.IndexOf( ' ' );
+                DateTime until = DateTime.Now.AddSeconds( double.Parse( argument.Substring( 0, split ), CultureInfo.InvariantCulture ) );
+                while ( !GUI.Drawn.Exists( c => c.Text.Contains( argument.Substring( split + 1 ) ) ) && DateTime.Now < until )
+                {
+                    if ( !Frame() )
+                        return false;
+                    System.Threading.Thread.Sleep( 5 );
+                }
                 return true;
             case "click":
                 return Click( argument );
