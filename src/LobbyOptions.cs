@@ -677,7 +677,8 @@ public class LobbyOptions : AbstractZenmevelWindow {
                         }
                     }
                 }
-                if ( skip )
+                // A script that failed to load was reported and is not listed.
+                if ( skip || troop == null )
                     continue;
                 filenames.Add( troop );
             } catch ( Exception deleteEx ) {

@@ -33,14 +33,23 @@ public class OffroadScenarioTypeData
     }
 
     /// <summary>
-    /// Refills WorkingList with every real scenario type, the same before and during a game.
+    /// Before the game every offroad planet gets a scenario not yet selected; its type is picked
+    /// when a hero arrives, from the real types the game does not have yet (any real type while
+    /// duplicates are allowed).
     /// </summary>
     public static void FillWorkingList(bool IsForPreGame)
     {
         WorkingList.Clear();
+        if (IsForPreGame)
+        {
+            WorkingList.Add(Lookup[(int)OffroadScenarioType.ScenarioNotYetSelected]);
+            return;
+        }
         for (int i = 0; i < Lookup.Length; i++)
         {
             if (Lookup[i].Type == OffroadScenarioType.ScenarioNotYetSelected)
+                continue;
+            if (!OffroadScenarioLogic.Instance.AllowDuplicateScenarios && OffroadScenarioLogic.Instance.GetDoesGameAlreadyHaveScenarioOfType(Lookup[i].Type))
                 continue;
             WorkingList.Add(Lookup[i]);
         }
