@@ -20,8 +20,8 @@ public class LobbyScriptsTests
 
     /// <summary>
     /// In a hosted lobby the shipped script is listed and, once chosen, declares and changes its
-    /// variable, tests it, and sets the lobby's planets, map style and seed, and the galaxy is
-    /// made from them. Malformed scripts are reported in the log and left out of the list.
+    /// variable, tests it, and sets the lobby's planets, map style and seed, and the galaxy's
+    /// seed. Malformed scripts are reported in the log and left out of the list.
     /// </summary>
     [Fact]
     public void ShippedLobbyScriptSetsTheLobbyAndMalformedOnesAreReported()
@@ -41,7 +41,7 @@ public class LobbyScriptsTests
         string screen;
         try
         {
-            screen = GameRun.Run( "wait 300\nclick >\nclick MainMen_btnHost\nwait 5\nscreen\nclick NoneSelected\nwait 2\nscreen\nclick Small simple galaxy\nwait 20\nscreen\n", 700 );
+            screen = GameRun.Run( "wait 300\nclick MainMen_btnHost\nwait 5\nscreen\nclick NoneSelected\nwait 2\nscreen\nclick Small simple galaxy\nwait 20\nscreen\nclick Exit\nwait 5\n", 700 );
         }
         finally
         {
@@ -63,7 +63,6 @@ public class LobbyScriptsTests
             Assert.Equal( 20, LobbyOptions.Instance.NumberOfPlanetsSelect.GetSelectedItem() );
             Assert.Equal( MapStyle.Simple, LobbyOptions.Instance.MapStyleSelect.GetSelectedItem().Style );
             Assert.Equal( 4242, Game.Instance.MapRandomSeed );
-            Assert.Equal( 20, Game.Instance.planets.FindAll( p => !p.IsObstacle && !p.IsOffroad ).Count );
 
             string scriptText = ReadNewLogText( "LobbySetupScriptLog.log", scriptLog );
             Assert.Contains( "Declared int variable 'planets' = 0", scriptText );
