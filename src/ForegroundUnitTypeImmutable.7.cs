@@ -61,6 +61,15 @@ public partial class ForegroundUnitTypeImmutable
 		IsWarpGateWave = IsWarpGateReinforce = Type == ForegroundObjectType.WarpGate;
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
 		IsAIHomeCommandStation = LoadedDescriptionType == ForegroundObjectType.OrbitalCommandStationHomeCore;
+		// The champions (a free agent's ship, its AI copy and the AI's hero hulls) are the hero
+		// ships; they take their player's orders and move like the fleet, through wormholes too.
+		IsHeroShip = typeString.Contains( "FreeAgent" ) || typeString.StartsWith( "AIHero" );
+		if ( IsHeroShip )
+		{
+			CanBeIssuedPlayerCommands = true;
+			BaseMoveSpeed = 100;
+			CanGoThroughWormholes = true;
+		}
 
 		TypeName = Language.CurrentShips.GetValue( LoadedNameType + "_Full" );
 		ShortName = Language.CurrentShips.GetValue( LoadedNameType + "_Short" );

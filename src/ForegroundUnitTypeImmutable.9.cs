@@ -75,7 +75,8 @@ public partial class ForegroundUnitTypeImmutable
 	public bool DoNotShowUnlessUnlocked;
 	public int EngineDamageStrength;
 	public bool HasBuildQueue;
-	public int HumanPerPlanetShipCap;
+	// Only the types that Helper_SetMainCombatTurretStuff sets have a per-planet cap; -1 is none.
+	public int HumanPerPlanetShipCap = -1;
 	public bool IgnoreMustBeBuiltWithinLimitsIfThisIsConstructor;
 	public bool IgnoresAttachmentPointOffset;
 	public bool IsActuallyFreeToBuild;

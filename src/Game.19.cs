@@ -52,6 +52,8 @@ public partial class Game {
         this.GameSecondCycleCountNonSim = 0;
         this.NonSimRealSecondsElapsedDuringGame = 0;
         this.IsGameOver = false;
+        // A unit relative chart still fighting ends with its game.
+        this.IsExportingUnitRelativeChart = false;
         this.HasGameOverMusicFinished = false;
         this.HasHadDesync = false;
         this.DisconnectedFromServer = false;
@@ -230,8 +232,9 @@ public partial class Game {
     public void CopyGameSetupFromCurrentOptionsToGameSettingsLastLobbyValues() {
         GameSettings settings = this.GameSettings;
         int planetCount = 0;
+        // The lobby's count: the offroad and nomad planets are added to it by the map generator.
         foreach ( Planet planet in this.planets )
-            if ( !planet.IsObstacle )
+            if ( !planet.IsObstacle && !planet.IsOffroad && !planet.IsNomad )
                 planetCount++;
         settings.LastNumberOfPlanets = planetCount;
         settings.LastMapSeed = this.MapRandomSeed;

@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 public class LobbyScriptsTests
@@ -34,6 +36,8 @@ public class LobbyScriptsTests
         settings.LastMapStyle = MapStyle.Realistic;
         settings.LastMapSeed = 777;
         settings.SaveToDisk();
+        // The lobby reads the saved setup, as on the first hosting of a session.
+        LobbyOptions.Instance.NeedToPopulateControlsFromSettings = true;
         // One script names a parameter the operation does not take, one has no operations node.
         File.WriteAllText( ScriptsFolder + "BrokenParameter.xml", "<LobbySetupScript Name=\"Broken parameter\" GrammarVersion=\"2\"><LobbySetupScriptOperations>\n SetNumberOfPlanets(\"forty\");\n</LobbySetupScriptOperations></LobbySetupScript>" );
         File.WriteAllText( ScriptsFolder + "BrokenNoOperations.xml", "<LobbySetupScript Name=\"Broken no operations\" GrammarVersion=\"2\"/>" );
@@ -41,7 +45,7 @@ public class LobbyScriptsTests
         string screen;
         try
         {
-            screen = GameRun.Run( "wait 300\nclick MainMen_btnHost\nwait 5\nscreen\nclick NoneSelected\nwait 2\nscreen\nclick Small simple galaxy\nwait 20\nscreen\nclick Exit\nwait 5\n", 700 );
+            screen = GameRun.Run( "wait 300\nclick MainMen_btnHost\nwait 1500\nscreen\nclick NoneSelected\nwait 2\nscreen\nclick Small simple galaxy\nwait 20\nscreen\nclick Exit\nwait 5\n", 2200 );
         }
         finally
         {
@@ -73,7 +77,103 @@ public class LobbyScriptsTests
         }
         finally
         {
-            settings = GameSettings.LoadFromDisk();
+            // The lobby keeps its choice for the next hosting, as in one session of the game.
+            LobbyOptions.Instance.LobbySetupScriptSelect.SetSelectedItemByIndex( 0 );
+            settings = Game.Instance.GameSettings;
+            settings.LastNumberOfPlanets = planets;
+            settings.LastMapStyle = style;
+            settings.LastMapSeed = seed;
+            settings.SaveToDisk();
+        }
+    }
+
+    /// <summary>
+    /// With the offroad expansion installed (unowned, so on trial), the host takes the champion's
+    /// role in the lobby, applies the shipped script and starts on a planet beside an offroad
+    /// nebula. The champion's ship, ordered there as the galaxy map orders it, finds the nebula's
+    /// scenario not yet chosen; one is picked, seeded, and its first stage begins with its journal
+    /// entry. Then, with debug output on, one key starts the unit relative chart's fights and
+    /// another writes the secondary data sheets and closes the game; leaving the game ends the chart.
+    /// </summary>
+    [Fact]
+    public void AChampionStartsAnOffroadScenarioAndTheExportKeysWriteTheirFiles()
+    {
+        GameRun.Run( "wait 300\n", 300 );
+        // What the first start of the process finds for the expansion installed with no proof of
+        // ownership (RuntimeData/Expansions/4/Version.txt alone): a trial of it. The lobby fills
+        // its controls again, as after the expansions are switched in the licence window.
+        ExpansionsStatus installed = Game.ExpansionStatusesInternal[(int)Expansion.AncientShadows];
+        Game.ExpansionStatusesInternal[(int)Expansion.AncientShadows] = ExpansionsStatus.TrialOnly;
+        LobbyOptions.Instance.NeedToPopulateControlsFromSettings = LobbyOptions.Instance.NeedToPopulateOptionsFromControls = true;
+        GameSettings settings = Game.Instance.GameSettings;
+        int planets = settings.LastNumberOfPlanets, seed = settings.LastMapSeed;
+        MapStyle style = settings.LastMapStyle;
+        KeyBind[] binds = { KeyBind.Debug, KeyBind.DebugOnlyExportUnitRelativeChart, KeyBind.DebugOnlyExportExcelSecondaries, KeyBind.ShowInGameMenu };
+        KeyCode[] keys = { KeyCode.F6, KeyCode.F7, KeyCode.F8, KeyCode.F10 }, oldKeys = new KeyCode[binds.Length];
+        for ( int i = 0; i < binds.Length; i++ )
+        {
+            oldKeys[i] = settings.Bindings.Bindings[binds[i]].Key;
+            settings.Bindings.Bindings[binds[i]].Key = keys[i];
+        }
+        try
+        {
+            // The engine's clock decides whether a second dropdown may open: the long wait lets it.
+            GameRun.Run( "wait 5\nclick MainMen_btnHost\nwait 1500\nclick ManagePlayers_HumanPlayerRole_Normal\nwait 2\n" +
+                "click ManagePlayers_HumanPlayerRole_NormalAndFreeAgent\nwait 1500\nclick NoneSelected\nwait 2\nclick Small simple galaxy\nwait 20\nquit\n" );
+            Planet home = Game.Instance.planets.Find( p => p.IsValidStartingPosition && p.LinkedPlanets.Exists( l => l.IsOffroad ) );
+            Planet nebula = home.LinkedPlanets.Find( l => l.IsOffroad );
+            Assert.Equal( 20, Game.Instance.planets.FindAll( p => !p.IsObstacle && !p.IsOffroad && !p.IsNomad ).Count );
+            GameRun.Run( "wait 5\nclickat " + home.DisplayOnly_EffectiveGalaxyLocationCenter.X + " " + home.DisplayOnly_EffectiveGalaxyLocationCenter.Y +
+                "\nwait 10\nclick StartGame\nwait 100\nquit\n" );
+            Player host = Game.Instance.players[0];
+            Assert.Equal( HumanPlayerRole.NormalAndFreeAgent, host.HumanPlayerRole );
+            Assert.Equal( 4242, Game.Instance.MapRandomSeed );
+            // The lobby opens next time with the script's planets, the offroad nebulae not counted.
+            Assert.Equal( 20, settings.LastNumberOfPlanets );
+            ForegroundObject champion = host.HumanHeroShips[0];
+            Assert.Same( home, champion.CurrentPlanet );
+            OffroadScenario scenario = OffroadScenarioLogic.Instance.GetScenarioContainingPlanet( nebula );
+            Assert.Equal( OffroadScenarioType.ScenarioNotYetSelected, scenario.TypeData.Type );
+
+            GameCommand order = GameCommand.Create( GameCommandType.SetWormholePath, false );
+            order.Fill( new object[] { champion.FGObjectNumber.ToString(), "A" + nebula.PlanetNumber, 0, 0, 0, 0, 0 } );
+            Game.Instance.RequestGameCommand( order );
+            for ( int i = 0; i < 30 && OffroadScenarioLogic.Instance.GetGameSecondOfStartingOfScenarioType( scenario.TypeData.Type ) < 0; i++ )
+                GameRun.Run( "wait 100\nquit\n" );
+            OffroadScenarioType type = scenario.TypeData.Type;
+            Assert.NotEqual( OffroadScenarioType.ScenarioNotYetSelected, type );
+            Assert.Same( nebula, champion.CurrentPlanet );
+            Assert.True( OffroadScenarioLogic.Instance.GetGameSecondOfStartingOfScenarioType( type ) > 0 );
+            Assert.Equal( 1, OffroadScenarioLogic.Instance.GetNumberOfScenariosGeneratedOfType( type ) );
+            Assert.True( JournalEntry.CheckForExistenceOfJournalEntry( Enum.Parse<JournalEntryType>( "OffroadScenario_" + type + "_0_HeroArrived" ) ) );
+            Assert.Contains( nebula.FgPlayerUnits, u => u != champion && u.UnitData.Immutable.Type.ToString().Contains( "Starbase" ) );
+
+            string data = Configuration.CurrentDirectory + "Data/";
+            string[] sheets = { "StrongWeak.xls", "AgainstBasic.xls", "ShipDataFull.xls", "ShipDataStatsOnly.xls", "TechData.xls", "KnowledgeBreakdown.xls", "AIProgressIncreases.txt" };
+            foreach ( string sheet in sheets )
+                File.Delete( data + sheet );
+            string screen = GameRun.Run( "wait 5\nkey F6\nwait 2\nkey F7\nwait 5\nscreen\nkey F8\nwait 5\n", 100 );
+            Assert.True( Application.IsQuitting );
+            Assert.True( Game.Instance.DebugOutputOn );
+            Assert.True( Game.Instance.IsExportingUnitRelativeChart );
+            Assert.Contains( "Exporting unit relative chart...", screen );
+            foreach ( string sheet in sheets )
+                Assert.True( File.Exists( data + sheet ), sheet );
+            string ships = File.ReadAllText( data + "ShipDataFull.xls" );
+            Assert.StartsWith( "<?xml", ships );
+            Assert.Contains( "<Worksheet ss:Name=\"Ship Data " + Game.GameVersionString + "\">", ships );
+            Assert.Contains( ">" + champion.UnitData.Immutable.ShortName + "<", ships );
+
+            GameRun.Run( "wait 5\nkey F10\nwait 3\nclick QuitGame\nwait 3\nclick OK\nwait 30\nquit\n" );
+            Assert.False( Game.Instance.IsExportingUnitRelativeChart );
+        }
+        finally
+        {
+            LobbyOptions.Instance.LobbySetupScriptSelect.SetSelectedItemByIndex( 0 );
+            Game.ExpansionStatusesInternal[(int)Expansion.AncientShadows] = installed;
+            LobbyOptions.Instance.NeedToPopulateControlsFromSettings = LobbyOptions.Instance.NeedToPopulateOptionsFromControls = true;
+            for ( int i = 0; i < binds.Length; i++ )
+                settings.Bindings.Bindings[binds[i]].Key = oldKeys[i];
             settings.LastNumberOfPlanets = planets;
             settings.LastMapStyle = style;
             settings.LastMapSeed = seed;
