@@ -20,6 +20,7 @@ public partial class ForegroundUnitTypeImmutable
 		BaseAttackPower = 100;
 		AttackRange = 1000;
 		SelfExplosionTypes = new ForegroundObjectType[] { ForegroundObjectType.ExplosionSmall };
+		IsEligibleForHomogenousWave = true;
 		LoadedNameType = Type;
 		LoadedDescriptionType = Type;
 		LoadedCloseZoomImageType = Type;
@@ -61,12 +62,16 @@ public partial class ForegroundUnitTypeImmutable
 		IsWarpGateWave = IsWarpGateReinforce = Type == ForegroundObjectType.WarpGate;
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
 		IsAIHomeCommandStation = LoadedDescriptionType == ForegroundObjectType.OrbitalCommandStationHomeCore;
+		// Every type takes its owner's orders; the command stations build what the code names as
+		// theirs.
+		CanBeIssuedPlayerCommands = true;
+		if ( ShipType == ShipType.Command_Station )
+			BuyCategories = defaultCommandStationBuyCategories;
 		// The champions (a free agent's ship, its AI copy and the AI's hero hulls) are the hero
-		// ships; they take their player's orders and move like the fleet, through wormholes too.
+		// ships; they move like the fleet, through wormholes too.
 		IsHeroShip = typeString.Contains( "FreeAgent" ) || typeString.StartsWith( "AIHero" );
 		if ( IsHeroShip )
 		{
-			CanBeIssuedPlayerCommands = true;
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
 		}
