@@ -68,12 +68,14 @@ public partial class ForegroundUnitTypeImmutable
 		if ( ShipType == ShipType.Command_Station )
 			BuyCategories = defaultCommandStationBuyCategories;
 		// The champions (a free agent's ship, its AI copy and the AI's hero hulls) are the hero
-		// ships; they move like the fleet, through wormholes too.
+		// ships; they move like the fleet, through wormholes too. No file places their module
+		// slots: they have none.
 		IsHeroShip = typeString.Contains( "FreeAgent" ) || typeString.StartsWith( "AIHero" );
 		if ( IsHeroShip )
 		{
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
+			ShipAttachmentPoints = new ShipAttachmentPoint[0];
 		}
 
 		TypeName = Language.CurrentShips.GetValue( LoadedNameType + "_Full" );

@@ -90,8 +90,8 @@ public class LobbyScriptsTests
     /// <summary>
     /// With the offroad expansion installed (unowned, so on trial), the host takes the champion's
     /// role in the lobby, applies the shipped script and starts on a planet beside an offroad
-    /// nebula. The champion's ship, ordered there as the galaxy map orders it, finds the nebula's
-    /// scenario not yet chosen; one is picked, seeded, and its first stage begins with its journal
+    /// nebula. The champion's ship, selected by its key and sent there from the galaxy map, finds
+    /// the nebula's scenario not yet chosen; one is picked, seeded, and its first stage begins with its journal
     /// entry. Then, with debug output on, one key starts the unit relative chart's fights and
     /// another writes the secondary data sheets and closes the game; leaving the game ends the chart.
     /// </summary>
@@ -108,8 +108,9 @@ public class LobbyScriptsTests
         GameSettings settings = Game.Instance.GameSettings;
         int planets = settings.LastNumberOfPlanets, seed = settings.LastMapSeed;
         MapStyle style = settings.LastMapStyle;
-        KeyBind[] binds = { KeyBind.Debug, KeyBind.DebugOnlyExportUnitRelativeChart, KeyBind.DebugOnlyExportExcelSecondaries, KeyBind.ShowInGameMenu };
-        KeyCode[] keys = { KeyCode.F6, KeyCode.F7, KeyCode.F8, KeyCode.F10 }, oldKeys = new KeyCode[binds.Length];
+        KeyBind[] binds = { KeyBind.GalaxyWideSelectChampion, KeyBind.SwitchBetweenPlanetAndGalaxyView, KeyBind.Debug,
+            KeyBind.DebugOnlyExportUnitRelativeChart, KeyBind.DebugOnlyExportExcelSecondaries, KeyBind.ShowInGameMenu };
+        KeyCode[] keys = { KeyCode.F3, KeyCode.F4, KeyCode.F6, KeyCode.F7, KeyCode.F8, KeyCode.F10 }, oldKeys = new KeyCode[binds.Length];
         for ( int i = 0; i < binds.Length; i++ )
         {
             oldKeys[i] = settings.Bindings.Bindings[binds[i]].Key;
@@ -135,9 +136,10 @@ public class LobbyScriptsTests
             OffroadScenario scenario = OffroadScenarioLogic.Instance.GetScenarioContainingPlanet( nebula );
             Assert.Equal( OffroadScenarioType.ScenarioNotYetSelected, scenario.TypeData.Type );
 
-            GameCommand order = GameCommand.Create( GameCommandType.SetWormholePath, false );
-            order.Fill( new object[] { champion.FGObjectNumber.ToString(), "A" + nebula.PlanetNumber, 0, 0, 0, 0, 0 } );
-            Game.Instance.RequestGameCommand( order );
+            // The champion is selected, and sent to the nebula with a right click on the galaxy map.
+            GameRun.Run( "wait 5\nkey F3\nwait 2\nkey F4\nwait 5\nquit\n" );
+            Assert.True( champion.IsSelectedNonSim );
+            GameRun.Run( "wait 2\nclickat " + nebula.DisplayOnly_EffectiveGalaxyLocationCenter.X + " " + nebula.DisplayOnly_EffectiveGalaxyLocationCenter.Y + " right\nwait 5\nquit\n" );
             for ( int i = 0; i < 30 && OffroadScenarioLogic.Instance.GetGameSecondOfStartingOfScenarioType( scenario.TypeData.Type ) < 0; i++ )
                 GameRun.Run( "wait 100\nquit\n" );
             OffroadScenarioType type = scenario.TypeData.Type;
