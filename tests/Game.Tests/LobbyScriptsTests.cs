@@ -153,7 +153,8 @@ public class LobbyScriptsTests
             string data = Configuration.CurrentDirectory + "Data/";
             string[] sheets = { "StrongWeak.xls", "AgainstBasic.xls", "ShipDataFull.xls", "ShipDataStatsOnly.xls", "TechData.xls", "KnowledgeBreakdown.xls", "AIProgressIncreases.txt" };
             foreach ( string sheet in sheets )
-                File.Delete( data + sheet );
+                if ( File.Exists( data + sheet ) )
+                    File.Delete( data + sheet );
             string screen = GameRun.Run( "wait 5\nkey F6\nwait 2\nkey F7\nwait 5\nscreen\nkey F8\nwait 5\n", 100 );
             Assert.True( Application.IsQuitting );
             Assert.True( Game.Instance.DebugOutputOn );
