@@ -62,6 +62,21 @@ public partial class ForegroundUnitTypeImmutable
 		IsWarpGateWave = IsWarpGateReinforce = Type == ForegroundObjectType.WarpGate;
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
 		IsAIHomeCommandStation = LoadedDescriptionType == ForegroundObjectType.OrbitalCommandStationHomeCore;
+		// Every type takes its owner's orders; the command stations build what the code names as
+		// theirs.
+		CanBeIssuedPlayerCommands = true;
+		if ( ShipType == ShipType.Command_Station )
+			BuyCategories = defaultCommandStationBuyCategories;
+		// The champions (a free agent's ship, its AI copy and the AI's hero hulls) are the hero
+		// ships; they move like the fleet, through wormholes too. No file places their module
+		// slots: they have none.
+		IsHeroShip = typeString.Contains( "FreeAgent" ) || typeString.StartsWith( "AIHero" );
+		if ( IsHeroShip )
+		{
+			BaseMoveSpeed = 100;
+			CanGoThroughWormholes = true;
+			ShipAttachmentPoints = new ShipAttachmentPoint[0];
+		}
 
 		TypeName = Language.CurrentShips.GetValue( LoadedNameType + "_Full" );
 		ShortName = Language.CurrentShips.GetValue( LoadedNameType + "_Short" );

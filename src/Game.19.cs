@@ -52,6 +52,8 @@ public partial class Game {
         this.GameSecondCycleCountNonSim = 0;
         this.NonSimRealSecondsElapsedDuringGame = 0;
         this.IsGameOver = false;
+        // A unit relative chart still fighting ends with its game.
+        this.IsExportingUnitRelativeChart = false;
         this.HasGameOverMusicFinished = false;
         this.HasHadDesync = false;
         this.DisconnectedFromServer = false;
@@ -122,7 +124,10 @@ public partial class Game {
                         if ( player.Type == PlayerType.Player )
                             this.Options.OriginalStartingHumanPlayers++;
                     }
-                    // The planets the humans chose in the lobby are their homeworlds.
+                    // The planets the humans chose in the lobby are their homeworlds; a tutorial is
+                    // played from planet 0 (TutorialStep.PrimaryPlanet).
+                    if ( this.CurrentTutorial != null )
+                        this.planets[0].SetControllingPlayer( this.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessLoggedInAs ) );
                     foreach ( Planet planet in this.planets ) {
                         if ( planet.ControllingPlayer < 0 || this.players[planet.ControllingPlayer].Type != PlayerType.Player ) continue;
                         planet.PlayerHomePlanet = planet.ControllingPlayer;
@@ -139,7 +144,8 @@ public partial class Game {
                     }
                     foreach ( Planet planet in this.planets ) {
                         if ( planet.ControllingPlayer < 0 ) continue;
-                        AIStartup.CreateStartingUnits( planet.ControllingPlayer, planet, StartGameFromLobby_mapRandom, false, false );
+                        AIStartup.CreateStartingUnits( planet.ControllingPlayer, planet, StartGameFromLobby_mapRandom, this.CurrentTutorial != null,
+                            this.CurrentTutorial != null && this.CurrentTutorial.InternalTutorialNumber == TutorialType.Intermediate );
                     }
                     break;
                 case 3:
@@ -180,7 +186,8 @@ public partial class Game {
     /// <summary>
     /// Each AI player takes as home the free planet farthest from the homeworlds placed so far.
     /// Every other free planet goes to the AI whose home is nearest by links, and the planets next
-    /// to an AI home are its core planets.
+    /// to an AI home are its core planets. In a tutorial the AI holds only its homes: the tutorial's
+    /// first step puts the AI on the free planets it needs (TutorialStep).
     /// </summary>
     private void SeedAIPlanets() {
         List<Planet> homes = new List<Planet>();
@@ -205,7 +212,7 @@ public partial class Game {
             homes.Add( best );
             aiPlayers.Add( player );
         }
-        if ( aiPlayers.Count == 0 ) return;
+        if ( aiPlayers.Count == 0 || this.CurrentTutorial != null ) return;
         Dictionary<Planet, int> nearestDistance = new Dictionary<Planet, int>();
         Dictionary<Planet, Player> nearestAI = new Dictionary<Planet, Player>();
         foreach ( Player player in aiPlayers ) {
@@ -233,8 +240,9 @@ public partial class Game {
     public void CopyGameSetupFromCurrentOptionsToGameSettingsLastLobbyValues() {
         GameSettings settings = this.GameSettings;
         int planetCount = 0;
+        // The lobby's count: the offroad and nomad planets are added to it by the map generator.
         foreach ( Planet planet in this.planets )
-            if ( !planet.IsObstacle )
+            if ( !planet.IsObstacle && !planet.IsOffroad && !planet.IsNomad )
                 planetCount++;
         settings.LastNumberOfPlanets = planetCount;
         settings.LastMapSeed = this.MapRandomSeed;
