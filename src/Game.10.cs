@@ -661,7 +661,8 @@ public partial class Game
                     NetworkServerWrapper.Instance.SendGlobalMessage(true, NetworkMessageType.C_ChangeNetwork, Message);
                     break;
                 case NetworkMessageType.S_RequestFullSync:
-                    if (ConsecutiveTurnCount > 0) DoFullSync(false, false, -1, true);
+                    // The host loads what it sends as well, so every peer goes on from the same state.
+                    if (ConsecutiveTurnCount > 0) DoFullSync(true, false, -1, true);
                     else DoFullSync(false, false, FromPlayerNumber, true);
                     ResetLatency();
                     break;
