@@ -113,14 +113,15 @@ public class MultiplayerTests
                     joiner.BeginOutputReadLine();
                 }, delegate( string screen )
                 {
-                    // The lobby showed both players and their chat; the game showed the joiner's line.
+                    // The lobby showed both players and their chat, the game started (so both were
+                    // ready), and the game showed the joiner's line.
                     Assert.Contains( "JoinerTrialPlayer", screen );
                     Assert.Contains( "Joiner: hello from joiner", screen );
                     Assert.Contains( "Joiner:    in game from joiner", screen );
                     Player host = Game.Instance.players[0], other = Game.Instance.players[1];
                     Assert.Equal( "Joiner", other.Name );
-                    // Turns went on in step (the host runs at most the one turn it issued ahead), and at
-                    // each turn the joiner reported the same state as the host.
+                    // Turns went on in step (the host runs at most the one turn it issued ahead),
+                    // and at each turn the joiner reported the same state as the host.
                     Assert.True( host.LastStartedTurn > 10 );
                     Assert.InRange( host.LastStartedTurn - other.LastStartedTurn, 0, 1 );
                     Assert.NotEmpty( other.LastFullScoreString );
