@@ -65,13 +65,6 @@ public partial class ForegroundUnitTypeImmutable
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
 		}
-		// What stays where it is is placed where the player clicks and builds itself there, in the
-		// least time a queue gives a unit (ForegroundUnitType).
-		else
-		{
-			BuiltViaDirectPlacement = true;
-			SelfBuildTime = 1;
-		}
 		// The AI's warp gate (AIStartup puts them on its planets) lets both waves and reinforcements in.
 		IsWarpGateWave = IsWarpGateReinforce = Type == ForegroundObjectType.WarpGate;
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
@@ -87,6 +80,23 @@ public partial class ForegroundUnitTypeImmutable
 		{
 			HasBuildQueue = true;
 			BuyCategories = new BuyCategory[] { BuyCategory.I, BuyCategory.II, BuyCategory.III, BuyCategory.IV };
+		}
+		// The champions (a free agent's ship, its AI copy and the AI's hero hulls) are the hero
+		// ships; they move like the fleet, through wormholes too. No file places their module
+		// slots: they have none.
+		IsHeroShip = typeString.Contains( "FreeAgent" ) || typeString.StartsWith( "AIHero" );
+		if ( IsHeroShip )
+		{
+			BaseMoveSpeed = 100;
+			CanGoThroughWormholes = true;
+			ShipAttachmentPoints = new ShipAttachmentPoint[0];
+		}
+		// What stays where it is is placed where the player clicks and builds itself there, in the
+		// least time a queue gives a unit (ForegroundUnitType).
+		if ( BaseMoveSpeed <= 0 )
+		{
+			BuiltViaDirectPlacement = true;
+			SelfBuildTime = 1;
 		}
 
 		TypeName = Language.CurrentShips.GetValue( LoadedNameType + "_Full" );

@@ -52,6 +52,8 @@ public partial class Game {
         this.GameSecondCycleCountNonSim = 0;
         this.NonSimRealSecondsElapsedDuringGame = 0;
         this.IsGameOver = false;
+        // A unit relative chart still fighting ends with its game.
+        this.IsExportingUnitRelativeChart = false;
         this.HasGameOverMusicFinished = false;
         this.HasHadDesync = false;
         this.DisconnectedFromServer = false;
@@ -67,6 +69,8 @@ public partial class Game {
         this.LastCurrentPlanetShipTypesGameSecond = -1;
         this.CurrentAISyncCycleNonSim = 0;
         this.PutIntoColdStorageCycle = 0;
+        // The budgets carry over from turn to turn, so every peer's game starts them afresh.
+        PerformanceThrottling.Initialize();
 
         ThreatFleetLogic.Instance.PerformClearEntireGameLogic();
         HackingLogic.Instance.PerformClearEntireGameLogic();
@@ -164,9 +168,10 @@ public partial class Game {
                             hasRemotePlayers = true;
                     this.InLobby = false;
                     LobbyPlayer.Instance.BeginGameFromLobby();
-                    // Sent after the host has begun turn 1, so the players begin the same turn.
+                    // Sent after the host has begun turn 1, so the players begin the same turn. The
+                    // host loads it too, so every peer begins from the same loaded state.
                     if ( hasRemotePlayers )
-                        this.DoFullSync( false, false, -1, true );
+                        this.DoFullSync( true, false, -1, true );
                     return false;
             }
         } catch ( Exception e ) {
@@ -235,8 +240,9 @@ public partial class Game {
     public void CopyGameSetupFromCurrentOptionsToGameSettingsLastLobbyValues() {
         GameSettings settings = this.GameSettings;
         int planetCount = 0;
+        // The lobby's count: the offroad and nomad planets are added to it by the map generator.
         foreach ( Planet planet in this.planets )
-            if ( !planet.IsObstacle )
+            if ( !planet.IsObstacle && !planet.IsOffroad && !planet.IsNomad )
                 planetCount++;
         settings.LastNumberOfPlanets = planetCount;
         settings.LastMapSeed = this.MapRandomSeed;
