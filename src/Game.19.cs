@@ -133,6 +133,15 @@ public partial class Game {
                         planet.PlayerHomePlanet = planet.ControllingPlayer;
                         planet.WasOriginallyHomePlanet = true;
                     }
+                    // A human who may choose a homeworld and chose none takes the first free starting position.
+                    foreach ( Player player in this.players ) {
+                        if ( player.Type != PlayerType.Player || !player.GetMaySelectHomeworlds() || this.planets.Exists( p => p.PlayerHomePlanet == player.Number ) ) continue;
+                        Planet home = this.planets.Find( p => p.IsValidStartingPosition && p.ControllingPlayer < 0 );
+                        if ( home == null ) continue;
+                        home.SetControllingPlayer( player.Number );
+                        home.PlayerHomePlanet = player.Number;
+                        home.WasOriginallyHomePlanet = true;
+                    }
                     break;
                 case 1:
                     this.SeedAIPlanets();

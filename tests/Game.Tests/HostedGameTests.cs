@@ -72,6 +72,22 @@ public class HostedGameTests
     }
 
     [Fact]
+    public void AHostWhoChoseNoHomeworldStartsOnAStartingPosition()
+    {
+        try
+        {
+            GameRun.Run( Host + "click StartGame\nwait 120\nquit\n" );
+            Planet home = Game.Instance.players[0].CommandStationsHome.Single().CurrentPlanet;
+            Assert.True( home.IsValidStartingPosition );
+            Assert.Same( home, Game.Instance.LocalCurrentPlanetNonSim );
+        }
+        finally
+        {
+            Game.Instance.ShutdownGame( false, true );
+        }
+    }
+
+    [Fact]
     public void TheLobbyBuildsTheSameGalaxyFromTheSameSeedWithAsManyPlanetsAsChosen()
     {
         try
