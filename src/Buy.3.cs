@@ -104,7 +104,10 @@ public partial class Buy
 		bool human = name.Contains( "Human" ), zenith = name.Contains( "Zenith" ), neinzul = name.Contains( "Neinzul" ), spire = name.Contains( "Spire" );
 
 		if ( Group == "Fleet" )
-			AddMatching( im => im.IsTriangleOrBonusFleetShip && im.ShipLevel == ( Type == BuyCategory.Core ? 5 : Array.IndexOf( new[] { BuyCategory.I, BuyCategory.II, BuyCategory.III, BuyCategory.IV }, Type ) + 1 ) );
+		{
+			int fleetMark = Type == BuyCategory.Core ? 5 : Array.IndexOf( new[] { BuyCategory.I, BuyCategory.II, BuyCategory.III, BuyCategory.IV }, Type ) + 1;
+			AddMatching( im => im.IsTriangleOrBonusFleetShip && im.ShipLevel == fleetMark );
+		}
 		else if ( keyword == "Starship" )
 			CtorHelperAddStarshipConstructorTypesForMarks( Type == BuyCategory.StarshipCore ? 5 : mark, Type == BuyCategory.StarshipCore ? 5 : mark, ShipType.None );
 		else if ( keyword == "Neinzul" )

@@ -21,9 +21,6 @@ public partial class ForegroundUnitTypeImmutable
 		AttackRange = 1000;
 		SelfExplosionTypes = new ForegroundObjectType[] { ForegroundObjectType.ExplosionSmall };
 		IsEligibleForHomogenousWave = true;
-		// A cap of 0 or more limits a type per planet (Helper_SetMainCombatTurretStuff sets one for
-		// the turrets); the rest have none.
-		HumanPerPlanetShipCap = -1;
 		LoadedNameType = Type;
 		LoadedDescriptionType = Type;
 		LoadedCloseZoomImageType = Type;
@@ -57,14 +54,6 @@ public partial class ForegroundUnitTypeImmutable
 		// The triangle (fighters, bombers, cruisers) and the bonus ship types make up the fleet.
 		IsTriangleOrBonusFleetShip = ShipType == ShipType.Fighter || ShipType == ShipType.Bomber || ShipType == ShipType.Cruiser ||
 			Array.IndexOf( DatabaseContent.AllBonusShipTypes, ShipType ) >= 0;
-		// The ship types DatabaseContent counts as mobile military move, at the least speed the AI's
-		// ships get at normal combat pace (ForegroundObject.7), and through wormholes; everything else
-		// stays where it is.
-		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] )
-		{
-			BaseMoveSpeed = 100;
-			CanGoThroughWormholes = true;
-		}
 		// The AI's warp gate (AIStartup puts them on its planets) lets both waves and reinforcements in.
 		IsWarpGateWave = IsWarpGateReinforce = Type == ForegroundObjectType.WarpGate;
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
@@ -82,14 +71,17 @@ public partial class ForegroundUnitTypeImmutable
 			BuyCategories = new BuyCategory[] { BuyCategory.I, BuyCategory.II, BuyCategory.III, BuyCategory.IV };
 		}
 		// The champions (a free agent's ship, its AI copy and the AI's hero hulls) are the hero
-		// ships; they move like the fleet, through wormholes too. No file places their module
-		// slots: they have none.
+		// ships. No file places their module slots: they have none.
 		IsHeroShip = typeString.Contains( "FreeAgent" ) || typeString.StartsWith( "AIHero" );
 		if ( IsHeroShip )
+			ShipAttachmentPoints = new ShipAttachmentPoint[0];
+		// The ship types DatabaseContent counts as mobile military, and the hero ships, move at the
+		// least speed the AI's ships get at normal combat pace (ForegroundObject.7), and through
+		// wormholes; everything else stays where it is.
+		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || IsHeroShip )
 		{
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
-			ShipAttachmentPoints = new ShipAttachmentPoint[0];
 		}
 		// What stays where it is is placed where the player clicks and builds itself there, in the
 		// least time a queue gives a unit (ForegroundUnitType).

@@ -128,19 +128,17 @@ public partial class Game {
                     // played from planet 0 (TutorialStep.PrimaryPlanet).
                     if ( this.CurrentTutorial != null )
                         this.planets[0].SetControllingPlayer( this.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessLoggedInAs ) );
+                    // A human who may choose a homeworld and chose none takes the first free starting position.
+                    foreach ( Player player in this.players ) {
+                        if ( player.Type != PlayerType.Player || !player.GetMaySelectHomeworlds() || this.planets.Exists( p => p.ControllingPlayer == player.Number ) ) continue;
+                        Planet home = this.planets.Find( p => p.IsValidStartingPosition && p.ControllingPlayer < 0 );
+                        if ( home != null )
+                            home.SetControllingPlayer( player.Number );
+                    }
                     foreach ( Planet planet in this.planets ) {
                         if ( planet.ControllingPlayer < 0 || this.players[planet.ControllingPlayer].Type != PlayerType.Player ) continue;
                         planet.PlayerHomePlanet = planet.ControllingPlayer;
                         planet.WasOriginallyHomePlanet = true;
-                    }
-                    // A human who may choose a homeworld and chose none takes the first free starting position.
-                    foreach ( Player player in this.players ) {
-                        if ( player.Type != PlayerType.Player || !player.GetMaySelectHomeworlds() || this.planets.Exists( p => p.PlayerHomePlanet == player.Number ) ) continue;
-                        Planet home = this.planets.Find( p => p.IsValidStartingPosition && p.ControllingPlayer < 0 );
-                        if ( home == null ) continue;
-                        home.SetControllingPlayer( player.Number );
-                        home.PlayerHomePlanet = player.Number;
-                        home.WasOriginallyHomePlanet = true;
                     }
                     break;
                 case 1:
