@@ -4,12 +4,6 @@ using Xunit;
 
 public class InGameWindowsTests
 {
-    /// <summary>Hosts a game on a set map, picks the home planet and starts it.</summary>
-    private const string HostAndStart =
-        "wait 5\nclick MainMen_btnHost\nwait 30\nclickat 287 928\nclick 40\nwait 5\nclickat 219 1013\n" +
-        "key Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\n" +
-        "type 12345\nwait 5\nclick GenerateMap\nwait 30\nclickat 768 333\nwait 10\nclick StartGame\nwait 200\n";
-
     private static string Chat( string line )
     {
         return "key Return\nwait 3\ntype " + line + "\nclick Send\nwait 20\n";
@@ -51,7 +45,7 @@ public class InGameWindowsTests
         try
         {
             const string galaxyStats = "click GameButton_OpenStatsWindow\nwait 3\nclick StatsWindowTab_Name_GalaxyStats\nwait 5\nscreen\n";
-            string screen = GameRun.Run( HostAndStart + Chat( "iv fighters" ) + galaxyStats + "click Close\nwait 3\nquit\n" );
+            string screen = GameRun.Run( GameRun.HostAndStart + Chat( "iv fighters" ) + galaxyStats + "click Close\nwait 3\nquit\n" );
             Assert.Equal( 0, FightersOfLocalPlayer() );
             Assert.False( Game.Instance.Options.HasUsedCheats );
             Assert.Contains( "DTotals8FalseDTotals8aaFalse", screen );

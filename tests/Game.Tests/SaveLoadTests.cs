@@ -6,12 +6,6 @@ using Xunit;
 
 public class SaveLoadTests
 {
-    /// <summary>Hosts a game on a set map, picks the home planet and starts it.</summary>
-    private const string HostAndStart =
-        "wait 5\nclick MainMen_btnHost\nwait 30\nclickat 287 928\nclick 40\nwait 5\nclickat 219 1013\n" +
-        "key Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\n" +
-        "type 12345\nwait 5\nclick GenerateMap\nwait 30\nclickat 768 333\nwait 10\nclick StartGame\nwait 200\n";
-
     /// <summary>Each planet and unit as the game's own writers put them.</summary>
     private static List<string> Galaxy()
     {
@@ -64,7 +58,7 @@ public class SaveLoadTests
         menuKey.Key = KeyCode.F10;
         try
         {
-            string screen = GameRun.Run( HostAndStart +
+            string screen = GameRun.Run( GameRun.HostAndStart +
                 "key F10\nwait 3\nclick SaveGame\nwait 3\nclick Save\nwait 3\nscreen\nclickat 910 737\nwait 2\ntype a/b\nclick Save\nwait 3\nscreen\n" +
                 "key Backspace\nkey Backspace\nkey Backspace\ntype RoundTrip\nclick Save\nquit\n" );
             // Both refused names leave the window open and write nothing.
