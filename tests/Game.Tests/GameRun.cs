@@ -13,6 +13,15 @@ public static class GameRun
         "key Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\n" +
         "type 12345\nwait 5\nclick GenerateMap\nwait 30\nclickat 768 333\nwait 10\nclick StartGame\nwait 200\n";
 
+    /// <summary>Lets the game reach the main menu when this process has not started it yet. The
+    /// lobby's first-visit welcome is taken as seen, so that a script may go straight into the
+    /// lobby whichever test runs first.</summary>
+    public static void StartAtMainMenu()
+    {
+        Run( "wait 300\n", 300 );
+        Game.Instance.GameSettings.CurrentProfile.HasSeenLobbyWelcomeMessage = true;
+    }
+
     public static string Run( string Script, int Frames = -1 )
     {
         string dir = Directory.GetCurrentDirectory();

@@ -36,7 +36,7 @@ public class InGameWindowsTests
     [Fact]
     public void AChatCommandEnablesCheatsAndTheStatisticsWindowCountsWhatTheyMake()
     {
-        GameRun.Run( "wait 300\n", 300 );
+        GameRun.StartAtMainMenu();
         InputBindings.InputKeyBinding chatKey = Game.Instance.GameSettings.Bindings.Bindings[KeyBind.OpenChatPopup];
         InputBindings.InputKeyBinding menuKey = Game.Instance.GameSettings.Bindings.Bindings[KeyBind.ShowInGameMenu];
         KeyCode oldChatKey = chatKey.Key, oldMenuKey = menuKey.Key;

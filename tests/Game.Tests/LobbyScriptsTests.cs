@@ -28,7 +28,7 @@ public class LobbyScriptsTests
     [Fact]
     public void ShippedLobbyScriptSetsTheLobbyAndMalformedOnesAreReported()
     {
-        GameRun.Run( "wait 300\n", 300 );
+        GameRun.StartAtMainMenu();
         GameSettings settings = Game.Instance.GameSettings;
         int planets = settings.LastNumberOfPlanets, seed = settings.LastMapSeed;
         MapStyle style = settings.LastMapStyle;
@@ -98,7 +98,7 @@ public class LobbyScriptsTests
     [Fact]
     public void AChampionStartsAnOffroadScenarioAndTheExportKeysWriteTheirFiles()
     {
-        GameRun.Run( "wait 300\n", 300 );
+        GameRun.StartAtMainMenu();
         // What the first start of the process finds for the expansion installed with no proof of
         // ownership (RuntimeData/Expansions/4/Version.txt alone): a trial of it. The lobby fills
         // its controls again, as after the expansions are switched in the licence window.

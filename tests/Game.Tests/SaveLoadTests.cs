@@ -49,7 +49,7 @@ public class SaveLoadTests
     [Fact]
     public void ASavedGameLoadsBackAsItWasAndIsDeleted()
     {
-        GameRun.Run( "wait 300\n", 300 );
+        GameRun.StartAtMainMenu();
         string folder = Configuration.CurrentDirectory + "Save/", save = folder + "RoundTrip.sav";
         if ( File.Exists( save ) )
             File.Delete( save );
