@@ -89,7 +89,7 @@ public class MultiplayerTests
             File.WriteAllText( Path.Combine( folder, "RuntimeData", "Settings", "Settings.txt" ),
                 "NetworkPort=" + port + "\nProfile=0°Joiner°-16776961°°°1\nCurrentProfile=0\nBinding=OpenChatPopup,Return,0\n" );
             File.WriteAllText( Path.Combine( folder, "join.txt" ),
-                "waitfor 60 MainMen_btnJoin\nclick MainMen_btnJoin\nwaitfor 120 |Lobby\nclick 127.0.0.1\nwaitfor 60 12345\nwait 60\n" +
+                "waitfor 60 MainMen_btnJoin\nclick MainMen_btnJoin\nwaitfor 120 |Lobby\nclick |Lobby\nwaitfor 60 12345\nwait 60\n" +
                 "clickat 282 223\nwait 10\nclickat 1673 214\nclickat 1684 764\ntype hello from joiner\nclick Send\n" +
                 "waitfor 120 TrialRemaining\nwaitfor 60 in game from host\nkey Return\nwait 5\ntype in game from joiner\nclick Send\nwait 60\nscreen\nquit\n" );
             ProcessStartInfo start = new ProcessStartInfo( "dotnet" );
