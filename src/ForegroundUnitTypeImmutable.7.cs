@@ -38,6 +38,11 @@ public partial class ForegroundUnitTypeImmutable
 				SetShipTypeAndRelatedFields();
 			else if ( Enum.IsDefined( typeof( ShipType ), LoadedDescriptionType.ToString() ) )
 				ShipType = (ShipType)Enum.Parse( typeof( ShipType ), LoadedDescriptionType.ToString() );
+			// The armored scout is a scout, the scout starships are the scout starship type.
+			else if ( LoadedDescriptionType == ForegroundObjectType.ArmoredScout )
+				ShipType = ShipType.Scout;
+			else if ( LoadedDescriptionType == ForegroundObjectType.ScoutStarship )
+				ShipType = ShipType.Scout_Starship;
 			// A fleet ship's core version (CoreFighter) is its mark V.
 			else if ( typeString.StartsWith( "Core" ) && Enum.IsDefined( typeof( ShipType ), typeString.Substring( 4 ) ) )
 			{
@@ -51,6 +56,7 @@ public partial class ForegroundUnitTypeImmutable
 			LoadStaticImagesIfNotLoadedAndInitialize( "Ships/" + LoadedCloseZoomImageType + "/", "GalaxyView/" + LoadedCloseZoomImageType, 64, false, 32, false, Mat.Zero, true, true );
 		}
 		ModuleTechLevel = ShipLevel;
+		IsScoutForListings = ShipType == ShipType.Scout || ShipType == ShipType.Scout_Starship || ShipType == ShipType.SpirecraftScout;
 		// The triangle (fighters, bombers, cruisers) and the bonus ship types make up the fleet.
 		IsTriangleOrBonusFleetShip = ShipType == ShipType.Fighter || ShipType == ShipType.Bomber || ShipType == ShipType.Cruiser ||
 			Array.IndexOf( DatabaseContent.AllBonusShipTypes, ShipType ) >= 0;

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text;
+using UnityEngine;
 using Xunit;
 
 public class HostedGameTests
@@ -80,6 +81,13 @@ public class HostedGameTests
             Planet home = Game.Instance.players[0].CommandStationsHome.Single().CurrentPlanet;
             Assert.True( home.IsValidStartingPosition );
             Assert.Same( home, Game.Instance.LocalCurrentPlanetNonSim );
+
+            // The select-scout key (unbound by default) takes the scout there.
+            InputBindings.InputKeyBinding selectScout = Game.Instance.GameSettings.Bindings.Bindings[KeyBind.SelectScout];
+            selectScout.Key = KeyCode.K;
+            GameRun.Run( "move 960 540\nkey K\nwait 5\nquit\n" );
+            selectScout.Key = KeyCode.None;
+            Assert.Equal( ForegroundObjectType.ArmoredScout, Game.Instance.selectedObjs.Single().UnitData.Immutable.Type );
         }
         finally
         {
