@@ -281,9 +281,11 @@ public partial class Game {
         settings.LastFirstAIPlayerPlots = (int[])this.Options.FirstAIPlayerPlots.Clone();
         settings.LastSecondAIPlayerPlots = (int[])this.Options.SecondAIPlayerPlots.Clone();
         settings.LastAI1Type = new List<AIType>( this.players[8].AITypeData.AITypes );
+        settings.LastAI1Difficulty = Configuration.ValidPlayerAIDifficulties.IndexOf( this.players[8].AIDifficulty );
         settings.LastAI1Color = this.players[8].Color;
         settings.LastAI1Handicap = this.players[8].HandicapInteger;
         settings.LastAI2Type = new List<AIType>( this.players[9].AITypeData.AITypes );
+        settings.LastAI2Difficulty = Configuration.ValidPlayerAIDifficulties.IndexOf( this.players[9].AIDifficulty );
         settings.LastAI2Color = this.players[9].Color;
         settings.LastAI2Handicap = this.players[9].HandicapInteger;
         settings.SaveToDisk();

@@ -57,6 +57,8 @@ public class HostedGameTests
                 Assert.True( game.planets.Count( p => p.ControllingPlayer == ai.Number ) > 5 );
             }
             Assert.Equal( (FInt)9, game.players[8].AIDifficulty );
+            // The next lobby opens with it: the settings keep its index among the valid difficulties.
+            Assert.Equal( 8, GameSettings.LoadFromDisk().LastAI1Difficulty );
             // The resource window's clock moves on with the game seconds, and the AI deploys.
             string[] clocks = screen.Split( '\n' ).Where( l => l.Contains( "[48,42 " ) ).ToArray();
             Assert.Equal( 2, clocks.Length );
