@@ -127,7 +127,7 @@ public partial class Buy
 					AddMatching( im => im.IsHeroShip );
 					break;
 				case BuyCategory.Economy:
-					AddMatching( im => im.BaseMoveSpeed <= 0 && ( im.BaseMetalProduction > 0 || im.BaseEnergyProduction > 0 || im.BaseKnowledgeProduction > 0 ) );
+					AddMatching( im => im.BaseMoveSpeed <= 0 && ( im.BaseMetalProduction > 0 || im.BaseEnergyProduction > 0 || im.BaseKnowledgeProduction > 0 || im.ShipType == ShipType.Resource ) );
 					break;
 				case BuyCategory.Constructors:
 					AddMatching( im => im.BaseMoveSpeed <= 0 && im.HasBuildQueue && im.BuyCategories.Length > 0 && im.ShipType != ShipType.Command_Station && im.ShipType != ShipType.Command_Station_Core );

@@ -90,6 +90,17 @@ public partial class ForegroundUnitTypeImmutable
 			BuiltViaDirectPlacement = true;
 			SelfBuildTime = 1;
 		}
+		// A tech named Unlock and a type's name unlocks that type (UnlockHarvesterExoShield). The
+		// harvesters and their exo-shield are the resource type, which the tech menu needs of a
+		// tech's unit and the command station's Economy offers; the science labs (Player's
+		// ScienceLabs) research the techs that unlock types.
+		TechType unlockTech;
+		if ( Prerequisite == TechType.None && Enum.TryParse( "Unlock" + typeString, out unlockTech ) )
+			Prerequisite = unlockTech;
+		if ( typeString.Contains( "Harvester" ) && !typeString.Contains( "Remains" ) )
+			ShipType = ShipType.Resource;
+		if ( Type == ForegroundObjectType.ScienceLab || Type == ForegroundObjectType.ScienceLabII || Type == ForegroundObjectType.AdvancedResearchStation || Type == ForegroundObjectType.SpireArchive )
+			AvailableTechTypes = new TechType[] { TechType.CategoryUnlockUnits };
 
 		TypeName = Language.CurrentShips.GetValue( LoadedNameType + "_Full" );
 		ShortName = Language.CurrentShips.GetValue( LoadedNameType + "_Short" );

@@ -83,20 +83,23 @@ public class Tech
     }
 
     /// <summary>
-    /// The ship design hacking category holds the techs of the bonus ship types; other categories
-    /// hold none.
+    /// The ship design hacking category holds the techs of the bonus ship types; the unit category
+    /// (the science labs') holds the other techs that unlock a unit type, but for the hero unlocks.
     /// </summary>
     public List<TechType> SubTypes
     {
         get
         {
             List<TechType> result = new List<TechType>();
-            if ( !IsShipDesignHackingCategory )
+            if ( !IsCategory )
                 return result;
             for ( int i = 0; i < DatabaseContent.TechShipTypes.Length; i++ )
             {
                 ShipType shipType = DatabaseContent.TechShipTypes[i];
-                if ( shipType != ShipType.None && DatabaseContent.BonusShipTypeDictionary[(int)shipType] )
+                if ( shipType == ShipType.None )
+                    continue;
+                if ( IsShipDesignHackingCategory ? DatabaseContent.BonusShipTypeDictionary[(int)shipType]
+                    : !DatabaseContent.BonusShipTypeDictionary[(int)shipType] && !DatabaseContent.TechPrototypes[i].CostsHeroUnlockPointsInsteadOfKnowledge )
                     result.Add( (TechType)i );
             }
             return result;

@@ -47,6 +47,7 @@ public enum TechType
     UnlockHeroNeinzulFrigate,
     UnlockHeroSpireFrigate,
     UnlockHarvesterExoShield,
+    CategoryUnlockUnits,
     Length,
     Max = Length
 }

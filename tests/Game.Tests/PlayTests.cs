@@ -15,6 +15,14 @@ public class PlayTests
     /// dock's fighter, the command station's space dock).</summary>
     private const string BuyFirstItem = "wait 10\nclickat 40 896\nwait 10\n";
 
+    /// <summary>The command station's first category (40,946), Economy, shows the harvesters'
+    /// exo-shield second (80,896), and its detail under the mouse.</summary>
+    private const string ShowExoShieldForBuilding = "clickat 960 540\nwait 10\nclickat 40 946\nwait 10\nmove 80 896\nwait 5\nscreen\n";
+
+    /// <summary>The home science lab at 460,540 shows its tech button at 40,848, its category at
+    /// 40,946 and then the category's third tech, the exo-shield's, at 120,896.</summary>
+    private const string ResearchExoShield = "clickat 460 540\nwait 10\nclickat 40 848\nwait 10\nclickat 40 946\nwait 10\nclickat 120 896\nwait 10\n";
+
     private static Player Human { get { return Game.Instance.players[0]; } }
 
     private static ForegroundObject[] UnitsOf( ForegroundObjectType Type )
@@ -24,9 +32,9 @@ public class PlayTests
 
     /// <summary>Goes on with the running game. Each run starts with the mouse at the top left,
     /// where it would scroll the planet view, so it is brought to the middle first.</summary>
-    private static void Play( string Script, int Frames = -1 )
+    private static string Play( string Script, int Frames = -1 )
     {
-        GameRun.Run( "move 960 540\n" + Script, Frames );
+        return GameRun.Run( "move 960 540\n" + Script, Frames );
     }
 
     /// <summary>Lets the game run until Done holds; the simulation keeps real time, so frames alone
@@ -65,7 +73,8 @@ public class PlayTests
             Assert.Empty( dock.BuyQueue );
             Assert.Equal( metal - Mat.One, Human.StoredMetal );
 
-            Play( "clickat 960 540\n" + BuyFirstItem + "quit\n" );
+            // The command station's second category (80,946) holds the space dock.
+            Play( "clickat 960 540\nwait 10\nclickat 80 946\n" + BuyFirstItem + "quit\n" );
             // The click that starts a placement places nothing for 300 ms (real time).
             System.Threading.Thread.Sleep( 400 );
             Play( "clickat 1400 800\nwait 5\nquit\n" );
@@ -162,25 +171,28 @@ public class PlayTests
     }
 
     /// <summary>
-    /// A tech asked for as the tech buttons ask (ResearchTech) is unlocked for its knowledge, once;
-    /// one that costs hero unlock points the player lacks stays locked.
+    /// The home science lab's tech button, category and tech unlock the harvesters' exo-shield for
+    /// its knowledge, once, and the command station then offers it where it showed it locked; a
+    /// tech that costs hero unlock points the player lacks (no lab offers those) stays locked.
     /// </summary>
     [Fact]
     public void ResearchingATechSpendsItsKnowledgeOnceAndNeedsWhatItCosts()
     {
         try
         {
-            GameRun.Run( HostAndStart + "quit\n" );
+            Assert.Contains( "HarvesterExoShield_FullLocked", GameRun.Run( HostAndStart + ShowExoShieldForBuilding + "quit\n" ) );
             FInt knowledge = Human.StoredKnowledge;
-            foreach ( TechType tech in new[] { TechType.UnlockEngineerDroneII, TechType.UnlockEngineerDroneII, TechType.UnlockHeroFlakModule } )
-            {
-                GameCommand command = GameCommand.Create( GameCommandType.ResearchTech, false );
-                command.Fill( (int)tech, Game.Instance.relatedPlayer );
-                Game.Instance.RequestGameCommand( command );
-            }
-            RunUntil( () => Human.UnlockedTechTypes.Contains( TechType.UnlockEngineerDroneII ) );
-            Play( "", 120 );
-            Assert.Equal( knowledge - DatabaseContent.TechPrototypes[(int)TechType.UnlockEngineerDroneII].PurchaseCost, Human.StoredKnowledge );
+            GameCommand command = GameCommand.Create( GameCommandType.ResearchTech, false );
+            command.Fill( (int)TechType.UnlockHeroFlakModule, Game.Instance.relatedPlayer );
+            Game.Instance.RequestGameCommand( command );
+            // The tech is clicked twice.
+            Play( ResearchExoShield + "clickat 120 896\nwait 10\nquit\n" );
+            RunUntil( () => Human.UnlockedTechTypes.Contains( TechType.UnlockHarvesterExoShield ) );
+            Assert.Contains( "TechAlreadyUnlocked", Play( "move 120 896\nwait 5\nscreen\nquit\n" ) );
+            Assert.Equal( knowledge - DatabaseContent.TechPrototypes[(int)TechType.UnlockHarvesterExoShield].PurchaseCost, Human.StoredKnowledge );
+            string screen = Play( ShowExoShieldForBuilding + "quit\n" );
+            Assert.Contains( "HarvesterExoShield_Full", screen );
+            Assert.DoesNotContain( "Locked", screen );
             Assert.DoesNotContain( TechType.UnlockHeroFlakModule, Human.UnlockedTechTypes );
         }
         finally
