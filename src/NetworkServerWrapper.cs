@@ -43,7 +43,7 @@ public class NetworkServerWrapper
                 this.MessagesSent++;
                 this.BytesSent += body.Length + 4;
             } catch ( Exception ex ) when ( ex is IOException || ex is SocketException ) {
-                this.IsClosed = true; //the other side went away
+                //the other side went away: Receive finds the link closed, so CheckServer hands it on
             }
         }
 
@@ -138,8 +138,8 @@ public class NetworkServerWrapper
                     connection.PlayerNumber = this.rememberedPlayers[message.Split( '|' )[0]];
                 Game.Instance.ServerReceivingData( connection.Index, connection.PlayerNumber, type, message );
             }
-            if ( connection.IsClosed && connection.PlayerNumber >= 0 )
-                Game.Instance.players[connection.PlayerNumber].IsConnected = false;
+            if ( connection.IsClosed )
+                Game.Instance.ServerHasDisconnectedClient( connection.PlayerNumber, connection.Index );
         }
 
         // A discovery request holds the asking player's name; the answer is the host's name and
