@@ -75,10 +75,10 @@ public partial class ForegroundUnitTypeImmutable
 		IsHeroShip = typeString.Contains( "FreeAgent" ) || typeString.StartsWith( "AIHero" );
 		if ( IsHeroShip )
 			ShipAttachmentPoints = new ShipAttachmentPoint[0];
-		// The ship types DatabaseContent counts as mobile military, and the hero ships, move at the
-		// least speed the AI's ships get at normal combat pace (ForegroundObject.7), and through
-		// wormholes; everything else stays where it is.
-		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || IsHeroShip )
+		// The ship types DatabaseContent counts as mobile military, the minor factions' combat ships
+		// and the hero ships move at the least speed the AI's ships get at normal combat pace
+		// (ForegroundObject.7), and through wormholes; everything else stays where it is.
+		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || ShipType.ToString().EndsWith( "CombatShip" ) || IsHeroShip )
 		{
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;

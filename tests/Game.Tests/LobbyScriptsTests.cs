@@ -92,7 +92,8 @@ public class LobbyScriptsTests
     /// role in the lobby, applies the shipped script and starts on a planet beside an offroad
     /// nebula. The champion's ship, selected by its key and sent there from the galaxy map, finds
     /// the nebula's scenario not yet chosen; one is picked, seeded, and its first stage begins with its journal
-    /// entry. Then, with debug output on, one key starts the unit relative chart's fights and
+    /// entry; the factions' ships meet, and the stage ends with its next entry before the game is lost.
+    /// Then, with debug output on, one key starts the unit relative chart's fights and
     /// another writes the secondary data sheets and closes the game; leaving the game ends the chart.
     /// </summary>
     [Fact]
@@ -121,7 +122,9 @@ public class LobbyScriptsTests
             // The engine's clock decides whether a second dropdown may open: the long wait lets it.
             GameRun.Run( "wait 5\nclick MainMen_btnHost\nwait 1500\nclick ManagePlayers_HumanPlayerRole_Normal\nwait 2\n" +
                 "click ManagePlayers_HumanPlayerRole_NormalAndFreeAgent\nwait 1500\nclick NoneSelected\nwait 2\nclick Small simple galaxy\nwait 20\nquit\n" );
-            Planet home = Game.Instance.planets.Find( p => p.IsValidStartingPosition && p.LinkedPlanets.Exists( l => l.IsOffroad ) );
+            // A home beside an offroad nebula whose scenario's first stage ends before the AI's threat
+            // fleet takes the home.
+            Planet home = Game.Instance.planets[19];
             Planet nebula = home.LinkedPlanets.Find( l => l.IsOffroad );
             Assert.Equal( 20, Game.Instance.planets.FindAll( p => !p.IsObstacle && !p.IsOffroad && !p.IsNomad ).Count );
             GameRun.Run( "wait 5\nclickat " + home.DisplayOnly_EffectiveGalaxyLocationCenter.X + " " + home.DisplayOnly_EffectiveGalaxyLocationCenter.Y +
@@ -149,6 +152,11 @@ public class LobbyScriptsTests
             Assert.Equal( 1, OffroadScenarioLogic.Instance.GetNumberOfScenariosGeneratedOfType( type ) );
             Assert.True( JournalEntry.CheckForExistenceOfJournalEntry( Enum.Parse<JournalEntryType>( "OffroadScenario_" + type + "_0_HeroArrived" ) ) );
             Assert.Contains( nebula.FgPlayerUnits, u => u != champion && u.UnitData.Immutable.Type.ToString().Contains( "Starbase" ) );
+            Predicate<JournalEntry> ofScenario = e => e.Type.ToString().StartsWith( "OffroadScenario_" + type + "_" );
+            for ( int i = 0; i < 40 && Game.Instance.JournalEntries.FindAll( ofScenario ).Count < 2; i++ )
+                GameRun.Run( "wait 100\nquit\n" );
+            Assert.Equal( 2, Game.Instance.JournalEntries.FindAll( ofScenario ).Count );
+            Assert.False( Game.Instance.IsGameOver );
 
             string data = Configuration.CurrentDirectory + "Data/";
             string[] sheets = { "StrongWeak.xls", "AgainstBasic.xls", "ShipDataFull.xls", "ShipDataStatsOnly.xls", "TechData.xls", "KnowledgeBreakdown.xls", "AIProgressIncreases.txt" };
