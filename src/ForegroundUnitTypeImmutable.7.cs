@@ -89,6 +89,12 @@ public partial class ForegroundUnitTypeImmutable
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
 		}
+		// The scouts go out to scout at that speed, through wormholes, too.
+		if ( IsScoutForListings )
+		{
+			BaseMoveSpeed = 100;
+			CanGoThroughWormholes = true;
+		}
 		// What stays where it is is placed where the player clicks and builds itself there, in the
 		// least time a queue gives a unit (ForegroundUnitType).
 		if ( BaseMoveSpeed <= 0 )

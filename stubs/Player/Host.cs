@@ -27,7 +27,7 @@ public static class Host
     /// <summary>
     /// Starts the game and runs its frames until Application.Quit, the script's quit, or Frames
     /// frames (no limit when negative). Script holds one command a line: wait N, waitfor SECONDS TEXT, click TEXT,
-    /// clickat X Y [right], move X Y (the mouse, for a frame), drag X1 Y1 X2 Y2 (the left button), type TEXT, key NAME[+NAME...], screen, quit. Returns what the screen commands printed, which is also
+    /// clickat X Y [right], move X Y (the mouse, for a frame), drag X1 Y1 X2 Y2 (the left button), wheel N, type TEXT, key NAME[+NAME...], screen, quit. Returns what the screen commands printed, which is also
     /// written to Echo when given.
     /// </summary>
     public static string Run( string script, int frames = -1, TextWriter echo = null )
@@ -120,6 +120,18 @@ public static class Host
             case "drag":
                 float[] ends = Array.ConvertAll( argument.Split( ' ' ), v => float.Parse( v, CultureInfo.InvariantCulture ) );
                 return ClickAt( new Vector2( ends[0], ends[1] ), 0, new Vector2( ends[2], ends[3] ) );
+            case "wheel":
+                // wheel N: N notches of the mouse wheel at the mouse, a frame each; towards the
+                // user (the engine's positive delta.y) when N is positive.
+                int notches = int.Parse( argument, CultureInfo.InvariantCulture );
+                for ( int i = 0; i < Math.Abs( notches ); i++ )
+                {
+                    UnityEngine.Event scroll = MakeEvent( EventType.ScrollWheel, KeyCode.None, '\0' );
+                    scroll.delta = new Vector2( 0f, Math.Sign( notches ) );
+                    if ( !Frame( scroll ) )
+                        return false;
+                }
+                return true;
             case "type":
                 List<UnityEngine.Event> typed = new List<UnityEngine.Event>();
                 foreach ( char c in argument )
