@@ -81,16 +81,10 @@ public partial class ForegroundUnitTypeImmutable
 		IsHeroShip = typeString.Contains( "FreeAgent" ) || typeString.StartsWith( "AIHero" );
 		if ( IsHeroShip )
 			ShipAttachmentPoints = new ShipAttachmentPoint[0];
-		// The ship types DatabaseContent counts as mobile military, the minor factions' combat ships
-		// and the hero ships move at the least speed the AI's ships get at normal combat pace
-		// (ForegroundObject.7), and through wormholes; everything else stays where it is.
-		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || ShipType.ToString().EndsWith( "CombatShip" ) || IsHeroShip )
-		{
-			BaseMoveSpeed = 100;
-			CanGoThroughWormholes = true;
-		}
-		// The scouts go out to scout at that speed, through wormholes, too.
-		if ( IsScoutForListings )
+		// The ship types DatabaseContent counts as mobile military, the minor factions' combat ships,
+		// the scouts and the hero ships move at the least speed the AI's ships get at normal combat
+		// pace (ForegroundObject.7), and through wormholes; everything else stays where it is.
+		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || ShipType.ToString().EndsWith( "CombatShip" ) || IsScoutForListings || IsHeroShip )
 		{
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
