@@ -127,7 +127,8 @@ public partial class Buy
 					AddMatching( im => im.IsHeroShip );
 					break;
 				case BuyCategory.Economy:
-					AddMatching( im => im.BaseMoveSpeed <= 0 && ( im.BaseMetalProduction > 0 || im.BaseEnergyProduction > 0 || im.BaseKnowledgeProduction > 0 || im.ShipType == ShipType.Resource ) );
+					// What makes metal, energy or knowledge, the resource types and the engineers.
+					AddMatching( im => im.BaseMetalProduction > 0 || im.BaseEnergyProduction > 0 || im.BaseKnowledgeProduction > 0 || im.ShipType == ShipType.Resource || im.ShipType == ShipType.Engineer );
 					break;
 				case BuyCategory.Constructors:
 					AddMatching( im => im.BaseMoveSpeed <= 0 && im.HasBuildQueue && im.BuyCategories.Length > 0 && im.ShipType != ShipType.Command_Station && im.ShipType != ShipType.Command_Station_Core );

@@ -43,6 +43,14 @@ public partial class ForegroundUnitTypeImmutable
 				ShipType = ShipType.Scout;
 			else if ( LoadedDescriptionType == ForegroundObjectType.ScoutStarship )
 				ShipType = ShipType.Scout_Starship;
+			// The engineer drones are engineers and the science labs science ships; both go where
+			// they are sent, to assist or to gather knowledge on other planets (AutoExploration).
+			else if ( LoadedDescriptionType == ForegroundObjectType.EngineerDrone || LoadedDescriptionType == ForegroundObjectType.ScienceLab )
+			{
+				ShipType = LoadedDescriptionType == ForegroundObjectType.EngineerDrone ? ShipType.Engineer : ShipType.Science;
+				BaseMoveSpeed = 100;
+				CanGoThroughWormholes = true;
+			}
 			// A fleet ship's core version (CoreFighter) is its mark V.
 			else if ( typeString.StartsWith( "Core" ) && Enum.IsDefined( typeof( ShipType ), typeString.Substring( 4 ) ) )
 			{
@@ -65,10 +73,13 @@ public partial class ForegroundUnitTypeImmutable
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
 		IsAIHomeCommandStation = LoadedDescriptionType == ForegroundObjectType.OrbitalCommandStationHomeCore;
 		// Every type takes its owner's orders; the command stations build what the code names as
-		// theirs.
+		// theirs, placing what stays where it is and queueing what moves.
 		CanBeIssuedPlayerCommands = true;
 		if ( ShipType == ShipType.Command_Station )
+		{
+			HasBuildQueue = true;
 			BuyCategories = defaultCommandStationBuyCategories;
+		}
 		// The space dock builds the fleet ships, marks I to IV (the marks waves pick from,
 		// WaveLogic), from its queue.
 		else if ( Type == ForegroundObjectType.SpaceDock )
@@ -107,6 +118,14 @@ public partial class ForegroundUnitTypeImmutable
 			ShipType = ShipType.Resource;
 		if ( Type == ForegroundObjectType.ScienceLab || Type == ForegroundObjectType.ScienceLabII || Type == ForegroundObjectType.AdvancedResearchStation || Type == ForegroundObjectType.SpireArchive )
 			AvailableTechTypes = new TechType[] { TechType.CategoryUnlockUnits };
+		// The metal harvesters make metal where they stand, the reactors (Player's HumanReactors)
+		// energy, and the science labs knowledge.
+		if ( LoadedDescriptionType == ForegroundObjectType.MetalHarvester )
+			BaseMetalProduction = 10;
+		else if ( Type == ForegroundObjectType.EnergyCollector || Type == ForegroundObjectType.MatterConverter )
+			BaseEnergyProduction = 10;
+		else if ( ShipType == ShipType.Science )
+			BaseKnowledgeProduction = 10;
 
 		TypeName = Language.CurrentShips.GetValue( LoadedNameType + "_Full" );
 		ShortName = Language.CurrentShips.GetValue( LoadedNameType + "_Short" );

@@ -16,12 +16,13 @@ public class PlayTests
     private const string BuyFirstItem = "wait 10\nclickat 40 896\nwait 10\n";
 
     /// <summary>The command station's first category (40,946), Economy, shows the harvesters'
-    /// exo-shield second (80,896), and its detail under the mouse.</summary>
-    private const string ShowExoShieldForBuilding = "clickat 960 540\nwait 10\nclickat 40 946\nwait 10\nmove 80 896\nwait 5\nscreen\n";
+    /// exo-shield sixth (240,896), after the harvester, the engineers and the energy collector, and
+    /// its detail under the mouse.</summary>
+    private const string ShowExoShieldForBuilding = "clickat 960 540\nwait 10\nclickat 40 946\nwait 10\nmove 240 896\nwait 5\nscreen\n";
 
     /// <summary>The home science lab at 460,540 shows its tech button at 40,848, its category at
-    /// 40,946 and then the category's third tech, the exo-shield's, at 120,896.</summary>
-    private const string ResearchExoShield = "clickat 460 540\nwait 10\nclickat 40 848\nwait 10\nclickat 40 946\nwait 10\nclickat 120 896\nwait 10\n";
+    /// 40,946 and then the category's fifth tech, the exo-shield's, at 200,896.</summary>
+    private const string ResearchExoShield = "clickat 460 540\nwait 10\nclickat 40 848\nwait 10\nclickat 40 946\nwait 10\nclickat 200 896\nwait 10\n";
 
     private static Player Human { get { return Game.Instance.players[0]; } }
 
@@ -181,15 +182,16 @@ public class PlayTests
         try
         {
             Assert.Contains( "HarvesterExoShield_FullLocked", GameRun.Run( HostAndStart + ShowExoShieldForBuilding + "quit\n" ) );
-            FInt knowledge = Human.StoredKnowledge;
+            // The home lab gathers knowledge meanwhile; what it gathers is counted apart.
+            FInt knowledge = Human.StoredKnowledge - Human.KnowledgeFromPlanets.Sum();
             GameCommand command = GameCommand.Create( GameCommandType.ResearchTech, false );
             command.Fill( (int)TechType.UnlockHeroFlakModule, Game.Instance.relatedPlayer );
             Game.Instance.RequestGameCommand( command );
             // The tech is clicked twice.
-            Play( ResearchExoShield + "clickat 120 896\nwait 10\nquit\n" );
+            Play( ResearchExoShield + "clickat 200 896\nwait 10\nquit\n" );
             RunUntil( () => Human.UnlockedTechTypes.Contains( TechType.UnlockHarvesterExoShield ) );
-            Assert.Contains( "TechAlreadyUnlocked", Play( "move 120 896\nwait 5\nscreen\nquit\n" ) );
-            Assert.Equal( knowledge - DatabaseContent.TechPrototypes[(int)TechType.UnlockHarvesterExoShield].PurchaseCost, Human.StoredKnowledge );
+            Assert.Contains( "TechAlreadyUnlocked", Play( "move 200 896\nwait 5\nscreen\nquit\n" ) );
+            Assert.Equal( knowledge + Human.KnowledgeFromPlanets.Sum() - DatabaseContent.TechPrototypes[(int)TechType.UnlockHarvesterExoShield].PurchaseCost, Human.StoredKnowledge );
             string screen = Play( ShowExoShieldForBuilding + "quit\n" );
             Assert.Contains( "HarvesterExoShield_Full", screen );
             Assert.DoesNotContain( "Locked", screen );

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -18,7 +19,8 @@ public class TutorialTests
     /// window, starts a game from the lobby on planet 0, with its neighbours 1 and 2 and the AI on
     /// its homes only; step 0 leaves the home command station and one scout, step 1 welcomes and
     /// waits for Enter, step 2 for the home command station to be selected and Enter, step 3 for the
-    /// scout.
+    /// scout. In the second basic tutorial, the command station's Economy queues labs and engineers
+    /// and places a harvester on a metal spot, which ends its economy steps (3 to 6).
     /// </summary>
     [Fact]
     public void ATutorialFromTheTutorialsWindowStartsAGameAndItsStepsAdvance()
@@ -63,6 +65,31 @@ public class TutorialTests
             Assert.Contains( "Bas_ZoomOut_1", screen );
             Assert.Equal( 4, game.CurrentTutorial.InternalStepNumber );
             Assert.False( game.IsGameOver );
+
+            // Basic 2: two labs to the home one, four engineers to the one it adds (Economy's tenth
+            // and second items), then Enter past the poor metal.
+            game.ShutdownGame( false, true );
+            GameRun.Run( "wait 5\nclick MainMen_btnTutorial\nwait 5\nclick Tutorial_Basic2\nwait 30\nclick StartGame\nwait 120\nkey Return\nwait 60\nkey Return\nwait 60\nquit\n" );
+            screen = GameRun.Run( ClickOn( ForegroundObjectType.OrbitalCommandStationHome ) + "clickat 40 946\nwait 10\n" +
+                string.Concat( Enumerable.Repeat( "clickat 400 896\nwait 5\n", 2 ) ) + "wait 300\nscreen\nkey Return\nwait 60\n" +
+                string.Concat( Enumerable.Repeat( "clickat 80 896\nwait 5\n", 4 ) ) + "wait 300\nscreen\nkey Return\nwait 60\nkey Return\nwait 60\nscreen\nquit\n" );
+            screens = screen.Split( "screen (" );
+            Assert.Contains( "Bas_BuildLab_1", screens[1] );
+            Assert.Contains( "Bas_BuildEng_1", screens[2] );
+            Assert.Contains( "Bas_BuildMetl_1", screens[3] );
+            Assert.Equal( 6, game.CurrentTutorial.InternalStepNumber );
+
+            // The metal spot nearest the planet's centre, brought to the middle of the view through
+            // the minimap (80,000 to 540 pixels from the middle), takes the harvester (Economy's first).
+            OtherObject spot = game.planets[0].FgEnergyCapsules.OrderBy( c => Math.Abs( c.LocationCenter.X ) + Math.Abs( c.LocationCenter.Y ) ).First();
+            GameRun.Run( "clickat 120 1029\nwait 5\nclick ContextMenu_Minimap\nwait 5\nclickat " + ( 960 + spot.LocationCenter.X * 540 / 80000 ) + " " +
+                ( 540 + spot.LocationCenter.Y * 540 / 80000 ) + "\nwait 5\nclickat 120 1029\nwait 5\nclickat 40 896\nwait 5\nquit\n" );
+            // The click that starts a placement places nothing for 300 ms (real time).
+            System.Threading.Thread.Sleep( 400 );
+            ZenmevelPoint at = game.PointToCursor( spot.LocationCenter );
+            Assert.Contains( "Bas_MoveLabs_1", GameRun.Run( "move " + at.X + " " + at.Y + "\nwait 10\nclickat " + at.X + " " + at.Y + "\nwait 120\nkey Return\nwait 120\nscreen\nquit\n" ) );
+            Assert.Equal( 9, game.CurrentTutorial.InternalStepNumber );
+            Assert.True( game.players[0].MetalInPerEvent > 0 );
         }
         finally
         {
