@@ -43,14 +43,11 @@ public partial class ForegroundUnitTypeImmutable
 				ShipType = ShipType.Scout;
 			else if ( LoadedDescriptionType == ForegroundObjectType.ScoutStarship )
 				ShipType = ShipType.Scout_Starship;
-			// The engineer drones are engineers and the science labs science ships; both go where
-			// they are sent, to assist or to gather knowledge on other planets (AutoExploration).
-			else if ( LoadedDescriptionType == ForegroundObjectType.EngineerDrone || LoadedDescriptionType == ForegroundObjectType.ScienceLab )
-			{
-				ShipType = LoadedDescriptionType == ForegroundObjectType.EngineerDrone ? ShipType.Engineer : ShipType.Science;
-				BaseMoveSpeed = 100;
-				CanGoThroughWormholes = true;
-			}
+			// The engineer drones are engineers and the science labs science ships.
+			else if ( LoadedDescriptionType == ForegroundObjectType.EngineerDrone )
+				ShipType = ShipType.Engineer;
+			else if ( LoadedDescriptionType == ForegroundObjectType.ScienceLab )
+				ShipType = ShipType.Science;
 			// A fleet ship's core version (CoreFighter) is its mark V.
 			else if ( typeString.StartsWith( "Core" ) && Enum.IsDefined( typeof( ShipType ), typeString.Substring( 4 ) ) )
 			{
@@ -93,9 +90,11 @@ public partial class ForegroundUnitTypeImmutable
 		if ( IsHeroShip )
 			ShipAttachmentPoints = new ShipAttachmentPoint[0];
 		// The ship types DatabaseContent counts as mobile military, the minor factions' combat ships,
-		// the scouts and the hero ships move at the least speed the AI's ships get at normal combat
-		// pace (ForegroundObject.7), and through wormholes; everything else stays where it is.
-		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || ShipType.ToString().EndsWith( "CombatShip" ) || IsScoutForListings || IsHeroShip )
+		// the scouts, the engineers and science ships (they assist, or gather knowledge on other
+		// planets: AutoExploration) and the hero ships move at the least speed the AI's ships get at
+		// normal combat pace (ForegroundObject.7), and through wormholes; everything else stays where it is.
+		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || ShipType.ToString().EndsWith( "CombatShip" ) || IsScoutForListings ||
+			ShipType == ShipType.Engineer || ShipType == ShipType.Science || IsHeroShip )
 		{
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
