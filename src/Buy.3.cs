@@ -131,7 +131,9 @@ public partial class Buy
 					AddMatching( im => im.BaseMetalProduction > 0 || im.BaseEnergyProduction > 0 || im.BaseKnowledgeProduction > 0 || im.ShipType == ShipType.Resource || im.ShipType == ShipType.Engineer );
 					break;
 				case BuyCategory.Constructors:
-					AddMatching( im => im.BaseMoveSpeed <= 0 && im.HasBuildQueue && im.BuyCategories.Length > 0 && im.ShipType != ShipType.Command_Station && im.ShipType != ShipType.Command_Station_Core );
+					// Every builder but the command stations: the docks and constructors, the mobile
+					// builder and the colony ship.
+					AddMatching( im => im.BuyCategories.Length > 0 && im.ShipType != ShipType.Command_Station && im.ShipType != ShipType.Command_Station_Core );
 					break;
 				case BuyCategory.Turret:
 					AddMatching( im => im.IsTurret && !im.Type.ToString().StartsWith( "Core" ) );

@@ -48,6 +48,15 @@ public partial class ForegroundUnitTypeImmutable
 				ShipType = ShipType.Engineer;
 			else if ( LoadedDescriptionType == ForegroundObjectType.ScienceLab )
 				ShipType = ShipType.Science;
+			// The missile ships are the triangle's third, the cruiser ship type (DatabaseContent's
+			// towers: Fighter, Bomber, MissileShip at marks I, II, IV, Cruiser at III); the mobile
+			// builder is a constructor (Game.9) and the colony ship a colony ship (Player's ColonyShips).
+			else if ( LoadedDescriptionType == ForegroundObjectType.MissileShip )
+				ShipType = ShipType.Cruiser;
+			else if ( Type == ForegroundObjectType.MobileBuilder )
+				ShipType = ShipType.Constructor;
+			else if ( Type == ForegroundObjectType.ColonyShip )
+				ShipType = ShipType.Colony_Ship;
 			// A fleet ship's core version (CoreFighter) is its mark V.
 			else if ( typeString.StartsWith( "Core" ) && Enum.IsDefined( typeof( ShipType ), typeString.Substring( 4 ) ) )
 			{
@@ -84,6 +93,21 @@ public partial class ForegroundUnitTypeImmutable
 			HasBuildQueue = true;
 			BuyCategories = new BuyCategory[] { BuyCategory.I, BuyCategory.II, BuyCategory.III, BuyCategory.IV };
 		}
+		// The starship constructor builds the starships, marks I to IV, from its queue.
+		else if ( Type == ForegroundObjectType.StarshipConstructor )
+		{
+			HasBuildQueue = true;
+			BuyCategories = new BuyCategory[] { BuyCategory.StarshipI, BuyCategory.StarshipII, BuyCategory.StarshipIII, BuyCategory.StarshipIV };
+		}
+		// The mobile builder places what a command station places, wherever it goes; the colony
+		// ship places a command station, which uses it up (GameCommand's PlaceNewShip).
+		else if ( ShipType == ShipType.Constructor )
+			BuyCategories = defaultCommandStationBuyCategories;
+		else if ( ShipType == ShipType.Colony_Ship )
+		{
+			BuyCategories = new BuyCategory[] { BuyCategory.CommandBuildingCommand };
+			IsConsumedAfterBuy = true;
+		}
 		// The champions (a free agent's ship, its AI copy and the AI's hero hulls) are the hero
 		// ships. No file places their module slots: they have none.
 		IsHeroShip = typeString.Contains( "FreeAgent" ) || typeString.StartsWith( "AIHero" );
@@ -91,14 +115,18 @@ public partial class ForegroundUnitTypeImmutable
 			ShipAttachmentPoints = new ShipAttachmentPoint[0];
 		// The ship types DatabaseContent counts as mobile military, the minor factions' combat ships,
 		// the scouts, the engineers and science ships (they assist, or gather knowledge on other
-		// planets: AutoExploration) and the hero ships move at the least speed the AI's ships get at
-		// normal combat pace (ForegroundObject.7), and through wormholes; everything else stays where it is.
+		// planets: AutoExploration), the mobile builder, the colony ship and the hero ships move at the
+		// least speed the AI's ships get at normal combat pace (ForegroundObject.7), and through
+		// wormholes; everything else stays where it is.
 		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || ShipType.ToString().EndsWith( "CombatShip" ) || IsScoutForListings ||
-			ShipType == ShipType.Engineer || ShipType == ShipType.Science || IsHeroShip )
+			ShipType == ShipType.Engineer || ShipType == ShipType.Science || ShipType == ShipType.Constructor || ShipType == ShipType.Colony_Ship || IsHeroShip )
 		{
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
 		}
+		// The mobile military and the hero ships are what the box and the select-military keys
+		// take (Game.8, Game.6).
+		IsMilitaryUnitForSelection = DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || IsHeroShip;
 		// What stays where it is is placed where the player clicks and builds itself there, in the
 		// least time a queue gives a unit (ForegroundUnitType).
 		if ( BaseMoveSpeed <= 0 )

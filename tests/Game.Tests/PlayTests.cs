@@ -74,8 +74,9 @@ public class PlayTests
             Assert.Empty( dock.BuyQueue );
             Assert.Equal( metal - Mat.One, Human.StoredMetal );
 
-            // The command station's second category (80,946) holds the space dock.
-            Play( "clickat 960 540\nwait 10\nclickat 80 946\n" + BuyFirstItem + "quit\n" );
+            // The command station's second category (80,946) holds the space dock third, after the
+            // colony ship and the mobile builder.
+            Play( "clickat 960 540\nwait 10\nclickat 80 946\nwait 10\nclickat 120 896\nwait 10\nquit\n" );
             // The click that starts a placement places nothing for 300 ms (real time).
             System.Threading.Thread.Sleep( 400 );
             Play( "clickat 1400 800\nwait 5\nquit\n" );
