@@ -60,6 +60,10 @@ public partial class ForegroundUnitTypeImmutable
 		// The triangle (fighters, bombers, cruisers) and the bonus ship types make up the fleet.
 		IsTriangleOrBonusFleetShip = ShipType == ShipType.Fighter || ShipType == ShipType.Bomber || ShipType == ShipType.Cruiser ||
 			Array.IndexOf( DatabaseContent.AllBonusShipTypes, ShipType ) >= 0;
+		// The types named ...Turret are the turrets the command station's Turret and CoreTurret
+		// categories offer, their later marks stacked under the first (one column a turret).
+		IsTurret = LoadedDescriptionType.ToString().EndsWith( "Turret" );
+		IsStackedOnPriorBuyEntry = IsTurret && ShipLevel > 1;
 		// The AI's warp gate (AIStartup puts them on its planets) lets both waves and reinforcements in.
 		IsWarpGateWave = IsWarpGateReinforce = Type == ForegroundObjectType.WarpGate;
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
