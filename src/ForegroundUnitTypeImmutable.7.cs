@@ -80,6 +80,13 @@ public partial class ForegroundUnitTypeImmutable
 			HasBuildQueue = true;
 			BuyCategories = new BuyCategory[] { BuyCategory.I, BuyCategory.II, BuyCategory.III, BuyCategory.IV };
 		}
+		// The starship constructor builds the starships (scout starships among them), marks I to
+		// IV, from its queue.
+		else if ( Type == ForegroundObjectType.StarshipConstructor )
+		{
+			HasBuildQueue = true;
+			BuyCategories = new BuyCategory[] { BuyCategory.StarshipI, BuyCategory.StarshipII, BuyCategory.StarshipIII, BuyCategory.StarshipIV };
+		}
 		// The champions (a free agent's ship, its AI copy and the AI's hero hulls) are the hero
 		// ships. No file places their module slots: they have none.
 		IsHeroShip = typeString.Contains( "FreeAgent" ) || typeString.StartsWith( "AIHero" );
