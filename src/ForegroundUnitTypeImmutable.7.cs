@@ -57,6 +57,8 @@ public partial class ForegroundUnitTypeImmutable
 		}
 		ModuleTechLevel = ShipLevel;
 		IsScoutForListings = ShipType == ShipType.Scout || ShipType == ShipType.Scout_Starship || ShipType == ShipType.SpirecraftScout;
+		// The scouts listed as scouts scout: a planet they stand on is marked scouted (ForegroundObject).
+		IsScout = IsScoutForListings;
 		// The triangle (fighters, bombers, cruisers) and the bonus ship types make up the fleet.
 		IsTriangleOrBonusFleetShip = ShipType == ShipType.Fighter || ShipType == ShipType.Bomber || ShipType == ShipType.Cruiser ||
 			Array.IndexOf( DatabaseContent.AllBonusShipTypes, ShipType ) >= 0;
