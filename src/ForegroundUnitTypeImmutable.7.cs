@@ -102,6 +102,9 @@ public partial class ForegroundUnitTypeImmutable
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
 		}
+		// What moves can guard (SetGuardingObject): the garrisons that the AI's start and the
+		// tutorials set to guard a post or station stay by it rather than roam as free ships.
+		CanGuard = BaseMoveSpeed > 0;
 		// What stays where it is is placed where the player clicks and builds itself there, in the
 		// least time a queue gives a unit (ForegroundUnitType).
 		if ( BaseMoveSpeed <= 0 )
