@@ -82,8 +82,7 @@ public partial class ForegroundUnitTypeImmutable
 			HasBuildQueue = true;
 			BuyCategories = new BuyCategory[] { BuyCategory.I, BuyCategory.II, BuyCategory.III, BuyCategory.IV };
 		}
-		// The starship constructor builds the starships (scout starships among them), marks I to
-		// IV, from its queue.
+		// The starship constructor builds the starships, marks I to IV, from its queue.
 		else if ( Type == ForegroundObjectType.StarshipConstructor )
 		{
 			HasBuildQueue = true;
