@@ -43,6 +43,11 @@ public partial class ForegroundUnitTypeImmutable
 				ShipType = ShipType.Scout;
 			else if ( LoadedDescriptionType == ForegroundObjectType.ScoutStarship )
 				ShipType = ShipType.Scout_Starship;
+			// The engineer drones are engineers and the science labs science ships.
+			else if ( LoadedDescriptionType == ForegroundObjectType.EngineerDrone )
+				ShipType = ShipType.Engineer;
+			else if ( LoadedDescriptionType == ForegroundObjectType.ScienceLab )
+				ShipType = ShipType.Science;
 			// A fleet ship's core version (CoreFighter) is its mark V.
 			else if ( typeString.StartsWith( "Core" ) && Enum.IsDefined( typeof( ShipType ), typeString.Substring( 4 ) ) )
 			{
@@ -71,10 +76,13 @@ public partial class ForegroundUnitTypeImmutable
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
 		IsAIHomeCommandStation = LoadedDescriptionType == ForegroundObjectType.OrbitalCommandStationHomeCore;
 		// Every type takes its owner's orders; the command stations build what the code names as
-		// theirs.
+		// theirs, placing what stays where it is and queueing what moves.
 		CanBeIssuedPlayerCommands = true;
 		if ( ShipType == ShipType.Command_Station )
+		{
+			HasBuildQueue = true;
 			BuyCategories = defaultCommandStationBuyCategories;
+		}
 		// The space dock builds the fleet ships, marks I to IV (the marks waves pick from,
 		// WaveLogic), from its queue.
 		else if ( Type == ForegroundObjectType.SpaceDock )
@@ -94,9 +102,11 @@ public partial class ForegroundUnitTypeImmutable
 		if ( IsHeroShip )
 			ShipAttachmentPoints = new ShipAttachmentPoint[0];
 		// The ship types DatabaseContent counts as mobile military, the minor factions' combat ships,
-		// the scouts and the hero ships move at the least speed the AI's ships get at normal combat
-		// pace (ForegroundObject.7), and through wormholes; everything else stays where it is.
-		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || ShipType.ToString().EndsWith( "CombatShip" ) || IsScoutForListings || IsHeroShip )
+		// the scouts, the engineers and science ships (they assist, or gather knowledge on other
+		// planets: AutoExploration) and the hero ships move at the least speed the AI's ships get at
+		// normal combat pace (ForegroundObject.7), and through wormholes; everything else stays where it is.
+		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || ShipType.ToString().EndsWith( "CombatShip" ) || IsScoutForListings ||
+			ShipType == ShipType.Engineer || ShipType == ShipType.Science || IsHeroShip )
 		{
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
@@ -122,6 +132,14 @@ public partial class ForegroundUnitTypeImmutable
 			ShipType = ShipType.Resource;
 		if ( Type == ForegroundObjectType.ScienceLab || Type == ForegroundObjectType.ScienceLabII || Type == ForegroundObjectType.AdvancedResearchStation || Type == ForegroundObjectType.SpireArchive )
 			AvailableTechTypes = new TechType[] { TechType.CategoryUnlockUnits };
+		// The metal harvesters make metal where they stand, the reactors (Player's HumanReactors)
+		// energy, and the science labs knowledge.
+		if ( LoadedDescriptionType == ForegroundObjectType.MetalHarvester )
+			BaseMetalProduction = 10;
+		else if ( Type == ForegroundObjectType.EnergyCollector || Type == ForegroundObjectType.MatterConverter )
+			BaseEnergyProduction = 10;
+		else if ( ShipType == ShipType.Science )
+			BaseKnowledgeProduction = 10;
 
 		TypeName = Language.CurrentShips.GetValue( LoadedNameType + "_Full" );
 		ShortName = Language.CurrentShips.GetValue( LoadedNameType + "_Short" );
