@@ -71,9 +71,15 @@ public partial class ForegroundUnitTypeImmutable
 		}
 		ModuleTechLevel = ShipLevel;
 		IsScoutForListings = ShipType == ShipType.Scout || ShipType == ShipType.Scout_Starship || ShipType == ShipType.SpirecraftScout;
+		// The scouts listed as scouts scout: a planet they stand on is marked scouted (ForegroundObject).
+		IsScout = IsScoutForListings;
 		// The triangle (fighters, bombers, cruisers) and the bonus ship types make up the fleet.
 		IsTriangleOrBonusFleetShip = ShipType == ShipType.Fighter || ShipType == ShipType.Bomber || ShipType == ShipType.Cruiser ||
 			Array.IndexOf( DatabaseContent.AllBonusShipTypes, ShipType ) >= 0;
+		// The types named ...Turret are the turrets the command station's Turret and CoreTurret
+		// categories offer, their later marks stacked under the first (one column a turret).
+		IsTurret = LoadedDescriptionType.ToString().EndsWith( "Turret" );
+		IsStackedOnPriorBuyEntry = IsTurret && ShipLevel > 1;
 		// The AI's warp gate (AIStartup puts them on its planets) lets both waves and reinforcements in.
 		IsWarpGateWave = IsWarpGateReinforce = Type == ForegroundObjectType.WarpGate;
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
@@ -127,6 +133,9 @@ public partial class ForegroundUnitTypeImmutable
 		// The mobile military and the hero ships are what the box and the select-military keys
 		// take (Game.8, Game.6).
 		IsMilitaryUnitForSelection = DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || IsHeroShip;
+		// What moves can guard (SetGuardingObject): the garrisons that the AI's start and the
+		// tutorials set to guard a post or station stay by it rather than roam as free ships.
+		CanGuard = BaseMoveSpeed > 0;
 		// What stays where it is is placed where the player clicks and builds itself there, in the
 		// least time a queue gives a unit (ForegroundUnitType).
 		if ( BaseMoveSpeed <= 0 )
