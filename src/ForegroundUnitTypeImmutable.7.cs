@@ -57,6 +57,10 @@ public partial class ForegroundUnitTypeImmutable
 				ShipType = ShipType.Constructor;
 			else if ( Type == ForegroundObjectType.ColonyShip )
 				ShipType = ShipType.Colony_Ship;
+			// The harvesters and their exo-shield are the resource type, which the tech menu needs
+			// of a tech's unit and the command station's Economy offers.
+			else if ( typeString.Contains( "Harvester" ) && !typeString.Contains( "Remains" ) )
+				ShipType = ShipType.Resource;
 			// A fleet ship's core version (CoreFighter) is its mark V.
 			else if ( typeString.StartsWith( "Core" ) && Enum.IsDefined( typeof( ShipType ), typeString.Substring( 4 ) ) )
 			{
@@ -143,15 +147,11 @@ public partial class ForegroundUnitTypeImmutable
 			BuiltViaDirectPlacement = true;
 			SelfBuildTime = 1;
 		}
-		// A tech named Unlock and a type's name unlocks that type (UnlockHarvesterExoShield). The
-		// harvesters and their exo-shield are the resource type, which the tech menu needs of a
-		// tech's unit and the command station's Economy offers; the science labs (Player's
-		// ScienceLabs) research the techs that unlock types.
+		// A tech named Unlock and a type's name unlocks that type (UnlockHarvesterExoShield); the
+		// science labs (Player's ScienceLabs) research the techs that unlock types.
 		TechType unlockTech;
 		if ( Prerequisite == TechType.None && Enum.TryParse( "Unlock" + typeString, out unlockTech ) )
 			Prerequisite = unlockTech;
-		if ( typeString.Contains( "Harvester" ) && !typeString.Contains( "Remains" ) )
-			ShipType = ShipType.Resource;
 		if ( Type == ForegroundObjectType.ScienceLab || Type == ForegroundObjectType.ScienceLabII || Type == ForegroundObjectType.AdvancedResearchStation || Type == ForegroundObjectType.SpireArchive )
 			AvailableTechTypes = new TechType[] { TechType.CategoryUnlockUnits };
 		// The metal harvesters make metal where they stand, the reactors (Player's HumanReactors)
