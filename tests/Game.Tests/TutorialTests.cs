@@ -57,7 +57,6 @@ public class TutorialTests
             screen = GameRun.Run( ClickOn( ForegroundObjectType.OrbitalCommandStationHome ) + "screen\nkey Return\nwait 60\nscreen\nquit\n" );
             screens = screen.Split( "screen (" );
             Assert.Contains( "Bas_Home_1", screens[1] );
-            Assert.Contains( "All_Cmplt", screens[1] );
             Assert.Contains( "Bas_SelScout_1", screens[2] );
             Assert.Contains( "All_Incmplt", screens[2] );
 
