@@ -27,7 +27,7 @@ public static class Host
     /// <summary>
     /// Starts the game and runs its frames until Application.Quit, the script's quit, or Frames
     /// frames (no limit when negative). Script holds one command a line: wait N, waitfor SECONDS TEXT, click TEXT,
-    /// clickat X Y [right], move X Y (the mouse, for a frame), drag X1 Y1 X2 Y2 (the left button), wheel N, type TEXT, key NAME[+NAME...], screen, quit. Returns what the screen commands printed, which is also
+    /// clickat X Y [right], move X Y (the mouse, for a frame), drag X1 Y1 X2 Y2 (the left button), wheel N, type TEXT, key NAME[+NAME...], hold NAME, release NAME, screen, quit. Returns what the screen commands printed, which is also
     /// written to Echo when given.
     /// </summary>
     public static string Run( string script, int frames = -1, TextWriter echo = null )
@@ -153,6 +153,15 @@ public static class Host
                 foreach ( KeyCode held in keys )
                     Input.Release( held );
                 return Frame( MakeEvent( EventType.KeyUp, key, '\0' ) );
+            case "hold":
+            case "release":
+                // hold NAME keeps a key down (a click made with it held) until release NAME.
+                KeyCode heldKey = (KeyCode)Enum.Parse( typeof( KeyCode ), argument );
+                if ( command == "hold" )
+                    Input.Press( heldKey );
+                else
+                    Input.Release( heldKey );
+                return Frame();
             case "screen":
                 Print( "screen (frame " + frame + ")" );
                 foreach ( GUI.DrawnControl control in GUI.Drawn )
