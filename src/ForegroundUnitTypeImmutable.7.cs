@@ -147,6 +147,9 @@ public partial class ForegroundUnitTypeImmutable
 			BuiltViaDirectPlacement = true;
 			SelfBuildTime = 1;
 		}
+		// The harvesters and their exo-shield are placed on every metal spot or harvester of the
+		// planet with one Ctrl-click (GameButton's BuyType).
+		CanAutoPlaceAtPlanet = LoadedDescriptionType == ForegroundObjectType.MetalHarvester || Type == ForegroundObjectType.HarvesterExoShield;
 		// A tech named Unlock and a type's name unlocks that type (UnlockHarvesterExoShield); the
 		// science labs (Player's ScienceLabs) research the techs that unlock types.
 		TechType unlockTech;

@@ -421,8 +421,7 @@ public partial class Game
 
 	public void ClearKeyDowns()
 	{
-		// The loop bound is fixed at 249 instead of using ActiveKeyBinds.Length.
-		for (int i = 0; i < 249; i++)
+		for (int i = 0; i < ActiveKeyBinds.Length; i++)
 		{
 			ActiveKeyBinds[i] = false;
 		}

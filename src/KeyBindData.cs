@@ -7,7 +7,8 @@ using UnityEngine;
 /// hero, galaxy display binds to the galaxy view, the modifier keys to any time, the rest to play.
 /// Only the binds named after a key (the arrows, the modifier keys, pause, the speed's plus and minus,
 /// the context menu's menu key, the control groups' digits) start bound to it, with Ctrl held to set a
-/// control group, and the chat box and the tutorial's advance to Return, the key a tutorial is advanced
+/// control group or to place a unit on every matching spot of the planet (the buy tooltip's Ctrl-click),
+/// and the chat box and the tutorial's advance to Return, the key a tutorial is advanced
 /// with (TutorialStep.OnEnterKeyPressed), which is why chat never opens during a tutorial
 /// (Game.OnKeyDownFirst); the others start unbound.
 /// </summary>
@@ -65,6 +66,7 @@ public class KeyBindData
             case KeyBind.SimSpeedMinus: this.DefaultKey = KeyCode.Minus; break;
             case KeyBind.OpenDefaultContextMenu: this.DefaultKey = KeyCode.Menu; break;
             case KeyBind.SetControlGroup: this.DefaultKey = KeyCode.LeftControl; this.InputContext = InputContext.AnyTime; break;
+            case KeyBind.AutoPlaceAtPlanet: this.DefaultKey = KeyCode.LeftControl; this.InputContext = InputContext.AnyTime; break;
             case KeyBind.AdvanceTutorial: this.DefaultKey = KeyCode.Return; break;
         }
     }
