@@ -184,11 +184,11 @@ public partial class ForegroundObject
             }
             if (rebuildCounted < rebuild)
             {
-                newUnit = UnitData.Player.UnitTypes[275];
+                newUnit = UnitData.Player.UnitTypes[(int)ForegroundObjectType.MineLayer];
                 if (newUnit.GetShipCapRemaining(CurrentPlanet) > 0 && newUnit.EnergyUse == 0 || newUnit.EnergyUse < UnitData.Player.GetNetEnergyMinusBuffer())
                 {
                     GameCommand command = GameCommand.Create(GameCommandType.PlaceNewShip, false);
-                    command.Fill(-1, this.FGObjectNumber, 275, UnitData.PlayerNumber, CurrentPlanet.PlanetNumber, LocationCenter.X, LocationCenter.Y, 1, 0, 1);
+                    command.Fill(-1, this.FGObjectNumber, (int)ForegroundObjectType.MineLayer, UnitData.PlayerNumber, CurrentPlanet.PlanetNumber, LocationCenter.X, LocationCenter.Y, 1, 0, 1);
                     Game.Instance.RequestGameCommand(command);
                 }
             }
@@ -197,13 +197,13 @@ public partial class ForegroundObject
             if (alignedCounted < aligned)
             {
                 GameCommand command = GameCommand.Create(GameCommandType.PlaceNewShip, false);
-                command.Fill(-1, this.FGObjectNumber, 1415, UnitData.PlayerNumber, CurrentPlanet.PlanetNumber, LocationCenter.X, LocationCenter.Y, 1, 0, 1);
+                command.Fill(-1, this.FGObjectNumber, (int)ForegroundObjectType.EnergyCollector, UnitData.PlayerNumber, CurrentPlanet.PlanetNumber, LocationCenter.X, LocationCenter.Y, 1, 0, 1);
                 Game.Instance.RequestGameCommand(command);
             }
             if (matConverterCounted < matConverter)
             {
                 GameCommand command = GameCommand.Create(GameCommandType.PlaceNewShip, false);
-                command.Fill(-1, this.FGObjectNumber, 1416, UnitData.PlayerNumber, CurrentPlanet.PlanetNumber, LocationCenter.X, LocationCenter.Y, 1, 0, 1);
+                command.Fill(-1, this.FGObjectNumber, (int)ForegroundObjectType.MatterConverter, UnitData.PlayerNumber, CurrentPlanet.PlanetNumber, LocationCenter.X, LocationCenter.Y, 1, 0, 1);
                 Game.Instance.RequestGameCommand(command);
             }
         }

@@ -3,7 +3,7 @@
 /// takes type 1 as the reference unit). Code names some types by number, so those keep their values: the harvesters
 /// (81, 773, 774) and engineers (103, 292, 298) it builds by tech, the wormhole animators (98, 262, 1448), the AI
 /// co-processor count (503), the mining golem and rebel colony spawns (562, 566), the mark I hunter killer (901) and
-/// the Spire ships the shipyard allows (953, 996, 1077, 1078); the other numbers it uses (17, 99, 275, 282, 318, 1365)
+/// the Spire ships the shipyard allows (953, 996, 1077, 1078); the other numbers it uses (17, 99, 282, 318, 1365)
 /// stay free of names. Names carry their meaning: DatabaseContent flags the types whose names contain Zenith or Spire,
 /// and AISubcommanderTypeData finds the marks of a guard post by adding II to V to its name. A marked type's name
 /// without its mark names a type too (ForegroundUnitTypeImmutable parses it), and the arrays indexed by type hold 2291.

@@ -43,8 +43,9 @@ public partial class ForegroundUnitTypeImmutable
 				ShipType = ShipType.Scout;
 			else if ( LoadedDescriptionType == ForegroundObjectType.ScoutStarship )
 				ShipType = ShipType.Scout_Starship;
-			// The engineer drones are engineers and the science labs science ships.
-			else if ( LoadedDescriptionType == ForegroundObjectType.EngineerDrone )
+			// The engineer drones and the mine layer, the rebuilder the command stations build
+			// (ForegroundObject.12), are engineers and the science labs science ships.
+			else if ( LoadedDescriptionType == ForegroundObjectType.EngineerDrone || Type == ForegroundObjectType.MineLayer )
 				ShipType = ShipType.Engineer;
 			else if ( LoadedDescriptionType == ForegroundObjectType.ScienceLab )
 				ShipType = ShipType.Science;
@@ -71,6 +72,9 @@ public partial class ForegroundUnitTypeImmutable
 			// guard posts named after them, or the mobile builder's foldout).
 			else if ( typeString.Contains( "CommandStation" ) && !typeString.Contains( "Remains" ) && !typeString.Contains( "GuardPost" ) && !typeString.Contains( "Foldout" ) )
 				ShipType = ShipType.Command_Station;
+			// What a type leaves when destroyed (its name and Remains) is remains.
+			else if ( typeString.EndsWith( "Remains" ) )
+				ShipType = ShipType.Remains;
 			LoadStaticImagesIfNotLoadedAndInitialize( "Ships/" + LoadedCloseZoomImageType + "/", "GalaxyView/" + LoadedCloseZoomImageType, 64, false, 32, false, Mat.Zero, true, true );
 		}
 		ModuleTechLevel = ShipLevel;
@@ -137,6 +141,8 @@ public partial class ForegroundUnitTypeImmutable
 		// The mobile military and the hero ships are what the box and the select-military keys
 		// take (Game.8, Game.6).
 		IsMilitaryUnitForSelection = DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || IsHeroShip;
+		// What moves and is military may roam free in defence (the auto free-roaming toggles).
+		EligibleForAutoFRDBehavior = IsMilitaryUnitForSelection;
 		// What moves can guard (SetGuardingObject): the garrisons that the AI's start and the
 		// tutorials set to guard a post or station stay by it rather than roam as free ships.
 		CanGuard = BaseMoveSpeed > 0;
@@ -162,6 +168,18 @@ public partial class ForegroundUnitTypeImmutable
 			BaseEnergyProduction = 10;
 		else if ( ShipType == ShipType.Science )
 			BaseKnowledgeProduction = 10;
+		// The engineer drones assist within a range (as the minor factions' starbases do), the
+		// mobile repair station repairs all nearby, the types named ...Rebuilder... and the mine
+		// layer rebuild remains; these and the command stations run their own searches (Game.4).
+		if ( LoadedDescriptionType == ForegroundObjectType.EngineerDrone )
+			EngineeringRange = 4000;
+		RepairsAllNearby = Type == ForegroundObjectType.MobileRepairStation;
+		RebuildsShips = typeString.Contains( "Rebuilder" ) || Type == ForegroundObjectType.MineLayer;
+		DoesTryOtherFind = ShipType == ShipType.Command_Station || Type == ForegroundObjectType.OrbitalCommandStationMobileBuilderFoldout || EngineeringRange > 0 || RepairsAllNearby || RebuildsShips;
+		// A type whose name with Remains names a type leaves those remains, which rebuild into it.
+		Enum.TryParse( typeString + "Remains", out DropsOnDeath );
+		if ( typeString.EndsWith( "Remains" ) )
+			Enum.TryParse( typeString.Substring( 0, typeString.Length - "Remains".Length ), out RebuildsInto );
 
 		TypeName = Language.CurrentShips.GetValue( LoadedNameType + "_Full" );
 		ShortName = Language.CurrentShips.GetValue( LoadedNameType + "_Short" );

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -45,7 +46,13 @@ public class InGameWindowsTests
         try
         {
             const string galaxyStats = "click GameButton_OpenStatsWindow\nwait 3\nclick StatsWindowTab_Name_GalaxyStats\nwait 5\nscreen\n";
-            string screen = GameRun.Run( GameRun.HostAndStart + Chat( "iv fighters" ) + galaxyStats + "click Close\nwait 3\nquit\n" );
+            // The home command station places a harvester on each metal spot by itself: the units
+            // are counted once it has.
+            GameRun.Run( GameRun.HostAndStart + "quit\n" );
+            Planet home = Game.Instance.planets.First( p => p.PlayerHomePlanet == 0 );
+            for ( int i = 0; i < 40 && home.FgMetalHarvesters.Count < home.FgEnergyCapsules.Count; i++ )
+                GameRun.Run( "", 60 );
+            string screen = GameRun.Run( Chat( "iv fighters" ) + galaxyStats + "click Close\nwait 3\nquit\n" );
             Assert.Equal( 0, FightersOfLocalPlayer() );
             Assert.False( Game.Instance.Options.HasUsedCheats );
             Assert.Contains( "DTotals8FalseDTotals8aaFalse", screen );

@@ -66,13 +66,18 @@ public class PlayTests
     {
         try
         {
-            GameRun.Run( HostAndStart + "clickat 1760 540\n" + BuyFirstItem + "quit\n" );
+            // The home command station places a harvester on each metal spot by itself; once they
+            // stand, what they make each second is counted apart.
+            GameRun.Run( HostAndStart + "quit\n" );
+            RunUntil( () => UnitsOf( ForegroundObjectType.MetalHarvester ).Count( h => !h.IsSelfBuilding ) == Game.Instance.planets.First( p => p.PlayerHomePlanet == 0 ).FgEnergyCapsules.Count );
+            Play( "clickat 1760 540\n" + BuyFirstItem + "quit\n" );
             FInt metal = Human.StoredMetal;
+            int second = Game.Instance.GameSecond;
             ForegroundObject dock = UnitsOf( ForegroundObjectType.SpaceDock ).Single();
             Assert.Equal( ForegroundObjectType.Fighter, dock.BuyQueue.Single().TypeToBuild );
             RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
             Assert.Empty( dock.BuyQueue );
-            Assert.Equal( metal - Mat.One, Human.StoredMetal );
+            Assert.Equal( metal - Mat.One + Human.MetalInPerEvent * ( Game.Instance.GameSecond - second ), Human.StoredMetal );
 
             // The command station's second category (80,946) holds the space dock third, after the
             // colony ship and the mobile builder.
