@@ -1,0 +1,74 @@
+using System;
+using System.Linq;
+using Xunit;
+
+public class SupportWorkTests
+{
+    private static Planet Home { get { return Game.Instance.planets.First( p => p.PlayerHomePlanet == 0 ); } }
+
+    private static ForegroundObject UnitOf( ForegroundObjectType Type )
+    {
+        return Home.FgPlayerUnits.First( u => u.UnitData.PlayerNumber == 0 && u.UnitData.Immutable.Type == Type );
+    }
+
+    /// <summary>The screen point of a unit; a run starts with the mouse in the corner, which scrolls
+    /// the view, so a click there comes first.</summary>
+    private static string At( ForegroundObject Unit )
+    {
+        ZenmevelPoint point = Game.Instance.PointToCursor( Unit.LocationCenter );
+        return point.X + " " + point.Y;
+    }
+
+    /// <summary>Lets the game run until Done holds; the simulation keeps real time.</summary>
+    private static void RunUntil( Func<bool> Done )
+    {
+        for ( int i = 0; i < 40 && !Done(); i++ )
+            GameRun.Run( "move 960 540\n", 60 );
+        Assert.True( Done() );
+    }
+
+    /// <summary>
+    /// In a hosted game the home command station places a harvester on each of its planet's metal
+    /// spots by itself, and they make metal.
+    /// </summary>
+    [Fact]
+    public void TheHomeCommandStationPlacesHarvestersOnItsMetalSpotsByItself()
+    {
+        try
+        {
+            GameRun.StartAtMainMenu();
+            GameRun.Run( GameRun.HostAndStart + "quit\n" );
+            Assert.NotEmpty( Home.FgEnergyCapsules );
+            RunUntil( () => Home.FgMetalHarvesters.Count( h => h.UnitData.PlayerNumber == 0 && !h.IsSelfBuilding ) == Home.FgEnergyCapsules.Count );
+            RunUntil( () => Game.Instance.players[0].MetalInPerEvent > 0 );
+        }
+        finally
+        {
+            Game.Instance.ShutdownGame( false, true );
+        }
+    }
+
+    /// <summary>
+    /// A home engineer drone, selected and sent with the right button onto the damaged space dock,
+    /// assists it and brings its health up.
+    /// </summary>
+    [Fact]
+    public void AnEngineerOrderedToAssistADamagedUnitRepairsIt()
+    {
+        try
+        {
+            GameRun.StartAtMainMenu();
+            GameRun.Run( GameRun.HostAndStart + "quit\n" );
+            ForegroundObject engineer = UnitOf( ForegroundObjectType.EngineerDroneII );
+            ForegroundObject dock = UnitOf( ForegroundObjectType.SpaceDock );
+            dock.SetHealth( dock.UnitData.MaxHealth / 2, false, false, false, null );
+            GameRun.Run( "clickat " + At( engineer ) + "\nwait 5\nclickat " + At( dock ) + " right\nwait 5\nquit\n" );
+            RunUntil( () => engineer.ObjectToAssist == dock && engineer.ObjectToAssistSetByPlayer );
+            RunUntil( () => dock.Health > dock.UnitData.MaxHealth / 2 );
+        }
+        finally
+        {
+            Game.Instance.ShutdownGame( false, true );
+        }
+    }
+}
