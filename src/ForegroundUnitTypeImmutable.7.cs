@@ -57,6 +57,9 @@ public partial class ForegroundUnitTypeImmutable
 				ShipType = ShipType.Constructor;
 			else if ( Type == ForegroundObjectType.ColonyShip )
 				ShipType = ShipType.Colony_Ship;
+			// The transports are the transport type, which Player lists with the colony ships.
+			else if ( LoadedDescriptionType == ForegroundObjectType.TransportShip )
+				ShipType = ShipType.Transport;
 			// The harvesters and their exo-shield are the resource type, which the tech menu needs
 			// of a tech's unit and the command station's Economy offers.
 			else if ( typeString.Contains( "Harvester" ) && !typeString.Contains( "Remains" ) )
@@ -125,11 +128,11 @@ public partial class ForegroundUnitTypeImmutable
 			ShipAttachmentPoints = new ShipAttachmentPoint[0];
 		// The ship types DatabaseContent counts as mobile military, the minor factions' combat ships,
 		// the scouts, the engineers and science ships (they assist, or gather knowledge on other
-		// planets: AutoExploration), the mobile builder, the colony ship and the hero ships move at the
-		// least speed the AI's ships get at normal combat pace (ForegroundObject.7), and through
-		// wormholes; everything else stays where it is.
+		// planets: AutoExploration), the mobile builder, the colony ship, the transports and the hero ships
+		// move at the least speed the AI's ships get at normal combat pace (ForegroundObject.7), and
+		// through wormholes; everything else stays where it is.
 		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || ShipType.ToString().EndsWith( "CombatShip" ) || IsScoutForListings ||
-			ShipType == ShipType.Engineer || ShipType == ShipType.Science || ShipType == ShipType.Constructor || ShipType == ShipType.Colony_Ship || IsHeroShip )
+			ShipType == ShipType.Engineer || ShipType == ShipType.Science || ShipType == ShipType.Constructor || ShipType == ShipType.Colony_Ship || ShipType == ShipType.Transport || IsHeroShip )
 		{
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
@@ -137,9 +140,32 @@ public partial class ForegroundUnitTypeImmutable
 		// The mobile military and the hero ships are what the box and the select-military keys
 		// take (Game.8, Game.6).
 		IsMilitaryUnitForSelection = DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || IsHeroShip;
+		// What is built (not the remains) counts for the built and lost statistics and for score, what
+		// the code scores for the minor factions' ships (SetShipTypeAndRelatedFields); it can be scrapped
+		// and given, but the home command station, which nothing replaces (Game.12).
+		EffectsLostBuiltAndScore = !typeString.Contains( "Remains" );
+		BuildScore = 203;
+		KillScore = 701;
+		CanScrap = CanGive = EffectsLostBuiltAndScore && Type != ForegroundObjectType.OrbitalCommandStationHome;
+		// The transports carry the small mobile military (not the hero ships), 50, the most the special
+		// unload takes short of all (SpecialUnloadContextMenuItem), and unload 10 a second off their
+		// side's planets in the sim's pass for exotic cases (Game.4).
+		CanBeTransported = DatabaseContent.MobileMilitaryShipTypes[(int)ShipType];
+		if ( ShipType == ShipType.Transport )
+		{
+			TransportCapacity = 50;
+			TransportUnloadsPerGameSecond = 10;
+			HasExoticRunNextCycleCase = true;
+		}
+		// The types named ...Starship, in every mark, are the starships.
+		IsStarship = typeString.TrimEnd( 'I', 'V' ).EndsWith( "Starship" );
+		// The harvesters' exo-shield protects the harvesters' ship type.
+		if ( Type == ForegroundObjectType.HarvesterExoShield )
+			ExoShieldShipType = ShipType.Resource;
 		// What moves can guard (SetGuardingObject): the garrisons that the AI's start and the
-		// tutorials set to guard a post or station stay by it rather than roam as free ships.
-		CanGuard = BaseMoveSpeed > 0;
+		// tutorials set to guard a post or station stay by it rather than roam as free ships; an
+		// exo-shield guards what it is placed on (Game.12).
+		CanGuard = BaseMoveSpeed > 0 || ExoShieldShipType != ShipType.None;
 		// What stays where it is is placed where the player clicks and builds itself there, in the
 		// least time a queue gives a unit (ForegroundUnitType).
 		if ( BaseMoveSpeed <= 0 )

@@ -175,7 +175,8 @@ public class PlayTests
     /// <summary>
     /// The home science lab's tech button, category and tech unlock the harvesters' exo-shield for
     /// its knowledge, once, and the command station then offers it where it showed it locked; a
-    /// tech that costs hero unlock points the player lacks (no lab offers those) stays locked.
+    /// tech that costs hero unlock points the player lacks (no lab offers those) stays locked; the
+    /// exo-shield placed on a harvester shields it.
     /// </summary>
     [Fact]
     public void ResearchingATechSpendsItsKnowledgeOnceAndNeedsWhatItCosts()
@@ -197,6 +198,20 @@ public class PlayTests
             Assert.Contains( "HarvesterExoShield_Full", screen );
             Assert.DoesNotContain( "Locked", screen );
             Assert.DoesNotContain( TechType.UnlockHeroFlakModule, Human.UnlockedTechTypes );
+
+            // The harvester (Economy's first) placed on a metal spot, and the exo-shield then placed
+            // on it, shields it. The view is brought over the spot, as the player would scroll it.
+            ZenmevelPoint spot = Game.Instance.LocalCurrentPlanetNonSim.FgEnergyCapsules[0].LocationCenter;
+            ZenmevelPoint station = Human.CommandStationsHome.Single().LocationCenter;
+            foreach ( int item in new[] { 40, 240 } )
+            {
+                Game.Instance.SetViewportCenter( station.X, station.Y );
+                Play( "clickat 960 540\nwait 10\nclickat 40 946\nwait 10\nclickat " + item + " 896\nwait 10\nquit\n" );
+                Game.Instance.SetViewportCenter( spot.X, spot.Y );
+                System.Threading.Thread.Sleep( 400 );
+                Play( "clickat 960 540\nwait 5\nquit\n" );
+            }
+            RunUntil( () => UnitsOf( ForegroundObjectType.MetalHarvester ).Any( h => h.LocationCenter == spot && h.CurrentExoShield != null && h.CurrentExoShield.IsForceFieldOn ) );
         }
         finally
         {

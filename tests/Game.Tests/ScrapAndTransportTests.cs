@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ScrapAndTransportTests
+{
+    private static ForegroundObject[] UnitsOf( ForegroundObjectType Type )
+    {
+        return Game.Instance.globalFgObjectsInternal.Values.Where( u => u.UnitData.PlayerNumber == 0 && u.UnitData.Immutable.Type == Type && !u.ToBeRemoved ).ToArray();
+    }
+
+    /// <summary>Goes on with the running game from Script until Done holds, looking every few
+    /// frames. Each run starts with the mouse at the top left, where it would scroll the planet
+    /// view, so it is brought to the middle first.</summary>
+    private static void PlayUntil( string Script, Func<bool> Done )
+    {
+        GameRun.Run( "move 960 540\n" + Script + "quit\n" );
+        for ( int i = 0; i < 500 && !Done(); i++ )
+            GameRun.Run( "move 960 540\n", 5 );
+        Assert.True( Done() );
+    }
+
+    /// <summary>
+    /// Of three fighters from the space dock (1760,540), one taken with a click goes with the scrap
+    /// key; the other two, taken in a box and sent with the right button onto a transport (which no
+    /// builder offers: the chat's cheats place it at 1360,240), board it, and it carries them
+    /// through the wormhole to Asce (729,448 on the galaxy map), where the unload key sets them down.
+    /// </summary>
+    [Fact]
+    public void AFighterIsScrappedAndATransportCarriesTwoOthersToAnotherPlanet()
+    {
+        GameRun.StartAtMainMenu();
+        InputBindings.InputKeyBinding scrap = Game.Instance.GameSettings.Bindings.Bindings[KeyBind.Scrap];
+        InputBindings.InputKeyBinding unload = Game.Instance.GameSettings.Bindings.Bindings[KeyBind.UnloadAll];
+        InputBindings.InputKeyBinding chat = Game.Instance.GameSettings.Bindings.Bindings[KeyBind.OpenChatPopup];
+        KeyCode oldChat = chat.Key;
+        scrap.Key = KeyCode.Delete;
+        unload.Key = KeyCode.U;
+        chat.Key = KeyBindData.GetDataForBind( KeyBind.OpenChatPopup ).DefaultKey;
+        try
+        {
+            GameRun.Run( GameRun.HostAndStart + "move 960 540\nclickat 1760 540\nwait 10\nclickat 40 896\nclickat 40 896\nclickat 40 896\nwait 10\nquit\n" );
+            ZenmevelPoint at = Game.Instance.PointFromCursor( ZenmevelPoint.Create( 1360, 240 ) );
+            PlayUntil( "key Return\nwait 5\ntype cmd:enable cheats\nclick Send\nwait 10\nkey Return\nwait 5\ntype spawn specific fg type,TransportShip," + at.X + "," + at.Y + "\nclick Send\nwait 10\n",
+                () => UnitsOf( ForegroundObjectType.Fighter ).Length == 3 && UnitsOf( ForegroundObjectType.TransportShip ).Length == 1 );
+            ForegroundObject transport = UnitsOf( ForegroundObjectType.TransportShip ).Single();
+
+            ZenmevelPoint first = Game.Instance.PointToCursor( UnitsOf( ForegroundObjectType.Fighter )[0].LocationCenter );
+            PlayUntil( "clickat " + first.X + " " + first.Y + "\nwait 5\n", () => Game.Instance.selectedObjs.Count == 1 );
+            Assert.Equal( ForegroundObjectType.Fighter, Game.Instance.selectedObjs[0].UnitData.Immutable.Type );
+            PlayUntil( "key Delete\nwait 5\nclick OK\nwait 5\n", () => UnitsOf( ForegroundObjectType.Fighter ).Length == 2 );
+
+            PlayUntil( "drag 1650 450 1850 650\nwait 5\nclickat 1360 240 right\nwait 5\n", () => transport.TransportObjects != null && transport.TransportObjects.Count == 2 );
+            // The global bar's third button opens the map menu.
+            Planet asce = Game.Instance.planets.Single( p => p.Name == "Asce" );
+            PlayUntil( "clickat 1360 240\nwait 5\nclickat 120 1029\nwait 5\nclick ContextMenu_OpenGalaxyMap\nwait 5\nclickat 729 448 right\nwait 5\nclickat 729 448\nwait 5\n",
+                () => transport.CurrentPlanet == asce );
+            // The view is brought over the transport, as the player would scroll it.
+            Game.Instance.SetViewportCenter( transport.LocationCenter.X, transport.LocationCenter.Y );
+            ForegroundObject[] riders = transport.TransportObjects.ToArray();
+            PlayUntil( "clickat 960 540\nwait 2\nkey U\nwait 5\n", () => transport.TransportObjects.Count == 0 );
+            Assert.All( riders, f => Assert.Same( asce, f.CurrentPlanet ) );
+        }
+        finally
+        {
+            scrap.Key = KeyCode.None;
+            unload.Key = KeyCode.None;
+            chat.Key = oldChat;
+            Game.Instance.ShutdownGame( false, true );
+        }
+    }
+}
