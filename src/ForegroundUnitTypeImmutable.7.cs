@@ -84,10 +84,46 @@ public partial class ForegroundUnitTypeImmutable
 		// categories offer, their later marks stacked under the first (one column a turret).
 		IsTurret = LoadedDescriptionType.ToString().EndsWith( "Turret" );
 		IsStackedOnPriorBuyEntry = IsTurret && ShipLevel > 1;
+		// The tractor beam turrets, the spire tractor platforms and the AI's tractor guard posts hold
+		// one enemy ship a mark within the weapon range.
+		if ( LoadedDescriptionType == ForegroundObjectType.TractorBeamTurret || LoadedDescriptionType == ForegroundObjectType.SpireTractorPlatform || LoadedDescriptionType == ForegroundObjectType.AIGuardPost_Tractor )
+		{
+			DoesTryTractorBeams = true;
+			NumberTractorBeams = ShipLevel;
+			TractorBeamRange = AttackRange;
+		}
+		// The force field generator, the forcefield modules and the AI's force fields shield what
+		// lies within the weapon range of them.
+		CreatesForceField = LoadedDescriptionType == ForegroundObjectType.ForceFieldGenerator || LoadedDescriptionType == ForegroundObjectType.ForcefieldModule ||
+			LoadedDescriptionType == ForegroundObjectType.AIForceField || LoadedDescriptionType == ForegroundObjectType.CoreAIForceField;
+		if ( CreatesForceField )
+			MaxForceFieldRadius = AttackRange;
+		// Every type takes the protections around it, the force fields' among them (TryProtections).
+		CanBeProtected = true;
+		// The gravitational turrets and the AI's gravity guard posts slow the enemy ships within the
+		// weapon range to the speed a gravity drill allows (ForegroundObject_Minor).
+		if ( LoadedDescriptionType == ForegroundObjectType.GravitationalTurret || LoadedDescriptionType == ForegroundObjectType.AIGuardPost_Gravity )
+		{
+			GravitationalBeamRange = AttackRange;
+			GravitationalBeamMaxSpeed = 8 * RebalanceFactor_GravityDilutionFactor;
+		}
+		// The radar jammers are hit only from within half the weapon range, as radar jamming halves it.
+		if ( LoadedDescriptionType == ForegroundObjectType.RadarJammer )
+			RadarDampeningRange = AttackRange / 2;
 		// The AI's warp gate (AIStartup puts them on its planets) lets both waves and reinforcements in.
 		IsWarpGateWave = IsWarpGateReinforce = Type == ForegroundObjectType.WarpGate;
+		// The warp jammer command station keeps the AI's waves from its planet (WaveLogic).
+		IsWarpJammer = Type == ForegroundObjectType.OrbitalCommandStationWarpJammer;
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
 		IsAIHomeCommandStation = LoadedDescriptionType == ForegroundObjectType.OrbitalCommandStationHomeCore;
+		// The capturables the planets' importance checks name pass to whoever takes their planet; the
+		// advanced research station (the basic tutorial's) also unlocks a bonus ship type and gives the
+		// knowledge an offroad reward gives (OffroadScenarioLogic).
+		IsCapturedOnPlanetOwnershipChange = IsCapturableGood = Type == ForegroundObjectType.AdvancedResearchStation || Type == ForegroundObjectType.AdvancedFactory ||
+			Type == ForegroundObjectType.AISuperTerminal || Type == ForegroundObjectType.AdvancedStarshipConstructor ||
+			ShipType.ToString().StartsWith( "Fabricator" ) || ShipType == ShipType.CoreTurretController;
+		UnlocksShipTypeOnCapture = Type == ForegroundObjectType.AdvancedResearchStation;
+		KnowledgeGainOnCapture = UnlocksShipTypeOnCapture ? 500 : 0;
 		// Every type takes its owner's orders; the command stations build what the code names as
 		// theirs, placing what stays where it is and queueing what moves.
 		CanBeIssuedPlayerCommands = true;

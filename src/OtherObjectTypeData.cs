@@ -460,6 +460,7 @@ public class OtherObjectTypeData
                 ShotSounds = new string[] { "ShotSniperLazer" };
                 ShotType = Language.ShotRailgun;
                 break;
+            case ForegroundObjectType.ExplosionShieldBlock:
             case ForegroundObjectType.Shield:
                 // This case is listed with the explosions in InitializeAnimator, so it uses a
                 // per-instance animator. The 22 is its highest animation frame index.
@@ -939,6 +940,7 @@ public class OtherObjectTypeData
         UsesTypeAnimator = true;
         switch(Type)
         {
+            case ForegroundObjectType.ExplosionShieldBlock:
             case ForegroundObjectType.Shield:
             case ForegroundObjectType.ExplosionLarge:
             case ForegroundObjectType.ExplosionSmall:
