@@ -7,25 +7,6 @@ public class CaptureAndDefenceTests
 {
     private static Player Human { get { return Game.Instance.players[0]; } }
 
-    private static string Chat( string line )
-    {
-        return "key Return\nwait 3\ntype " + line + "\nclick Send\nwait 20\n";
-    }
-
-    /// <summary>Goes on with the running game, the mouse brought off the view's scrolling edge.</summary>
-    private static string Play( string Script, int Frames = -1 )
-    {
-        return GameRun.Run( "move 960 540\n" + Script, Frames );
-    }
-
-    /// <summary>Lets the game run until Done holds; the simulation keeps real time.</summary>
-    private static void RunUntil( Func<bool> Done )
-    {
-        for ( int i = 0; i < 40 && !Done(); i++ )
-            Play( "", 60 );
-        Assert.True( Done() );
-    }
-
     /// <summary>Hosts the set map with cheats on and the chat on Return, runs the test and leaves the
     /// game for the main menu.</summary>
     private static void InHostedGameWithCheats( Action Test )
@@ -36,7 +17,7 @@ public class CaptureAndDefenceTests
         chatKey.Key = KeyCode.Return;
         try
         {
-            GameRun.Run( GameRun.HostAndStart + "move 960 540\n" + Chat( "cmd:enable cheats" ) + "quit\n" );
+            GameRun.Run( GameRun.HostAndStart + "move 960 540\n" + GameRun.Chat( "cmd:enable cheats" ) + "quit\n" );
             Test();
         }
         finally
@@ -60,13 +41,13 @@ public class CaptureAndDefenceTests
         {
             Planet planet = Game.Instance.planets.First( p => p.PlayerHomePlanet < 0 && p.FgPlayerUnits.Any( u => u.UnitData.PlayerNumber >= 8 && u.UnitData.Immutable.Type == ForegroundObjectType.AdvancedResearchStation ) );
             ZenmevelPoint onMap = planet.DisplayOnly_EffectiveGalaxyLocationCenter;
-            Play( "clickat 120 1029\nwait 5\nclick ContextMenu_OpenGalaxyMap\nwait 10\nclickat " + onMap.X + " " + onMap.Y + "\nwait 10\nquit\n" );
+            GameRun.Play( "clickat 120 1029\nwait 5\nclick ContextMenu_OpenGalaxyMap\nwait 10\nclickat " + onMap.X + " " + onMap.Y + "\nwait 10\nquit\n" );
             Assert.Same( planet, Game.Instance.LocalCurrentPlanetNonSim );
             FInt knowledge = Human.StoredKnowledge - Human.KnowledgeFromPlanets.Sum();
             int bonusTypes = Human.UnlockedBonusShipTypes.Count;
 
-            Play( Chat( "spawn military command station" ) + "quit\n" );
-            RunUntil( () => planet.ControllingPlayer == 0 && planet.FgPlayerUnits.Any( u => u.UnitData.PlayerNumber == 0 && u.UnitData.Immutable.Type == ForegroundObjectType.AdvancedResearchStation ) );
+            GameRun.Play( GameRun.Chat( "spawn military command station" ) + "quit\n" );
+            GameRun.RunUntil( () => planet.ControllingPlayer == 0 && planet.FgPlayerUnits.Any( u => u.UnitData.PlayerNumber == 0 && u.UnitData.Immutable.Type == ForegroundObjectType.AdvancedResearchStation ) );
             Assert.DoesNotContain( planet.FgPlayerUnits, u => u.UnitData.PlayerNumber >= 8 && u.UnitData.Immutable.Type == ForegroundObjectType.AdvancedResearchStation );
             Assert.Equal( knowledge + (FInt)500, Human.StoredKnowledge - Human.KnowledgeFromPlanets.Sum() );
             Assert.Equal( bonusTypes + 1, Human.UnlockedBonusShipTypes.Count );
@@ -84,18 +65,18 @@ public class CaptureAndDefenceTests
         InHostedGameWithCheats( () =>
         {
             // Zoomed out, the command station stays at 960,540.
-            Play( "wheel 4\nwait 10\nclickat 960 540\nwait 10\nclickat 160 946\nwait 10\nclickat 520 896\nwait 10\nquit\n" );
+            GameRun.Play( "wheel 4\nwait 10\nclickat 960 540\nwait 10\nclickat 160 946\nwait 10\nclickat 520 896\nwait 10\nquit\n" );
             // The click that starts a placement places nothing for 300 ms (real time).
             System.Threading.Thread.Sleep( 400 );
-            Play( "move 300 300\nwait 5\nclickat 300 300\nwait 5\nquit\n" );
+            GameRun.Play( "move 300 300\nwait 5\nclickat 300 300\nwait 5\nquit\n" );
             ForegroundObject turret = null;
-            RunUntil( () => ( turret = Human.CommandStationsHome.Single().CurrentPlanet.FgPlayerUnits.FirstOrDefault( u => u.UnitData.Immutable.Type == ForegroundObjectType.TractorBeamTurret ) ) != null && !turret.IsSelfBuilding );
+            GameRun.RunUntil( () => ( turret = Human.CommandStationsHome.Single().CurrentPlanet.FgPlayerUnits.FirstOrDefault( u => u.UnitData.Immutable.Type == ForegroundObjectType.TractorBeamTurret ) ) != null && !turret.IsSelfBuilding );
 
             ZenmevelPoint spawn = ZenmevelPoint.Create( turret.LocationCenter.X - 300, turret.LocationCenter.Y + 700 );
-            Play( Chat( "spawn specific fg type,Fighter," + spawn.X + "," + spawn.Y + ",1,8" ) + "quit\n" );
+            GameRun.Play( GameRun.Chat( "spawn specific fg type,Fighter," + spawn.X + "," + spawn.Y + ",1,8" ) + "quit\n" );
             ForegroundObject fighter = turret.CurrentPlanet.FgPlayerUnits.Single( u => u.UnitData.PlayerNumber == 8 );
-            RunUntil( () => fighter.HeldByTractorBeam == turret && !fighter.DestinationPoint.IsPointEmpty() );
-            Play( "wait 10\nquit\n" );
+            GameRun.RunUntil( () => fighter.HeldByTractorBeam == turret && !fighter.DestinationPoint.IsPointEmpty() );
+            GameRun.Play( "wait 10\nquit\n" );
             Assert.Same( turret, fighter.HeldByTractorBeam );
             Assert.Equal( spawn, fighter.LocationCenter );
         } );

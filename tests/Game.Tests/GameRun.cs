@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -31,5 +32,27 @@ public static class GameRun
         string screen = Host.Run( Script, Frames );
         Assert.Empty( Host.Errors );
         return screen;
+    }
+
+    /// <summary>Goes on with the running game. Each run starts with the mouse at the top left,
+    /// where it would scroll the planet view, so it is brought to the middle first.</summary>
+    public static string Play( string Script, int Frames = -1 )
+    {
+        return Run( "move 960 540\n" + Script, Frames );
+    }
+
+    /// <summary>Lets the game run until Done holds; the simulation keeps real time, so frames alone
+    /// say little about how far it got.</summary>
+    public static void RunUntil( Func<bool> Done )
+    {
+        for ( int i = 0; i < 40 && !Done(); i++ )
+            Play( "", 60 );
+        Assert.True( Done() );
+    }
+
+    /// <summary>A chat line sent from the chat box (opened with Return).</summary>
+    public static string Chat( string Line )
+    {
+        return "key Return\nwait 3\ntype " + Line + "\nclick Send\nwait 20\n";
     }
 }

@@ -5,11 +5,6 @@ using Xunit;
 
 public class InGameWindowsTests
 {
-    private static string Chat( string line )
-    {
-        return "key Return\nwait 3\ntype " + line + "\nclick Send\nwait 20\n";
-    }
-
     /// <summary>The units the galaxy statistics count as the local player's.</summary>
     private static int UnitsInGalaxyStats( string screen )
     {
@@ -50,16 +45,15 @@ public class InGameWindowsTests
             // are counted once it has.
             GameRun.Run( GameRun.HostAndStart + "quit\n" );
             Planet home = Game.Instance.planets.First( p => p.PlayerHomePlanet == 0 );
-            for ( int i = 0; i < 40 && home.FgMetalHarvesters.Count < home.FgEnergyCapsules.Count; i++ )
-                GameRun.Run( "", 60 );
-            string screen = GameRun.Run( Chat( "iv fighters" ) + galaxyStats + "click Close\nwait 3\nquit\n" );
+            GameRun.RunUntil( () => home.FgMetalHarvesters.Count == home.FgEnergyCapsules.Count );
+            string screen = GameRun.Run( GameRun.Chat( "iv fighters" ) + galaxyStats + "click Close\nwait 3\nquit\n" );
             Assert.Equal( 0, FightersOfLocalPlayer() );
             Assert.False( Game.Instance.Options.HasUsedCheats );
             Assert.Contains( "DTotals8FalseDTotals8aaFalse", screen );
             Assert.Matches( "TestPlayerName: +iv fighters$", ZenmevelGUIManager.Instance.LocalMessages[ZenmevelGUIManager.Instance.LocalMessages.Count - 1].DrawnText );
             int units = UnitsInGalaxyStats( screen );
 
-            screen = GameRun.Run( Chat( "cmd:enable cheats" ) + Chat( "iv fighters" ) + galaxyStats +
+            screen = GameRun.Run( GameRun.Chat( "cmd:enable cheats" ) + GameRun.Chat( "iv fighters" ) + galaxyStats +
                 "click StatsWindowTab_Name_StatsShipsByPlayer\nwait 5\nscreen\nclick StatsWindowTab_Name_Chat\nwait 5\nscreen\nclick Close\nwait 3\nquit\n" );
             Assert.True( Game.Instance.Options.EnableCheats );
             Assert.Equal( 50, FightersOfLocalPlayer() );

@@ -31,22 +31,6 @@ public class PlayTests
         return Game.Instance.globalFgObjectsInternal.Values.Where( u => u.UnitData.PlayerNumber == 0 && u.UnitData.Immutable.Type == Type ).ToArray();
     }
 
-    /// <summary>Goes on with the running game. Each run starts with the mouse at the top left,
-    /// where it would scroll the planet view, so it is brought to the middle first.</summary>
-    private static string Play( string Script, int Frames = -1 )
-    {
-        return GameRun.Run( "move 960 540\n" + Script, Frames );
-    }
-
-    /// <summary>Lets the game run until Done holds; the simulation keeps real time, so frames alone
-    /// say little about how far it got.</summary>
-    private static void RunUntil( Func<bool> Done )
-    {
-        for ( int i = 0; i < 40 && !Done(); i++ )
-            Play( "", 60 );
-        Assert.True( Done() );
-    }
-
     private static ZenmevelPoint WorldAt( int X, int Y )
     {
         return Game.Instance.PointFromCursor( ZenmevelPoint.Create( X, Y ) );
@@ -69,26 +53,26 @@ public class PlayTests
             // The home command station places a harvester on each metal spot by itself; once they
             // stand, what they make each second is counted apart.
             GameRun.Run( HostAndStart + "quit\n" );
-            RunUntil( () => UnitsOf( ForegroundObjectType.MetalHarvester ).Count( h => !h.IsSelfBuilding ) == Game.Instance.planets.First( p => p.PlayerHomePlanet == 0 ).FgEnergyCapsules.Count );
-            Play( "clickat 1760 540\n" + BuyFirstItem + "quit\n" );
+            GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.MetalHarvester ).Count( h => !h.IsSelfBuilding ) == Game.Instance.planets.First( p => p.PlayerHomePlanet == 0 ).FgEnergyCapsules.Count );
+            GameRun.Play( "clickat 1760 540\n" + BuyFirstItem + "quit\n" );
             FInt metal = Human.StoredMetal;
             int second = Game.Instance.GameSecond;
             ForegroundObject dock = UnitsOf( ForegroundObjectType.SpaceDock ).Single();
             Assert.Equal( ForegroundObjectType.Fighter, dock.BuyQueue.Single().TypeToBuild );
-            RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
+            GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
             Assert.Empty( dock.BuyQueue );
             Assert.Equal( metal - Mat.One + Human.MetalInPerEvent * ( Game.Instance.GameSecond - second ), Human.StoredMetal );
 
             // The command station's second category (80,946) holds the space dock third, after the
             // colony ship and the mobile builder.
-            Play( "clickat 960 540\nwait 10\nclickat 80 946\nwait 10\nclickat 120 896\nwait 10\nquit\n" );
+            GameRun.Play( "clickat 960 540\nwait 10\nclickat 80 946\nwait 10\nclickat 120 896\nwait 10\nquit\n" );
             // The click that starts a placement places nothing for 300 ms (real time).
             System.Threading.Thread.Sleep( 400 );
-            Play( "clickat 1400 800\nwait 5\nquit\n" );
-            RunUntil( () => UnitsOf( ForegroundObjectType.SpaceDock ).Length == 2 );
+            GameRun.Play( "clickat 1400 800\nwait 5\nquit\n" );
+            GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.SpaceDock ).Length == 2 );
             ForegroundObject placed = UnitsOf( ForegroundObjectType.SpaceDock ).Single( d => d != dock );
             Assert.Equal( WorldAt( 1400, 800 ), placed.LocationCenter );
-            RunUntil( () => !placed.IsSelfBuilding );
+            GameRun.RunUntil( () => !placed.IsSelfBuilding );
         }
         finally
         {
@@ -111,33 +95,33 @@ public class PlayTests
             // Settings saved before these binds had keys keep them unbound.
             foreach ( KeyBind bind in new[] { KeyBind.InitiateTogglePauseGame, KeyBind.SimSpeedPlus, KeyBind.OpenDefaultContextMenu, KeyBind.SetControlGroup, KeyBind.ControlGroup_1 } )
                 Game.Instance.GameSettings.Bindings.Bindings[bind].Key = KeyBindData.GetDataForBind( bind ).DefaultKey;
-            RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
+            GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
             ForegroundObject fighter = UnitsOf( ForegroundObjectType.Fighter ).Single();
 
-            Play( "drag 1650 450 1850 650\nwait 5\nclickat 1000 300 right\nwait 5\nquit\n" );
+            GameRun.Play( "drag 1650 450 1850 650\nwait 5\nclickat 1000 300 right\nwait 5\nquit\n" );
             Assert.True( fighter.IsSelectedNonSim );
-            RunUntil( () => IsNear( fighter, WorldAt( 1000, 300 ) ) );
+            GameRun.RunUntil( () => IsNear( fighter, WorldAt( 1000, 300 ) ) );
 
-            Play( "key LeftControl+Alpha1\nwait 5\nclickat 300 300\nwait 5\nquit\n" );
+            GameRun.Play( "key LeftControl+Alpha1\nwait 5\nclickat 300 300\nwait 5\nquit\n" );
             Assert.Empty( Game.Instance.selectedObjs );
             Assert.Contains( fighter, Human.HumanControlGroups[1] );
             // A second press within 350 ms (real time) of the first would centre on the group instead.
             System.Threading.Thread.Sleep( 400 );
-            Play( "key Alpha1\nwait 5\nquit\n" );
+            GameRun.Play( "key Alpha1\nwait 5\nquit\n" );
             Assert.True( fighter.IsSelectedNonSim );
 
-            Play( "move 1000 300\nkey Menu\nwait 5\nclick ContextMenu_SpecialMove\nwait 5\nclick ContextMenu_FireWhileMoving\nwait 5\n" +
+            GameRun.Play( "move 1000 300\nkey Menu\nwait 5\nclick ContextMenu_SpecialMove\nwait 5\nclick ContextMenu_FireWhileMoving\nwait 5\n" +
                 "click ContextMenu_SetDestination\nwait 5\nclickat 900 700\nwait 5\nclick ContextMenu_Execute\nwait 5\nquit\n" );
-            RunUntil( () => IsNear( fighter, WorldAt( 900, 700 ) ) );
+            GameRun.RunUntil( () => IsNear( fighter, WorldAt( 900, 700 ) ) );
             Assert.True( fighter.IsAttackMoving );
 
-            Play( "key Pause\nwait 5\nquit\n" );
-            RunUntil( () => Game.Instance.RunStatus == RunStatus.Paused );
+            GameRun.Play( "key Pause\nwait 5\nquit\n" );
+            GameRun.RunUntil( () => Game.Instance.RunStatus == RunStatus.Paused );
             int second = Game.Instance.GameSecond;
-            Play( "", 300 );
+            GameRun.Play( "", 300 );
             Assert.Equal( second, Game.Instance.GameSecond );
-            Play( "key Pause\nwait 5\nkey Plus\nwait 5\nquit\n" );
-            RunUntil( () => Game.Instance.GameSecond > second && Game.Instance.GameSpeed == 1 );
+            GameRun.Play( "key Pause\nwait 5\nkey Plus\nwait 5\nquit\n" );
+            GameRun.RunUntil( () => Game.Instance.GameSecond > second && Game.Instance.GameSpeed == 1 );
         }
         finally
         {
@@ -155,21 +139,21 @@ public class PlayTests
         try
         {
             GameRun.Run( HostAndStart + "clickat 1760 540\n" + BuyFirstItem + "quit\n" );
-            RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
+            GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
             ForegroundObject fighter = UnitsOf( ForegroundObjectType.Fighter ).Single();
             // The global bar's third button opens the map menu; Asce shows at 729,448 on the galaxy map.
-            Play( "drag 1650 450 1850 650\nwait 5\nclickat 120 1029\nwait 5\nclick ContextMenu_OpenGalaxyMap\nwait 5\nclickat 729 448 right\nwait 5\nquit\n" );
+            GameRun.Play( "drag 1650 450 1850 650\nwait 5\nclickat 120 1029\nwait 5\nclick ContextMenu_OpenGalaxyMap\nwait 5\nclickat 729 448 right\nwait 5\nquit\n" );
             Planet asce = Game.Instance.planets.Single( p => p.Name == "Asce" );
-            RunUntil( () => fighter.CurrentPlanet == asce );
+            GameRun.RunUntil( () => fighter.CurrentPlanet == asce );
 
-            Play( "clickat 729 448\nwait 5\ndrag 900 480 1020 600\nwait 5\nquit\n" );
+            GameRun.Play( "clickat 729 448\nwait 5\ndrag 900 480 1020 600\nwait 5\nquit\n" );
             Assert.Same( asce, Game.Instance.LocalCurrentPlanetNonSim );
             Assert.True( fighter.IsSelectedNonSim );
             ForegroundObject enemy = asce.FgPlayerUnits.Where( u => u.UnitData.PlayerNumber != 0 && u.UnitData.MoveSpeed == 0 ).First();
             // The view is brought over the enemy, as the player would scroll it.
             Game.Instance.SetViewportCenter( enemy.LocationCenter.X, enemy.LocationCenter.Y );
-            Play( "clickat 960 540 right\nwait 5\nquit\n" );
-            RunUntil( () => fighter.CurrentCommands != null && fighter.CurrentCommands.Any( c => c.Type == UnitCommandType.Attack && c.TargetObject == enemy ) );
+            GameRun.Play( "clickat 960 540 right\nwait 5\nquit\n" );
+            GameRun.RunUntil( () => fighter.CurrentCommands != null && fighter.CurrentCommands.Any( c => c.Type == UnitCommandType.Attack && c.TargetObject == enemy ) );
         }
         finally
         {
@@ -195,11 +179,11 @@ public class PlayTests
             command.Fill( (int)TechType.UnlockHeroFlakModule, Game.Instance.relatedPlayer );
             Game.Instance.RequestGameCommand( command );
             // The tech is clicked twice.
-            Play( ResearchExoShield + "clickat 200 896\nwait 10\nquit\n" );
-            RunUntil( () => Human.UnlockedTechTypes.Contains( TechType.UnlockHarvesterExoShield ) );
-            Assert.Contains( "TechAlreadyUnlocked", Play( "move 200 896\nwait 5\nscreen\nquit\n" ) );
+            GameRun.Play( ResearchExoShield + "clickat 200 896\nwait 10\nquit\n" );
+            GameRun.RunUntil( () => Human.UnlockedTechTypes.Contains( TechType.UnlockHarvesterExoShield ) );
+            Assert.Contains( "TechAlreadyUnlocked", GameRun.Play( "move 200 896\nwait 5\nscreen\nquit\n" ) );
             Assert.Equal( knowledge + Human.KnowledgeFromPlanets.Sum() - DatabaseContent.TechPrototypes[(int)TechType.UnlockHarvesterExoShield].PurchaseCost, Human.StoredKnowledge );
-            string screen = Play( ShowExoShieldForBuilding + "quit\n" );
+            string screen = GameRun.Play( ShowExoShieldForBuilding + "quit\n" );
             Assert.Contains( "HarvesterExoShield_Full", screen );
             Assert.DoesNotContain( "Locked", screen );
             Assert.DoesNotContain( TechType.UnlockHeroFlakModule, Human.UnlockedTechTypes );
@@ -211,12 +195,12 @@ public class PlayTests
             foreach ( int item in new[] { 40, 240 } )
             {
                 Game.Instance.SetViewportCenter( station.X, station.Y );
-                Play( "clickat 960 540\nwait 10\nclickat 40 946\nwait 10\nclickat " + item + " 896\nwait 10\nquit\n" );
+                GameRun.Play( "clickat 960 540\nwait 10\nclickat 40 946\nwait 10\nclickat " + item + " 896\nwait 10\nquit\n" );
                 Game.Instance.SetViewportCenter( spot.X, spot.Y );
                 System.Threading.Thread.Sleep( 400 );
-                Play( "clickat 960 540\nwait 5\nquit\n" );
+                GameRun.Play( "clickat 960 540\nwait 5\nquit\n" );
             }
-            RunUntil( () => UnitsOf( ForegroundObjectType.MetalHarvester ).Any( h => h.LocationCenter == spot && h.CurrentExoShield != null && h.CurrentExoShield.IsForceFieldOn ) );
+            GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.MetalHarvester ).Any( h => h.LocationCenter == spot && h.CurrentExoShield != null && h.CurrentExoShield.IsForceFieldOn ) );
         }
         finally
         {

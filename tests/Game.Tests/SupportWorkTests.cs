@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Xunit;
 
@@ -19,14 +18,6 @@ public class SupportWorkTests
         return point.X + " " + point.Y;
     }
 
-    /// <summary>Lets the game run until Done holds; the simulation keeps real time.</summary>
-    private static void RunUntil( Func<bool> Done )
-    {
-        for ( int i = 0; i < 40 && !Done(); i++ )
-            GameRun.Run( "move 960 540\n", 60 );
-        Assert.True( Done() );
-    }
-
     /// <summary>
     /// In a hosted game the home command station places a harvester on each of its planet's metal
     /// spots by itself, and they make metal.
@@ -39,8 +30,8 @@ public class SupportWorkTests
             GameRun.StartAtMainMenu();
             GameRun.Run( GameRun.HostAndStart + "quit\n" );
             Assert.NotEmpty( Home.FgEnergyCapsules );
-            RunUntil( () => Home.FgMetalHarvesters.Count( h => h.UnitData.PlayerNumber == 0 && !h.IsSelfBuilding ) == Home.FgEnergyCapsules.Count );
-            RunUntil( () => Game.Instance.players[0].MetalInPerEvent > 0 );
+            GameRun.RunUntil( () => Home.FgMetalHarvesters.Count( h => h.UnitData.PlayerNumber == 0 && !h.IsSelfBuilding ) == Home.FgEnergyCapsules.Count );
+            GameRun.RunUntil( () => Game.Instance.players[0].MetalInPerEvent > 0 );
         }
         finally
         {
@@ -63,8 +54,8 @@ public class SupportWorkTests
             ForegroundObject dock = UnitOf( ForegroundObjectType.SpaceDock );
             dock.SetHealth( dock.UnitData.MaxHealth / 2, false, false, false, null );
             GameRun.Run( "clickat " + At( engineer ) + "\nwait 5\nclickat " + At( dock ) + " right\nwait 5\nquit\n" );
-            RunUntil( () => engineer.ObjectToAssist == dock && engineer.ObjectToAssistSetByPlayer );
-            RunUntil( () => dock.Health > dock.UnitData.MaxHealth / 2 );
+            GameRun.RunUntil( () => engineer.ObjectToAssist == dock && engineer.ObjectToAssistSetByPlayer );
+            GameRun.RunUntil( () => dock.Health > dock.UnitData.MaxHealth / 2 );
         }
         finally
         {
