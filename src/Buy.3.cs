@@ -153,7 +153,9 @@ public partial class Buy
 					AddMatching( im => im.Type.ToString().StartsWith( "AI" ) && im.Type.ToString().Contains( "GuardPost" ) && im.ShipLevel == mark );
 					break;
 				case BuyCategory.CommandBuildingCommand:
-					AddMatching( im => im.ShipType == ShipType.Command_Station );
+					// The player's command stations (not the AI's), the plain one first.
+					foreach ( ForegroundObjectType station in ForegroundUnitTypeImmutable.commandStationTypesForProximityBuildingPurposes )
+						AddSubType( station );
 					break;
 				case BuyCategory.Omnipotent:
 					AddMatching( im => true );

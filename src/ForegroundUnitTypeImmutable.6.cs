@@ -32,7 +32,7 @@ public partial class ForegroundUnitTypeImmutable
     /// Every tier of the plain, logistical and military stations, along with the warp jammer
     /// variant, counts as a command station when checking proximity for building.
     /// </summary>
-    private static readonly ForegroundObjectType[] commandStationTypesForProximityBuildingPurposes = new ForegroundObjectType[]
+    public static readonly ForegroundObjectType[] commandStationTypesForProximityBuildingPurposes = new ForegroundObjectType[]
     {
         ForegroundObjectType.OrbitalCommandStation,
 

@@ -43,7 +43,8 @@ public class PlayTests
 
     /// <summary>
     /// The space dock's buy button queues a fighter, which the dock builds for a metal; the command
-    /// station's buy button places a space dock where clicked, which builds itself there.
+    /// station's buy button places a space dock where clicked, which builds itself there, and queues
+    /// a colony ship, whose menu offers no AI command station.
     /// </summary>
     [Fact]
     public void TheHomeworldBuildsAShipFromItsDockAndAStructureWhereItIsPlaced()
@@ -73,6 +74,13 @@ public class PlayTests
             ForegroundObject placed = UnitsOf( ForegroundObjectType.SpaceDock ).Single( d => d != dock );
             Assert.Equal( WorldAt( 1400, 800 ), placed.LocationCenter );
             GameRun.RunUntil( () => !placed.IsSelfBuilding );
+
+            // The colony ship (the second category's first) places the player's command stations
+            // only, the plain one first (its category's first item).
+            GameRun.Play( "clickat 960 540\nwait 10\nclickat 80 946\nwait 10\nclickat 40 896\nwait 10\nquit\n" );
+            GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.ColonyShip ).Length == 1 );
+            Assert.Contains( "OrbitalCommandStation_Full", GameRun.Play( "drag 200 100 1700 1000\nwait 10\nclick ColonyShip_Short\nwait 10\nclickat 40 946\nwait 10\nmove 40 896\nwait 5\nscreen\nquit\n" ) );
+            Assert.DoesNotContain( DatabaseContent.BuyCategories[(int)BuyCategory.CommandBuildingCommand].SubTypes, t => t.ToString().Contains( "AI" ) );
         }
         finally
         {
