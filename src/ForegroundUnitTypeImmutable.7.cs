@@ -123,6 +123,12 @@ public partial class ForegroundUnitTypeImmutable
 		IsWarpJammer = Type == ForegroundObjectType.OrbitalCommandStationWarpJammer;
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
 		IsAIHomeCommandStation = LoadedDescriptionType == ForegroundObjectType.OrbitalCommandStationHomeCore;
+		// The AI's command station shield guard posts, in each mark, shield the AI command station of
+		// their planet (ForegroundObject.4); the core shield generators shield the AI home command
+		// stations, which stand until the core shield network is down (InGameStatsWindow).
+		AIProvidesExternalInvincibilityForAICommandStations = LoadedDescriptionType == ForegroundObjectType.AICommandStationShieldGuardPost;
+		ProtectsCoreAIGuardPosts = typeString.StartsWith( "CoreShieldGenerator" );
+		AIGetsExternalInvincibilityWhenCoreAIGuardPostProtectorsExist = IsAIHomeCommandStation;
 		// The capturables the planets' importance checks name pass to whoever takes their planet; the
 		// advanced research station (the basic tutorial's) also unlocks a bonus ship type and gives the
 		// knowledge an offroad reward gives (OffroadScenarioLogic).
@@ -182,6 +188,8 @@ public partial class ForegroundUnitTypeImmutable
 		IsMilitaryUnitForSelection = DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || IsHeroShip;
 		// What moves and is military may roam free in defence (the auto free-roaming toggles).
 		EligibleForAutoFRDBehavior = IsMilitaryUnitForSelection;
+		// The military fights: the AI's counts as attack on human planets, as threat elsewhere (Game.4).
+		IsDangerousShip = IsMilitaryUnitForSelection;
 		// What is built (not the remains) counts for the built and lost statistics and for score, what
 		// the code scores for the minor factions' ships (SetShipTypeAndRelatedFields); it can be scrapped
 		// and given, but the home command station, which nothing replaces (Game.12).

@@ -351,6 +351,11 @@ public partial class Game {
                 foreach ( Player player in this.players ) {
                   player.NetEnergy = player.CalculateNetEnergy( true );
                 }
+                // The core AI guard post protectors shield from the start, before the first
+                // full-statistics turns have gathered them.
+                foreach ( Planet planet in this.planets )
+                  this.NextAIProtectingCoreAIGuardPostsSim.AddRange( planet.FgPlayerUnits.FindAll( fg => fg.UnitData.Immutable.ProtectsCoreAIGuardPosts ) );
+                this.LastAIProtectingCoreAIGuardPostsSim.AddRange( this.NextAIProtectingCoreAIGuardPostsSim );
                 foreach ( Planet planet in this.planets ) {
                   for ( int i = 0; i < planet.FgPlayerUnits.Count; i++ ) {
                     planet.FgPlayerUnits[ i ].DoRecalculations( true );

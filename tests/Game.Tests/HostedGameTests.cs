@@ -59,12 +59,14 @@ public class HostedGameTests
             Assert.Equal( (FInt)9, game.players[8].AIDifficulty );
             // The next lobby opens with it: the settings keep its index among the valid difficulties.
             Assert.Equal( 8, GameSettings.LoadFromDisk().LastAI1Difficulty );
-            // The resource window's clock moves on with the game seconds, and the AI deploys.
+            // The resource window's clock moves on with the game seconds, and the AI homes' barracks
+            // stay while the core shield generators shield their command stations.
             string[] clocks = screen.Split( '\n' ).Where( l => l.Contains( "[48,42 " ) ).ToArray();
             Assert.Equal( 2, clocks.Length );
             Assert.NotEqual( clocks[0], clocks[1] );
             Assert.True( game.GameSecond >= 10 );
-            Assert.Contains( "AIBarracksDeployed", screen );
+            Assert.DoesNotContain( "AIBarracksDeployed", screen );
+            Assert.Contains( game.players[8].CommandStationsHome.Concat( game.players[9].CommandStationsHome ), s => s.CurrentPlanet.GetCountOfType( ForegroundObjectType.AIBarracks ) > 0 );
         }
         finally
         {
