@@ -57,6 +57,7 @@ public partial class Game {
             foreach (Player p in players) {
                 if (p.Type == PlayerType.Open) {
                     p.Type = PlayerType.Player;
+                    p.HumanPlayerRole = HumanPlayerRole.Normal;
 
                     StringBuilder sb = new StringBuilder();
                     Options.CreateStateString(sb);

@@ -138,6 +138,8 @@ public class NetworkServerWrapper
                     connection.PlayerNumber = this.rememberedPlayers[message.Split( '|' )[0]];
                 Game.Instance.ServerReceivingData( connection.Index, connection.PlayerNumber, type, message );
             }
+            if ( connection.IsClosed && connection.PlayerNumber >= 0 )
+                Game.Instance.players[connection.PlayerNumber].IsConnected = false;
             if ( connection.IsClosed )
                 Game.Instance.ServerHasDisconnectedClient( connection.PlayerNumber, connection.Index );
         }

@@ -63,8 +63,9 @@ public class MultiplayerTests
 
     /// <summary>
     /// This process hosts; the host program joins it from its own data folder, found through LAN
-    /// discovery. Both lobbies see both players, readiness and lobby chat go across, the game
-    /// starts, chat goes across in game, and the joiner keeps up turn by turn with no desync.
+    /// discovery, leaves the lobby and joins again into the slot it freed. Both lobbies see both
+    /// players, readiness and lobby chat go across, the game starts, chat goes across in game, the
+    /// joiner keeps up turn by turn with no desync, and once it quits it is shown not connected.
     /// </summary>
     [Fact]
     public void AJoiningProgramPlaysTheHostedGameInStep()
@@ -90,6 +91,7 @@ public class MultiplayerTests
                 "NetworkPort=" + port + "\nProfile=0°Joiner°-16776961°°°1\nCurrentProfile=0\nBinding=OpenChatPopup,Return,0\n" );
             File.WriteAllText( Path.Combine( folder, "join.txt" ),
                 "waitfor 60 MainMen_btnJoin\nclick MainMen_btnJoin\nwaitfor 120 |Lobby\nclick |Lobby\nwaitfor 60 12345\nwait 60\n" +
+                "click Exit\nwaitfor 60 MainMen_btnJoin\nclick MainMen_btnJoin\nwait 30\nwaitfor 120 |Lobby\nclick |Lobby\nwaitfor 60 12345\nwait 60\n" +
                 "clickat 282 223\nwait 10\nclickat 1673 214\nclickat 1684 764\ntype hello from joiner\nclick Send\n" +
                 "waitfor 120 TrialRemaining\nwaitfor 60 in game from host\nkey Return\nwait 5\ntype in game from joiner\nclick Send\nwait 60\nscreen\nquit\n" );
             ProcessStartInfo start = new ProcessStartInfo( "dotnet" );
@@ -105,7 +107,8 @@ public class MultiplayerTests
                 "clickat 287 928\nclick 40\nwait 5\nclickat 219 1013\n" +
                 "key Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\n" +
                 "type 12345\nwait 5\nclick GenerateMap\nwait 30\nclickat 768 333\nwaitfor 120 Joiner: hello from joiner\nscreen\nclickat 1673 184\nwait 10\nclick StartGame\n" +
-                "waitfor 120 TrialRemaining\nwait 30\nkey Return\nwait 5\ntype in game from host\nclick Send\nwaitfor 60 in game from joiner\nscreen\nwait 300\nquit\n",
+                "waitfor 120 TrialRemaining\nwait 30\nkey Return\nwait 5\ntype in game from host\nclick Send\nwaitfor 60 in game from joiner\nscreen\nwait 300\n" +
+                "click GameButton_OpenStatsWindow\nwaitfor 60 Score_NotConn\nscreen\nquit\n",
                 delegate
                 {
                     joiner = Process.Start( start );
@@ -114,10 +117,13 @@ public class MultiplayerTests
                 }, delegate( string screen )
                 {
                     // The lobby showed both players and their chat, the game started (so both were
-                    // ready), and the game showed the joiner's line.
+                    // ready and the freed slot the joiner took again had its role), and the game
+                    // showed the joiner's line.
                     Assert.Contains( "JoinerTrialPlayer", screen );
                     Assert.Contains( "Joiner: hello from joiner", screen );
                     Assert.Contains( "Joiner:    in game from joiner", screen );
+                    // The joiner has quit: the statistics window shows it not connected.
+                    Assert.Contains( "(Score_NotConn)", screen.Substring( screen.LastIndexOf( "screen (" ) ) );
                     Player host = Game.Instance.players[0], other = Game.Instance.players[1];
                     Assert.Equal( "Joiner", other.Name );
                     // Turns went on in step (the host runs at most the one turn it issued ahead),
