@@ -177,21 +177,16 @@ public sealed class AILoop
         {
             isAIRunning = value;
 
-            // Turning the loop off has side effects here: the thread is aborted, both handoff
-            // lists and both main-thread queues are emptied, and all loop state is reset. Setting
-            // it to true only stores the flag and starts nothing; EnsureAIRunning starts the
-            // thread.
+            // Turning the loop off has side effects here: the thread is let go and waited for
+            // (unless it is the caller), both handoff lists and both main-thread queues are
+            // emptied, and all loop state is reset. Setting it to true only stores the flag and
+            // starts nothing; EnsureAIRunning starts the thread.
             if ( !isAIRunning && aiThread != null )
             {
-                try
-                {
-                    aiThread.Abort();
-                }
-                catch
-                {
-                }
-
+                Thread oldThread = aiThread;
                 aiThread = null;
+                if ( oldThread != Thread.CurrentThread )
+                    oldThread.Join();
 
                 // Clear thread locks to prevent settings from being stuck for 10sec to "catch up"
                 // Plus, it stops potential deadlocks from happening as the old thread doesn't lock anymore
@@ -262,7 +257,7 @@ public sealed class AILoop
             AIRandom.Next( 0, 1 );
 
             // Passing true for StopAIFromRunning goes through the IsAIRunning setter. Any leftover
-            // thread is aborted and its locks replaced before the new thread is started.
+            // thread is waited for and its locks replaced before the new thread is started.
             ClearAILoop( true, true, true );
 
             for ( int i = 0; i < 10; i++ )

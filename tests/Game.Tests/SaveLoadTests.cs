@@ -44,15 +44,18 @@ public class SaveLoadTests
     /// A running game is saved from the in-game save menu, which refuses an empty name and one
     /// that is not a file name; back at the main menu the load menu lists the save and loads it:
     /// the planets (with their wormholes and deposits), the units and the clock are those saved,
-    /// and the clock goes on. The load menu then deletes the save.
+    /// and the clock goes on. The load menu then deletes the save. Quitting, even while the AI
+    /// thread takes in the loaded game, leaves it no error.
     /// </summary>
     [Fact]
     public void ASavedGameLoadsBackAsItWasAndIsDeleted()
     {
         GameRun.StartAtMainMenu();
-        string folder = Configuration.CurrentDirectory + "Save/", save = folder + "RoundTrip.sav";
+        string folder = Configuration.CurrentDirectory + "Save/", save = folder + "RoundTrip.sav", errors = Configuration.CurrentDirectory + "AIErrors.txt";
         if ( File.Exists( save ) )
             File.Delete( save );
+        if ( File.Exists( errors ) )
+            File.Delete( errors );
         InputBindings.InputKeyBinding menuKey = Game.Instance.GameSettings.Bindings.Bindings[KeyBind.ShowInGameMenu];
         KeyCode oldKey = menuKey.Key;
         menuKey.Key = KeyCode.F10;
@@ -77,15 +80,20 @@ public class SaveLoadTests
             Assert.Equal( saved, Galaxy() );
             Assert.Equal( savedSecond, Game.Instance.GameSecond );
             Assert.Equal( savedTurn, Game.Instance.Turn );
-            GameRun.Run( "wait 30\n", 30 );
+            // The quit is asked, and the game goes on until the AI thread takes it in: the quit
+            // comes while the thread works.
+            GameRun.Run( "wait 5\nkey F10\nwait 3\nclick QuitGame\nwait 3\nquit\n" );
+            for ( int i = 0; i < 2000 && AILoop.Instance.globalUnitsList.Count == 0; i++ )
+                GameRun.Run( "", 1 );
             Assert.True( Game.Instance.Turn > savedTurn );
 
             // The engine's clock starts again with each run: the wait keeps the click on the save
             // from counting as the second of a double click, which would load it.
-            screen = GameRun.Run( "wait 5\nkey F10\nwait 3\nclick QuitGame\nwait 3\nclick OK\nwait 30\nclick MainMen_btnLoad\nwait 60\n" +
+            screen = GameRun.Run( "wait 1\nclick OK\nwait 30\nclick MainMen_btnLoad\nwait 60\n" +
                 "click RoundTrip\nwait 3\nclick Delete\nwait 3\nclick OK\nwait 3\nscreen\nclick Cancel\nwait 3\n", 300 );
             Assert.False( File.Exists( save ) );
             Assert.DoesNotContain( "RoundTrip   (", screen );
+            Assert.False( File.Exists( errors ) );
         }
         finally
         {
