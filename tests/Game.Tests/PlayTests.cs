@@ -76,10 +76,11 @@ public class PlayTests
             GameRun.RunUntil( () => !placed.IsSelfBuilding );
 
             // The colony ship (the second category's first) places the player's command stations
-            // only, the plain one first (its category's first item).
+            // only, the plain one first (its category's first item). It is taken from a box around
+            // the station that leaves out the fighter, which a box would take alone.
             GameRun.Play( "clickat 960 540\nwait 10\nclickat 80 946\nwait 10\nclickat 40 896\nwait 10\nquit\n" );
             GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.ColonyShip ).Length == 1 );
-            Assert.Contains( "OrbitalCommandStation_Full", GameRun.Play( "drag 200 100 1700 1000\nwait 10\nclick ColonyShip_Short\nwait 10\nclickat 40 946\nwait 10\nmove 40 896\nwait 5\nscreen\nquit\n" ) );
+            Assert.Contains( "OrbitalCommandStation_Full", GameRun.Play( "drag 700 350 1200 750\nwait 10\nclick ColonyShip_Short\nwait 10\nclickat 40 946\nwait 10\nmove 40 896\nwait 5\nscreen\nquit\n" ) );
             Assert.DoesNotContain( DatabaseContent.BuyCategories[(int)BuyCategory.CommandBuildingCommand].SubTypes, t => t.ToString().Contains( "AI" ) );
         }
         finally
@@ -106,7 +107,7 @@ public class PlayTests
             GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
             ForegroundObject fighter = UnitsOf( ForegroundObjectType.Fighter ).Single();
 
-            GameRun.Play( "drag 1650 450 1850 650\nwait 5\nclickat 1000 300 right\nwait 5\nquit\n" );
+            GameRun.Play( "drag 1600 400 1900 700\nwait 5\nclickat 1000 300 right\nwait 5\nquit\n" );
             Assert.True( fighter.IsSelectedNonSim );
             GameRun.RunUntil( () => IsNear( fighter, WorldAt( 1000, 300 ) ) );
 
@@ -150,14 +151,15 @@ public class PlayTests
             GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
             ForegroundObject fighter = UnitsOf( ForegroundObjectType.Fighter ).Single();
             // The global bar's third button opens the map menu; Asce shows at 729,448 on the galaxy map.
-            GameRun.Play( "drag 1650 450 1850 650\nwait 5\nclickat 120 1029\nwait 5\nclick ContextMenu_OpenGalaxyMap\nwait 5\nclickat 729 448 right\nwait 5\nquit\n" );
+            GameRun.Play( "drag 1600 400 1900 700\nwait 5\nclickat 120 1029\nwait 5\nclick ContextMenu_OpenGalaxyMap\nwait 5\nclickat 729 448 right\nwait 5\nquit\n" );
             Planet asce = Game.Instance.planets.Single( p => p.Name == "Asce" );
             GameRun.RunUntil( () => fighter.CurrentPlanet == asce );
 
             GameRun.Play( "clickat 729 448\nwait 5\ndrag 900 480 1020 600\nwait 5\nquit\n" );
             Assert.Same( asce, Game.Instance.LocalCurrentPlanetNonSim );
             Assert.True( fighter.IsSelectedNonSim );
-            ForegroundObject enemy = asce.FgPlayerUnits.Where( u => u.UnitData.PlayerNumber != 0 && u.UnitData.MoveSpeed == 0 ).First();
+            // One that can be attacked: not the command station that a shield guard post makes invincible.
+            ForegroundObject enemy = asce.FgPlayerUnits.Where( u => u.UnitData.PlayerNumber != 0 && u.UnitData.MoveSpeed == 0 && !u.GetHasTemporaryInvincibility() ).First();
             // The view is brought over the enemy, as the player would scroll it.
             Game.Instance.SetViewportCenter( enemy.LocationCenter.X, enemy.LocationCenter.Y );
             GameRun.Play( "clickat 960 540 right\nwait 5\nquit\n" );

@@ -51,7 +51,7 @@ public class ScrapAndTransportTests
             Assert.Equal( ForegroundObjectType.Fighter, Game.Instance.selectedObjs[0].UnitData.Immutable.Type );
             PlayUntil( "key Delete\nwait 5\nclick OK\nwait 5\n", () => UnitsOf( ForegroundObjectType.Fighter ).Length == 2 );
 
-            PlayUntil( "drag 1650 450 1850 650\nwait 5\nclickat 1360 240 right\nwait 5\n", () => transport.TransportObjects != null && transport.TransportObjects.Count == 2 );
+            PlayUntil( "drag 1600 400 1900 700\nwait 5\nclickat 1360 240 right\nwait 5\n", () => transport.TransportObjects != null && transport.TransportObjects.Count == 2 );
             // The global bar's third button opens the map menu.
             Planet asce = Game.Instance.planets.Single( p => p.Name == "Asce" );
             PlayUntil( "clickat 1360 240\nwait 5\nclickat 120 1029\nwait 5\nclick ContextMenu_OpenGalaxyMap\nwait 5\nclickat 729 448 right\nwait 5\nclickat 729 448\nwait 5\n",
