@@ -21,9 +21,10 @@ public class MainMenuWindowsTests
         AchievementType earned = AchievementType.EXP3_IHaveABadFeelingAboutThis_Bronze;
         bool wasEarned = previous.CompletedAchievements.ContainsKey( earned );
         Achievement.ImmediatelyMarkComplete( earned );
-        string one = Mat.One.RawValue.ToString();
+        // At the highest difficulty, so that it is listed above the other tests' games.
+        string ten = ( Mat.One * 10 ).RawValue.ToString();
         previous.LogGameResult( PlayerGameResult.DeserializeFromString( string.Join( "³",
-            "1", "1", "987654", "5000", "5000", "1", "600", "150", "150", "12", "0", "987654", "HighScorer", "2", "2", "0", one, one, "0", "" ) ) );
+            "1", "1", "987654", "5000", "5000", "1", "600", "150", "150", "12", "0", "987654", "HighScorer", "2", "2", "0", ten, ten, "0", "" ) ) );
         int earnedCount = previous.CompletedAchievements.Count;
         // An update found, as the downloader would list it; the updates button shows only then.
         ZenmevelAsyncFile.OfficialUpdates.Add( "update" );
