@@ -20,7 +20,8 @@ public class SupportWorkTests
 
     /// <summary>
     /// In a hosted game the home command station places a harvester on each of its planet's metal
-    /// spots by itself, and they make metal.
+    /// spots by itself, and they make metal. A mine layer bought from its Economy menu (tenth) and
+    /// left idle rebuilds the energy collector destroyed some seconds later from its remains.
     /// </summary>
     [Fact]
     public void TheHomeCommandStationPlacesHarvestersOnItsMetalSpotsByItself()
@@ -32,6 +33,13 @@ public class SupportWorkTests
             Assert.NotEmpty( Home.FgEnergyCapsules );
             GameRun.RunUntil( () => Home.FgMetalHarvesters.Count( h => h.UnitData.PlayerNumber == 0 && !h.IsSelfBuilding ) == Home.FgEnergyCapsules.Count );
             GameRun.RunUntil( () => Game.Instance.players[0].MetalInPerEvent > 0 );
+
+            GameRun.Play( "clickat 960 540\nwait 10\nclickat 40 946\nwait 10\nclickat 400 896\nwait 10\nquit\n" );
+            GameRun.RunUntil( () => Home.FgPlayerUnits.Any( u => u.UnitData.Immutable.Type == ForegroundObjectType.MineLayer && !u.IsSelfBuilding ) );
+            GameRun.Play( "", 600 );
+            ForegroundObject collector = UnitOf( ForegroundObjectType.EnergyCollector );
+            collector.Die( DeathCause.Cheat, null );
+            GameRun.RunUntil( () => Home.FgPlayerUnits.Any( u => u.UnitData.Immutable.Type == ForegroundObjectType.EnergyCollector && u != collector ) );
         }
         finally
         {
