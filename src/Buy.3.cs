@@ -142,7 +142,8 @@ public partial class Buy
 					AddMatching( im => im.IsTurret && im.Type.ToString().StartsWith( "Core" ) );
 					break;
 				case BuyCategory.Defense:
-					AddMatching( im => !im.IsTurret && im.BaseMoveSpeed <= 0 && ( im.CreatesForceField || im.ShipType == ShipType.Mine ) );
+					// The player's force fields and mines, not the AI's.
+					AddMatching( im => !im.IsTurret && im.BaseMoveSpeed <= 0 && ( im.CreatesForceField || im.ShipType == ShipType.Mine ) && !im.Type.ToString().Contains( "AI" ) );
 					break;
 				case BuyCategory.AIGuardPostsI:
 				case BuyCategory.AIGuardPostsII:

@@ -134,6 +134,12 @@ public partial class Game {
                     break;
                 case NetworkMessageType.C_PlanetControlChangeNotice:
                     parts = Message.Split( '|' );
+                    // A pick that comes before the host's map is built here (two frames after its
+                    // update, LobbyOptions.GenerateMap) waits a frame at a time for its planet.
+                    if ( this.InLobby && Convert.ToInt32( parts[0] ) >= this.planets.Count ) {
+                        NetworkClientWrapper.Instance.DeliverLocally( Type, Message );
+                        break;
+                    }
                     this.planets[Convert.ToInt32( parts[0] )].SetControllingPlayer( Convert.ToInt32( parts[1] ) );
                     break;
                 case NetworkMessageType.C_PlanetBonusShipChangeNotice:
