@@ -55,7 +55,8 @@ public class CaptureAndDefenceTests
     }
 
     /// <summary>
-    /// A tractor beam turret, placed from the command station's Turret category (its thirteenth)
+    /// The command station's Defense category lists the player's force fields and mines only. A
+    /// tractor beam turret, placed from the command station's Turret category (its thirteenth)
     /// away from the home's other units, takes hold of an AI fighter put beside it with the chat
     /// cheat; the fighter, sent after the home's units, stays where it appeared.
     /// </summary>
@@ -64,8 +65,15 @@ public class CaptureAndDefenceTests
     {
         InHostedGameWithCheats( () =>
         {
-            // Zoomed out, the command station stays at 960,540.
-            GameRun.Play( "wheel 4\nwait 10\nclickat 960 540\nwait 10\nclickat 160 946\nwait 10\nclickat 520 896\nwait 10\nquit\n" );
+            // Zoomed out, the command station stays at 960,540. Its Defense category (the third)
+            // offers the player's force field generator and mines, and none of the AI's types.
+            GameRun.Play( "wheel 4\nwait 10\nclickat 960 540\nwait 10\nclickat 120 946\nwait 10\nquit\n" );
+            ForegroundObjectType[] defense = Game.Instance.ButtonRows.SelectMany( row => row ).Where( b => b != null && b.Type == GameButtonType.BuyType )
+                .Select( b => ( (ForegroundUnitType)b.Tag ).Immutable.Type ).ToArray();
+            Assert.Contains( ForegroundObjectType.ForceFieldGenerator, defense );
+            Assert.Contains( ForegroundObjectType.Mine, defense );
+            Assert.DoesNotContain( defense, type => type.ToString().Contains( "AI" ) );
+            GameRun.Play( "clickat 160 946\nwait 10\nclickat 520 896\nwait 10\nquit\n" );
             // The click that starts a placement places nothing for 300 ms (real time).
             System.Threading.Thread.Sleep( 400 );
             GameRun.Play( "move 300 300\nwait 5\nclickat 300 300\nwait 5\nquit\n" );

@@ -62,10 +62,11 @@ public class MultiplayerTests
     }
 
     /// <summary>
-    /// This process hosts; the host program joins it from its own data folder, found through LAN
-    /// discovery, leaves the lobby and joins again into the slot it freed. Both lobbies see both
-    /// players, readiness and lobby chat go across, the game starts, chat goes across in game, the
-    /// joiner keeps up turn by turn with no desync, and once it quits it is shown not connected.
+    /// This process hosts and takes its home the moment the joiner shows in its lobby; the host
+    /// program joins it from its own data folder, found through LAN discovery, leaves the lobby
+    /// and joins again into the slot it freed. Both lobbies see both players, readiness and lobby
+    /// chat go across, the game starts, chat goes across in game, the joiner keeps up turn by turn
+    /// with no desync, and once it quits it is shown not connected.
     /// </summary>
     [Fact]
     public void AJoiningProgramPlaysTheHostedGameInStep()
@@ -106,7 +107,7 @@ public class MultiplayerTests
                 "waitfor 60 MainMen_btnHost\nclick MainMen_btnHost\nwait 30\nclickat 1002 573\nwait 5\n" +
                 "clickat 287 928\nclick 40\nwait 5\nclickat 219 1013\n" +
                 "key Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\n" +
-                "type 12345\nwait 5\nclick GenerateMap\nwait 30\nclickat 768 333\nwaitfor 120 Joiner: hello from joiner\nscreen\nclickat 1673 184\nwait 10\nclick StartGame\n" +
+                "type 12345\nwait 5\nclick GenerateMap\nwait 30\nwaitfor 120 JoinerTrialPlayer\nclickat 768 333\nwaitfor 120 Joiner: hello from joiner\nscreen\nclickat 1673 184\nwait 10\nclick StartGame\n" +
                 "waitfor 120 TrialRemaining\nwait 30\nkey Return\nwait 5\ntype in game from host\nclick Send\nwaitfor 60 in game from joiner\nscreen\nwait 300\n" +
                 "click GameButton_OpenStatsWindow\nwaitfor 60 Score_NotConn\nscreen\nquit\n",
                 delegate
@@ -142,6 +143,8 @@ public class MultiplayerTests
                 Assert.Contains( "in game from host", joined );
                 Assert.Contains( "TrialRemaining", joined );
             }
+            // The host's pick, made as the joiner showed in its lobby, waited there for the map.
+            Assert.False( File.Exists( Path.Combine( folder, "RuntimeData", "ClientReceivingData.txt" ) ) );
             Assert.Equal( 0, joiner.ExitCode );
         }
         finally
