@@ -34,6 +34,9 @@ public partial class ForegroundUnitTypeImmutable
 		else
 		{
 			SetShipLevelAndLoadedDescriptionTypeFromTypeString();
+			// The types named ...Starship, in every mark, and the flagships and dreadnoughts the
+			// starship constructor offers (Buy) are the starships.
+			IsStarship = typeString.TrimEnd( 'I', 'V' ).EndsWith( "Starship" ) || typeString.StartsWith( "Flagship" ) || typeString.StartsWith( "Dreadnought" );
 			if ( ( typeString.Contains( "Starbase" ) || typeString.Contains( "CombatShip" ) || typeString.Contains( "CommandShip" ) ) && !typeString.Contains( "FreeAgent" ) )
 				SetShipTypeAndRelatedFields();
 			else if ( Enum.IsDefined( typeof( ShipType ), LoadedDescriptionType.ToString() ) )
@@ -78,6 +81,9 @@ public partial class ForegroundUnitTypeImmutable
 			// What a type leaves when destroyed (its name and Remains) is remains.
 			else if ( typeString.EndsWith( "Remains" ) )
 				ShipType = ShipType.Remains;
+			// The starships of no ship type of their own are the fleet starships (GameButton).
+			else if ( IsStarship )
+				ShipType = ShipType.Fleet_Starship;
 			LoadStaticImagesIfNotLoadedAndInitialize( "Ships/" + LoadedCloseZoomImageType + "/", "GalaxyView/" + LoadedCloseZoomImageType, 64, false, 32, false, Mat.Zero, true, true );
 		}
 		ModuleTechLevel = ShipLevel;
@@ -174,11 +180,12 @@ public partial class ForegroundUnitTypeImmutable
 			ShipAttachmentPoints = new ShipAttachmentPoint[0];
 		// The ship types DatabaseContent counts as mobile military, the minor factions' combat ships,
 		// the scouts, the engineers and science ships (they assist, or gather knowledge on other
-		// planets: AutoExploration), the mobile builder, the colony ship, the transports and the hero ships
-		// move at the least speed the AI's ships get at normal combat pace (ForegroundObject.7), and
-		// through wormholes; everything else stays where it is.
+		// planets: AutoExploration), the mobile builder, the colony ship, the transports, the hero ships
+		// and the starships (the AI's raid starships among them) move at the least speed the AI's ships
+		// get at normal combat pace (ForegroundObject.7), and through wormholes; everything else stays
+		// where it is.
 		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || ShipType.ToString().EndsWith( "CombatShip" ) || IsScoutForListings ||
-			ShipType == ShipType.Engineer || ShipType == ShipType.Science || ShipType == ShipType.Constructor || ShipType == ShipType.Colony_Ship || ShipType == ShipType.Transport || IsHeroShip )
+			ShipType == ShipType.Engineer || ShipType == ShipType.Science || ShipType == ShipType.Constructor || ShipType == ShipType.Colony_Ship || ShipType == ShipType.Transport || IsHeroShip || IsStarship )
 		{
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
@@ -207,8 +214,6 @@ public partial class ForegroundUnitTypeImmutable
 			TransportUnloadsPerGameSecond = 10;
 			HasExoticRunNextCycleCase = true;
 		}
-		// The types named ...Starship, in every mark, are the starships.
-		IsStarship = typeString.TrimEnd( 'I', 'V' ).EndsWith( "Starship" );
 		// The harvesters' exo-shield protects the harvesters' ship type.
 		if ( Type == ForegroundObjectType.HarvesterExoShield )
 			ExoShieldShipType = ShipType.Resource;
