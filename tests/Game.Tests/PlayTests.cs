@@ -90,7 +90,8 @@ public class PlayTests
     }
 
     /// <summary>
-    /// A ship taken in a box goes where the right button points; Ctrl and a digit make the
+    /// A ship taken in a box goes where the right button points, and so does a light starship that
+    /// the home's starship constructor (at 1760,940) builds; Ctrl and a digit make the
     /// selection a control group that the digit brings back; the selection's menu sends it on an
     /// attack move to a point set on the map; the pause key stops the game's clock and starts it
     /// again, and plus speeds it up.
@@ -100,12 +101,16 @@ public class PlayTests
     {
         try
         {
-            GameRun.Run( HostAndStart + "clickat 1760 540\n" + BuyFirstItem + "quit\n" );
+            GameRun.Run( HostAndStart + "clickat 1760 540\n" + BuyFirstItem + "clickat 1760 940\n" + BuyFirstItem + "quit\n" );
             // Settings saved before these binds had keys keep them unbound.
             foreach ( KeyBind bind in new[] { KeyBind.InitiateTogglePauseGame, KeyBind.SimSpeedPlus, KeyBind.OpenDefaultContextMenu, KeyBind.SetControlGroup, KeyBind.ControlGroup_1 } )
                 Game.Instance.GameSettings.Bindings.Bindings[bind].Key = KeyBindData.GetDataForBind( bind ).DefaultKey;
             GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
             ForegroundObject fighter = UnitsOf( ForegroundObjectType.Fighter ).Single();
+            GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.LightStarship ).Length == 1 );
+            ForegroundObject starship = UnitsOf( ForegroundObjectType.LightStarship ).Single();
+            GameRun.Play( "drag 1650 850 1870 1030\nwait 5\nclickat 1000 700 right\nwait 5\nquit\n" );
+            GameRun.RunUntil( () => IsNear( starship, WorldAt( 1000, 700 ) ) );
 
             GameRun.Play( "drag 1600 400 1900 700\nwait 5\nclickat 1000 300 right\nwait 5\nquit\n" );
             Assert.True( fighter.IsSelectedNonSim );
