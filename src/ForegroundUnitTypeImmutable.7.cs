@@ -186,8 +186,9 @@ public partial class ForegroundUnitTypeImmutable
 		// The mobile military and the hero ships are what the box and the select-military keys
 		// take (Game.8, Game.6).
 		IsMilitaryUnitForSelection = DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || IsHeroShip;
-		// What moves and is military may roam free in defence (the auto free-roaming toggles).
-		EligibleForAutoFRDBehavior = IsMilitaryUnitForSelection;
+		// What moves and is military, and the engineers (the drones and the mine layer), may roam free
+		// in defence (the auto free-roaming toggles).
+		EligibleForAutoFRDBehavior = IsMilitaryUnitForSelection || ShipType == ShipType.Engineer;
 		// The military fights: the AI's counts as attack on human planets, as threat elsewhere (Game.4).
 		IsDangerousShip = IsMilitaryUnitForSelection;
 		// What is built (not the remains) counts for the built and lost statistics and for score, what

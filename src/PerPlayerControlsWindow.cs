@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// The local player's own galaxy-wide controls, as toggles. A change is sent as a
+/// The local player's own galaxy-wide controls, as toggles and number fields. A change is sent as a
 /// SyncPlayerGlobalSettings command, so it takes effect when the simulation applies it; the
-/// toggles are refilled whenever the player's settings are synced. The window also lists the ships
+/// controls are refilled whenever the player's settings are synced. The window also lists the ships
 /// it was opened for, for ship design or champion unlocks.
 /// </summary>
 public class PerPlayerControlsWindow : AbstractZenmevelWindow
@@ -60,6 +60,15 @@ public class PerPlayerControlsWindow : AbstractZenmevelWindow
         this.AddSettingToggle( "PauseAllConstructors", s => s.PauseAllConstructors, ( s, v ) => s.PauseAllConstructors = v );
         this.AddSettingToggle( "PreventGalaxyAutoBuildOnAllyPlanets", s => s.PreventGalaxyAutoBuildOnAllyPlanets, ( s, v ) => s.PreventGalaxyAutoBuildOnAllyPlanets = v );
         this.AddSettingToggle( "ReclaimedShipsRallyToRallyPost", s => s.ReclaimedShipsRallyToRallyPost, ( s, v ) => s.ReclaimedShipsRallyToRallyPost = v );
+        this.EndLayoutColumnAndStartAnother();
+        this.AddSettingNumber( "AutoBuildEngineerI", s => s.AutoBuildEngineerI, ( s, v ) => s.AutoBuildEngineerI = v );
+        this.AddSettingNumber( "AutoBuildEngineerII", s => s.AutoBuildEngineerII, ( s, v ) => s.AutoBuildEngineerII = v );
+        this.AddSettingNumber( "AutoBuildEngineerIII", s => s.AutoBuildEngineerIII, ( s, v ) => s.AutoBuildEngineerIII = v );
+        this.AddSettingNumber( "AutoBuildRebuilder", s => s.AutoBuildRebuilder, ( s, v ) => s.AutoBuildRebuilder = v );
+        this.AddSettingNumber( "AutoBuildMatterConverter", s => s.AutoBuildMatterConverter, ( s, v ) => s.AutoBuildMatterConverter = v );
+        this.AddSettingNumber( "EnergyBufferToMaintain", s => s.EnergyBufferToMaintain, ( s, v ) => s.EnergyBufferToMaintain = v );
+        this.AddSettingNumber( "EngineersDoNotAutoAssistSelfBuildingProjectsThisLarge", s => s.EngineersDoNotAutoAssistSelfBuildingProjectsThisLarge, ( s, v ) => s.EngineersDoNotAutoAssistSelfBuildingProjectsThisLarge = v );
+        this.AddSettingNumber( "UseAutoRetreatBehaviorForShipsWithAtLeastThisRange", s => s.UseAutoRetreatBehaviorForShipsWithAtLeastThisRange, ( s, v ) => s.UseAutoRetreatBehaviorForShipsWithAtLeastThisRange = v );
         this.EndLayoutHorizontalSectionAndStartAnother();
         this.shownShipsLabel = this.AddLabel( 660, 40, "" );
         this.AddButton( 200, 26, Language.Current.GetValue( "Close" ), delegate
@@ -73,15 +82,31 @@ public class PerPlayerControlsWindow : AbstractZenmevelWindow
     {
         ZenmevelToggle toggle = this.AddToggle( 330, 20, Language.Current.GetValue( "PlayerGalaxySettings_" + Name ), delegate( bool NewValue )
         {
-            Player player = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-            PlayerGalaxySettings copyOfGalaxySettings = player.GalaxySettings.GetCopy();
-            Set( copyOfGalaxySettings, NewValue );
-            GameCommand command = GameCommand.Create( GameCommandType.SyncPlayerGlobalSettings, false );
-            command.Fill( new object[] { player.Number, copyOfGalaxySettings.SerializeToString() } );
-            Game.Instance.RequestGameCommand( command );
+            SyncSettings( s => Set( s, NewValue ) );
             return true;
         } );
         this.loadActions.Add( () => toggle.SetIsOn( Get( Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).GalaxySettings ) ) );
+    }
+
+    private void AddSettingNumber( string Name, Func<PlayerGalaxySettings, int> Get, Action<PlayerGalaxySettings, int> Set )
+    {
+        this.BeginRow();
+        this.AddLabel( 200, 20, Language.Current.GetValue( "PlayerGalaxySettings_" + Name ) );
+        ZenmevelTextbox textbox = this.AddTextbox( 80, 26, "" );
+        textbox.ValidationType = ZenmevelTextboxValidationType.INTEGER;
+        this.EndRow();
+        textbox.OnChangeDelegate = ( OldValue, NewValue ) => SyncSettings( s => Set( s, int.Parse( textbox.GetText() ) ) );
+        this.loadActions.Add( () => textbox.SetText( Get( Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).GalaxySettings ).ToString() ) );
+    }
+
+    private static void SyncSettings( Action<PlayerGalaxySettings> Change )
+    {
+        Player player = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
+        PlayerGalaxySettings copyOfGalaxySettings = player.GalaxySettings.GetCopy();
+        Change( copyOfGalaxySettings );
+        GameCommand command = GameCommand.Create( GameCommandType.SyncPlayerGlobalSettings, false );
+        command.Fill( new object[] { player.Number, copyOfGalaxySettings.SerializeToString() } );
+        Game.Instance.RequestGameCommand( command );
     }
 
     private void Refresh()
