@@ -12,11 +12,11 @@ public class InGameWindowsTests
         return int.Parse( counts[counts.Count - 1].Groups[1].Value.Replace( ",", "" ) );
     }
 
-    private static int FightersOfLocalPlayer()
+    private static int UnitsOfLocalPlayer( ForegroundObjectType Type )
     {
         int count = 0;
         foreach ( ForegroundObject unit in Game.Instance.globalFgObjectsInternal.Values )
-            if ( unit.UnitData.Immutable.Type == ForegroundObjectType.FighterIV && unit.UnitData.PlayerNumber == Game.Instance.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessLoggedInAs ) )
+            if ( unit.UnitData.Immutable.Type == Type && unit.UnitData.PlayerNumber == Game.Instance.GetLocalPlayerNumber( GetLocalPlayerCallType.WhichPlayerIsThisProcessLoggedInAs ) )
                 count++;
         return count;
     }
@@ -47,7 +47,7 @@ public class InGameWindowsTests
             Planet home = Game.Instance.planets.First( p => p.PlayerHomePlanet == 0 );
             GameRun.RunUntil( () => home.FgMetalHarvesters.Count == home.FgEnergyCapsules.Count );
             string screen = GameRun.Run( GameRun.Chat( "iv fighters" ) + galaxyStats + "click Close\nwait 3\nquit\n" );
-            Assert.Equal( 0, FightersOfLocalPlayer() );
+            Assert.Equal( 0, UnitsOfLocalPlayer( ForegroundObjectType.FighterIV ) );
             Assert.False( Game.Instance.Options.HasUsedCheats );
             Assert.Contains( "DTotals8FalseDTotals8aaFalse", screen );
             Assert.Matches( "TestPlayerName: +iv fighters$", ZenmevelGUIManager.Instance.LocalMessages[ZenmevelGUIManager.Instance.LocalMessages.Count - 1].DrawnText );
@@ -56,7 +56,7 @@ public class InGameWindowsTests
             screen = GameRun.Run( GameRun.Chat( "cmd:enable cheats" ) + GameRun.Chat( "iv fighters" ) + galaxyStats +
                 "click StatsWindowTab_Name_StatsShipsByPlayer\nwait 5\nscreen\nclick StatsWindowTab_Name_Chat\nwait 5\nscreen\nclick Close\nwait 3\nquit\n" );
             Assert.True( Game.Instance.Options.EnableCheats );
-            Assert.Equal( 50, FightersOfLocalPlayer() );
+            Assert.Equal( 50, UnitsOfLocalPlayer( ForegroundObjectType.FighterIV ) );
             Assert.Contains( "DTotals8TrueDTotals8aaTrue", screen );
             Assert.Equal( units + 50, UnitsInGalaxyStats( screen ) );
             Assert.Matches( @"\] FighterIV_Full\n  \[[0-9,. x]+\] 50\n", screen );
@@ -71,6 +71,29 @@ public class InGameWindowsTests
             chatKey.Key = oldChatKey;
             menuKey.Key = oldMenuKey;
             Game.Instance.GameSettings.SaveToDisk();
+        }
+    }
+
+    /// <summary>
+    /// In a hosted game the per-player controls window's field for engineer drones (mark I) to
+    /// build, set to 2, makes the home command station build two of them by itself.
+    /// </summary>
+    [Fact]
+    public void ThePerPlayerControlsMakeTheHomeCommandStationBuildEngineers()
+    {
+        try
+        {
+            GameRun.StartAtMainMenu();
+            GameRun.Run( GameRun.HostAndStart + "quit\n" );
+            Assert.Equal( 0, UnitsOfLocalPlayer( ForegroundObjectType.EngineerDrone ) );
+            GameRun.Play( "click GameButton_OpenPerPlayerControlsWindow\nwait 5\nclickat 1402 353\nwait 2\nkey Backspace\ntype 2\nwait 5\nclick Close\nwait 3\nquit\n" );
+            GameRun.RunUntil( () => UnitsOfLocalPlayer( ForegroundObjectType.EngineerDrone ) >= 2 );
+            GameRun.Play( "", 120 );
+            Assert.Equal( 2, UnitsOfLocalPlayer( ForegroundObjectType.EngineerDrone ) );
+        }
+        finally
+        {
+            Game.Instance.ShutdownGame( false, true );
         }
     }
 }
