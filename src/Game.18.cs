@@ -391,8 +391,12 @@ public partial class Game {
             case "Fg":
                 ForegroundObject fg = new ForegroundObject();
                 if ( fg.ReadStateString( state, this.loadingFgVersion ) ) {
-                    // Without the resets of a move, which would drop the orders just read.
-                    fg.SetCurrentPlanet( fg.OnlyForDuringLoadingData.LoadedPlanet, false, true );
+                    // Without the resets of a move, which would drop the orders just read. A scout
+                    // put on its planet stamps it scouted now; the second saved is kept instead.
+                    Planet loadedPlanet = fg.OnlyForDuringLoadingData.LoadedPlanet;
+                    int lastScouted = loadedPlanet == null ? -1 : loadedPlanet.LastScoutedGameSecond;
+                    fg.SetCurrentPlanet( loadedPlanet, false, true );
+                    if ( loadedPlanet != null ) loadedPlanet.LastScoutedGameSecond = lastScouted;
                     this.AddFgObject( fg );
                 }
                 break;

@@ -14,7 +14,7 @@ public class PerformanceModeData
     public readonly string Description;
 
     public readonly int CyclesPerSecond;
-    public readonly int BaseCyclesPerTurn = 1;
+    public readonly int BaseCyclesPerTurn = 2;
     public readonly float TargetTiming;
     public readonly int TargetFramerate = 60;
     public readonly FInt PercentOfSecondPerFrame;

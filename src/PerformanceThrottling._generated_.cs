@@ -49,6 +49,12 @@ public static class PerformanceThrottling
                     FGObjectNumberAtWhichToResumeByPlayerAndCategory[p + catIndex] = -1;
                 }
             }
+            // Cycle categories are zeroed every turn, so until UpdateThrottlesForNewCycle refills
+            // them they grant nothing.
+            for ( int catIndex = (int)FIRST_PER_CYCLE_THROTTLE; catIndex < THROTTLES_PER_PLAYER; catIndex++ )
+            {
+                RemainingThrottlingPointsByPlayerAndCategory[p + catIndex] = 0;
+            }
             // Doubles most turn budgets, for example Command gets 150*2 = 300. The GetTargets and
             // *PerTurn entries are not scaled.
             int MUL = 2;
@@ -90,7 +96,9 @@ public static class PerformanceThrottling
                     FGObjectNumberAtWhichToResumeByPlayerAndCategory[p + catIndex] = -1;
                 }
             }
-            // Refills the cycle budgets.
+            // Refills the cycle budgets. These assignments come after the zeroing loop in
+            // InitializeThrottlesForThisTurn runs, so the two calls have to happen in that order
+            // within a cycle.
             RemainingThrottlingPointsByPlayerAndCategory[p + (int)ActionThrottlingCategory.CollisionChecks] = 50000;
             RemainingThrottlingPointsByPlayerAndCategory[p + (int)ActionThrottlingCategory.FindRepairManner] = 3;
             RemainingThrottlingPointsByPlayerAndCategory[p + (int)ActionThrottlingCategory.FindProtections] = 10000;

@@ -58,7 +58,8 @@ public class CaptureAndDefenceTests
     /// The command station's Defense category lists the player's force fields and mines only. A
     /// tractor beam turret, placed from the command station's Turret category (its thirteenth)
     /// away from the home's other units, takes hold of an AI fighter put beside it with the chat
-    /// cheat; the fighter, sent after the home's units, stays where it appeared.
+    /// cheat; the fighter, sent after the home's units, stays where it was caught (the turret
+    /// looks for it once a turn, so it may have taken a cycle's step by then).
     /// </summary>
     [Fact]
     public void ATractorBeamTurretHoldsAnEnemyShipInPlace()
@@ -82,11 +83,12 @@ public class CaptureAndDefenceTests
 
             ZenmevelPoint spawn = ZenmevelPoint.Create( turret.LocationCenter.X - 300, turret.LocationCenter.Y + 700 );
             GameRun.Play( GameRun.Chat( "spawn specific fg type,Fighter," + spawn.X + "," + spawn.Y + ",1,8" ) + "quit\n" );
-            ForegroundObject fighter = turret.CurrentPlanet.FgPlayerUnits.Single( u => u.UnitData.PlayerNumber == 8 );
-            GameRun.RunUntil( () => fighter.HeldByTractorBeam == turret && !fighter.DestinationPoint.IsPointEmpty() );
-            GameRun.Play( "wait 10\nquit\n" );
+            ForegroundObject fighter = null;
+            GameRun.RunUntil( () => ( fighter = turret.CurrentPlanet.FgPlayerUnits.SingleOrDefault( u => u.UnitData.PlayerNumber == 8 ) ) != null && fighter.HeldByTractorBeam == turret && !fighter.DestinationPoint.IsPointEmpty() );
+            ZenmevelPoint caught = fighter.LocationCenter;
+            GameRun.Play( "wait 60\nquit\n" );
             Assert.Same( turret, fighter.HeldByTractorBeam );
-            Assert.Equal( spawn, fighter.LocationCenter );
+            Assert.Equal( caught, fighter.LocationCenter );
         } );
     }
 }

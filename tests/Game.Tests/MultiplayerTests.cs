@@ -94,7 +94,7 @@ public class MultiplayerTests
                 "waitfor 60 MainMen_btnJoin\nclick MainMen_btnJoin\nwaitfor 120 |Lobby\nclick |Lobby\nwaitfor 60 12345\nwait 60\n" +
                 "click Exit\nwaitfor 60 MainMen_btnJoin\nclick MainMen_btnJoin\nwait 30\nwaitfor 120 |Lobby\nclick |Lobby\nwaitfor 60 12345\nwait 60\n" +
                 "clickat 282 223\nwait 10\nclickat 1673 214\nclickat 1684 764\ntype hello from joiner\nclick Send\n" +
-                "waitfor 120 TrialRemaining\nwaitfor 60 in game from host\nkey Return\nwait 5\ntype in game from joiner\nclick Send\nwait 60\nscreen\nquit\n" );
+                "waitfor 120 TrialRemaining\nwaitfor 60 in game from host\nkey Return\nwait 5\ntype in game from joiner\nclick Send\nwait 240\nscreen\nquit\n" );
             ProcessStartInfo start = new ProcessStartInfo( "dotnet" );
             start.ArgumentList.Add( typeof( Host ).Assembly.Location );
             start.ArgumentList.Add( "--script" );

@@ -59,7 +59,7 @@ public class PlayTests
             FInt metal = Human.StoredMetal;
             int second = Game.Instance.GameSecond;
             ForegroundObject dock = UnitsOf( ForegroundObjectType.SpaceDock ).Single();
-            Assert.Equal( ForegroundObjectType.Fighter, dock.BuyQueue.Single().TypeToBuild );
+            GameRun.RunUntil( () => dock.BuyQueue != null && dock.BuyQueue.Count == 1 && dock.BuyQueue[0].TypeToBuild == ForegroundObjectType.Fighter );
             GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
             Assert.Empty( dock.BuyQueue );
             Assert.Equal( metal - Mat.One + Human.MetalInPerEvent * ( Game.Instance.GameSecond - second ), Human.StoredMetal );
@@ -118,7 +118,7 @@ public class PlayTests
 
             GameRun.Play( "key LeftControl+Alpha1\nwait 5\nclickat 300 300\nwait 5\nquit\n" );
             Assert.Empty( Game.Instance.selectedObjs );
-            Assert.Contains( fighter, Human.HumanControlGroups[1] );
+            GameRun.RunUntil( () => Human.HumanControlGroups[1].Contains( fighter ) );
             // A second press within 350 ms (real time) of the first would centre on the group instead.
             System.Threading.Thread.Sleep( 400 );
             GameRun.Play( "key Alpha1\nwait 5\nquit\n" );

@@ -74,8 +74,9 @@ public class SaveLoadTests
             screen = GameRun.Run( "wait 5\nkey F10\nwait 3\nclick QuitGame\nwait 3\nclick OK\nwait 30\nclick MainMen_btnLoad\nwait 5\nscreen\n" +
                 "click RoundTrip\nwait 3\nclick Load\nwait 5\nquit\n" );
             Assert.Contains( "RoundTrip   (", screen );
-            // Frame by frame to the end of the load, before the game has gone on.
-            for ( int i = 0; i < 100 && Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None; i++ )
+            // Frame by frame to the load's last step (17), before the game has gone on: the frame
+            // that takes that step also runs the next cycle, the rest of a turn saved midway.
+            for ( int i = 0; i < 100 && Game.Instance.CurrentMultiStageProcessStep < 17; i++ )
                 GameRun.Run( "", 1 );
             Assert.Equal( saved, Galaxy() );
             Assert.Equal( savedSecond, Game.Instance.GameSecond );
