@@ -127,8 +127,9 @@ public partial class Buy
 					AddMatching( im => im.IsHeroShip );
 					break;
 				case BuyCategory.Economy:
-					// What makes metal, energy or knowledge, the resource types and the engineers.
-					AddMatching( im => im.BaseMetalProduction > 0 || im.BaseEnergyProduction > 0 || im.BaseKnowledgeProduction > 0 || im.ShipType == ShipType.Resource || im.ShipType == ShipType.Engineer );
+					// What makes metal, energy or knowledge, the resource types, the engineers and the
+					// mobile repair station.
+					AddMatching( im => im.BaseMetalProduction > 0 || im.BaseEnergyProduction > 0 || im.BaseKnowledgeProduction > 0 || im.ShipType == ShipType.Resource || im.ShipType == ShipType.Engineer || im.RepairsAllNearby );
 					break;
 				case BuyCategory.Constructors:
 					// Every builder but the command stations: the docks and constructors, the mobile

@@ -180,12 +180,13 @@ public partial class ForegroundUnitTypeImmutable
 			ShipAttachmentPoints = new ShipAttachmentPoint[0];
 		// The ship types DatabaseContent counts as mobile military, the minor factions' combat ships,
 		// the scouts, the engineers and science ships (they assist, or gather knowledge on other
-		// planets: AutoExploration), the mobile builder, the colony ship, the transports, the hero ships
-		// and the starships (the AI's raid starships among them) move at the least speed the AI's ships
-		// get at normal combat pace (ForegroundObject.7), and through wormholes; everything else stays
-		// where it is.
+		// planets: AutoExploration), the mobile builder, the colony ship, the transports, the hero ships,
+		// the starships (the AI's raid starships among them) and the mobile repair station move at the
+		// least speed the AI's ships get at normal combat pace (ForegroundObject.7), and through
+		// wormholes; everything else stays where it is.
 		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || ShipType.ToString().EndsWith( "CombatShip" ) || IsScoutForListings ||
-			ShipType == ShipType.Engineer || ShipType == ShipType.Science || ShipType == ShipType.Constructor || ShipType == ShipType.Colony_Ship || ShipType == ShipType.Transport || IsHeroShip || IsStarship )
+			ShipType == ShipType.Engineer || ShipType == ShipType.Science || ShipType == ShipType.Constructor || ShipType == ShipType.Colony_Ship || ShipType == ShipType.Transport || IsHeroShip || IsStarship ||
+			Type == ForegroundObjectType.MobileRepairStation )
 		{
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
@@ -248,11 +249,12 @@ public partial class ForegroundUnitTypeImmutable
 		else if ( ShipType == ShipType.Science )
 			BaseKnowledgeProduction = 10;
 		// The engineer drones assist within a range (as the minor factions' starbases do), the
-		// mobile repair station repairs all nearby, the types named ...Rebuilder... and the mine
-		// layer rebuild remains; these and the command stations run their own searches (Game.4).
-		if ( LoadedDescriptionType == ForegroundObjectType.EngineerDrone )
-			EngineeringRange = 4000;
+		// mobile repair station repairs all within the same range, the types named ...Rebuilder...
+		// and the mine layer rebuild remains; these and the command stations run their own searches
+		// (Game.4).
 		RepairsAllNearby = Type == ForegroundObjectType.MobileRepairStation;
+		if ( LoadedDescriptionType == ForegroundObjectType.EngineerDrone || RepairsAllNearby )
+			EngineeringRange = 4000;
 		RebuildsShips = typeString.Contains( "Rebuilder" ) || Type == ForegroundObjectType.MineLayer;
 		DoesTryOtherFind = ShipType == ShipType.Command_Station || Type == ForegroundObjectType.OrbitalCommandStationMobileBuilderFoldout || EngineeringRange > 0 || RepairsAllNearby || RebuildsShips;
 		// A type whose name with Remains names a type leaves those remains, which rebuild into it.
