@@ -32,5 +32,5 @@ public enum GameButtonType
     TechType,
     TechTypeCategory,
     Blank,
-    ProductionPause
+    ProductionPause = ProductionPlayPause
 }
