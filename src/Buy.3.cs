@@ -91,7 +91,7 @@ public partial class Buy
 	}
 
 	/// <summary>
-	/// Fleet ships by mark (I to IV, Core for mark V), starships and Neinzul drones by mark through
+	/// Fleet ships and transports by mark (I to IV, Core for mark V), starships and Neinzul drones by mark through
 	/// the constructor helpers, hero modules by hull class and hero abilities by faction, and the
 	/// building categories by what the buildings do. Any other category holds the unit types whose
 	/// names contain its name (without a final plural s) at its mark.
@@ -106,7 +106,7 @@ public partial class Buy
 		if ( Group == "Fleet" )
 		{
 			int fleetMark = Type == BuyCategory.Core ? 5 : Array.IndexOf( new[] { BuyCategory.I, BuyCategory.II, BuyCategory.III, BuyCategory.IV }, Type ) + 1;
-			AddMatching( im => im.IsTriangleOrBonusFleetShip && im.ShipLevel == fleetMark );
+			AddMatching( im => ( im.IsTriangleOrBonusFleetShip || im.ShipType == ShipType.Transport ) && im.ShipLevel == fleetMark );
 		}
 		else if ( keyword == "Starship" )
 			CtorHelperAddStarshipConstructorTypesForMarks( Type == BuyCategory.StarshipCore ? 5 : mark, Type == BuyCategory.StarshipCore ? 5 : mark, ShipType.None );
