@@ -191,9 +191,15 @@ public partial class ForegroundUnitTypeImmutable
 			BaseMoveSpeed = 100;
 			CanGoThroughWormholes = true;
 		}
-		// The mobile military and the hero ships are what the box and the select-military keys
-		// take (Game.8, Game.6).
-		IsMilitaryUnitForSelection = DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || IsHeroShip;
+		// The scouts, the cloaker starships and the enclave starships answer their owner's brave
+		// switches (MakeScoutsBrave, MakeCloakerStarshipsBrave, MakeEnclaveStarshipsBrave).
+		RespondsToBraveScoutControl = IsScoutForListings;
+		RespondsToBraveCloakerStarshipsControl = typeString.StartsWith( "CloakerStarship" );
+		RespondsToBraveEnclaveStarshipsControl = typeString.Contains( "NeinzulEnclaveStarship" );
+		// The mobile military, the hero ships and the other starships are what the box and the
+		// select-military keys take (Game.8, Game.6); those above only where their switch is on.
+		IsMilitaryUnitForSelection = DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || IsHeroShip ||
+			IsStarship && !RespondsToBraveScoutControl && !RespondsToBraveCloakerStarshipsControl && !RespondsToBraveEnclaveStarshipsControl;
 		// What moves and is military, and the engineers (the drones and the mine layer), may roam free
 		// in defence (the auto free-roaming toggles).
 		EligibleForAutoFRDBehavior = IsMilitaryUnitForSelection || ShipType == ShipType.Engineer;
