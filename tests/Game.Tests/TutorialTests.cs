@@ -65,12 +65,12 @@ public class TutorialTests
             Assert.Equal( 4, game.CurrentTutorial.InternalStepNumber );
             Assert.False( game.IsGameOver );
 
-            // Basic 2: two labs to the home one, four engineers to the one it adds (Economy's eleventh
+            // Basic 2: two labs to the home one, four engineers to the one it adds (Economy's twelfth
             // and second items), then Enter past the poor metal.
             game.ShutdownGame( false, true );
             GameRun.Run( "wait 5\nclick MainMen_btnTutorial\nwait 5\nclick Tutorial_Basic2\nwait 30\nclick StartGame\nwait 120\nkey Return\nwait 60\nkey Return\nwait 60\nquit\n" );
             screen = GameRun.Run( ClickOn( ForegroundObjectType.OrbitalCommandStationHome ) + "clickat 40 946\nwait 10\n" +
-                string.Concat( Enumerable.Repeat( "clickat 440 896\nwait 5\n", 2 ) ) + "wait 300\nscreen\nkey Return\nwait 60\n" +
+                string.Concat( Enumerable.Repeat( "clickat 480 896\nwait 5\n", 2 ) ) + "wait 300\nscreen\nkey Return\nwait 60\n" +
                 string.Concat( Enumerable.Repeat( "clickat 80 896\nwait 5\n", 4 ) ) + "wait 300\nscreen\nkey Return\nwait 60\nkey Return\nwait 60\nscreen\nquit\n" );
             screens = screen.Split( "screen (" );
             Assert.Contains( "Bas_BuildLab_1", screens[1] );
