@@ -109,6 +109,9 @@ public class PlayTests
             ForegroundObject fighter = UnitsOf( ForegroundObjectType.Fighter ).Single();
             GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.LightStarship ).Length == 1 );
             ForegroundObject starship = UnitsOf( ForegroundObjectType.LightStarship ).Single();
+            // A box round the fighter and the starship takes both.
+            GameRun.Play( "drag 1600 400 1900 1030\nwait 5\nquit\n" );
+            Assert.True( fighter.IsSelectedNonSim && starship.IsSelectedNonSim );
             GameRun.Play( "drag 1650 850 1870 1030\nwait 5\nclickat 1000 700 right\nwait 5\nquit\n" );
             GameRun.RunUntil( () => IsNear( starship, WorldAt( 1000, 700 ) ) );
 
