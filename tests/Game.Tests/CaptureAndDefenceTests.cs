@@ -91,4 +91,32 @@ public class CaptureAndDefenceTests
             Assert.Equal( caught, fighter.LocationCenter );
         } );
     }
+
+    /// <summary>
+    /// A force field generator bought from the command station's Defense category (its first
+    /// type) and taken with a box while it builds shows the production pause button (the fourth
+    /// of the first button row): a click stops its building, so its health stays where it was,
+    /// and a second click resumes it to full health.
+    /// </summary>
+    [Fact]
+    public void TheProductionPauseButtonStopsAndResumesABuildingStructure()
+    {
+        InHostedGameWithCheats( () =>
+        {
+            GameRun.Play( "wheel 4\nwait 10\nclickat 960 540\nwait 10\nclickat 120 946\nwait 10\nclickat 40 896\nwait 10\nquit\n" );
+            // The click that starts a placement places nothing for 300 ms (real time).
+            System.Threading.Thread.Sleep( 400 );
+            GameRun.Play( "move 300 300\nwait 5\nclickat 300 300\nwait 10\ndrag 250 250 350 350\nwait 5\nclickat 160 946\nwait 5\nquit\n" );
+            ForegroundObject generator = Game.Instance.selectedObjs.Single();
+            Assert.Equal( ForegroundObjectType.ForceFieldGenerator, generator.UnitData.Immutable.Type );
+            GameRun.RunUntil( () => !generator.IsBuyQueueEnabled );
+            int health = generator.Health;
+            GameRun.Play( "wait 300\nquit\n" );
+            Assert.True( generator.IsSelfBuilding );
+            Assert.Equal( health, generator.Health );
+
+            GameRun.Play( "clickat 160 946\nwait 5\nquit\n" );
+            GameRun.RunUntil( () => !generator.IsSelfBuilding && generator.Health == generator.UnitData.MaxHealth );
+        } );
+    }
 }
