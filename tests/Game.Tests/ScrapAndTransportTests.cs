@@ -22,9 +22,9 @@ public class ScrapAndTransportTests
     }
 
     /// <summary>
-    /// Of three fighters from the space dock (1760,540), one taken with a click goes with the scrap
-    /// key; the other two, taken in a box and sent with the right button onto a transport (which no
-    /// builder offers: the chat's cheats place it at 1360,240), board it, and it carries them
+    /// The space dock (1760,540) builds a transport (the fourth ship of its first fleet category) and
+    /// three fighters. One fighter, taken with a click, goes with the scrap key; the other two, taken
+    /// in a box and sent with the right button onto the transport, board it, and it carries them
     /// through the wormhole to Asce (729,448 on the galaxy map), where the unload key sets them down.
     /// </summary>
     [Fact]
@@ -33,28 +33,24 @@ public class ScrapAndTransportTests
         GameRun.StartAtMainMenu();
         InputBindings.InputKeyBinding scrap = Game.Instance.GameSettings.Bindings.Bindings[KeyBind.Scrap];
         InputBindings.InputKeyBinding unload = Game.Instance.GameSettings.Bindings.Bindings[KeyBind.UnloadAll];
-        InputBindings.InputKeyBinding chat = Game.Instance.GameSettings.Bindings.Bindings[KeyBind.OpenChatPopup];
-        KeyCode oldChat = chat.Key;
         scrap.Key = KeyCode.Delete;
         unload.Key = KeyCode.U;
-        chat.Key = KeyBindData.GetDataForBind( KeyBind.OpenChatPopup ).DefaultKey;
         try
         {
-            GameRun.Run( GameRun.HostAndStart + "move 960 540\nclickat 1760 540\nwait 10\nclickat 40 896\nclickat 40 896\nclickat 40 896\nwait 10\nquit\n" );
-            ZenmevelPoint at = Game.Instance.PointFromCursor( ZenmevelPoint.Create( 1360, 240 ) );
-            PlayUntil( "key Return\nwait 5\ntype cmd:enable cheats\nclick Send\nwait 10\nkey Return\nwait 5\ntype spawn specific fg type,TransportShip," + at.X + "," + at.Y + "\nclick Send\nwait 10\n",
-                () => UnitsOf( ForegroundObjectType.Fighter ).Length == 3 && UnitsOf( ForegroundObjectType.TransportShip ).Length == 1 );
+            GameRun.Run( GameRun.HostAndStart + "move 960 540\nclickat 1760 540\nwait 10\nclickat 160 896\nclickat 40 896\nclickat 40 896\nclickat 40 896\nwait 10\nquit\n" );
+            PlayUntil( "wait 5\n", () => UnitsOf( ForegroundObjectType.Fighter ).Length == 3 && UnitsOf( ForegroundObjectType.TransportShip ).Length == 1 );
             ForegroundObject transport = UnitsOf( ForegroundObjectType.TransportShip ).Single();
+            ZenmevelPoint at = Game.Instance.PointToCursor( transport.LocationCenter );
 
             ZenmevelPoint first = Game.Instance.PointToCursor( UnitsOf( ForegroundObjectType.Fighter )[0].LocationCenter );
             PlayUntil( "clickat " + first.X + " " + first.Y + "\nwait 5\n", () => Game.Instance.selectedObjs.Count == 1 );
             Assert.Equal( ForegroundObjectType.Fighter, Game.Instance.selectedObjs[0].UnitData.Immutable.Type );
             PlayUntil( "key Delete\nwait 5\nclick OK\nwait 5\n", () => UnitsOf( ForegroundObjectType.Fighter ).Length == 2 );
 
-            PlayUntil( "drag 1600 400 1900 700\nwait 5\nclickat 1360 240 right\nwait 5\n", () => transport.TransportObjects != null && transport.TransportObjects.Count == 2 );
+            PlayUntil( "drag 1600 400 1900 700\nwait 5\nclickat " + at.X + " " + at.Y + " right\nwait 5\n", () => transport.TransportObjects != null && transport.TransportObjects.Count == 2 );
             // The global bar's third button opens the map menu.
             Planet asce = Game.Instance.planets.Single( p => p.Name == "Asce" );
-            PlayUntil( "clickat 1360 240\nwait 5\nclickat 120 1029\nwait 5\nclick ContextMenu_OpenGalaxyMap\nwait 5\nclickat 729 448 right\nwait 5\nclickat 729 448\nwait 5\n",
+            PlayUntil( "clickat " + at.X + " " + at.Y + "\nwait 5\nclickat 120 1029\nwait 5\nclick ContextMenu_OpenGalaxyMap\nwait 5\nclickat 729 448 right\nwait 5\nclickat 729 448\nwait 5\n",
                 () => transport.CurrentPlanet == asce );
             // The view is brought over the transport, as the player would scroll it.
             Game.Instance.SetViewportCenter( transport.LocationCenter.X, transport.LocationCenter.Y );
@@ -66,7 +62,6 @@ public class ScrapAndTransportTests
         {
             scrap.Key = KeyCode.None;
             unload.Key = KeyCode.None;
-            chat.Key = oldChat;
             Game.Instance.ShutdownGame( false, true );
         }
     }
