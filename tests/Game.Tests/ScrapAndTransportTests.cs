@@ -40,13 +40,13 @@ public class ScrapAndTransportTests
             GameRun.Run( GameRun.HostAndStart + "move 960 540\nclickat 1760 540\nwait 10\nclickat 160 896\nclickat 40 896\nclickat 40 896\nclickat 40 896\nwait 10\nquit\n" );
             PlayUntil( "wait 5\n", () => UnitsOf( ForegroundObjectType.Fighter ).Length == 3 && UnitsOf( ForegroundObjectType.TransportShip ).Length == 1 );
             ForegroundObject transport = UnitsOf( ForegroundObjectType.TransportShip ).Single();
-            ZenmevelPoint at = Game.Instance.PointToCursor( transport.LocationCenter );
 
             ZenmevelPoint first = Game.Instance.PointToCursor( UnitsOf( ForegroundObjectType.Fighter )[0].LocationCenter );
             PlayUntil( "clickat " + first.X + " " + first.Y + "\nwait 5\n", () => Game.Instance.selectedObjs.Count == 1 );
             Assert.Equal( ForegroundObjectType.Fighter, Game.Instance.selectedObjs[0].UnitData.Immutable.Type );
             PlayUntil( "key Delete\nwait 5\nclick OK\nwait 5\n", () => UnitsOf( ForegroundObjectType.Fighter ).Length == 2 );
 
+            ZenmevelPoint at = Game.Instance.PointToCursor( transport.LocationCenter );
             PlayUntil( "drag 1600 400 1900 700\nwait 5\nclickat " + at.X + " " + at.Y + " right\nwait 5\n", () => transport.TransportObjects != null && transport.TransportObjects.Count == 2 );
             // The global bar's third button opens the map menu.
             Planet asce = Game.Instance.planets.Single( p => p.Name == "Asce" );
