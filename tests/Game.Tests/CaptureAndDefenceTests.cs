@@ -86,7 +86,9 @@ public class CaptureAndDefenceTests
             ForegroundObject fighter = null;
             GameRun.RunUntil( () => ( fighter = turret.CurrentPlanet.FgPlayerUnits.SingleOrDefault( u => u.UnitData.PlayerNumber == 8 ) ) != null && fighter.HeldByTractorBeam == turret && !fighter.DestinationPoint.IsPointEmpty() );
             ZenmevelPoint caught = fighter.LocationCenter;
-            GameRun.Play( "wait 60\nquit\n" );
+            // Two turns on (the fighter, held, destroys the turret in about six).
+            for ( int turn = Game.Instance.Turn; Game.Instance.Turn < turn + 2; )
+                GameRun.Play( "wait 1\nquit\n" );
             Assert.Same( turret, fighter.HeldByTractorBeam );
             Assert.Equal( caught, fighter.LocationCenter );
         } );
