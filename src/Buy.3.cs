@@ -91,10 +91,10 @@ public partial class Buy
 	}
 
 	/// <summary>
-	/// Fleet ships and transports by mark (I to IV, Core for mark V), starships and Neinzul drones by mark through
-	/// the constructor helpers, hero modules by hull class and hero abilities by faction, and the
-	/// building categories by what the buildings do. Any other category holds the unit types whose
-	/// names contain its name (without a final plural s) at its mark.
+	/// Fleet ships and transports by mark (I to IV, Core for mark V), starships and Neinzul drones by
+	/// mark through the constructor helpers, hero modules by hull class and hero abilities by faction,
+	/// and the building categories by what the buildings do. Any other category holds the unit types
+	/// whose names contain its name (without a final plural s) at its mark.
 	/// </summary>
 	private void FillSubTypes()
 	{
