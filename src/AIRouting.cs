@@ -280,7 +280,7 @@ public static class AIRouting
 			if (!PreferFriendlyPlanets || !bestIsFriendlyPath)
 			{
 				List<AIPlanet> path = FindShortestPathBetweenPlanets(StartPlanet, current, true);
-				if (bestPlanet == null || path.Count < bestPath.Count)
+				if ((path.Count != 0 || StartPlanet == current) && (bestPlanet == null || path.Count < bestPath.Count))
 				{
 					bestPlanet = current;
 					bestPath = path;
