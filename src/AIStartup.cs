@@ -535,9 +535,9 @@ public static partial class AIStartup
         for ( int i = 0; i < Game.Instance.planets.Count; i++ )
         {
             otherPlanet = Game.Instance.planets[i];
-            // Counts planets whose home owner number is 0 to 8. The strength of every AI planet
+            // Counts planets whose home owner number is 0 to 7. The strength of every AI planet
             // scales with this count.
-            if ( otherPlanet.PlayerHomePlanet >= 0 && otherPlanet.PlayerHomePlanet <= 8 )
+            if ( otherPlanet.PlayerHomePlanet >= 0 && otherPlanet.PlayerHomePlanet < 8 )
                 humanControlledPlayerStartCount++;
         }
 
