@@ -137,7 +137,7 @@ public class AISubroutineMissionTypeData
         {
           FriendlyPlanet = Planet.LinkedPlanets[i];
           if ( FriendlyPlanet.IsOffroad ) continue;
-          if ( !AIPlayer.AreSameTeam( Planet.ControllingPlayer, FriendlyPlanet.ControllingPlayer ) )
+          if ( ShipLookingForMissionBasicTeamNumber == AIPlayer.PlayerToTeam( FriendlyPlanet.ControllingPlayer ) )
             return true;
         }
         return false;
