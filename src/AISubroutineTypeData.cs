@@ -444,11 +444,10 @@ public class AISubroutineTypeData
         int WhereWeAreInTotalPreference = Random.Next(0, TotalPreference);
         for (int i = 0; i < UnitTypesToChooseFrom.Count; i++)
         {
-            // With weights 100, 10 and 0 the total is 110; a roll of 0 to 100 returns the first
-            // type and 101 to 109 the second, and a zero weight can only be returned if an earlier
-            // step already reached exactly zero.
+            // With weights 100, 10 and 0 the total is 110; a roll of 0 to 99 returns the first
+            // type and 100 to 109 the second, and a zero weight is never returned by this walk.
             WhereWeAreInTotalPreference -= PickUnitTypeForDrone_ChanceByListIndex[i];
-            if (WhereWeAreInTotalPreference <= 0)
+            if (WhereWeAreInTotalPreference < 0)
                 return UnitTypesToChooseFrom[i];
         }
         return null;
