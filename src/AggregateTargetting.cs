@@ -96,12 +96,11 @@ public static class AggregateTargetting {
             //loop through leaders already found
             for ( TargettingLeaderListIndex = 0; TargettingLeaderListIndex < listForTypes.NumberOfValidElements; TargettingLeaderListIndex++ ) { 
                 Leader = listForTypes.InternalArray[TargettingLeaderListIndex];
-                // This removal test reads fgObject's own state, not the leader's. If fgObject
-                // itself is removed or has its buy queue disabled, the scan empties the whole list
-                // for this type.
-                if ( fgObject.ToBeRemoved == true ||
+                // This removal test reads the leader's state. A leader that is removed, has left
+                // the planet, or has its buy queue disabled is dropped from the list for this type.
+                if ( Leader.ToBeRemoved == true ||
                      fgObject.CurrentPlanet != Leader.CurrentPlanet ||
-                     !fgObject.IsBuyQueueEnabled
+                     !Leader.IsBuyQueueEnabled
                    ) { //if the leader left, or for some reason we're no longer on the same planet, get rid of the leader
                     listForTypes.RemoveAt( TargettingLeaderListIndex );
                     TargettingLeaderListIndex--;
@@ -151,10 +150,10 @@ public static class AggregateTargetting {
             // list count. With Count 3, the offset cycles 1, 2, 0.
             if ( Leader.UnitData.Immutable.AggregateTargettingRollsCopiedLists ) {
                 Leader.AggregateTargettingRollAmount_All++;
-                if ( Leader.AggregateTargettingRollAmount_All >= Leader.BestObjectsToKillAll.Count )
+                if ( Leader.BestObjectsToKillAll == null || Leader.AggregateTargettingRollAmount_All >= Leader.BestObjectsToKillAll.Count )
                     Leader.AggregateTargettingRollAmount_All = 0;
                 Leader.AggregateTargettingRollAmount_InRange++;
-                if ( Leader.AggregateTargettingRollAmount_InRange >= Leader.BestObjectsToKillInRange.Count )
+                if ( Leader.BestObjectsToKillInRange == null || Leader.AggregateTargettingRollAmount_InRange >= Leader.BestObjectsToKillInRange.Count )
                     Leader.AggregateTargettingRollAmount_InRange = 0;
             }
             //interestingly, doesn't seem terribly wise to worry about the fact that the lists are iffy this tick, as then all follow the exact same target
