@@ -87,10 +87,10 @@ public static class AutoExploration {
                                         continue; //skip these
 
                                     int distance = Mat.VeryBasicWrongRange( force.LocationCenter, ship.CurrentPlanet.OrbitalCommandStation.LocationCenter );
-                                    // Keeps the force field farthest from the command station,
-                                    // since bestDistance is replaced whenever a larger distance is
+                                    // Keeps the force field nearest to the command station,
+                                    // since bestDistance is replaced whenever a smaller distance is
                                     // found.
-                                    if ( bestForceField == null || bestDistance < distance ) {
+                                    if ( bestForceField == null || bestDistance > distance ) {
                                         bestDistance = distance;
                                         bestForceField = force;
                                     }
