@@ -86,10 +86,11 @@ public class FarZoomIcon
     /// </summary>
     private bool Combine(BorderColor Border)
     {
-        if (!IconImage.IsTextureReady || (!BorderImage.IsTextureReady && !BorderImage.HasFailedToLoad) || (OverlayImage != null && !OverlayImage.IsTextureReady && !OverlayImage.HasFailedToLoad))
+        if (!IconImage.IsTextureReady || (BorderImage != null && !BorderImage.IsTextureReady && !BorderImage.HasFailedToLoad) || (OverlayImage != null && !OverlayImage.IsTextureReady && !OverlayImage.HasFailedToLoad))
         {
             IconImage.CheckIfNeedsToLoad();
-            BorderImage.CheckIfNeedsToLoad();
+            if (BorderImage != null)
+                BorderImage.CheckIfNeedsToLoad();
             if (OverlayImage != null)
                 OverlayImage.CheckIfNeedsToLoad();
             return false;
@@ -156,7 +157,7 @@ public class FarZoomIcon
         if (BorderImage != null && BorderImage.GetTexture() != null)
             ColorMath.LayerTextureIntoTexture(BorderImage.GetTexture(), indexTexture, TextureLayerType.CopyOverColorMask, 0.0f, true, OffsetX, YFromBottom, ColorMath.GetColorFromBorderColor(BorderColor), false);
 
-        if (OverlayImage != null)
+        if (OverlayImage != null && OverlayImage.GetTexture() != null)
         {
             // The overlay is centred horizontally on the icon and raised by its offset, plus 2
             // more pixels when the overlay sprite is 8 wide.
@@ -172,10 +173,11 @@ public class FarZoomIcon
     /// </summary>
     private bool CombineForGUI(BorderColor BorderColor)
     {
-        if (!IconImage.IsTextureReady || (!BorderImage.IsTextureReady && !BorderImage.HasFailedToLoad) || (OverlayImage != null && !OverlayImage.IsTextureReady && !OverlayImage.HasFailedToLoad))
+        if (!IconImage.IsTextureReady || (BorderImage != null && !BorderImage.IsTextureReady && !BorderImage.HasFailedToLoad) || (OverlayImage != null && !OverlayImage.IsTextureReady && !OverlayImage.HasFailedToLoad))
         {
             IconImage.CheckIfNeedsToLoad();
-            BorderImage.CheckIfNeedsToLoad();
+            if (BorderImage != null)
+                BorderImage.CheckIfNeedsToLoad();
 
             if (OverlayImage != null)
                 OverlayImage.CheckIfNeedsToLoad();
@@ -198,7 +200,7 @@ public class FarZoomIcon
             if (BorderImage != null && BorderImage.GetTexture() != null)
                 ColorMath.LayerTextureIntoTexture(BorderImage.GetTexture(), resultTexture, TextureLayerType.CopyOverColorMask, 0.0f, true, ColorMath.GetColorFromBorderColor(BorderColor), false);
 
-            if (OverlayImage != null)
+            if (OverlayImage != null && OverlayImage.GetTexture() != null)
             {
                 ColorMath.LayerTextureIntoTexture(OverlayImage.GetTexture(), resultTexture, TextureLayerType.CopyOver, 0.0f, true, IconImage.GetTexture().width / 2 - OverlayImage.GetTexture().width / 2, OverlayImageYOffset + (OverlayImage.SpriteWidth == 8 ? 2 : 0), false);
             }
