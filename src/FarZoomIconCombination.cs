@@ -295,7 +295,8 @@ public static class FarZoomIconCombination
                     }
                 }
                 else
-                    WorkingIconGroupLists[group.FirstFGObject.UnitData.GetCurrentFarZoomIcon( group.FirstFGObject.ActionStatus )].Remove( group );
+                    foreach ( List<IconGroup> iconList in WorkingIconGroupLists.Values )
+                        iconList.Remove( group );
 
                 iconGroupPool.Release( group, group.FGObjectCollection.Count != 0 );//don't clean up references for newly cleared ones, as they aren't really getting full release
                 continue;
@@ -538,6 +539,7 @@ public static class FarZoomIconCombination
         // Objects still in a released group keep their links to it until the next reset clears
         // them.
         iconGroupPool.Release( fgObject.WorkingIconGroup, fgObject.WorkingIconGroup.FGObjectCollection.Count != 0 );
+        iconGroupLeaderHasDiedRecently = true;
     }
 
     // On destruction
