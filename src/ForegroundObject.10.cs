@@ -497,6 +497,10 @@ public partial class ForegroundObject {
         ZenmevelPoint desiredDestination = Game.Instance.CircularShipPostionOffsets[NextCircularShipPlacementOffsetIndex];
         desiredDestination.X += LocationCenter.X;
         desiredDestination.Y += LocationCenter.Y;
+        LastGameSecondReset_NextCircularShipPlacementOffsetIndex = Game.Instance.GameSecond;
+        NextCircularShipPlacementOffsetIndex++;
+        if ( NextCircularShipPlacementOffsetIndex >= Game.Instance.CircularShipPostionOffsets.Length )
+            NextCircularShipPlacementOffsetIndex = 0;
         // The third argument is true only for a normal-status AI transport.
         obj.ClearCommands(true, true, this.UnitData.Player.Type == PlayerType.AI && this.ActionStatus == ActionStatus.Normal, true);
         obj.SetDestination(desiredDestination, false, true );
