@@ -367,18 +367,18 @@ public partial class ForegroundObject {
         // Health percent is only needed when a cap may force sorting. With a cap of 0, every
         // eligible object is kept.
         if ( UnitData.Immutable.SimultaneousRepairCap != 0 ) {
-          other.WorkingRange = 0;
+          other.WorkingDistance = 0;
           // WorkingHealthPercent must be set before the sort, because the comparator reads it.
-          // WorkingRange is zeroed so a stale value from another search cannot carry over.
+          // WorkingDistance is zeroed so a stale value from another search cannot carry over.
           other.WorkingHealthPercent = (FInt)other.Health / (FInt)other.UnitData.MaxHealth;
         }
       }
       if ( this.UnitData.Immutable.SimultaneousRepairCap != 0 
           && this.MultiRepairObjects.Count > this.UnitData.Immutable.SimultaneousRepairCap ) {
         FInt engineDamageThreshold = FInt.FromParts( 0, 750 );
-        // Without the equal-object guard, List.Sort can throw or misbehave, because this
-        // comparator never returns 0 for two distinct objects. For example, with a cap of 3 and 5
-        // candidates, the sort orders all 5 and the last 2 are dropped.
+        // The comparator returns 0 for the same object and for a tie either way, so List.Sort
+        // gets a consistent order. For example, with a cap of 3 and 5 candidates, the sort
+        // orders all 5 and the last 2 are dropped.
         this.MultiRepairObjects.Sort( (Left, Right) => {
           //prevent potential "object does not implement IComparable" exceptions by returning 0 for identical objects
           //http://msdn.microsoft.com/en-us/library/zw4w595w.aspx
@@ -386,14 +386,22 @@ public partial class ForegroundObject {
           // The comparator is called with Right as the current pick and Left as the challenger. It
           // returns -1 when Left is preferable, so the most preferred objects sort to the front,
           // and RemoveRange keeps only the first SimultaneousRepairCap entries.
-          return GetIsObjPreferableToOtherObj( false, false, //just being in multi-repair overrides these
+          if ( GetIsObjPreferableToOtherObj( false, false, //just being in multi-repair overrides these
             Right, Right.UnitData.MetalCost,
             Right.EngineHealthRemaining < engineDamageThreshold,
             Right.WorkingHealthPercent < Mat.One, Left,
             Left.UnitData.MetalCost,
             Left.EngineHealthRemaining < engineDamageThreshold,
-            Left.WorkingHealthPercent < Mat.One)
-            ? -1 : 1;
+            Left.WorkingHealthPercent < Mat.One) )
+            return -1;
+          return GetIsObjPreferableToOtherObj( false, false,
+            Left, Left.UnitData.MetalCost,
+            Left.EngineHealthRemaining < engineDamageThreshold,
+            Left.WorkingHealthPercent < Mat.One, Right,
+            Right.UnitData.MetalCost,
+            Right.EngineHealthRemaining < engineDamageThreshold,
+            Right.WorkingHealthPercent < Mat.One)
+            ? 1 : 0;
         } );
         MultiRepairObjects.RemoveRange( UnitData.Immutable.SimultaneousRepairCap,
           MultiRepairObjects.Count - UnitData.Immutable.SimultaneousRepairCap );
