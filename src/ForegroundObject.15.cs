@@ -111,7 +111,7 @@ public partial class ForegroundObject
         List<ForegroundObject> GuardingObjects;
         int GuardRangeAvailable;
         if ( !UnitData.Immutable.ShotIsSniper && UnitData.Player.Type != PlayerType.AI
-            && CurrentPlanet.OrbitalCommandStation != null && this.ActionStatus != ActionStatus.MinorFaction )
+            && CurrentPlanet != null && CurrentPlanet.OrbitalCommandStation != null && this.ActionStatus != ActionStatus.MinorFaction )
         {
             //check for guard reallocation
             if ( !IsGuarding && !UnitData.Player.AITypeData.GetsTagTeamerLogic )  //human ( not AI at least ) ships only
@@ -786,12 +786,20 @@ public partial class ForegroundObject
             {
                 Item.WorkingHitPercent = Item.GetHitPercent( Attacker, Item.WorkingRange, false, false );
                 if ( Item.WorkingHitPercent <= 0 )
+                {
+                    TargetList.RemoveAt( i );
+                    i--;
                     continue;
+                }
             }
 
             Item.WorkingDamage = Item.GetAttackPowerAgainstThis( Attacker );
             if ( Item.WorkingDamage == 0 )
+            {
+                TargetList.RemoveAt( i );
+                i--;
                 continue; //this only occurs when armor damage is 0 or less
+            }
 
             if ( Item.WorkingDamage > MaximumWorkingDamageValueToMultiply )
                 Item.WorkingDamage10X = Item.WorkingDamage;
