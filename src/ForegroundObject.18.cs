@@ -137,8 +137,7 @@ public partial class ForegroundObject
 					this.BeamWeaponPoint = this.DoPerFrameBeamWeaponLogicForPoint( this.BeamWeaponPoint, true, out HitAnything );
 					// When a reaimable beam hits nothing it picks the best target and re-traces
 					// from that target's centre; with no new target the beam is stopped.
-					if ( !HitAnything
-							&& this.UnitData.Immutable.BeamWeaponUsesReaimablePhotonLanceLogic )
+					if ( !HitAnything )
 					{
 						if ( !this.UnitData.Immutable.BeamWeaponUsesReaimablePhotonLanceLogic )
 							this.BeamWeaponSecondsRemaining = Mat.Zero;
