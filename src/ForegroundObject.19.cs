@@ -212,7 +212,7 @@ public partial class ForegroundObject {
                 //should move closer in most cases
 
                 //if short range, or teleporting and destination is outside teleport range
-                bool IsShortRange = UnitData.Immutable.AttackRange <= -1000;
+                bool IsShortRange = UnitData.Immutable.AttackRange < 1000;
                 int EffectiveDistance = Mat.ApproxDistanceBetweenPointsFast( LocationCenter, ObjectToKill.LocationCenter, UnitData.Immutable.AttackRange );
                 // Chasing a teleporting target that is out of range is usually futile, so the
                 // first non-teleporting entry in the working target list replaces it, if any.
