@@ -185,10 +185,9 @@ public partial class ForegroundObject
 				{
 					type = player.UnitTypes[(int)category.SubTypes[Game.Instance.GameRandomSim.Next(0,category.SubTypes.Count)]];
 					// Ships outside the ship cap cost a flat 1 each. Capped ships cost their
-					// strength, except a strength of exactly 1, which costs nothing here. If every
-					// subtype rolled costs nothing, the loop never ends.
+					// strength.
 					if(!type.Immutable.UsesShipCap) stock -= subtract;
-					else if(type.StrengthIgnoringMark != Mat.One) stock -= type.StrengthIgnoringMark;
+					else stock -= type.StrengthIgnoringMark;
 					// The random picks and the stock spending happen on every machine, so the
 					// simulation's random sequence stays in step. Only the host actually requests
 					// the ships.
