@@ -651,7 +651,8 @@ public partial class ForegroundObject {
                         continue;
                     if ( fg.OnlyForDuringLoadingData.LoadedPlanet == null )
                         continue;
-                    if ( fg.OnlyForDuringLoadingData.LoadedPlanet.PlanetNumber != PlanetToBe.PlanetNumber )
+                    if ( PlanetToBe == null ||
+                        fg.OnlyForDuringLoadingData.LoadedPlanet.PlanetNumber != PlanetToBe.PlanetNumber )
                         continue;
                     HasMatterConverter = true;
                     break;
