@@ -1,6 +1,6 @@
 /// <summary>
-/// Position of each field in the old save format's object line, in the order ForegroundObject reads them; the
-/// version, which that reader checks for first, comes last.
+/// Position of each field in the old save format's object line; the version, which the reader checks for first,
+/// comes last.
 /// </summary>
 public enum FgSerialIndex
 {
@@ -15,6 +15,7 @@ public enum FgSerialIndex
     CloakingRechargeSeconds,
     RotationRadiansSim,
     Health,
+    AttackRechargeSeconds,
     IsSelfBuilding,
     StoredBuildResources,
     NextBuildType,

@@ -91,7 +91,7 @@ public partial class ForegroundObject
         else
             RotationRadiansSim = Mat.Zero;
 
-        this.AttackRechargeSeconds = System.Convert.ToInt32( pieces[(int) FgVersionToWrite] ) / 20;
+        this.AttackRechargeSeconds = System.Convert.ToInt32( pieces[(int) FgSerialIndex.AttackRechargeSeconds] ) / 20;
 
         // Negative recharge is clamped to zero. The full recharge copies the loaded value, so the
         // unit resumes with the cooldown it had.
