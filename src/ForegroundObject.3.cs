@@ -87,7 +87,7 @@ public partial class ForegroundObject
 
         if ( IsSelectedNonSim && UnitData.PlayerNumber == Game.Instance.GetLocalPlayerNumber() )
         {
-            Game.Instance.SelectedChangedNonSim = false;
+            Game.Instance.SelectedChangedNonSim = true;
             if ( Game.Instance.InputMode == InputMode.ShipPlacement )
                 Game.Instance.InputMode = InputMode.Normal; //in case something is actually selected!
         }
