@@ -1028,7 +1028,7 @@ public partial class ForegroundObject
                         // The surplus is counted the same way as the cutoff. It is positive
                         // exactly when the cutoff is exceeded and feeds both the fleet budget and
                         // the recorded "how far over threshold".
-                        int baseCommandPointValue = this.CurrentRollup.EnemyHumanUnits.Count - (this.CurrentRollup.AlliedUnits.Count + this.CurrentRollup.AlliedUnits.Count);
+                        int baseCommandPointValue = this.CurrentRollup == null ? 0 : this.CurrentRollup.EnemyHumanUnits.Count - (this.CurrentRollup.AlliedUnits.Count + this.CurrentRollup.AlliedUnits.Count);
                         #region standard spawning
                         if(this.UnitData.Immutable.AIEyeBehaviorType.Contains(AIEyeBehaviorType.StandardSpawning))
                         {
