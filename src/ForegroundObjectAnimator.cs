@@ -135,6 +135,7 @@ public class ForegroundObjectAnimator {
 				}
 				break;
 		}
+		if ( Images != null && Images.Length > 0 ) Image = Images[ 0 ];
 		// A per-type Icon is preferred; if it is missing, the name itself is tried as a single
 		// image. The small variant falls back to the full-size pair.
 		if ( FarZoomImageName != "" ) {
@@ -166,8 +167,8 @@ public class ForegroundObjectAnimator {
 		// frames per second, not 6.67.
 		float aps = ( 20 / ( MaxAnimationSkipCount + 1 ) );
 		// Images is only assigned when a sprite sheet is set or BaseImageName is non-empty, so a
-		// type with neither fails here; a non-looping animation is marked to play once.
-		counter = new Counter( aps, 0, Images.Length, !IsAnimationLooping, UsesRealtime );
+		// type with neither gets no frames; a non-looping animation is marked to play once.
+		counter = new Counter( aps, 0, Images != null ? Images.Length : 0, !IsAnimationLooping, UsesRealtime );
 	}
 
 	/// <summary>
