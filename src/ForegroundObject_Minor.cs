@@ -523,7 +523,7 @@ public partial class ForegroundObject
     if (this.IsFadingOut || this.FadingOutToWormhole != null)
     {
       int oldHSpeed = this.SlowestNonBoostableGroupMoveSpeed;
-      int oldUnitSpeed = this.SlowestNonBoostableGroupMoveSpeed;
+      int oldUnitSpeed = this.SlowestBoostableGroupMoveSpeed;
 
       this.FadeInAmount -= Game.Instance.Options.Performance.FadeInSpeedPerFrame;
       // Advanced teleporters jump immediately without fading and stay fully visible.
