@@ -1288,7 +1288,7 @@ public class ForegroundUnitType
             }
 
             if (Immutable.UsesScaledShipCaps)
-                ArmorRatingAgainstNonScaledAttackers = (int)(ArmorRating * FInt.FromParts(1, 500));
+                ArmorRatingAgainstNonScaledAttackers = (int)(ArmorRating * FInt.FromParts(0, 500));
             else
                 ArmorRatingAgainstNonScaledAttackers = ArmorRating;
         }
