@@ -175,7 +175,7 @@ void ComputeUnitScaleAlternates ()
 				newSet.ScaledMaxHealth = 1;
 			if ( this.BaseRegenPerSecond >= 1 && newSet.ScaledRegenPerSecond < 1)
 				newSet.ScaledRegenPerSecond = 1;
-			if ( newSet.ScaledGetsEatenPerSecond < 1)
+			if ( this.BaseGetsEatenPerSecond >= 1 && newSet.ScaledGetsEatenPerSecond < 1)
 				newSet.ScaledGetsEatenPerSecond = 1;
 			if ( this.BaseAttackPower >= 1 && newSet.ScaledAttackPower < 1) 
 				newSet.ScaledAttackPower = 1;
