@@ -179,7 +179,7 @@ public partial class Game
         {
             if (Player.AreSameTeam(Ship.UnitData.PlayerNumber, NewDestinationPlanet.ControllingPlayer))
             {
-                List<Planet> newpath = Game.Instance.FindShortestPathBetweenPlanetsSimOrNonSim(Ship.CurrentPlanet, NewDestinationPlanet, Ship.UnitData.PlayerNumber, RequireVisibility, false, true, false, false);
+                List<Planet> newpath = Game.Instance.FindShortestPathBetweenPlanetsSimOrNonSim(Ship.CurrentPlanet, NewDestinationPlanet, Ship.UnitData.PlayerNumber, true, false, RequireVisibility, false, false);
 
                 if (newpath.Count == 0) continue;
 
@@ -536,7 +536,8 @@ public partial class Game
             case RunStatus.Paused:
                 break;
             default:
-                players[PlayerNumber].IsConnected = false;
+                if (PlayerNumber >= 0)
+                    players[PlayerNumber].IsConnected = false;
                 break;
         }
     }
