@@ -407,6 +407,8 @@ public partial class Game {
                         version = Convert.ToInt32(firstLine[0]);
                     } catch { }
                     if (version > Game.GameVersion) {
+                        FreezeGameLoop = false;
+                        Instance.IsGameHostNonSim = false;
                         ShowModelessPopup(Language.Current.GetValue("LoadFailedT"), Language.Current.GetValue("LoadFailed1") + "\n" + Language.Current.GetValue("LoadFailed2") + version + Language.Current.GetValue("LoadFailed3") + Game.GameVersion + Language.Current.GetValue("LoadFailed4") + version + Language.Current.GetValue("LoadFailed5"));
 
                         return false;
