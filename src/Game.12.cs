@@ -217,9 +217,9 @@ public partial class Game
 
         if (player != null && player.UnitTypes[(int)Type] != null && player.UnitTypes[(int)Type].Immutable.ShipType == ShipType.ShipModule)
         {
-            // Slot 0 is not accepted as an override because the check is > 0, so an override aimed
-            // at slot 0 falls back to searching for the nearest ship.
-            if (OverrideParentShipForModule != null && OverrideSlotIndexForModule > 0 && OverrideSlotIndexForModule < OverrideParentShipForModule.UnitData.Immutable.ShipAttachmentPoints.Length)
+            // An override is used only when its slot index lies within the parent's attachment
+            // points; otherwise placement falls back to searching for the nearest ship.
+            if (OverrideParentShipForModule != null && OverrideSlotIndexForModule >= 0 && OverrideSlotIndexForModule < OverrideParentShipForModule.UnitData.Immutable.ShipAttachmentPoints.Length)
             {
                 SkipCollisionDetection = true;
                 X += OverrideParentShipForModule.UnitData.Immutable.ShipAttachmentPoints[OverrideSlotIndexForModule].XOffset;
