@@ -452,9 +452,9 @@ public partial class Game
                             retryPointGeneration = true;
                             break;
                         }
-                        if (retryPointGeneration && planet.IsOffroad)
-                            retryPointGenerationCounter++;
                     }
+                    if (retryPointGeneration)
+                        retryPointGenerationCounter++;
                 }
 
                 numAsteroids = RandomObj.NextNewOrOld(20, 50, UseRandomGroups);
