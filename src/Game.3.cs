@@ -43,6 +43,7 @@ public partial class Game {
 						//it's loaded, so remove it
 						GameImage.LoadingGameImages.RemoveAt(i);
 						i--;
+						continue;
 					}
 				}
 				else {
@@ -68,8 +69,8 @@ public partial class Game {
 					}
 				}
 
-				// A failed image is dropped from the queue so it is never retried. If it was
-				// already removed above, this second RemoveAt takes out the following entry.
+				// A failed image is dropped from the queue so it is never retried. An image
+				// already removed above does not reach this point.
 				if (img.FailedToLoad) {
 					GameImage.LoadingGameImages.RemoveAt(i);
 					i--;
