@@ -942,9 +942,9 @@ public partial class Game {
                   }
                 }
               } else {
-                // An unsafe planet wakes all stored units. RemoveFromColdStorage is assumed to
-                // leave the list unchanged; this loop counts up and does not step back.
-                for ( int i = 0; i < planet.FgColdStorageUnits.Count; i++ ) {
+                // An unsafe planet wakes all stored units. RemoveFromColdStorage takes the unit
+                // out of this list, so this loop counts down to reach every unit.
+                for ( int i = planet.FgColdStorageUnits.Count - 1; i >= 0; i-- ) {
                   ForegroundObject fg = planet.FgColdStorageUnits[ i ];
                   fg.RemoveFromColdStorage();
                 }
