@@ -42,10 +42,10 @@ public partial class Game
 					}
 				}
 			}
-			// Resources are reassigned and moved inside the loop, so they are moved on both
-			// passes. They are also counted for removal twice.
+			// Resources are reassigned inside the loop, but they are only moved on the first
+			// pass, so each is moved and counted for removal once.
 			list = planet.FgResources;
-			if (DoFullRunOnCurrentTurn)
+			if (DoFullRunOnCurrentTurn && i == 0)
 			{
 				for (int k = 0; k < list.Count; k++)
 				{
