@@ -445,14 +445,14 @@ public partial class Game {
 
                             if (switchingPlanetsInDoingThis)
                                 SetViewportCenteredOnSelectedUnits(); //Center those, but only if you changed values
-                        }
-                    } else if (ActiveKeyBinds[53]) {
-                        // Deselects units on this planet whose ControlGroup flag for this index is
-                        // set. This branch is only reached when the group list is empty.
-                        List<ForegroundObject> units = Instance.LocalCurrentPlanetNonSim.FgPlayerUnits;
-                        foreach (ForegroundObject o in units) {
-                            if (o.ControlGroup != null && o.ControlGroup[whichBinding])
-                                o.IsSelectedNonSim = false;
+                        } else {
+                            // Deselects units on this planet whose ControlGroup flag for this index is
+                            // set. This branch is only reached when slot 53 is held.
+                            List<ForegroundObject> units = Instance.LocalCurrentPlanetNonSim.FgPlayerUnits;
+                            foreach (ForegroundObject o in units) {
+                                if (o.ControlGroup != null && o.ControlGroup[whichBinding])
+                                    o.IsSelectedNonSim = false;
+                            }
                         }
                     }
                 }
@@ -1065,7 +1065,7 @@ public partial class Game {
                             (o.UnitData.Immutable.BuyCategories.Length == 0 ||
                              !o.UnitData.Immutable.HasBuildQueue))
                             continue;
-                        if (o.IsBuyQueueEnabled) continue;
+                        if (!o.IsBuyQueueEnabled) continue;
                         queueEnable = false;
                         break;
                     }
@@ -1080,10 +1080,10 @@ public partial class Game {
                              !o.UnitData.Immutable.HasBuildQueue))
                             continue;
                         // Commands are only sent for units whose state would change. Note that the
-                        // value sent is 0 for enable and 1 for disable.
+                        // value sent is 1 for enable and 0 for disable.
                         if (queueEnable == o.IsBuyQueueEnabled) continue; //no reason to be continually sending requests
                         GameCommand gc = GameCommand.Create(GameCommandType.SetBuyQueueEnabled, false);
-                        gc.Fill(new object[] { o.FGObjectNumber, queueEnable ? 0 : 1 });
+                        gc.Fill(new object[] { o.FGObjectNumber, queueEnable ? 1 : 0 });
                         Instance.RequestGameCommand(gc);
                     }
 
