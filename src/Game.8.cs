@@ -238,12 +238,12 @@ public partial class Game
                                         continue;
 
                                     lastIntendedPath = "";
+                                    bool isGoodPath = true;
                                     units = planet.PlayerUnits[Game.Instance.GetLocalPlayerNumber(GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor)].Units;
                                     foreach (ForegroundObject unit in units)
                                     {
                                         // Here the route is also checked hop by hop. If the player
-                                        // cannot see a link, no order is sent for that unit.
-                                        bool isGoodPath = true;
+                                        // cannot see a link, no order is sent for units from that planet.
                                         if (unit.UnitData.Immutable.Type != this.FindShipType.Immutable.Type)
                                             continue;
 
