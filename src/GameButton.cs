@@ -537,12 +537,12 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
           this.CenterText = buySub.ButtonText;
           this.ClickSound = "TabChange";
           this.BgImage = GameButton.imgBuy;
-          // Only the button in column 0 sets the default. The lookup on the next line assumes a
+          // Only the button in column 0 sets the default. The lookup below first checks that a
           // value exists for the group.
           if (this.Col == 0 && Game.Instance.LastBuyGroupCategories.ContainsKey(buySub.Group) == false)
             Game.Instance.LastBuyGroupCategories[buySub.Group] = buySub.Type;
           this.UseBuildHighlight = true;
-          this.IsHighlighted = Game.Instance.LastBuyGroupCategories[buySub.Group] == buySub.Type;
+          this.IsHighlighted = Game.Instance.LastBuyGroupCategories.ContainsKey(buySub.Group) && Game.Instance.LastBuyGroupCategories[buySub.Group] == buySub.Type;
           if (!this.IsHighlighted)
             break;
           this.ClearButtonRowAndAbove(2);
