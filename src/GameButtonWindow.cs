@@ -86,13 +86,15 @@ public class GameButtonWindow : AbstractZenmevelWindow
 			{
 				foreach ( GameButton theButton in theButtonList )
 				{
-					// Only the first visible button in each row is tested, so a row whose first
-					// visible button is in another category never makes this bar drawable.
+					// Every visible button in each row is tested until one of this bar's category
+					// is found, which makes this bar drawable.
 					if ( theButton.IsVisible )
 					{
 						if ( GameButtonTypeData.Dictionary[(int)theButton.Type].Category == this.GameButtonCategory )
+						{
 							canDraw = true;
-						break;
+							break;
+						}
 					}
 				}
 				if ( canDraw )
