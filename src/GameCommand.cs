@@ -1842,7 +1842,7 @@ public struct GameCommand
                     if ( missionText == "" )
                     {
                         //this is how we clear
-                        if ( obj != null )
+                        if ( obj.SubroutineMissions != null )
                             obj.SubroutineMissions.Clear();
                     }
                     else
@@ -1869,7 +1869,7 @@ public struct GameCommand
                     if ( missionText == "" )
                     {
                         //this is how we clear
-                        if ( obj != null )
+                        if ( obj.SubroutineMissions != null )
                             obj.SubroutineMissions.Clear();
                     }
                     else
