@@ -80,6 +80,7 @@ public class GameListbox
                 }
             }
             popupPosition.Y = YToUse;
+            RecalculateBounds();
             ContextMenuWindow.Instance.Show(popupPosition.X, popupPosition.Y, tempContextMenuItemList, true);
         }
         else
