@@ -192,12 +192,12 @@ public static class HackerTypeExtentionMethods
                 }
                 break;
             case HackerType.ShipDesignDownloader:
-                // RemoveAIDesignFromGame below removes t from this same list while it is being
-                // walked, so the loop index advances past the following entry; the count shrinks
-                // each pass.
-                for ( int j = 0; j < Hacker.CurrentPlanet.AIBonusTypesTiedToThisPlanet.Count; j++ )
+                // RemoveAIDesignFromGame below removes t from the planet's list, so a copy taken
+                // before the loop is walked instead.
+                List<ShipType> downloadedTypes = new List<ShipType>( Hacker.CurrentPlanet.AIBonusTypesTiedToThisPlanet );
+                for ( int j = 0; j < downloadedTypes.Count; j++ )
                 {
-                    ShipType t = Hacker.CurrentPlanet.AIBonusTypesTiedToThisPlanet[j];
+                    ShipType t = downloadedTypes[j];
                     player.UnlockSpecificBonusUnitTypeForPlayerTeam( Hacker.CurrentPlanet, t, false, false );
                     HackingLogic.Instance.RecordDesignDownload( t );
                     RemoveAIDesignFromGame( Hacker, t );
