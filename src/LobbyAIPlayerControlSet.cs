@@ -353,7 +353,7 @@ public class LobbyAIPlayerControlSet
             this.PlayerHandicapSelect.childBounds.y = yPos;
         }
         this.PlayerSecondaryAITypeSelect.IsVisible = shouldBeVisible;
-        this.PlayerSecondaryAITypeSelect.IsEnabled = this.PlayerSecondaryAITypeSelect.IsVisible && Game.Instance.IsGameHostNonSim;
+        this.PlayerSecondaryAITypeSelect.IsEnabled = this.PlayerSecondaryAITypeSelect.IsVisible && Game.Instance.IsGameHostNonSim && this.accessibility_AIType == LobbySettingAccessibility.Normal;
         this.PlayerSecondaryAITypeSelect.childBounds.x = PlayerAITypeSelect.childBounds.x;
         // The secondary control always sits 2 pixels under the primary at the same x, so it is
         // repositioned every frame.
