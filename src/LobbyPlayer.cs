@@ -430,7 +430,7 @@ public class LobbyPlayer : AbstractZenmevelWindow
             if (!Game.Instance.Options.Campaign.IsDefender)
             {
                 //Check for duplicate planet homes.
-                bool[] controllers = new bool[8];
+                bool[] controllers = new bool[HumanPlayerControlSets.Count + AIPlayerControlSets.Count];
                 Planet p = null;
                 for (int i = 0; i < Game.Instance.planets.Count; i++)
                 {
