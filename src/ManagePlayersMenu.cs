@@ -68,12 +68,12 @@ public class ManagePlayersMenu : AbstractZenmevelWindow
 					}
 					// Names compare as exact strings, so "Ann" and "ann" both pass as distinct.
 					usedNames[managePlayersLineItem.NameTextbox.GetText()] = true;
-					// As written this branch never sets hasDupeColors, and hasMissingColors is
-					// never set, so the colour popups below do not fire.
+					// hasMissingColors is never set, so the missing-colour popup below does not fire.
 					if (usedColors.ContainsKey(managePlayersLineItem.ColorSelect.GetSelectedItem()))
 					{
-						usedColors[managePlayersLineItem.ColorSelect.GetSelectedItem()] = true;
+						hasDupeColors = true;
 					}
+					usedColors[managePlayersLineItem.ColorSelect.GetSelectedItem()] = true;
 					if (managePlayersLineItem.RoleSelect.GetSelectedItem() == null || managePlayersLineItem.RoleSelect.GetSelectedItem().Role == HumanPlayerRole.None)
 					{
 						hasMissingRole = true;
