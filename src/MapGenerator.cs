@@ -1081,7 +1081,10 @@ public class MapGenerator
 
                 //随机开分支
                 if ( BranchesEvery > 0 && sincePlanet >= BranchesEvery && planetNumber < NumberOfPlanets )
+                {
                     RenderMethodTree( mapRandom.Next( 1, BranchesEvery ), 0, p );
+                    sincePlanet = 0;
+                }
             }
         }
     }
