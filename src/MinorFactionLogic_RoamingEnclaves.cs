@@ -931,7 +931,7 @@ public class MinorFactionLogic_RoamingEnclaves
                         if (temp_Path.Count > 0)
                         {
                             Ship.ClearCommands(true, false, false, true);
-                            for (int i = 0; i < temp_Path.Count; i++)
+                            for (int i = 1; i < temp_Path.Count; i++)
                             {
                                 Planet planet = temp_Path[i];
                                 UnitCommand command = UnitCommand.Create();
