@@ -289,7 +289,9 @@ public class MinorFactionLogic_ShowdownDevices
                   continue;
                 
                 List<ForegroundObject> AddedObjects = new List<ForegroundObject>();
-                AddedObjects.Add( EventAttackLogic.Instance.GetHumanHomeCommandStation() );
+                ForegroundObject HumanHomeCommandStation = EventAttackLogic.Instance.GetHumanHomeCommandStation();
+                if ( HumanHomeCommandStation != null )
+                  AddedObjects.Add( HumanHomeCommandStation );
 
                 if ( AddedObjects.Count > 0 )
                   EventAttackLogic.Instance.SendEventAttack( AddedObjects, ( 25000 * ScaledCasterMultiplier ).IntValue, false, null, ArmadaCoordinationType.CoordinateAgainstAllTargets, EventAttackCompositionType.Normal, Game.Instance.GameRandomSim, HomeCommandStation.CurrentPlanet );
