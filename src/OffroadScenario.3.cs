@@ -1531,7 +1531,6 @@ public partial class OffroadScenario
                                 else
                                 {
                                     //The battle continues!
-                                    this.TimePassedCounter++;
                                     for (int i = 0; i < planet.FgPlayerUnits.Count; i++)
                                     {
                                         ForegroundObject fg = planet.FgPlayerUnits[i];
