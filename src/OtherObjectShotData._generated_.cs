@@ -37,6 +37,8 @@ public class OtherObjectShotData
         this.ShotBlockedRadius = 0;
         this.ShotBlockedForceField = null;
         this.ShotDamage = 0;
+        this.ShotAttackRange = 0;
+        this.ShotEngineDamage = 0;
         this.LastShotObjectToKillSetGameSecond = 0;
     }
     public ForegroundObject FGObjectToKill = null;
