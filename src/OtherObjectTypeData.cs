@@ -1014,6 +1014,8 @@ public class OtherObjectTypeData
             B.FarZoomImageRotationOffsetRadians = BaseAnimator.FarZoomImageRotationOffsetRadians;
             B.FarZoomImageRotationOffsetDegrees = BaseAnimator.FarZoomImageRotationOffsetDegrees;
             B.IsAnimationLooping = BaseAnimator.IsAnimationLooping;
+            B.SpriteDict = BaseAnimator.SpriteDict;
+            B.SpriteDictImageSize = BaseAnimator.SpriteDictImageSize;
             // Image references are shared rather than reloaded, so the copy costs no texture
             // memory. Anything that changes these images changes them for every copy of the type.
             B.Images = BaseAnimator.Images;
