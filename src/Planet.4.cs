@@ -551,7 +551,7 @@ public partial class Planet {
 
         //20 or higher
         Builder.Append( '|' ).Append( this.SuperterminalTicksToDoAfterSuperterminalDies );
-        Builder.Append( '|' ).Append( this.HackingResponseSecondsToDoAfterProvocationEnds );
+        Builder.Append( '|' ).Append( this.HackingResponseSecondsToDoAfterProvocationEnds.RawValue );
 
         //21 or higher
         Builder.Append( '|' ).Append( this.DistanceFromHiddenExodianBlade );
