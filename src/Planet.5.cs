@@ -271,10 +271,9 @@ public partial class Planet
                             break;
                         }
                     }
-                    // Only off-road placement counts retries, so normal placement keeps rolling
-                    // until a fitting point turns up. Off-road stops checking spacing after 1000
-                    // retries and takes the last point.
-                    if (Retry && Go1000) RetryCount++;
+                    // Every failed placement counts as a retry, so the spacing loosens over time.
+                    // After 1000 retries spacing is no longer checked and the last point is taken.
+                    if (Retry) RetryCount++;
                 }
             }
         }
