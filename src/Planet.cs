@@ -272,12 +272,12 @@ public partial class Planet
         // The new position is sent as a forced, local-only change. It skips the bounds check here
         // because the retry loop above does that check. It also skips the network command, so
         // pulling in chains is never sent to other players.
-        PlanetToPlace.DisplayOnly_MoveAlternateLayoutPositionTo(Game.Instance.ComputeInGameGalaxyMapPointFromScreenPoint(Mat.GetRandomPointFromCircleCenter(Configuration.NonSimRandom, 
+        PlanetToPlace.DisplayOnly_MoveAlternateLayoutPositionTo(Game.Instance.IndexOfAlternateGalaxyLayoutViewInUseByLocalPlayer, Game.Instance.ComputeInGameGalaxyMapPointFromScreenPoint(Mat.GetRandomPointFromCircleCenter(Configuration.NonSimRandom, 
                                                                                                                                                              StationaryPlanet.DisplayOnly_EffectiveGalaxyLocationCenter, 
                                                                                                                                                              Radius, 
                                                                                                                                                              Radius, 
                                                                                                                                                              false))
-                                                              , false);
+                                                              , false, true);
     }
 
     /// <summary>
