@@ -439,7 +439,7 @@ public partial class Player
 
                                     if (s_Parameter.Length <= 0) continue;
 
-                                    string[] InnerParameters = s_Parameter.Split(new char[] { ':' });
+                                    string[] InnerParameters = s_Parameter.Split(new char[] { ',' });
 
                                     if (InnerParameters.Length < 2) continue;
 
