@@ -373,6 +373,7 @@ public partial class Player {
         LastMiningGolemGameSecond = 0;
         LastRebelColonyGameSecond = 0;
         LastAIScrapWaveGameSecond = 0;
+        LastAutoAIProgressIncrementGameSecond = 0;
         LastCrossPlanetGameSecond_FirstAIPlayerOnly = 0;
         NextCrossPlanetAnnounceInterval_FirstAIPlayerOnly = 0;
         AITechLevel = 1;
@@ -560,7 +561,7 @@ public partial class Player {
                         if (LastChosenHeroUnitModuleLoadout != null && CurrentlySelectedHeroUnitType != ForegroundObjectType.None) {
                             ForegroundUnitTypeImmutable hero = UnitTypes[(int)CurrentlySelectedHeroUnitType].Immutable;
 
-                            for (int i = 0; i < LastChosenHeroUnitModuleLoadout.Count && i < hero.ShipAttachmentPoints.Length; i++) {
+                            for (int i = 0; hero.ShipAttachmentPoints != null && i < LastChosenHeroUnitModuleLoadout.Count && i < hero.ShipAttachmentPoints.Length; i++) {
                                 ForegroundObjectType test = LastChosenHeroUnitModuleLoadout[i]; if (test == ForegroundObjectType.None) continue;
                                 ForegroundUnitTypeImmutable test3 = UnitTypes[(int)test].Immutable;
                                 if (test3.SpecialModuleType != heroModuleType.SpecialModuleType) continue; //not the right control point type
