@@ -950,10 +950,13 @@ public partial class Player
                     }
 
                     // Draws again until the pick differs from this slot's earlier picks and the
-                    // other AI's types. If the working list holds only excluded types, this loop
-                    // does not end.
+                    // other AI's types. If the working list holds only excluded types, the first
+                    // draw is kept.
+                    bool hasAllowedType = false;
+                    for (int w = 0; w < AITypeData.WorkingList.Count && !hasAllowedType; w++)
+                        hasAllowedType = !newList.Contains(AITypeData.WorkingList[w].AITypes[0]);
                     item = AITypeData.WorkingList[Configuration.NonSimRandom.Next(0, AITypeData.WorkingList.Count)].AITypes[0];
-                    while (AITypeData.WorkingList.Count > 0 && newList.Contains(item))
+                    while (hasAllowedType && AITypeData.WorkingList.Count > 0 && newList.Contains(item))
                         item = AITypeData.WorkingList[Configuration.NonSimRandom.Next(0, AITypeData.WorkingList.Count)].AITypes[0];
                 }
                 else
