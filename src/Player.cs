@@ -374,7 +374,7 @@ public partial class Player {
             TotalHumanHandicap /= HumanHandicapInstances;
             if ( AIHandicapInstances > 0 ) TotalAIHandicap /= AIHandicapInstances;
             FInt handicapGap = TotalHumanHandicap - TotalAIHandicap;
-            if ( handicapGap > 0 ) adjustedScore = adjustedScore * 100 / handicapGap.IntValue;
+            if ( handicapGap.IntValue > 0 ) adjustedScore = adjustedScore * 100 / handicapGap.IntValue;
             else if ( handicapGap < 0 ) adjustedScore = adjustedScore * -handicapGap.IntValue / 100;
 
             // In the first hour the score cannot exceed 100000.
