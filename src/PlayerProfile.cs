@@ -234,9 +234,9 @@ public class PlayerGameResult
 			if (Options.AIMods[(int) AIModifier.Recovery])
 				value = (value * 7) / 6;
 
-			// A positive HandicapDiff divides by its integer value, and a negative one scales down
+			// A HandicapDiff of at least one divides by its integer value, and a negative one scales down
 			// by its magnitude as a percent.
-			if (HandicapDiff > Mat.Zero)
+			if (HandicapDiff > Mat.Zero && HandicapDiff.IntValue > 0)
 				value = (value * 100) / HandicapDiff.IntValue; // reward effort more than being the stomping force
 			else if (HandicapDiff < Mat.Zero)
 				value = (value * -HandicapDiff.IntValue) / 100; 
@@ -340,7 +340,7 @@ public class PlayerGameResult
 				TotalTeamScore += currentPlayer.Score;
 				PlayerNames += ", " + currentPlayer.Name;
 
-				if (currentPlayer.CommandStationsHome.Count > 0 || (InGameOptions.Campaign.Type == CampaignType.Skirmish && currentPlayer.CommandStations.Count > 0))
+				if (currentPlayer.CommandStationsHome.Count > 0 || (InGameOptions.Campaign.Type != CampaignType.Skirmish && currentPlayer.CommandStations.Count > 0))
 				{
 					PlayerHasLost = false; // if there is a human player with surviving command stations, the game was a team win
 				}
