@@ -1167,11 +1167,11 @@ public static class ReinforcementLogic
                 if (player.AIDifficulty <= 7)
                     difficultyFactor = FInt.FromParts(0, 500);
                 else if (player.AIDifficulty <= 8)
-                    difficultyFactor = FInt.FromParts(0, 500) + (FInt.FromParts(0, 100) * player.AIDifficulty - 7);
+                    difficultyFactor = FInt.FromParts(0, 500) + (FInt.FromParts(0, 100) * (player.AIDifficulty - 7));
                 else if (player.AIDifficulty <= 9)
-                    difficultyFactor = FInt.FromParts(0, 600) + (FInt.FromParts(0, 200) * player.AIDifficulty - 8);
+                    difficultyFactor = FInt.FromParts(0, 600) + (FInt.FromParts(0, 200) * (player.AIDifficulty - 8));
                 else
-                    difficultyFactor = FInt.FromParts(0, 800) + (FInt.FromParts(0, 200) * player.AIDifficulty - 9);
+                    difficultyFactor = FInt.FromParts(0, 800) + (FInt.FromParts(0, 200) * (player.AIDifficulty - 9));
                 tempForReinforce_ReinforcementBudgetToRedirectToOtherThings *= difficultyFactor;
                 if (Game.Instance.GameSettings.EnableReinforcementLogging)
                 {
