@@ -240,7 +240,7 @@ public static class ShapeMoveFunctions {
         FInt[] VectorY = new FInt[2];
         int Iterator, innerIterator;
         FInt rowPosition, columnPosition;
-        FInt Rotation = (FInt)ParameterSet.RotationInDegrees;
+        FInt Rotation = (FInt)ParameterSet.RotationInDegrees * ( Mat.PI / (FInt)180 );
 
         // The half extents of the grid: cell pitches plus division gaps, halved, so the layout is
         // centered on (0,0) before rotation.
@@ -276,7 +276,7 @@ public static class ShapeMoveFunctions {
         FInt ringsPerDivison = (FInt)ParameterSet.RingsPerDivision;
         FInt arcAngleInRadians = (FInt)ParameterSet.ArcAngleInDegrees * ( Mat.PI / (FInt)180 );
         FInt lenBetweenSegments = (FInt)ParameterSet.LengthBetweenSegments;
-        FInt Rotation = (FInt)ParameterSet.RotationInDegrees;
+        FInt Rotation = (FInt)ParameterSet.RotationInDegrees * ( Mat.PI / (FInt)180 );
         // sin(pi/4) is about 0.707, so the first ring sits at InnerRadius plus about 1.41 unit
         // diameters.
         FInt angleOffset = Mat.Sin( Mat.QuarterPIF );
