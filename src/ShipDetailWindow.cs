@@ -206,7 +206,8 @@ public class ShipDetailWindow : AbstractZenmevelWindow
             // The addendum lines are looked up by descriptor and only added when missing. Repeat
             // frames then update the existing "DBS" or "USH" line in place instead of appending a
             // copy each render.
-            UpdateAddendumLines(workingLines);
+            if (!onlyShowCloakingLine)
+                UpdateAddendumLines(workingLines);
             foreach (TextLine line in workingLines)
             {
                 // AddedText is assigned, not appended to, at the start of AppendNameLineStatus.
