@@ -1417,7 +1417,7 @@ public class SpecialLogic_FallenSpire
       return;
     this.SpawnImperialSpireAssaultFleet(ForegroundObjectType.ImperialSpireDreadnought, Obj, -1);
     this.SpawnImperialSpireAssaultFleet(ForegroundObjectType.ImperialSpireDreadnought, Obj, -1);
-    if (Obj.ExistedSinceGameSecond - Game.Instance.GameSecond < 3600)
+    if (Game.Instance.GameSecond - Obj.ExistedSinceGameSecond < 3600)
       return;
     this.SpawnImperialSpireAssaultFleet(ForegroundObjectType.ImperialSpireDreadnought, Obj, -1);
     this.SpawnImperialSpireAssaultFleet(ForegroundObjectType.ImperialSpireDreadnought, Obj, -1);
