@@ -227,7 +227,7 @@ public class TextScenario
 	/// <summary>
 	/// Scans from readingFromIndex to the next top-level ';', or to the '}' that closes the first
 	/// '{'. On return, readingFromIndex points just past the terminator. For "a;b{c;d}" the first
-	/// call yields "a" with the index at 2, and the second call yields "b{c;d" with the index at 8.
+	/// call yields "a;" with the index at 2, and the second call yields "b{c;d}" with the index at 8.
 	/// </summary>
 	public static TextScenarioOperation ReadOperationFromString(string XMLFilename, string scriptText, ref int readingFromIndex)
 	{
@@ -302,11 +302,11 @@ public class TextScenario
 			//else we've hit the end of the text; expected
 			return null;
 		}
-		// The terminator is excluded from operationText. Near the end of the text, operationEnd is
-		// clamped to Length-1, which also drops the character before the terminator.
-		operationEnd = readingFromIndex >= scriptText.Length ? scriptText.Length - 1 : readingFromIndex;
-		// An operation that is empty after start and end adjustment, such as a lone ";", returns
-		// null. That also stops the caller's loop.
+		// The terminator is kept in operationText, as the operation's parser reads it, also where
+		// it is the text's last character.
+		operationEnd = readingFromIndex;
+		// An operation the parser refuses, such as a lone ";", returns null. That also stops the
+		// caller's loop.
 		if (operationEnd > operationStart)
 		{
 			operationText = scriptText.Substring(operationStart, (operationEnd - operationStart));
