@@ -86,9 +86,9 @@ public class ThreatFleetLogic
         tempLogging_ThreatFleetBuffer.Clear();
         if (Game.Instance.CurrentTutorial != null)
             return;
-        // Runs on positive game seconds except every 21st, so a multiple of 21 is skipped entirely
-        // and the fleet keeps its previous target and speed limit that second.
-        if (Game.Instance.GameSecond <= 0 || Game.Instance.GameSecond % 21 == 0 )
+        // Runs only on positive game seconds that are multiples of 21; every other second is skipped
+        // entirely and the fleet keeps its previous target and speed limit that second.
+        if (Game.Instance.GameSecond <= 0 || Game.Instance.GameSecond % 21 != 0 )
             return;
 
         Planet DefensivePlanetTarget = null;
