@@ -81,7 +81,7 @@ public static class WaveLogic
                         // A target whose command station belongs to a non-AI player is entered
                         // from one of its listed entry planets; otherwise the wave appears on the
                         // target itself.
-                        if (planet.OrbitalCommandStation != null && planet.OrbitalCommandStation.UnitData.Player.Type != PlayerType.AI)
+                        if (planet.OrbitalCommandStation != null && planet.OrbitalCommandStation.UnitData.Player.Type != PlayerType.AI && possibleEntryPoints.ContainsKey(planet))
                         {
                             System.Collections.Generic.List<Planet> planetEntries = possibleEntryPoints[planet];
                             // The list is shuffled in place before one entry is drawn at random,
@@ -241,7 +241,7 @@ public static class WaveLogic
                         if( reduceToNumberAvailable <= 0 )
                             continue;
 
-                        reduceToNumberAvailable = pair.Value;
+                        reduceToNumberAvailable = Math.Min( reduceToNumberAvailable, pair.Value );
                         haveSpecialUnitsToUse = true;
                         pickedAny = true;
                         objectsToBuild[ targetUnit ] += reduceToNumberAvailable;
