@@ -23,7 +23,7 @@ public partial class ForegroundObject
         for ( int i = 0; i < TryToFindHumanCommandStationToChase_tempList.Count; i++ )
         {
             planet = TryToFindHumanCommandStationToChase_tempList[i];
-            if ( planet.CommandPosts.Count <= 0 ) continue;
+            if ( planet.CommandPosts.Count <= 0 && planet.LinkedPlanets.Count <= 0 ) continue;
             bool isFound = false;
             for ( int j = 0; j < planet.CommandPosts.Count && !isFound; j++ )
             {
