@@ -92,9 +92,10 @@ using UnityEngine;
                     if ( this.LocalCurrentPlanetNonSim != null )
                         starfieldStyle = this.LocalCurrentPlanetNonSim.StarfieldStyle;
                     // hasCloaker and the starfield call read LocalCurrentPlanetNonSim directly, so
-                    // this branch relies on a current planet being set.
-                    bool hasCloaker = LocalCurrentPlanetNonSim.FgPlanetaryCloakers.Count > 0 && Instance.currentVisNonSim != FoWVisibilityType.WormholesOnly;
-                    Starfield.RenderStarfield( this.renderer, starfieldStyle, false, hasCloaker, this.LocalCurrentPlanetNonSim.IsDestroyed, this.LocalCurrentPlanetNonSim.PlanetRotationDegreesNonSim, LocalCurrentPlanetNonSim.IsOffroad );
+                    // the starfield is drawn only when a current planet is set.
+                    bool hasCloaker = this.LocalCurrentPlanetNonSim != null && LocalCurrentPlanetNonSim.FgPlanetaryCloakers.Count > 0 && Instance.currentVisNonSim != FoWVisibilityType.WormholesOnly;
+                    if ( this.LocalCurrentPlanetNonSim != null )
+                        Starfield.RenderStarfield( this.renderer, starfieldStyle, false, hasCloaker, this.LocalCurrentPlanetNonSim.IsDestroyed, this.LocalCurrentPlanetNonSim.PlanetRotationDegreesNonSim, LocalCurrentPlanetNonSim.IsOffroad );
                 }
 
                 if ( !this.ShowGalaxyView ) //these are the building indicator lines
@@ -1571,7 +1572,8 @@ using UnityEngine;
                     if ( MessagesWindow.Instance.ShouldBeDrawnNextGUIFrame )
                         messageY = Mathf.RoundToInt( MessagesWindow.Instance.Bounds.yMax ) + 10;
 
-                    InGameStatsWindow.Instance.WaitingForPlayersMessageIsShowing = false;
+                    if ( !( WaitingOnNextTurn && DateTime.Now.Subtract( LastTurnEnd ).TotalSeconds >= 3 ) )
+                        InGameStatsWindow.Instance.WaitingForPlayersMessageIsShowing = false;
 
                     if ( this.IsHUDEnabled && !IsExportingUnitRelativeChart )
                     {
@@ -1618,8 +1620,8 @@ using UnityEngine;
                             // least 3 real seconds.
                             if ( WaitingOnNextTurn && DateTime.Now.Subtract(LastTurnEnd).TotalSeconds >= 3 )
                             {
-                                // The flag is reset at 1325 on every frame. This block, chat sends
-                                // included, therefore runs again on every frame that reaches it.
+                                // The flag stays set while the turn is held, so this block, chat
+                                // sends included, runs once per wait.
                                 if ( !InGameStatsWindow.Instance.WaitingForPlayersMessageIsShowing )
                                 {
                                     InGameStatsWindow.Instance.WaitingForPlayersMessageIsShowing = true;
