@@ -171,12 +171,11 @@ using Zenmevel.HotM.ExternalVis;
                             averageForceFieldLocation.X /= numberOfForceFieldsInRange;
                             averageForceFieldLocation.Y /= numberOfForceFieldsInRange;
 
-                            // Sin is added to X and Cos to Y here, which is the reverse of the
-                            // single-field case.
+                            // Cos is added to X and Sin to Y here, as in the single-field case.
                             FInt theta = Mat.AngleBetweenPointsRadians(averageForceFieldLocation, locationCenter);
                             //Now yank it back along the same path
-                            newLocation = ZenmevelPoint.Create(locationCenter.X + (maximumPushback * Mat.Sin(theta)).IntValue,
-                                                                locationCenter.Y + (maximumPushback * Mat.Cos(theta)).IntValue);
+                            newLocation = ZenmevelPoint.Create(locationCenter.X + (maximumPushback * Mat.Cos(theta)).IntValue,
+                                                                locationCenter.Y + (maximumPushback * Mat.Sin(theta)).IntValue);
 
                             // On a short move, if the averaged push still lands inside any active
                             // field, the unit goes back to where it was before the move.
