@@ -178,9 +178,12 @@ public class ZenmevelButtonSetSelfRender : AbstractZenmevelControl
 
             // After layout has moved on, this rect is only used for the mouse-over test, shifted
             // into control-relative coordinates and by the scroll offset.
-            location.x = location.x - actualLocation.x;
-            location.y = location.y - actualLocation.y;
-            if (!this.NeverShowScrollbar)
+            if (this.NeverShowScrollbar)
+            {
+                location.x = location.x - actualLocation.x;
+                location.y = location.y - actualLocation.y;
+            }
+            else
                 location.y -= this.scrollPosition.y;
             if ( this.itemMouseoverDelegate != null )
                 if (location.Contains(mousePositionFromTopLeft))
