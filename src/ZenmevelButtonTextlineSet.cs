@@ -235,11 +235,11 @@ public class ZenmevelButtonTextlineSet : AbstractZenmevelControl
             drawnItemsPerColumn++;
             useY += location.height;
 
-            // Turns the row rect into the same window-level coordinates as
-            // MousePositionFromTopLeft, using where the window was last drawn plus this control's
-            // offset inside it.
-            location.x += lastDrawnInWindow.x + this.childBounds.x;
-            location.y += lastDrawnInWindow.y + this.childBounds.y;
+            // A row rect inside the scroll view is local to it, so it is turned into the screen
+            // coordinates of MousePositionFromTopLeft using where the window was last drawn plus
+            // this control's offset inside it. Without the scroll view it already is in them.
+            location.x += this.NeverShowScrollbar ? 0f : lastDrawnInWindow.x + this.childBounds.x;
+            location.y += this.NeverShowScrollbar ? 0f : lastDrawnInWindow.y + this.childBounds.y;
             if( !this.NeverShowScrollbar )
                 location.y -= this.scrollPosition.y;
             if ( this.itemMouseoverDelegate != null )
