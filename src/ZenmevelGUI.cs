@@ -94,7 +94,7 @@ public class ZenmevelSingleSelectDropdown<ItemType> : AbstractZenmevelControl
                         if (contentAsIcons.Length > 0 && contentAsIcons[0].Texture != null)
                         {
                             float measureWidth = contentAsIcons[0].Texture.width * contentAsIcons.Length;
-                            float measureHeight = contentAsIcons[0].Texture.height * contentAsIcons.Length;
+                            float measureHeight = contentAsIcons[0].Texture.height;
                             if (maxWidth < measureWidth)
                                 maxWidth = measureWidth;
                             if (maxHeight < measureHeight)
@@ -141,7 +141,7 @@ public class ZenmevelSingleSelectDropdown<ItemType> : AbstractZenmevelControl
         if (this.items.Count == 0)
             return;
         // Picks a random index starting at zero. With no items the selection is left unchanged.
-        this.selectedIndex = Configuration.NonSimRandom.Next(0, this.items.Count - 1);
+        this.selectedIndex = Configuration.NonSimRandom.Next(0, this.items.Count);
     }
 
     public void SetSelectionToFirstItemIfCurrentlyNull()
@@ -366,7 +366,7 @@ public class ZenmevelSingleSelectDropdown<ItemType> : AbstractZenmevelControl
                 // empty filter counts every item. This count has to agree with the skip test in
                 // RenderActualPopupContent, or the computed height will not match the rows
                 // actually drawn.
-                if (AllowTextFiltering && TextFiltering_Content.Length > 0 && content.ToString().ToLower().Contains(TextFiltering_Content.ToLower()))
+                if (AllowTextFiltering && TextFiltering_Content.Length > 0 && content != null && content.ToString().ToLower().Contains(TextFiltering_Content.ToLower()))
                 {
                     //we're filtering, and have a filter, and matched it, so count it
                 }
@@ -500,9 +500,9 @@ public class ZenmevelSingleSelectDropdown<ItemType> : AbstractZenmevelControl
                 else if (content is GameImage[])
                     iconImages = (GameImage[])content;
             }
-            // This must use the same test as the count in RenderPopupContent. Here, though, a null
-            // result from itemDelegate would throw on ToString.
-            if (AllowTextFiltering && TextFiltering_Content.Length > 0 && !content.ToString().ToLower().Contains(TextFiltering_Content.ToLower()))
+            // This must use the same test as the count in RenderPopupContent. A null result from
+            // itemDelegate counts as not matching the filter.
+            if (AllowTextFiltering && TextFiltering_Content.Length > 0 && (content == null || !content.ToString().ToLower().Contains(TextFiltering_Content.ToLower())))
                 continue;
 
 
