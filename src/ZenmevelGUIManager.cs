@@ -619,7 +619,7 @@ public class ZenmevelGUIManager
                     Window.SetX(Game.Instance.ActualWidth - 30);
                 Window.Render(mousePosition);
                 
-                if (Event.current.keyCode != KeyCode.None)
+                if (this.InitialEventType == EventType.KeyDown && Event.current.keyCode != KeyCode.None)
                 {
                     Window.HandleKeyDown(Event.current.keyCode, Event.current.modifiers);
                 }
