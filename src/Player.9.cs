@@ -618,7 +618,7 @@ public partial class Player
 
 		foreach (Player allyPlayer in Game.Instance.players)
 		{
-			if (!Player.AreSameTeam(allyPlayer.Number, this.Number))
+			if (allyPlayer.Number == this.Number || !Player.AreSameTeam(allyPlayer.Number, this.Number))
 			{
 				continue;
 			}
