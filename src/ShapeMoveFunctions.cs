@@ -308,7 +308,7 @@ public static class ShapeMoveFunctions {
         double ringsPerDivison = (float)ParameterSet.RingsPerDivision;
         double arcAngleInRadians = (float)ParameterSet.ArcAngleInDegrees * ( Math.PI / 180 );
         double lenBetweenSegments = (float)ParameterSet.LengthBetweenSegments;
-        double Rotation = (float)ParameterSet.RotationInDegrees;
+        double Rotation = (float)ParameterSet.RotationInDegrees * ( Math.PI / 180 );
         double angleOffset = Math.Sin( Math.PI / 4 );
         for ( RingIter = 0; RingIter < ParameterSet.RingCount; RingIter += 1 ) {
             RadiusToCurrentRing = ( innerRadius + ( unitDiameter / angleOffset ) + ( unitDiameter * ( 2 * RingIter ) ) + ( lenBetDiv * ( RingIter / ringsPerDivison ) ) );
