@@ -532,9 +532,10 @@ public static class FarZoomIconCombination
         //need to clear out caches and ref holders
         if ( CurrentWorkingIconGroups.Contains( fgObject.WorkingIconGroup ) )
             CurrentWorkingIconGroups.Remove( fgObject.WorkingIconGroup );
-        // This indexer throws if the leader's current icon has no list.
-        if ( WorkingIconGroupLists[fgObject.UnitData.GetCurrentFarZoomIcon( fgObject.ActionStatus )].Contains( fgObject.WorkingIconGroup ) )
-            WorkingIconGroupLists[fgObject.UnitData.GetCurrentFarZoomIcon( fgObject.ActionStatus )].Remove( fgObject.WorkingIconGroup );
+        // The leader's icon may have changed since the group was listed, so every icon list is
+        // searched.
+        foreach ( List<IconGroup> iconList in WorkingIconGroupLists.Values )
+            iconList.Remove( fgObject.WorkingIconGroup );
 
         // Objects still in a released group keep their links to it until the next reset clears
         // them.
