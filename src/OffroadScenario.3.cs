@@ -1775,7 +1775,6 @@ public partial class OffroadScenario
                                 else
                                 {
                                     //The battle continues!
-                                    this.TimePassedCounter++;
                                     for (int i = 0; i < planet.FgPlayerUnits.Count; i++)
                                     {
                                         ForegroundObject fg = planet.FgPlayerUnits[i];
@@ -2059,7 +2058,6 @@ public partial class OffroadScenario
                                 else
                                 {
                                     //The battle continues!
-                                    this.TimePassedCounter++;
                                     // Brawl goals are 100 times the usual ones (40200, 39400 and
                                     // 40400). Points are 100 × multiplier with a floor of 250,
                                     // which keeps batches from finishing in a few seconds.
