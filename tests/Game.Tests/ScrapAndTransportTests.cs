@@ -57,6 +57,9 @@ public class ScrapAndTransportTests
             ForegroundObject[] riders = transport.TransportObjects.ToArray();
             PlayUntil( "clickat 960 540\nwait 2\nkey U\nwait 5\n", () => transport.TransportObjects.Count == 0 );
             Assert.All( riders, f => Assert.Same( asce, f.CurrentPlanet ) );
+            // Each ship set down is sent to a slot of its own on the ring about the transport.
+            ZenmevelPoint[] spots = riders.Select( f => f.DestinationPoint.IsPointEmpty() ? f.LocationCenter : f.DestinationPoint ).ToArray();
+            Assert.NotEqual( spots[0], spots[1] );
         }
         finally
         {
