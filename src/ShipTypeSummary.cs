@@ -440,7 +440,7 @@ public class ShipTypeSummary : IBoundedSelfRenderer {
 	/// Indexed by (int)ForegroundObjectType, so every type value must be below the array length or
 	/// rendering throws.
 	/// </summary>
-	private static SummaryTypeImage[] typeTextures = new SummaryTypeImage[2291];
+	private static SummaryTypeImage[] typeTextures = new SummaryTypeImage[(int)ForegroundObjectType.Length];
 
 	public class SummaryGroupImage {
 
