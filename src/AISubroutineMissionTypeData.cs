@@ -190,13 +190,13 @@ public class AISubroutineMissionTypeData
         return true;
       case AISubroutineMissionType.BuildDysonConverter:
         // Indexed by team number, so it assumes TeamUnits has an entry for every team that asks.
-        AIUnitRollup Blah2 = Planet.TeamUnits[ShipLookingForMissionBasicTeamNumber];
-        if ( Blah2.AlliedShipTypeCounts[(int)ForegroundObjectType.DysonAntagonizer] > 0 )
+        AIUnitRollup TeamUnitsForConverter = Planet.TeamUnits[ShipLookingForMissionBasicTeamNumber];
+        if ( TeamUnitsForConverter.AlliedShipTypeCounts[(int)ForegroundObjectType.DysonAntagonizer] > 0 )
           return true;
         return false;
       case AISubroutineMissionType.BuildDysonAnnihilator:
-        AIUnitRollup Blah3 = Planet.TeamUnits[ShipLookingForMissionBasicTeamNumber];
-        if ( Blah3.AlliedShipTypeCounts[(int)ForegroundObjectType.DysonConverter] > 0 )
+        AIUnitRollup TeamUnitsForAnnihilator = Planet.TeamUnits[ShipLookingForMissionBasicTeamNumber];
+        if ( TeamUnitsForAnnihilator.AlliedShipTypeCounts[(int)ForegroundObjectType.DysonConverter] > 0 )
           return true;
         return false;
     }
