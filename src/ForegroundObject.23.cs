@@ -396,23 +396,23 @@ public partial class ForegroundObject
 			foregroundObject = Game.Instance.TryGetFgObject(Game.Instance.ClientReceivingData_tempParentToModuleFGNumberMappings[FGObjectNumber]);
 		}
 		ForegroundObjectType foregroundObjectType = Type;
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
+		bool ownerIsNotAI = false;
+		bool parentIsSpireCity = false;
+		bool parentIsSpireCapitalShip = false;
 		if (foregroundObject != null)
 		{
 			switch (foregroundObject.UnitData.Immutable.Type)
 			{
 			case ForegroundObjectType.FallenSpire_SpireShardReactor:
 			case ForegroundObjectType.FallenSpire_SpireHabitationCenter:
-				flag2 = true;
+				parentIsSpireCity = true;
 				break;
 			case ForegroundObjectType.SpireDestroyer:
 			case ForegroundObjectType.SpireCruiser:
 			case ForegroundObjectType.SpireBattleship:
 			case ForegroundObjectType.SpireDreadnought:
 			case ForegroundObjectType.SpireSuperDreadnought:
-				flag3 = true;
+				parentIsSpireCapitalShip = true;
 				break;
 			}
 		}
@@ -423,12 +423,12 @@ public partial class ForegroundObject
 			Player player = Game.Instance.players[PlayerNumber];
 			if (player != null && player.Type != PlayerType.AI)
 			{
-				flag = true;
+				ownerIsNotAI = true;
 			}
 		}
 		// Weapon modules become spire city variants only when the parent is one of the fallen
 		// spire structures.
-		if (flag2)
+		if (parentIsSpireCity)
 		{
 			switch (Type)
 			{
@@ -457,7 +457,7 @@ public partial class ForegroundObject
 		}
 		// Forcefield modules become spire capital ship shield generators on a spire capital-ship
 		// parent, or for any non-AI owner regardless of parent.
-		if (flag3 || flag)
+		if (parentIsSpireCapitalShip || ownerIsNotAI)
 		{
 			switch (Type)
 			{
