@@ -535,68 +535,68 @@ public partial class ForegroundUnitTypeImmutable
 	}
 
 	/// <summary>
-	/// Modules that create no force field hide most immunities, because the flag suppresses them.
-	/// Immunities not checked against the flag, such as black holes, munitions, speed, gravity,
+	/// Modules that create no force field hide most immunities, because hidesImmunities suppresses them.
+	/// Immunities not checked against hidesImmunities, such as black holes, munitions, speed, gravity,
 	/// EMPs and scrapping, are still listed. Unlike the ability list, this cache is rebuilt only
 	/// while it still holds the "N" marker.
 	/// </summary>
 	public string GetImmunitiesString()
 	{
-		bool flag = ShipType == global::ShipType.ShipModule && !CreatesForceField;
+		bool hidesImmunities = ShipType == global::ShipType.ShipModule && !CreatesForceField;
 		if (immunities != "N")
 		{
 			return immunities;
 		}
 		immunities = "";
-		if (Bulletproof && !flag)
+		if (Bulletproof && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToShellAmmo"));
 		}
-		if (IsImmuneToMissiles && !flag)
+		if (IsImmuneToMissiles && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToMissleAmmo"));
 		}
-		if (IsImmuneToDarkMatter && !flag)
+		if (IsImmuneToDarkMatter && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToDarkMatter"));
 		}
-		if (IsImmuneToAntimatterBombs && !flag)
+		if (IsImmuneToAntimatterBombs && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToAntimatterBombs"));
 		}
-		if (IsImmuneToMassDriver && !flag)
+		if (IsImmuneToMassDriver && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToMassDriver"));
 		}
-		if (IsImmuneToArtillery && !flag)
+		if (IsImmuneToArtillery && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToArtillery"));
 		}
-		if (IsImmuneToSnipers && !flag)
+		if (IsImmuneToSnipers && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToSniper"));
 		}
-		if (IsImmuneToBlades && !flag)
+		if (IsImmuneToBlades && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToBlade"));
 		}
-		if (IsImmuneToFusionCutter && !flag)
+		if (IsImmuneToFusionCutter && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToFusionCutter"));
 		}
-		if (ImmuneToElectricShots && !flag)
+		if (ImmuneToElectricShots && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToMinorElectricAmmo"));
 		}
-		if (IsImmuneToAreaOfEffectDamage && !flag)
+		if (IsImmuneToAreaOfEffectDamage && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToAOE"));
 		}
-		if (IsImmuneToWarheadDamage && !flag)
+		if (IsImmuneToWarheadDamage && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToWarheadDamage"));
 		}
-		if (IsImmuneToLineAttackDamage && !flag)
+		if (IsImmuneToLineAttackDamage && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToLineAttacks"));
 		}
@@ -608,7 +608,7 @@ public partial class ForegroundUnitTypeImmutable
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneMunitions"));
 		}
-		if (ImmuneToShieldBoosting && !flag)
+		if (ImmuneToShieldBoosting && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneShieldBoost"));
 		}
@@ -628,7 +628,7 @@ public partial class ForegroundUnitTypeImmutable
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneAttrition"));
 		}
-		if (IsImmuneToTractorBeams && !flag)
+		if (IsImmuneToTractorBeams && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneTractor"));
 		}
@@ -636,7 +636,7 @@ public partial class ForegroundUnitTypeImmutable
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneTachy"));
 		}
-		if (IsImmuneToReclamation && !flag)
+		if (IsImmuneToReclamation && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneReclaim"));
 		}
@@ -644,15 +644,15 @@ public partial class ForegroundUnitTypeImmutable
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_BeingScrapped"));
 		}
-		if (IsImmuneToParalysisAttacks && !flag)
+		if (IsImmuneToParalysisAttacks && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneParalysis"));
 		}
-		if (!CanBeTransported && !flag)
+		if (!CanBeTransported && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneTransport"));
 		}
-		if (!CanBeSwallowed && !flag)
+		if (!CanBeSwallowed && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneSwallow"));
 		}
@@ -670,11 +670,11 @@ public partial class ForegroundUnitTypeImmutable
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_CanShootThroughFF"));
 		}
-		if (IsImmuneToNuclearExplosions && !flag)
+		if (IsImmuneToNuclearExplosions && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneNuke"));
 		}
-		if (ImmuneToBeingInstaKilled && !flag)
+		if (ImmuneToBeingInstaKilled && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneInstaKill"));
 		}
@@ -682,11 +682,11 @@ public partial class ForegroundUnitTypeImmutable
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneToEMPs"));
 		}
-		if (HasMineAvoidance && !flag)
+		if (HasMineAvoidance && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_MineAvoid"));
 		}
-		if (MovesLikeACow && !flag)
+		if (MovesLikeACow && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_MovesLikeACow"));
 		}
@@ -698,7 +698,7 @@ public partial class ForegroundUnitTypeImmutable
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_CantBeCloaked"));
 		}
-		if (IsImmuneToTranslocation && !flag)
+		if (IsImmuneToTranslocation && !hidesImmunities)
 		{
 			AddImmunity(Language.CurrentShips.GetValue("Ability_ImmuneTranslocation"));
 		}
