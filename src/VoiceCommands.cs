@@ -23,16 +23,16 @@ public class VoiceCommands
         {
             VoiceCommands.AICommandListsFull[list] = new List<VoiceLineItem>();
             VoiceCommands.AICommandListsPartial[list] = new List<VoiceLineItem>();
-            int num = 0;
-            bool flag = true;
-            while (flag)
+            int tauntNumber = 0;
+            bool foundAnother = true;
+            while (foundAnother)
             {
-                flag = false;
-                num++;
-                string text = "Taunt_" + list.ToString() + "_" + num;
-                string text2 = "AI/" + text;
-                if (Language.Current.Contains(text) && VoiceCommands.AddFileToLists(text2, Language.Current.GetValue(text), new List<VoiceLineItem>[]{VoiceCommands.AICommandListsFull[list]}))
-                    flag = true;
+                foundAnother = false;
+                tauntNumber++;
+                string languageKey = "Taunt_" + list.ToString() + "_" + tauntNumber;
+                string filePath = "AI/" + languageKey;
+                if (Language.Current.Contains(languageKey) && VoiceCommands.AddFileToLists(filePath, Language.Current.GetValue(languageKey), new List<VoiceLineItem>[]{VoiceCommands.AICommandListsFull[list]}))
+                    foundAnother = true;
             }
         }
     }
