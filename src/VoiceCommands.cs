@@ -77,17 +77,17 @@ public class VoiceCommands
             return;
         if (VoiceCommands.AICommandsLastPlayed.ContainsKey(Command))
         {
-            int num = 300;
+            int cooldownSeconds = 300;
             switch (Command)
             {
                 case AIVoiceCommand.HumanPlanetLost:
-                    num = 60;
+                    cooldownSeconds = 60;
                     break;
                 case AIVoiceCommand.HumanFailedAttack:
-                    num = 60;
+                    cooldownSeconds = 60;
                     break;
             }
-            if (VoiceCommands.AICommandsLastPlayed[Command] + num > Game.Instance.GameSecond)
+            if (VoiceCommands.AICommandsLastPlayed[Command] + cooldownSeconds > Game.Instance.GameSecond)
                 return;
         }
         if (!VoiceCommands.AICommandListsPartial.ContainsKey(Command) || !VoiceCommands.AICommandListsFull.ContainsKey(Command))
@@ -97,15 +97,15 @@ public class VoiceCommands
         List<VoiceLineItem> list = VoiceCommands.AICommandListsPartial[Command];
         if (list.Count == 0)
         {
-            List<VoiceLineItem> list2 = VoiceCommands.AICommandListsFull[Command];
-            if (list2.Count <= 0)
+            List<VoiceLineItem> fullList = VoiceCommands.AICommandListsFull[Command];
+            if (fullList.Count <= 0)
                 return;
             // Each line is added twice, then shuffled, so a line can repeat within one cycle
             // before the queue empties and refills.
-            for (int i = 0; i < list2.Count; i++)
+            for (int i = 0; i < fullList.Count; i++)
             {
-                list.Add(list2[i]);
-                list.Insert(0, list2[i]);
+                list.Add(fullList[i]);
+                list.Insert(0, fullList[i]);
             }
             Configuration.Randomize<VoiceLineItem>(list, Configuration.NonSimRandom);
             Configuration.Randomize<VoiceLineItem>(list, Configuration.NonSimRandom);
