@@ -552,7 +552,7 @@ public class SpecialLogic_FallenSpire
         if (!JournalEntry.CheckForExistenceOfJournalEntry(JournalEntryType.FallenSpire_15_CityReachedLevel2))
           JournalEntry.GenerateNewJournalEntry(JournalEntryType.FallenSpire_15_CityReachedLevel2, Obj.CurrentPlanet.PlanetNumber);
       }
-      // num2 is the city count the current stage expects. Enough built hubs moves Recover to
+      // expectedCityCount is the city count the current stage expects. Enough built hubs moves Recover to
       // Build. Enough hubs with a habitation center and no linked AI planet moves Build to the
       // next signal survey.
       switch (this.Stage)
@@ -565,30 +565,30 @@ public class SpecialLogic_FallenSpire
         case FallenSpireStoryStage.BuildFourthCity:
         case FallenSpireStoryStage.RecoverFifthCityShard:
         case FallenSpireStoryStage.BuildFifthCity:
-          int num2 = 0;
+          int expectedCityCount = 0;
           switch (this.Stage)
           {
             case FallenSpireStoryStage.RecoverSecondCityShard:
             case FallenSpireStoryStage.BuildSecondCity:
-              num2 = 2;
+              expectedCityCount = 2;
               break;
             case FallenSpireStoryStage.RecoverThirdCityShard:
             case FallenSpireStoryStage.BuildThirdCity:
-              num2 = 3;
+              expectedCityCount = 3;
               break;
             case FallenSpireStoryStage.RecoverFourthCityShard:
             case FallenSpireStoryStage.BuildFourthCity:
-              num2 = 4;
+              expectedCityCount = 4;
               break;
             case FallenSpireStoryStage.RecoverFifthCityShard:
             case FallenSpireStoryStage.BuildFifthCity:
-              num2 = 5;
+              expectedCityCount = 5;
               break;
           }
-          if (num2 > 0)
+          if (expectedCityCount > 0)
           {
-            int num3 = 0;
-            int num4 = 0;
+            int builtHubs = 0;
+            int growableHubs = 0;
             for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
             {
               ForegroundObject storyRelatedObject = this.StoryRelatedObjects[index];
@@ -596,18 +596,18 @@ public class SpecialLogic_FallenSpire
               {
                 if (storyRelatedObject.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_SpireCityHub && !storyRelatedObject.IsSelfBuilding)
                 {
-                  ++num3;
+                  ++builtHubs;
                   bool adjacentAIPlanetFound;
                   bool habCenterFoundOnPlanet;
                   this.GetCityGrowthBlockingFlags(storyRelatedObject, out adjacentAIPlanetFound, out habCenterFoundOnPlanet);
                   if (!adjacentAIPlanetFound && habCenterFoundOnPlanet)
-                    ++num4;
+                    ++growableHubs;
                 }
               }
             }
-            if (num3 >= num2)
+            if (builtHubs >= expectedCityCount)
             {
-              switch (num2)
+              switch (expectedCityCount)
               {
                 case 2:
                   if (!JournalEntry.CheckForExistenceOfJournalEntry(JournalEntryType.FallenSpire_19_SecondCityHubConstructed))
@@ -653,9 +653,9 @@ public class SpecialLogic_FallenSpire
                   break;
               }
             }
-            if (num4 >= num2)
+            if (growableHubs >= expectedCityCount)
             {
-              switch (num2)
+              switch (expectedCityCount)
               {
                 case 2:
                   if (this.Stage == FallenSpireStoryStage.BuildSecondCity)
