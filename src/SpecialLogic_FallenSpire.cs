@@ -1028,22 +1028,22 @@ public class SpecialLogic_FallenSpire
         Obj.Die(DeathCause.FallenSpireObjectNoLongerNeeded, (ForegroundObject) null);
       }
     }
-    int val1 = 0;
+    int eventAttackBudget = 0;
     int sleepMultiplierSecondsForEventAttack = 60;
     bool playerSpawnBufferPeriod = false;
     ArmadaCoordinationType coordination = ArmadaCoordinationType.NoCoordination;
     switch (Obj.UnitData.Immutable.Type)
     {
       case ForegroundObjectType.FallenSpire_FirstShard:
-        val1 = 2000;
+        eventAttackBudget = 2000;
         sleepMultiplierSecondsForEventAttack = 60;
         break;
       case ForegroundObjectType.FallenSpire_RefugeeShip:
-        val1 = 4500;
+        eventAttackBudget = 4500;
         sleepMultiplierSecondsForEventAttack = 60;
         break;
       case ForegroundObjectType.FallenSpire_FirstCityShard:
-        val1 = 9000;
+        eventAttackBudget = 9000;
         sleepMultiplierSecondsForEventAttack = 35;
         playerSpawnBufferPeriod = true;
         coordination = ArmadaCoordinationType.CoordinateAgainstAllButFirstTarget;
@@ -1051,7 +1051,7 @@ public class SpecialLogic_FallenSpire
       case ForegroundObjectType.FallenSpire_SpireCityHub:
         if (Obj.IsSelfBuilding)
         {
-          val1 = 50000;
+          eventAttackBudget = 50000;
           switch (this.Stage)
           {
             case FallenSpireStoryStage.StoryNotActive:
@@ -1070,19 +1070,19 @@ public class SpecialLogic_FallenSpire
             case FallenSpireStoryStage.SurveyForSecondCityShard:
             case FallenSpireStoryStage.RecoverSecondCityShard:
             case FallenSpireStoryStage.BuildSecondCity:
-              val1 *= 4;
+              eventAttackBudget *= 4;
               break;
             case FallenSpireStoryStage.SurveyForThirdCityShardSignal:
             case FallenSpireStoryStage.SurveyForThirdCityShard:
             case FallenSpireStoryStage.RecoverThirdCityShard:
             case FallenSpireStoryStage.BuildThirdCity:
-              val1 *= 6;
+              eventAttackBudget *= 6;
               break;
             case FallenSpireStoryStage.SurveyForFourthCityShardSignal:
             case FallenSpireStoryStage.SurveyForFourthCityShard:
             case FallenSpireStoryStage.RecoverFourthCityShard:
             case FallenSpireStoryStage.BuildFourthCity:
-              val1 *= 8;
+              eventAttackBudget *= 8;
               break;
             case FallenSpireStoryStage.SurveyForFifthCityShardSignal:
             case FallenSpireStoryStage.SurveyForFifthCityShard:
@@ -1095,7 +1095,7 @@ public class SpecialLogic_FallenSpire
             case FallenSpireStoryStage.BuildExoGalacticTransceiver:
             case FallenSpireStoryStage.EstablishExoGalacticTransit:
             case FallenSpireStoryStage.FinalShowdown:
-              val1 *= 10;
+              eventAttackBudget *= 10;
               break;
           }
           sleepMultiplierSecondsForEventAttack = 7200;
@@ -1105,31 +1105,31 @@ public class SpecialLogic_FallenSpire
         }
         break;
       case ForegroundObjectType.FallenSpire_SecondCityShard:
-        val1 = 40000;
+        eventAttackBudget = 40000;
         sleepMultiplierSecondsForEventAttack = 32;
         playerSpawnBufferPeriod = true;
         coordination = ArmadaCoordinationType.CoordinateAgainstAllButFirstTarget;
         break;
       case ForegroundObjectType.FallenSpire_ThirdCityShard:
-        val1 = 50000;
+        eventAttackBudget = 50000;
         sleepMultiplierSecondsForEventAttack = 27;
         playerSpawnBufferPeriod = true;
         coordination = ArmadaCoordinationType.CoordinateAgainstAllButFirstTarget;
         break;
       case ForegroundObjectType.FallenSpire_FourthCityShard:
-        val1 = 60000;
+        eventAttackBudget = 60000;
         sleepMultiplierSecondsForEventAttack = 30;
         playerSpawnBufferPeriod = true;
         coordination = ArmadaCoordinationType.CoordinateAgainstAllButFirstTarget;
         break;
       case ForegroundObjectType.FallenSpire_FifthCityShard:
-        val1 = 70000;
+        eventAttackBudget = 70000;
         sleepMultiplierSecondsForEventAttack = 34;
         playerSpawnBufferPeriod = true;
         coordination = ArmadaCoordinationType.CoordinateAgainstAllButFirstTarget;
         break;
       case ForegroundObjectType.FallenSpire_CoreShard:
-        val1 = 80000;
+        eventAttackBudget = 80000;
         sleepMultiplierSecondsForEventAttack = 36;
         playerSpawnBufferPeriod = true;
         coordination = ArmadaCoordinationType.CoordinateAgainstAllButFirstTarget;
@@ -1137,7 +1137,7 @@ public class SpecialLogic_FallenSpire
       case ForegroundObjectType.FallenSpire_SpireGalacticCapitol:
         if (Obj.IsSelfBuilding)
         {
-          val1 = 240000;
+          eventAttackBudget = 240000;
           sleepMultiplierSecondsForEventAttack = 10800;
           playerSpawnBufferPeriod = true;
           coordination = ArmadaCoordinationType.CoordinateAgainstAllTargets;
@@ -1147,7 +1147,7 @@ public class SpecialLogic_FallenSpire
       case ForegroundObjectType.FallenSpire_SpireExoGalacticTransceiver:
         if (Obj.IsSelfBuilding)
         {
-          val1 = 360000;
+          eventAttackBudget = 360000;
           sleepMultiplierSecondsForEventAttack = 10800;
           playerSpawnBufferPeriod = true;
           coordination = ArmadaCoordinationType.CoordinateAgainstAllTargets;
@@ -1158,21 +1158,21 @@ public class SpecialLogic_FallenSpire
     // A shard attack is skipped when the object sits on a planet with a home orbital station, with
     // the transceiver always allowed. The else branch is where reaching such a planet counts as
     // recovering the shard.
-    if (val1 > 0 && (Obj.CurrentPlanet.OrbitalCommandStation == null || Obj.CurrentPlanet.OrbitalCommandStation.UnitData.Immutable.Type != ForegroundObjectType.OrbitalCommandStationHome || Obj.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_SpireExoGalacticTransceiver))
+    if (eventAttackBudget > 0 && (Obj.CurrentPlanet.OrbitalCommandStation == null || Obj.CurrentPlanet.OrbitalCommandStation.UnitData.Immutable.Type != ForegroundObjectType.OrbitalCommandStationHome || Obj.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_SpireExoGalacticTransceiver))
     {
       if (!MinorFactionLogic_ShowdownDevices.Instance.GetIsWarpGridShutDown())
       {
         // An attack fires when the object's age modulo its interval equals 2, so the first wave
         // comes 2 seconds after it appears. With interval 60, waves come at ages 2, 62, 122 and so
         // on.
-        int num1 = Game.Instance.GameSecond - Obj.ExistedSinceGameSecond;
-        int num2 = num1 % sleepMultiplierSecondsForEventAttack;
-        int num3 = 2;
-        if (num2 == num3)
+        int ageSeconds = Game.Instance.GameSecond - Obj.ExistedSinceGameSecond;
+        int secondsIntoInterval = ageSeconds % sleepMultiplierSecondsForEventAttack;
+        int firingOffsetSeconds = 2;
+        if (secondsIntoInterval == firingOffsetSeconds)
         {
           List<ForegroundObject> attackTargets = this.GetTargetsForFallenSpireEventAttack(Obj, playerSpawnBufferPeriod, Game.Instance.GameRandomSim);
-          int num4 = this.GetEventAttackStrengthAdjustedByFactionIntensity(val1);
-          EventAttackLogic.Instance.SendEventAttack(attackTargets, num4, false, (string) null, coordination, EventAttackCompositionType.Normal, Game.Instance.GameRandomSim, (Planet) null);
+          int adjustedBudget = this.GetEventAttackStrengthAdjustedByFactionIntensity(eventAttackBudget);
+          EventAttackLogic.Instance.SendEventAttack(attackTargets, adjustedBudget, false, (string) null, coordination, EventAttackCompositionType.Normal, Game.Instance.GameRandomSim, (Planet) null);
         }
       }
     }
