@@ -273,10 +273,10 @@ public class SpecialLogic_FallenSpire
     }
     // The BrokenGolems synchronization can force a wave even before the counter passes the
     // threshold.
-    bool flag1 = MinorFactionLogic_BrokenGolems.CalculateIsSynchronizingWithCPA(true, this.AccumulatedEventWaveCounter, this.NextRawEventWaveSize);
+    bool isSynchronizingWithCPA = MinorFactionLogic_BrokenGolems.CalculateIsSynchronizingWithCPA(true, this.AccumulatedEventWaveCounter, this.NextRawEventWaveSize);
     // The counter must strictly exceed the wave size, so with a size of 10000 a counter of exactly
     // 10000 does not fire.
-    if (this.AccumulatedEventWaveCounter > this.NextRawEventWaveSize || flag1)
+    if (this.AccumulatedEventWaveCounter > this.NextRawEventWaveSize || isSynchronizingWithCPA)
     {
       // While the warp grid is shut down, the counter keeps growing and fires in one larger wave
       // later.
@@ -284,23 +284,23 @@ public class SpecialLogic_FallenSpire
       {
         // The wave is sent at the larger of the threshold and the counter, so any overshoot goes
         // into the wave's strength. Counter 12000 with size 10000 sends 12000.
-        int val1 = Math.Max(this.NextRawEventWaveSize, this.AccumulatedEventWaveCounter);
-        this.AccumulatedEventWaveCounter -= val1;
+        int waveStrength = Math.Max(this.NextRawEventWaveSize, this.AccumulatedEventWaveCounter);
+        this.AccumulatedEventWaveCounter -= waveStrength;
         ForegroundObject humanHomeCommandStation = EventAttackLogic.Instance.GetHumanHomeCommandStation();
         if (humanHomeCommandStation != null)
         {
           List<ForegroundObject> attackTargets = this.GetTargetsForFallenSpireEventAttack(humanHomeCommandStation, true, Game.Instance.GameRandomSim);
-          val1 = this.GetEventAttackStrengthAdjustedByFactionIntensity(val1);
-          EventAttackLogic.Instance.SendEventAttack(attackTargets, val1, false, (string) null, ArmadaCoordinationType.CoordinateAgainstAllTargets, EventAttackCompositionType.Normal, Game.Instance.GameRandomSim, (Planet) null);
+          waveStrength = this.GetEventAttackStrengthAdjustedByFactionIntensity(waveStrength);
+          EventAttackLogic.Instance.SendEventAttack(attackTargets, waveStrength, false, (string) null, ArmadaCoordinationType.CoordinateAgainstAllTargets, EventAttackCompositionType.Normal, Game.Instance.GameRandomSim, (Planet) null);
         }
         // One fifth of the intensity-adjusted wave strength goes into the defense pool. A 12000
         // wave at intensity 4 adds 2400.
-        this.AccumulatedDefenseCounter += val1 / 5;
+        this.AccumulatedDefenseCounter += waveStrength / 5;
         // The counter is zeroed after the subtraction above, so no overshoot carries into the next
         // wave.
         this.AccumulatedEventWaveCounter = 0;
         // A wave forced by synchronization does not grow or re-cap the threshold.
-        if (!flag1)
+        if (!isSynchronizingWithCPA)
         {
           // Before stage 33 each wave grows the next one by 1.250, so 10000 becomes 12500. From
           // stage 33 on it shrinks by 0.900, so 10000 becomes 9000.
