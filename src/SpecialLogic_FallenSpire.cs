@@ -429,39 +429,39 @@ public class SpecialLogic_FallenSpire
     // stopping at the first tier that fails.
     if (Obj.UnitData.Immutable.LocalTypesRequiredForAdvancementByDevelopmentTier != null && !Obj.IsSelfBuilding)
     {
-      int num1 = 0;
+      int developmentLevel = 0;
       for (int index1 = 0; index1 < Obj.UnitData.Immutable.LocalTypesRequiredForAdvancementByDevelopmentTier.Length; ++index1)
       {
         ForegroundObjectType[] objectRequirements = Obj.UnitData.Immutable.LocalTypesRequiredForAdvancementByDevelopmentTier[index1];
         // A null tier has no requirements and counts as met.
         if (objectRequirements != null)
         {
-          bool flag1 = true;
+          bool allRequirementsMet = true;
           // Each matched object is recorded, so one building cannot satisfy two requirements of
           // the same type. Two entries of one type need two buildings on the planet.
           SpecialLogic_FallenSpire.PerformPerSecondLogicForObject_TempFGNumberList.Clear();
           for (int index2 = 0; index2 < objectRequirements.Length; ++index2)
           {
             ForegroundObjectType foregroundObjectType = objectRequirements[index2];
-            bool flag2 = false;
+            bool requirementFound = false;
             for (int index3 = 0; index3 < this.StoryRelatedObjects.Count; ++index3)
             {
               ForegroundObject storyRelatedObject = this.StoryRelatedObjects[index3];
               if (!(storyRelatedObject.CurrentPlanet != Obj.CurrentPlanet) && !storyRelatedObject.IsSelfBuilding && (!SpecialLogic_FallenSpire.PerformPerSecondLogicForObject_TempFGNumberList.Contains(storyRelatedObject.FGObjectNumber) && storyRelatedObject.UnitData.Immutable.Type == foregroundObjectType))
               {
-                flag2 = true;
+                requirementFound = true;
                 SpecialLogic_FallenSpire.PerformPerSecondLogicForObject_TempFGNumberList.Add(storyRelatedObject.FGObjectNumber);
                 break;
               }
             }
-            if (!flag2)
+            if (!requirementFound)
             {
-              flag1 = false;
+              allRequirementsMet = false;
               break;
             }
           }
           SpecialLogic_FallenSpire.PerformPerSecondLogicForObject_TempFGNumberList.Clear();
-          if (!flag1)
+          if (!allRequirementsMet)
             break;
         }
         // Tiers from index 2 up also stop if the planet itself has an AI command station. From
@@ -471,7 +471,7 @@ public class SpecialLogic_FallenSpire
         {
           if (Obj.CurrentPlanet.OrbitalCommandStation != null && Obj.CurrentPlanet.OrbitalCommandStation.UnitData.Player.Type == PlayerType.AI)
             break;
-          bool flag2 = false;
+          bool blockedByLink = false;
           for (int index2 = 0; index2 < Obj.CurrentPlanet.LinkedPlanets.Count; ++index2)
           {
             Planet linkedPlanet = Obj.CurrentPlanet.LinkedPlanets[index2];
@@ -479,23 +479,23 @@ public class SpecialLogic_FallenSpire
             {
               if (linkedPlanet.OrbitalCommandStation != null && linkedPlanet.OrbitalCommandStation.UnitData.Player.Type == PlayerType.AI)
               {
-                flag2 = true;
+                blockedByLink = true;
                 break;
               }
               if (index1 >= 3)
               {
-                flag2 = true;
+                blockedByLink = true;
                 break;
               }
             }
           }
-          if (flag2)
+          if (blockedByLink)
             break;
         }
-        num1 = index1;
+        developmentLevel = index1;
       }
       // The level is written every second, so losing a required building lowers it again.
-      Obj.CurrentPlanet.DevelopmentLevel = num1;
+      Obj.CurrentPlanet.DevelopmentLevel = developmentLevel;
     }
     if (Obj.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_SubspaceReceiver && !Obj.IsSelfBuilding)
     {
