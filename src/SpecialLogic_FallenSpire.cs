@@ -1012,11 +1012,11 @@ public class SpecialLogic_FallenSpire
                 {
                   for (int index2 = 0; index2 < player.CommandStationsHome.Count; ++index2)
                   {
-                    ForegroundObject foregroundObject1 = player.CommandStationsHome[index2];
-                    this.SpawnImperialSpireAssaultFleet(ForegroundObjectType.ImperialSpireBattleship, exogalacticTransceiver, foregroundObject1.FGObjectNumber);
-                    this.SpawnImperialSpireAssaultFleet(ForegroundObjectType.ImperialSpireBattleship, exogalacticTransceiver, foregroundObject1.FGObjectNumber);
-                    this.SpawnImperialSpireAssaultFleet(ForegroundObjectType.ImperialSpireBattleship, exogalacticTransceiver, foregroundObject1.FGObjectNumber);
-                    this.SpawnImperialSpireAssaultFleet(ForegroundObjectType.ImperialSpireBattleship, exogalacticTransceiver, foregroundObject1.FGObjectNumber);
+                    ForegroundObject homeStation = player.CommandStationsHome[index2];
+                    this.SpawnImperialSpireAssaultFleet(ForegroundObjectType.ImperialSpireBattleship, exogalacticTransceiver, homeStation.FGObjectNumber);
+                    this.SpawnImperialSpireAssaultFleet(ForegroundObjectType.ImperialSpireBattleship, exogalacticTransceiver, homeStation.FGObjectNumber);
+                    this.SpawnImperialSpireAssaultFleet(ForegroundObjectType.ImperialSpireBattleship, exogalacticTransceiver, homeStation.FGObjectNumber);
+                    this.SpawnImperialSpireAssaultFleet(ForegroundObjectType.ImperialSpireBattleship, exogalacticTransceiver, homeStation.FGObjectNumber);
                   }
                 }
               }
@@ -1291,28 +1291,28 @@ public class SpecialLogic_FallenSpire
         // Its coordinated ships are given the same target.
         if (Obj.CoordinatingShip == null && Obj.TargetOfGalaxyWideChase == null)
         {
-          ForegroundObject foregroundObject1 = (ForegroundObject) null;
+          ForegroundObject chaseTarget = (ForegroundObject) null;
           for (int index = 0; index < Obj.CurrentPlanet.FgWarpGates.Count; ++index)
           {
             ForegroundObject fgWarpGate = Obj.CurrentPlanet.FgWarpGates[index];
             if (!fgWarpGate.UnitData.Immutable.IsInvincible && fgWarpGate.UnitData.Player.Type == PlayerType.AI)
             {
-              foregroundObject1 = fgWarpGate;
+              chaseTarget = fgWarpGate;
               break;
             }
           }
-          if (foregroundObject1 == null)
+          if (chaseTarget == null)
           {
             int number = this.PickAIPlanetThatHasNotBeenAccountedForFromList(EventAttackLogic.Instance.GetListOfPlanetsSortedByDistanceFromPlanet(Obj.CurrentPlanet));
-            foregroundObject1 = Game.Instance.TryGetFgObject(number);
+            chaseTarget = Game.Instance.TryGetFgObject(number);
           }
-          if (foregroundObject1 != null)
+          if (chaseTarget != null)
           {
-            Obj.TargetOfGalaxyWideChase = foregroundObject1;
+            Obj.TargetOfGalaxyWideChase = chaseTarget;
             if (Obj.CoordinatedShips != null)
             {
               for (int index = 0; index < Obj.CoordinatedShips.Count; ++index)
-                Obj.CoordinatedShips[index].TargetOfGalaxyWideChase = foregroundObject1;
+                Obj.CoordinatedShips[index].TargetOfGalaxyWideChase = chaseTarget;
             }
             break;
           }
@@ -1324,7 +1324,7 @@ public class SpecialLogic_FallenSpire
         // target, and has enemies present.
         if (Obj.CoordinatingShip == null && (Obj.CurrentCommands == null || Obj.CurrentCommands.Count <= 0 || (Obj.CurrentCommands[0] == null || Obj.CurrentCommands[0].Type != UnitCommandType.Wormhole)) && (Obj.ObjectToKill == null && Obj.CurrentRollup != null && Obj.CurrentRollup.EnemyUnits.Count > 0))
         {
-          ForegroundObject foregroundObject1 = (ForegroundObject) null;
+          ForegroundObject attackTarget = (ForegroundObject) null;
           int num1 = 0;
           bool flag1 = false;
           bool flag2 = false;
@@ -1340,7 +1340,7 @@ public class SpecialLogic_FallenSpire
               // Target priority goes: units attacking this planet's command station, then units
               // leading coordinated ships, then the nearest. A candidate that loses on a higher
               // rule is skipped.
-              if (foregroundObject1 == null)
+              if (attackTarget == null)
                 flag3 = true;
               else if (flag2 != flag4)
               {
@@ -1370,17 +1370,17 @@ public class SpecialLogic_FallenSpire
                 flag2 = flag4;
                 flag1 = flag5;
                 num1 = num2;
-                foregroundObject1 = enemyUnit;
+                attackTarget = enemyUnit;
               }
             }
           }
-          if (foregroundObject1 != null)
+          if (attackTarget != null)
           {
             Obj.ClearCommands(true, false, false, true);
             UnitCommand unitCommand = UnitCommand.Create();
             unitCommand.Fill(UnitCommandType.Attack, new object[5]
             {
-              (object) foregroundObject1.FGObjectNumber,
+              (object) attackTarget.FGObjectNumber,
               (object) 0,
               (object) 0,
               (object) 0,
@@ -1395,7 +1395,7 @@ public class SpecialLogic_FallenSpire
                 unitCommand = UnitCommand.Create();
                 unitCommand.Fill(UnitCommandType.Attack, new object[5]
                 {
-                  (object) foregroundObject1.FGObjectNumber,
+                  (object) attackTarget.FGObjectNumber,
                   (object) 0,
                   (object) 0,
                   (object) 0,
