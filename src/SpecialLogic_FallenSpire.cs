@@ -1548,7 +1548,7 @@ public class SpecialLogic_FallenSpire
         if (targetNumber < 0)
         {
           ForegroundObject foregroundObject = (ForegroundObject) null;
-          Planet planet1 = (Planet) null;
+          Planet targetPlanet = (Planet) null;
           bool flag = true;
           // Super-dreadnoughts aim at the home stations of players 8 and 9, preferring a planet
           // not yet targeted this pass. If all are taken, the last one seen is used.
@@ -1561,10 +1561,10 @@ public class SpecialLogic_FallenSpire
               if (!(commandStation.CurrentPlanet == null))
               {
                 bool num = this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Contains(commandStation.CurrentPlanet.PlanetNumber);
-                if (planet1 == null || !num)
+                if (targetPlanet == null || !num)
                 {
                   foregroundObject = commandStation;
-                  planet1 = commandStation.CurrentPlanet;
+                  targetPlanet = commandStation.CurrentPlanet;
                   flag = num;
                   if (!flag)
                     break;
@@ -1572,10 +1572,10 @@ public class SpecialLogic_FallenSpire
               }
             }
           }
-          if (foregroundObject != null && planet1 != null)
+          if (foregroundObject != null && targetPlanet != null)
           {
             targetNumber = foregroundObject.FGObjectNumber;
-            this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Add(planet1.PlanetNumber);
+            this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Add(targetPlanet.PlanetNumber);
             break;
           }
           break;
@@ -1688,7 +1688,7 @@ public class SpecialLogic_FallenSpire
   /// </summary>
   private int PickAIPlanetThatHasNotBeenAccountedForFromList(List<Planet> planetList)
   {
-    Planet planet1 = (Planet) null;
+    Planet targetPlanet = (Planet) null;
     bool flag = true;
     for (int index = 0; index < planetList.Count; ++index)
     {
@@ -1696,9 +1696,9 @@ public class SpecialLogic_FallenSpire
       if (!(planet2.OrbitalCommandStation == null) && planet2.OrbitalCommandStation.UnitData.Player.Type == PlayerType.AI)
       {
         bool accountedForAttackWise = this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Contains(planet2.PlanetNumber);
-        if (planet1 == null || !accountedForAttackWise)
+        if (targetPlanet == null || !accountedForAttackWise)
         {
-          planet1 = planet2;
+          targetPlanet = planet2;
           flag = accountedForAttackWise;
           if (!flag)
             break;
@@ -1706,10 +1706,10 @@ public class SpecialLogic_FallenSpire
       }
     }
     int num = -1;
-    if (planet1 != null && planet1.OrbitalCommandStation != null)
+    if (targetPlanet != null && targetPlanet.OrbitalCommandStation != null)
     {
-      num = planet1.OrbitalCommandStation.FGObjectNumber;
-      this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Add(planet1.PlanetNumber);
+      num = targetPlanet.OrbitalCommandStation.FGObjectNumber;
+      this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Add(targetPlanet.PlanetNumber);
       if (flag)
         this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Clear();
     }
