@@ -1380,11 +1380,11 @@ public class SpecialLogic_FallenSpire
             UnitCommand unitCommand = UnitCommand.Create();
             unitCommand.Fill(UnitCommandType.Attack, new object[5]
             {
-              (object) attackTarget.FGObjectNumber,
-              (object) 0,
-              (object) 0,
-              (object) 0,
-              (object) 0
+              attackTarget.FGObjectNumber,
+              0,
+              0,
+              0,
+              0
             });
             Obj.AddCommand(unitCommand, false, false);
             if (Obj.CoordinatedShips != null)
@@ -1395,11 +1395,11 @@ public class SpecialLogic_FallenSpire
                 unitCommand = UnitCommand.Create();
                 unitCommand.Fill(UnitCommandType.Attack, new object[5]
                 {
-                  (object) attackTarget.FGObjectNumber,
-                  (object) 0,
-                  (object) 0,
-                  (object) 0,
-                  (object) 0
+                  attackTarget.FGObjectNumber,
+                  0,
+                  0,
+                  0,
+                  0
                 });
                 Obj.CoordinatedShips[index].AddCommand(unitCommand, false, false);
               }
@@ -1773,7 +1773,7 @@ public class SpecialLogic_FallenSpire
       {
         // A zero threshold shows 0% rather than dividing by zero.
         int num2 = this.NextRawEventWaveSize == 0 ? 0 : this.AccumulatedEventWaveCounter * 100 / this.NextRawEventWaveSize;
-        AlertList.Add(new IncomingWaveInfo(Language.Current.GetValue("IncomingEventAttack") + " (" + (object) num2 + "%)" + Language.Current.GetValue("IncomingEventAttack_FallenSpireRelated"), AlertsWindow.WARP_ME, Game.Instance.LocalCurrentPlanetNonSim));
+        AlertList.Add(new IncomingWaveInfo(Language.Current.GetValue("IncomingEventAttack") + " (" + num2 + "%)" + Language.Current.GetValue("IncomingEventAttack_FallenSpireRelated"), AlertsWindow.WARP_ME, Game.Instance.LocalCurrentPlanetNonSim));
       }
     }
     for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
