@@ -40,7 +40,7 @@ public class SpecialLogic_FallenSpire
     this.NextRawEventWaveSize = StartingRawEventWaveSize;
     // Slots are nulled before Clear so the list holds no object references afterwards.
     for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
-      this.StoryRelatedObjects[index] = (ForegroundObject) null;
+      this.StoryRelatedObjects[index] = null;
     this.StoryRelatedObjects.Clear();
     this.SurveyableObjectsSurveyedThisGameSecond.Clear();
     this.SatisfiedAchievements.Clear();
@@ -178,7 +178,7 @@ public class SpecialLogic_FallenSpire
             }
           }
           if (!flag)
-            storyRelatedObject.Die(DeathCause.FallenSpireObjectNoLongerNeeded, (ForegroundObject) null);
+            storyRelatedObject.Die(DeathCause.FallenSpireObjectNoLongerNeeded, null);
         }
         if (storyRelatedObject.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_FirstCityShardSignalSurveyMarker)
         {
@@ -193,7 +193,7 @@ public class SpecialLogic_FallenSpire
             }
           }
           if (!flag)
-            storyRelatedObject.Die(DeathCause.FallenSpireObjectNoLongerNeeded, (ForegroundObject) null);
+            storyRelatedObject.Die(DeathCause.FallenSpireObjectNoLongerNeeded, null);
         }
       }
     }
@@ -259,7 +259,7 @@ public class SpecialLogic_FallenSpire
           ForegroundObject foregroundObject = protectingCoreAiGuardPostsSim[index1];
           if (!foregroundObject.ToBeRemoved)
           {
-            foregroundObject.Die(DeathCause.CoreShieldGenPlotNukedByEndOfFallenSpire, (ForegroundObject) null);
+            foregroundObject.Die(DeathCause.CoreShieldGenPlotNukedByEndOfFallenSpire, null);
             flag = true;
           }
         }
@@ -291,7 +291,7 @@ public class SpecialLogic_FallenSpire
         {
           List<ForegroundObject> attackTargets = this.GetTargetsForFallenSpireEventAttack(humanHomeCommandStation, true, Game.Instance.GameRandomSim);
           waveStrength = this.GetEventAttackStrengthAdjustedByFactionIntensity(waveStrength);
-          EventAttackLogic.Instance.SendEventAttack(attackTargets, waveStrength, false, (string) null, ArmadaCoordinationType.CoordinateAgainstAllTargets, EventAttackCompositionType.Normal, Game.Instance.GameRandomSim, (Planet) null);
+          EventAttackLogic.Instance.SendEventAttack(attackTargets, waveStrength, false, null, ArmadaCoordinationType.CoordinateAgainstAllTargets, EventAttackCompositionType.Normal, Game.Instance.GameRandomSim, null);
         }
         // One fifth of the intensity-adjusted wave strength goes into the defense pool. A 12000
         // wave at intensity 4 adds 2400.
@@ -721,7 +721,7 @@ public class SpecialLogic_FallenSpire
     // surveyor of CanBeSurveyedByType sits on the same planet.
     if (Obj.UnitData.Immutable.GameSecondsToSurvey > 0)
     {
-      ForegroundObject foregroundObject = (ForegroundObject) null;
+      ForegroundObject foregroundObject = null;
       int num1 = Obj.UnitData.Immutable.GameSecondsToSurvey;
       // Test timing divides the duration by 60 with a floor of 1, so 30 seconds becomes 1.
       if (this.UseTestTimingValues)
@@ -1025,7 +1025,7 @@ public class SpecialLogic_FallenSpire
             }
             break;
         }
-        Obj.Die(DeathCause.FallenSpireObjectNoLongerNeeded, (ForegroundObject) null);
+        Obj.Die(DeathCause.FallenSpireObjectNoLongerNeeded, null);
       }
     }
     int eventAttackBudget = 0;
@@ -1172,7 +1172,7 @@ public class SpecialLogic_FallenSpire
         {
           List<ForegroundObject> attackTargets = this.GetTargetsForFallenSpireEventAttack(Obj, playerSpawnBufferPeriod, Game.Instance.GameRandomSim);
           int adjustedBudget = this.GetEventAttackStrengthAdjustedByFactionIntensity(eventAttackBudget);
-          EventAttackLogic.Instance.SendEventAttack(attackTargets, adjustedBudget, false, (string) null, coordination, EventAttackCompositionType.Normal, Game.Instance.GameRandomSim, (Planet) null);
+          EventAttackLogic.Instance.SendEventAttack(attackTargets, adjustedBudget, false, null, coordination, EventAttackCompositionType.Normal, Game.Instance.GameRandomSim, null);
         }
       }
     }
@@ -1291,7 +1291,7 @@ public class SpecialLogic_FallenSpire
         // Its coordinated ships are given the same target.
         if (Obj.CoordinatingShip == null && Obj.TargetOfGalaxyWideChase == null)
         {
-          ForegroundObject chaseTarget = (ForegroundObject) null;
+          ForegroundObject chaseTarget = null;
           for (int index = 0; index < Obj.CurrentPlanet.FgWarpGates.Count; ++index)
           {
             ForegroundObject fgWarpGate = Obj.CurrentPlanet.FgWarpGates[index];
@@ -1324,7 +1324,7 @@ public class SpecialLogic_FallenSpire
         // target, and has enemies present.
         if (Obj.CoordinatingShip == null && (Obj.CurrentCommands == null || Obj.CurrentCommands.Count <= 0 || (Obj.CurrentCommands[0] == null || Obj.CurrentCommands[0].Type != UnitCommandType.Wormhole)) && (Obj.ObjectToKill == null && Obj.CurrentRollup != null && Obj.CurrentRollup.EnemyUnits.Count > 0))
         {
-          ForegroundObject attackTarget = (ForegroundObject) null;
+          ForegroundObject attackTarget = null;
           int num1 = 0;
           bool flag1 = false;
           bool flag2 = false;
@@ -1465,7 +1465,7 @@ public class SpecialLogic_FallenSpire
       if (storyRelatedObject.UnitData.Immutable.Type == FGType && storyRelatedObject.CurrentPlanet != null)
         return storyRelatedObject.CurrentPlanet;
     }
-    return (Planet) null;
+    return null;
   }
 
   public void PerformPostCreateLogicForObject(ForegroundObject Obj)
@@ -1547,8 +1547,8 @@ public class SpecialLogic_FallenSpire
         EventAttackLogic.AddEntryToCompositionStringBuilder(stringBuilder, ForegroundObjectType.ImperialSpireFrigate, 64, ref counter);
         if (targetNumber < 0)
         {
-          ForegroundObject foregroundObject = (ForegroundObject) null;
-          Planet targetPlanet = (Planet) null;
+          ForegroundObject foregroundObject = null;
+          Planet targetPlanet = null;
           bool flag = true;
           // Super-dreadnoughts aim at the home stations of players 8 and 9, preferring a planet
           // not yet targeted this pass. If all are taken, the last one seen is used.
@@ -1688,7 +1688,7 @@ public class SpecialLogic_FallenSpire
   /// </summary>
   private int PickAIPlanetThatHasNotBeenAccountedForFromList(List<Planet> planetList)
   {
-    Planet targetPlanet = (Planet) null;
+    Planet targetPlanet = null;
     bool flag = true;
     for (int index = 0; index < planetList.Count; ++index)
     {
@@ -1810,10 +1810,10 @@ public class SpecialLogic_FallenSpire
   public string GetLabelForRenderHealthPhaseOfStoryRelatedObject(ForegroundObject Obj)
   {
     if (Obj.CurrentPlanet == null)
-      return (string) null;
+      return null;
     if (Obj.IsSelfBuilding)
-      return (string) null;
-    ForegroundObject foregroundObject = (ForegroundObject) null;
+      return null;
+    ForegroundObject foregroundObject = null;
     for (int index = 0; index < this.SurveyableObjectsSurveyedThisGameSecond.Count; ++index)
     {
       ForegroundObject surveyableObject = this.SurveyableObjectsSurveyedThisGameSecond[index];
@@ -1823,7 +1823,7 @@ public class SpecialLogic_FallenSpire
         break;
       }
     }
-    return foregroundObject == null ? (string) null : Configuration.ToTimespanString(foregroundObject.UnitData.Immutable.GameSecondsToSurvey - foregroundObject.InternalBuildPoints);
+    return foregroundObject == null ? null : Configuration.ToTimespanString(foregroundObject.UnitData.Immutable.GameSecondsToSurvey - foregroundObject.InternalBuildPoints);
   }
 
   public FInt GetSuperweaponMultiplierBasedOnCurrentState()
