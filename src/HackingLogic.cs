@@ -350,7 +350,7 @@ public class HackingLogic
             }
             // Starts the above-threshold result at 200. Earned progress is subtracted next, and
             // the tabled excess is added after that.
-            FInt alternateResult = (FInt)linearityThreshold * 2;
+            FInt alternateResult = linearityThreshold * 2;
             if ( Game.Instance.GameSettings.EnableAdvancedLogging && debug_GetTotalHackingAntagonism )
             {
                 temp_HackingResponseLoggingBuffer.Add( Environment.NewLine ).Add( "alternateResult = linearityThreshold * 2 = " ).Add( alternateResult.ReadableString );
@@ -362,7 +362,7 @@ public class HackingLogic
                 temp_HackingResponseLoggingBuffer.Add( Environment.NewLine ).Add( "alternateResult -= Total_hacking_earned = " ).Add( alternateResult.ReadableString );
             }
 
-            FInt partOverLinearityThreshold = (FInt)BaseHackingAntagonism - linearityThreshold;
+            FInt partOverLinearityThreshold = BaseHackingAntagonism - linearityThreshold;
             if ( Game.Instance.GameSettings.EnableAdvancedLogging && debug_GetTotalHackingAntagonism )
             {
                 temp_HackingResponseLoggingBuffer.Add( Environment.NewLine ).Add( "partOverLinearityThreshold = hackingSpent - linearityThreshold = " ).Add( partOverLinearityThreshold.ReadableString );
