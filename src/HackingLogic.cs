@@ -821,9 +821,7 @@ public class HackingLogic
     /// </summary>
     public FInt GetHackingProgressResourceValue( bool IsFromSim)
     {
-        FInt totalHackingCost = GetHackingProgressEarned(IsFromSim) - GetTotalHackingProgressSpent( IsFromSim );
-
-        return totalHackingCost;
+        return GetHackingProgressEarned(IsFromSim) - GetTotalHackingProgressSpent( IsFromSim );
     }
 
     /// <summary>
