@@ -78,8 +78,8 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow {
                 stringBuilder.Append(",").Append("");
             }
             else {
-                stringBuilder.Append(",").Append((object) unitData.Immutable.EventAttackSubTier);
-                stringBuilder.Append(",").Append((object) unitData.Immutable.EventAttackTier);
+                stringBuilder.Append(",").Append(unitData.Immutable.EventAttackSubTier);
+                stringBuilder.Append(",").Append(unitData.Immutable.EventAttackTier);
                 stringBuilder.Append(",").Append(EventAttackLogic.GetReferenceCostForTier(
                     unitData.Immutable.EventAttackTier, unitData.Immutable.EventAttackSubTier));
             }
