@@ -534,16 +534,16 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow {
     /// parameter.
     /// </summary>
     private static int GetBudgetAndNameForBalanceType(ForegroundUnitType UnitData, out string BalanceTypeName) {
-        int num;
+        int budget;
         // This is true for fighters, bombers and cruisers, which always take the Triangle type
         // regardless of cloaking or object type.
         if (!(UnitData.Immutable.ShipType != ShipType.Fighter && UnitData.Immutable.ShipType != ShipType.Bomber) || UnitData.Immutable.ShipType == ShipType.Cruiser) {
             BalanceTypeName = "Triangle";
-            num = 100;
+            budget = 100;
         }
         else if (UnitData.Immutable.HasCloaking) {
             BalanceTypeName = "BonusCloakedDPS";
-            num = 105;
+            budget = 105;
         }
         else {
             switch (UnitData.Immutable.Type) {
@@ -551,12 +551,12 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow {
                 case ForegroundObjectType.MunitionsBooster:
                 case ForegroundObjectType.ShieldBooster:
                     BalanceTypeName = "BonusBuffer";
-                    num = 90;
+                    budget = 90;
                     break;
 
                 case ForegroundObjectType.EtherJet:
                     BalanceTypeName = "BonusSpecialAttackerI";
-                    num = 110;
+                    budget = 110;
                     break;
 
                 case ForegroundObjectType.Spider:
@@ -565,50 +565,50 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow {
                 case ForegroundObjectType.SpireGravityRipper:
                 case ForegroundObjectType.SpireTractorPlatform:
                     BalanceTypeName = "BonusSpecialAttackerII";
-                    num = 100;
+                    budget = 100;
                     break;
 
                 case ForegroundObjectType.Parasite:
                 case ForegroundObjectType.ZenithParalyzer:
                     BalanceTypeName = "BonusSpecialAttackerIII";
-                    num = 90;
+                    budget = 90;
                     break;
 
                 case ForegroundObjectType.ImpulseReactionEmitter:
                 case ForegroundObjectType.ZenithPolarizer:
                     BalanceTypeName = "BonusAlternateDamager";
-                    num = 30;
+                    budget = 30;
                     break;
 
                 case ForegroundObjectType.SpireGravityDrain:
                     BalanceTypeName = "Unique";
-                    num = 70;
+                    budget = 70;
                     break;
 
                 case ForegroundObjectType.TeleportBattleStation:
                 case ForegroundObjectType.TeleportRaider:
                     BalanceTypeName = "BonusTeleportingDPS";
-                    num = 70;
+                    budget = 70;
                     break;
 
                 case ForegroundObjectType.ShieldBearer:
                     BalanceTypeName = "Unique";
-                    num = 70;
+                    budget = 70;
                     break;
 
                 case ForegroundObjectType.SpireTeleportingLeech:
                     BalanceTypeName = "Unique";
-                    num = 50;
+                    budget = 50;
                     break;
 
                 // Units not listed above get the largest budget, 120.
                 default:
                     BalanceTypeName = "BonusDPS";
-                    num = 120;
+                    budget = 120;
                     break;
             }
         }
-        return num;
+        return budget;
     }
 
     /// <summary>
