@@ -648,11 +648,11 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow {
     /// remaining sorters keep their order and act as tie-breakers.
     /// </summary>
     private void UpdateComparerList(InGameStatsWindow.StatsMilitaryLineItemComparer matchingAscendingComparer, InGameStatsWindow.StatsMilitaryLineItemComparer matchingDescendingComparer) {
-        bool flag = true;
+        bool insertAscending = true;
         if (this.statsMilitarySorters.Count > 0) {
             // The direction is decided before the old entry is removed, because removal can change
             // which comparer is first.
-            flag = this.statsMilitarySorters[0] != matchingAscendingComparer;
+            insertAscending = this.statsMilitarySorters[0] != matchingAscendingComparer;
             for (int index = 0; index < this.statsMilitarySorters.Count; ++index) {
                 InGameStatsWindow.StatsMilitaryLineItemComparer statsMilitarySorter = this.statsMilitarySorters[index];
                 // At most one entry is removed, so the column appears once after the insert, as
@@ -663,7 +663,7 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow {
                 }
             }
         }
-        if (flag) {
+        if (insertAscending) {
             this.statsMilitarySorters.Insert(0, matchingAscendingComparer);
         }
         else {
@@ -677,9 +677,9 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow {
     /// This is the same toggle as the military overload, applied to the economy sorters.
     /// </summary>
     private void UpdateComparerList(InGameStatsWindow.StatsEconomyLineItemComparer matchingAscendingComparer, InGameStatsWindow.StatsEconomyLineItemComparer matchingDescendingComparer) {
-        bool flag = true;
+        bool insertAscending = true;
         if (this.statsEconomySorters.Count > 0) {
-            flag = this.statsEconomySorters[0] != matchingAscendingComparer;
+            insertAscending = this.statsEconomySorters[0] != matchingAscendingComparer;
             for (int index = 0; index < this.statsEconomySorters.Count; ++index) {
                 InGameStatsWindow.StatsEconomyLineItemComparer statsEconomySorter = this.statsEconomySorters[index];
                 if (statsEconomySorter == matchingAscendingComparer || statsEconomySorter == matchingDescendingComparer) {
@@ -688,7 +688,7 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow {
                 }
             }
         }
-        if (flag) {
+        if (insertAscending) {
             this.statsEconomySorters.Insert(0, matchingAscendingComparer);
         }
         else {
