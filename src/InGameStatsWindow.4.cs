@@ -126,7 +126,7 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow
                         {
                             // Summary lines carry no planet and use -1 as the object number,
                             // because they do not belong to one unit.
-                            var lineItem = InGameStatsWindow.ResourceFlowBreakoutLineItem.Create( summaryMode ? null : f.CurrentPlanet, f.UnitData, summaryMode ? -1 : (int)f.FGObjectNumber, reason, metalRate, energyRate );
+                            var lineItem = InGameStatsWindow.ResourceFlowBreakoutLineItem.Create( summaryMode ? null : f.CurrentPlanet, f.UnitData, summaryMode ? -1 : f.FGObjectNumber, reason, metalRate, energyRate );
                             resourceFlowData.Add( lineItem );
                         }
                     }
