@@ -596,11 +596,11 @@ public partial class Game
                         SendPlanetBonusShipChangeNotice(Convert.ToInt32(tempPlanetBonusChangeRequestData[0]), (ShipType)Convert.ToInt32(tempPlanetBonusChangeRequestData[1]));
                     break;
                 case NetworkMessageType.S_TurnStarting:
-                    string[] S_TSp = Message.Split('|');
-                    if (S_TSp[2] != "")
+                    string[] turnStartingParts = Message.Split('|');
+                    if (turnStartingParts[2] != "")
                     {
-                        string[] S_TSm = Compressor.DecompressStringGZip(S_TSp[2], true).Split(new char[] { '\n' });
-                        foreach (string Command in S_TSm)
+                        string[] commandLines = Compressor.DecompressStringGZip(turnStartingParts[2], true).Split(new char[] { '\n' });
+                        foreach (string Command in commandLines)
                         {
                             GameCommand com = GameCommand.CreateFromStateString(Command);
                             if (com.Data == null || com.Data == null) continue;
@@ -643,11 +643,11 @@ public partial class Game
                         }
                     }
                     Player forp = players[FromPlayerNumber];
-                    forp.LastScoreString = S_TSp[0];
-                    int turn = Convert.ToInt32(S_TSp[1]);
+                    forp.LastScoreString = turnStartingParts[0];
+                    int turn = Convert.ToInt32(turnStartingParts[1]);
                     if (turn > forp.LastStartedTurn) forp.LastStartedTurn = turn;
                     forp.IsLastStartedTurnSet = true;
-                    forp.IsTrialPlayer = Convert.ToBoolean(S_TSp[3]);
+                    forp.IsTrialPlayer = Convert.ToBoolean(turnStartingParts[3]);
                     break;
                 case NetworkMessageType.S_PingServer:
                     NetworkServerWrapper.Instance.SendPerPlayerMessage(false, NetworkMessageType.C_PingClient, "", FromPlayerNumber);
