@@ -669,8 +669,8 @@ public partial class Game
                     break;
                 case NetworkMessageType.S_LobbyPlayerConnecting:
                     NetworkServerWrapper.Instance.SendPerConnectionIndexMessage(false, NetworkMessageType.C_LobbyPlayerConnecting, GameVersion + "|" + (LobbyOptions.Instance.ShouldBeDrawnNextGUIFrame ? "" : CurrentOptions.GetStringFromEnabledExpansions(Options.EnabledExpansions)), ConnectionIndex);
-                    string[] S_LPC = Message.Split('|');
-                    AssignNumberToPlayer(ConnectionIndex, S_LPC[0], Convert.ToBoolean(S_LPC[1]), S_LPC.Length > 2 ? S_LPC[2] : "");
+                    string[] connectParts = Message.Split('|');
+                    AssignNumberToPlayer(ConnectionIndex, connectParts[0], Convert.ToBoolean(connectParts[1]), connectParts.Length > 2 ? connectParts[2] : "");
                     break;
                 case NetworkMessageType.S_LobbyPlayerInit:
                     string[] S_LPI = Message.Split('|');
