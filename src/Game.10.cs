@@ -673,18 +673,18 @@ public partial class Game
                     AssignNumberToPlayer(ConnectionIndex, connectParts[0], Convert.ToBoolean(connectParts[1]), connectParts.Length > 2 ? connectParts[2] : "");
                     break;
                 case NetworkMessageType.S_LobbyPlayerInit:
-                    string[] S_LPI = Message.Split('|');
-                    players[FromPlayerNumber].Color = ColorMath.DeserializeFromInt(Convert.ToInt32(S_LPI[0]));
-                    players[FromPlayerNumber].Name = S_LPI[1];
-                    players[FromPlayerNumber].IsTrialPlayer = Convert.ToBoolean(S_LPI[2]);
-                    string aenc = S_LPI[3];
+                    string[] initParts = Message.Split('|');
+                    players[FromPlayerNumber].Color = ColorMath.DeserializeFromInt(Convert.ToInt32(initParts[0]));
+                    players[FromPlayerNumber].Name = initParts[1];
+                    players[FromPlayerNumber].IsTrialPlayer = Convert.ToBoolean(initParts[2]);
+                    string expansionList = initParts[3];
 
-                    Player lpi_p = players[FromPlayerNumber];
-                    for (int i = 0; i < lpi_p.AvailableExpansions.Length; i++) lpi_p.AvailableExpansions[i] = false;
-                    if (aenc.Length > 0)
+                    Player joiningPlayer = players[FromPlayerNumber];
+                    for (int i = 0; i < joiningPlayer.AvailableExpansions.Length; i++) joiningPlayer.AvailableExpansions[i] = false;
+                    if (expansionList.Length > 0)
                     {
-                        string[] aen = aenc.Split(new char[] { '-' });
-                        foreach (string s in aen) lpi_p.AvailableExpansions[Convert.ToInt32(s)] = true;
+                        string[] expansionNumbers = expansionList.Split(new char[] { '-' });
+                        foreach (string s in expansionNumbers) joiningPlayer.AvailableExpansions[Convert.ToInt32(s)] = true;
                     }
 
                     SendPlayerUpdate(FromPlayerNumber, -1, true);
