@@ -603,7 +603,7 @@ public partial class Game
                         foreach (string Command in commandLines)
                         {
                             GameCommand com = GameCommand.CreateFromStateString(Command);
-                            if (com.Data == null || com.Data == null) continue;
+                            if (com.Data == null) continue;
                             switch (com.Type)
                             {
                                 case GameCommandType.PlaceNewShip:
