@@ -92,7 +92,7 @@ public class AIPlotLogic_Shark
 
 		if (Unit.UnitData.Immutable.OnDeathAIPIncreaseIfSharkPlotIsOn > 0)
 		{
-			FInt BaseValue = (FInt)Unit.UnitData.Immutable.OnDeathAIPIncreaseIfSharkPlotIsOn;
+			FInt BaseValue = Unit.UnitData.Immutable.OnDeathAIPIncreaseIfSharkPlotIsOn;
 			// This line is added whether or not advanced logging is on; the buffer is only written
 			// out when logging is enabled.
 			tempLogging_SharkBuffer.Add("Unit's OnDeathAIPIncreaseIfSharkPlotIsOn:").Add(BaseValue.IntValue).Add(Environment.NewLine);
