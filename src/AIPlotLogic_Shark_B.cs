@@ -75,7 +75,7 @@ public class AIPlotLogic_Shark_B {
     // region below still runs.
     if (Unit.UnitData.Immutable.OnDeathTriggersExoOfThisBudgetTimesAIPIfSharkPlotIsOn > 0 &&
       !MinorFactionLogic_ShowdownDevices.Instance.GetIsWarpGridShutDown() ) {
-      FInt BaseValue = (FInt)Unit.UnitData.Immutable.OnDeathTriggersExoOfThisBudgetTimesAIPIfSharkPlotIsOn;
+      FInt BaseValue = Unit.UnitData.Immutable.OnDeathTriggersExoOfThisBudgetTimesAIPIfSharkPlotIsOn;
 
       int AIP = Game.Instance.players[(int)PlayerIndex.Player8].AIProgressionLevelEffective;
       // FromParts(0,500) is 0.5, so AIP 200 gives a factor of 100; a base of 3 with multiplier 1.5
@@ -114,7 +114,7 @@ public class AIPlotLogic_Shark_B {
     #region OnDeathSharkPointIncreaseIfSharkPlotIsOn
     if (Unit.UnitData.Immutable.OnDeathSharkPointIncreaseIfSharkPlotIsOn > 0) {
       int OldValue = ExtraCPAStrengthCounter;
-      FInt BaseValue = (FInt)Unit.UnitData.Immutable.OnDeathSharkPointIncreaseIfSharkPlotIsOn;
+      FInt BaseValue = Unit.UnitData.Immutable.OnDeathSharkPointIncreaseIfSharkPlotIsOn;
       
       tempLogging_SharkBuffer.Add("Unit's OnDeathSharkPointIncreaseIfSharkPlotIsOn:").Add(BaseValue.IntValue).Add(Environment.NewLine);
 
