@@ -1072,8 +1072,7 @@ public static class WaveLogic
                     Configuration.Randomize(warpPlanets, Configuration.NonSimRandom);
                     // sort by in the order we want...
                 warpPlanets.Sort( ( r1, r2 ) => {
-                    int values = r1.WorkingDistanceFromTargetPlanet.CompareTo( r2.WorkingDistanceFromTargetPlanet );
-                    return values;
+                    return r1.WorkingDistanceFromTargetPlanet.CompareTo( r2.WorkingDistanceFromTargetPlanet );
                 } );
                 int distanceOfClosestPlanet = warpPlanets[ 0 ].WorkingDistanceFromTargetPlanet; 
                 Planet planet = null;
