@@ -342,8 +342,7 @@ public class AIPlanet
 
 	public FInt GetHumanLocalStrength()
 	{
-		FInt result = HumanStaticStrength + HumanMobileStrength;
-		return result;
+		return HumanStaticStrength + HumanMobileStrength;
 	}
 
 	/// <summary>
@@ -364,8 +363,7 @@ public class AIPlanet
 
 	public FInt GetAILocalStrength()
 	{
-		FInt result = AIStaticStrength + AIMobileStrength;
-		return result;
+		return AIStaticStrength + AIMobileStrength;
 	}
 
 	public void TrimHeapUsageDuringPlay(bool TrimAggressively)
