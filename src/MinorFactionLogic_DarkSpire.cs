@@ -376,7 +376,7 @@ public class MinorFactionLogic_DarkSpire
                     if ( Game.Instance.IsGameHostNonSim )
                     {
                         GameCommand command2 = GameCommand.Create( GameCommandType.AIBuyShip, false );
-                        command2.Fill( -1, (int)type, (int)0, planetToSpawnAt.PlanetNumber, spawnAt.X, spawnAt.Y, -97 );
+                        command2.Fill( -1, (int)type, 0, planetToSpawnAt.PlanetNumber, spawnAt.X, spawnAt.Y, -97 );
                         Game.Instance.RequestGameCommand( command2 );
                     }
 
