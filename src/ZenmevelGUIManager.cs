@@ -940,8 +940,8 @@ public class ZenmevelGUIManager
             Window.ReinitializeForNewGame();
             // Lobby windows stay visible across a new game; every other window is hidden after
             // being reset.
-            if ((object)Window != (object)LobbyOptions.Instance &&
-                (object)Window != (object)LobbyPlayer.Instance)
+            if (Window != LobbyOptions.Instance &&
+                Window != LobbyPlayer.Instance)
                 Window.ShouldBeDrawnNextGUIFrame = false;
         }
         this.CloseExpandedDropdownAndActiveTextbox();
