@@ -100,7 +100,7 @@ public static class HackerTypeExtentionMethods
             return;
 
         string text = "";
-        string text2 = "";
+        string surveyDistanceText = "";
 
         switch ( HackerType )
         {
@@ -243,11 +243,11 @@ public static class HackerTypeExtentionMethods
                 // than" the negated amount, e.g. -5 shows ">5"; exactly -1 shows the very-distant
                 // text.
                 if ( p.DistanceFromHiddenExodianBlade >= 0 )
-                    text2 = p.DistanceFromHiddenExodianBlade.ToString();
+                    surveyDistanceText = p.DistanceFromHiddenExodianBlade.ToString();
                 else if ( p.DistanceFromHiddenExodianBlade < -1 )
-                    text2 = ">" + ( -p.DistanceFromHiddenExodianBlade );
+                    surveyDistanceText = ">" + ( -p.DistanceFromHiddenExodianBlade );
                 else
-                    text2 = Language.Current.GetValue( "ExileSurvey_VeryDistant" );
+                    surveyDistanceText = Language.Current.GetValue( "ExileSurvey_VeryDistant" );
                 HackingLogic.Instance.RecordExileSurvey();
                 break;
         }
@@ -258,9 +258,9 @@ public static class HackerTypeExtentionMethods
             Hacker.CurrentPlanet.PreviouslyPerformedHackingTypes.Add( HackerType );
 
         // The localized key is built from the enum name, so each HackerType needs a
-        // "HackingType_<name>_SuccessText" entry; {0} takes text and {1} takes text2, both empty
+        // "HackingType_<name>_SuccessText" entry; {0} takes text and {1} takes surveyDistanceText, both empty
         // for cases that set neither.
-        ZenmevelGUIManager.Instance.AddLocalMessage( string.Format( Language.Current.GetValue( "HackingType_"+HackerType+"_SuccessText" ), text, text2 ), ColorMath.LightBlue );
+        ZenmevelGUIManager.Instance.AddLocalMessage( string.Format( Language.Current.GetValue( "HackingType_"+HackerType+"_SuccessText" ), text, surveyDistanceText ), ColorMath.LightBlue );
     }
     private static void RemoveAIDesignFromGame( ForegroundObject Hacker, ShipType corruptedType )
     {
