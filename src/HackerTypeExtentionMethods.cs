@@ -115,10 +115,10 @@ public static class HackerTypeExtentionMethods
                 // Players 8 and 9 are both scanned for constructors on the hacker's planet.
                 for ( int i = 8; i <= 9; i++ )
                 {
-                    Player player2 = Game.Instance.players[i];
-                    for ( int j = 0; j < player2.Fabricators.Count; j++ )
+                    Player aiPlayer = Game.Instance.players[i];
+                    for ( int j = 0; j < aiPlayer.Fabricators.Count; j++ )
                     {
-                        ForegroundObject fg = player2.Fabricators[j];
+                        ForegroundObject fg = aiPlayer.Fabricators[j];
 
                         if ( fg.CurrentPlanet != Hacker.CurrentPlanet )
                             continue;
@@ -133,10 +133,10 @@ public static class HackerTypeExtentionMethods
             case HackerType.AdvancedConstructorHacker:
                 for ( int i = 8; i <= 9; i++ )
                 {
-                    Player player2 = Game.Instance.players[i];
-                    for ( int j = 0; j < player2.AdvancedFactories.Count; j++ )
+                    Player aiPlayer = Game.Instance.players[i];
+                    for ( int j = 0; j < aiPlayer.AdvancedFactories.Count; j++ )
                     {
-                        ForegroundObject fg = player2.AdvancedFactories[j];
+                        ForegroundObject fg = aiPlayer.AdvancedFactories[j];
                         if ( fg.CurrentPlanet != Hacker.CurrentPlanet )
                             continue;
 
@@ -144,9 +144,9 @@ public static class HackerTypeExtentionMethods
                             HackingLogic.Instance.RecordAdvancedConstructorHack( fg.UnitData.Immutable.Type );
                     }
 
-                    for ( int j = 0; j < player2.AdvancedStarshipConstructors.Count; j++ )
+                    for ( int j = 0; j < aiPlayer.AdvancedStarshipConstructors.Count; j++ )
                     {
-                        ForegroundObject fg = player2.AdvancedStarshipConstructors[j];
+                        ForegroundObject fg = aiPlayer.AdvancedStarshipConstructors[j];
                         if ( fg.CurrentPlanet != Hacker.CurrentPlanet )
                             continue;
 
@@ -159,23 +159,23 @@ public static class HackerTypeExtentionMethods
                 List<ShipType> corruptedTypes = new List<ShipType>();
                 for ( int i = 8; i <= 9; i++ )
                 {
-                    Player player2 = Game.Instance.players[i];
+                    Player aiPlayer = Game.Instance.players[i];
                     // A type is reported once even though both players 8 and 9 get it added to
                     // their corrupted lists; corruptedTypes only collects types newly corrupted
                     // for at least one of them.
                     for ( int j = 0; j < Hacker.CurrentPlanet.AIBonusTypesTiedToThisPlanet.Count; j++ )
                     {
                         ShipType add = Hacker.CurrentPlanet.AIBonusTypesTiedToThisPlanet[j];
-                        if ( !player2.CorruptedBonusShipTypes.Contains( add ) )
+                        if ( !aiPlayer.CorruptedBonusShipTypes.Contains( add ) )
                         {
-                            player2.CorruptedBonusShipTypes.Add( add );
+                            aiPlayer.CorruptedBonusShipTypes.Add( add );
                             if ( !corruptedTypes.Contains( add ) )
                                 corruptedTypes.Add( add );
                         }
                     }
                     // Runs after this player's corrupted list changes, before designs are removed
                     // from planets.
-                    player2.ResetUnitTypes();
+                    aiPlayer.ResetUnitTypes();
                 }
                 // Designs are removed only after both AI players have recorded the corruption, so
                 // the planet list above is read intact for player 9 too.
