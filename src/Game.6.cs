@@ -57,7 +57,7 @@ public partial class Game {
                 else {
                     // While modifier slot 9 is held, this toggles network output instead of debug
                     // output. The two outputs are never left on together by this key.
-                    if (ActiveKeyBinds[9]) {
+                    if (ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder]) {
                         DebugOutputOn = false;
                         NetworkOutputOn = !NetworkOutputOn;
                     } else {
@@ -93,14 +93,14 @@ public partial class Game {
                 // With modifier slot 5 held, the step goes to the network change request instead
                 // of the simulation speed. In both cases the server makes the change; the client
                 // only asks for it.
-                if (ActiveKeyBinds[5])
+                if (ActiveKeyBinds[(int)KeyBind.ChangeTurnBufferWithSimSpeed])
                     NetworkClientWrapper.Instance.SendMessageToServer(NetworkMessageType.S_RequestNetworkChange,
                         "1");
                 else NetworkClientWrapper.Instance.SendMessageToServer(NetworkMessageType.S_RequestSpeedChange, "1");
                 break;
             case KeyBind.SimSpeedMinus:
             case KeyBind.AliasSimSpeedMinus:
-                if (ActiveKeyBinds[5])
+                if (ActiveKeyBinds[(int)KeyBind.ChangeTurnBufferWithSimSpeed])
                     NetworkClientWrapper.Instance.SendMessageToServer(NetworkMessageType.S_RequestNetworkChange,
                         "-1");
                 else NetworkClientWrapper.Instance.SendMessageToServer(NetworkMessageType.S_RequestSpeedChange, "-1");
@@ -109,7 +109,7 @@ public partial class Game {
             case KeyBind.SwitchBetweenPlanetAndGalaxyView:
                 // The view switch is ignored while modifier slot 8 is held, because slot 8 with
                 // the number keys is used for priorities below.
-                if (!ActiveKeyBinds[8]) {
+                if (!ActiveKeyBinds[(int)KeyBind.MoveInQueueOrSetPriority]) {
                     SwitchBetweenPlanetAndGalaxyView();
                     Instance.PlaySound("TabChange", SoundType.Interface);
                 }
@@ -223,7 +223,7 @@ public partial class Game {
                         .HumanControlGroups[whichBinding];
                 // Holding slot 126 or 127 edits the group's contents. Otherwise the press recalls
                 // the group.
-                if (ActiveKeyBinds[126] || ActiveKeyBinds[127]
+                if (ActiveKeyBinds[(int)KeyBind.SetControlGroup] || ActiveKeyBinds[127]
                 ) //This is for changing what is in the group to the new selection
                 {
                     // Only the local UI player's living, selected units on this planet are
@@ -245,12 +245,12 @@ public partial class Game {
                     }
 
                     //remove unselected things from the control group; if it's empty, this should have no effect
-                    if (!ActiveKeyBinds[52]) {
+                    if (!ActiveKeyBinds[(int)KeyBind.RemoveFromControlGroup]) {
                         // Without slot 50, group members that are not selected are unset first, so
                         // the group ends up equal to the selection. With slot 50 they are kept, so
                         // the selection is added to the group instead.
                         StringBuilder unset;
-                        bool is2 = ActiveKeyBinds[50];
+                        bool is2 = ActiveKeyBinds[(int)KeyBind.AddToControlGroup];
                         if (!is2) {
                             unset = new StringBuilder();
                             foreach (ForegroundObject o in groupBefore) {
@@ -272,7 +272,7 @@ public partial class Game {
 
                         //And now add the selection to the group
                         unset = new StringBuilder();
-                        bool isTight = ActiveKeyBinds[51];
+                        bool isTight = ActiveKeyBinds[(int)KeyBind.SetControlGroupExclusively];
                         foreach (ForegroundObject o in sels.Values) {
                             // Units already in the group are skipped unless slot 51 (tight) is
                             // held. The tight flag is also passed to the command, so tight
@@ -316,7 +316,7 @@ public partial class Game {
                             // omitted from group selection are picked; inverted, only the omitted
                             // ones are picked.
                             bool isInverse = ActiveKeyBinds[55];
-                            bool selectBuildingsInstead = ActiveKeyBinds[54];
+                            bool selectBuildingsInstead = ActiveKeyBinds[(int)KeyBind.AddControlGroupToSelection];
 
                             // The selection is only cleared here when slot 54 is not held. With
                             // slot 54 held, the current selection stays and the group is added to
@@ -423,7 +423,7 @@ public partial class Game {
                                 SetCurrentPlanet(newPlanet, GameSettings.RestoreZoomWhenActivatingControlGroup);
                                 // Unless slot 9 is held, the selection on the new planet is also
                                 // cleared, so only group members end up selected.
-                                if (!ActiveKeyBinds[9]) //Clear the selection when switching planets
+                                if (!ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder]) //Clear the selection when switching planets
                                 {
                                     units = Instance.LocalCurrentPlanetNonSim.FgPlayerUnits;
                                     foreach (ForegroundObject o in units)
@@ -460,53 +460,53 @@ public partial class Game {
                 break;
             case KeyBind.SetPriorityTo_0:
                 // Priorities need slot 8 held, with neither slot 9 nor slot 5 held.
-                if (priority0 != null && ActiveKeyBinds[8] &&
-                    !ActiveKeyBinds[9] && !ActiveKeyBinds[5])
+                if (priority0 != null && ActiveKeyBinds[(int)KeyBind.MoveInQueueOrSetPriority] &&
+                    !ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder] && !ActiveKeyBinds[(int)KeyBind.ChangeTurnBufferWithSimSpeed])
                     priority0.DoTypeClicked(true);
                 break;
             case KeyBind.SetPriorityTo_1:
-                if (priority1 != null && ActiveKeyBinds[8] &&
-                    !ActiveKeyBinds[9] && !ActiveKeyBinds[5])
+                if (priority1 != null && ActiveKeyBinds[(int)KeyBind.MoveInQueueOrSetPriority] &&
+                    !ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder] && !ActiveKeyBinds[(int)KeyBind.ChangeTurnBufferWithSimSpeed])
                     priority1.DoTypeClicked(true);
                 break;
             case KeyBind.SetPriorityTo_2:
-                if (priority2 != null && ActiveKeyBinds[8] &&
-                    !ActiveKeyBinds[9] && !ActiveKeyBinds[5])
+                if (priority2 != null && ActiveKeyBinds[(int)KeyBind.MoveInQueueOrSetPriority] &&
+                    !ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder] && !ActiveKeyBinds[(int)KeyBind.ChangeTurnBufferWithSimSpeed])
                     priority2.DoTypeClicked(true);
                 break;
             case KeyBind.SetPriorityTo_3:
-                if (priority3 != null && ActiveKeyBinds[8] &&
-                    !ActiveKeyBinds[9] && !ActiveKeyBinds[5])
+                if (priority3 != null && ActiveKeyBinds[(int)KeyBind.MoveInQueueOrSetPriority] &&
+                    !ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder] && !ActiveKeyBinds[(int)KeyBind.ChangeTurnBufferWithSimSpeed])
                     priority3.DoTypeClicked(true);
                 break;
             case KeyBind.SetPriorityTo_4:
-                if (priority4 != null && ActiveKeyBinds[8] &&
-                    !ActiveKeyBinds[9] && !ActiveKeyBinds[5])
+                if (priority4 != null && ActiveKeyBinds[(int)KeyBind.MoveInQueueOrSetPriority] &&
+                    !ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder] && !ActiveKeyBinds[(int)KeyBind.ChangeTurnBufferWithSimSpeed])
                     priority4.DoTypeClicked(true);
                 break;
             case KeyBind.SetPriorityTo_5:
-                if (priority5 != null && ActiveKeyBinds[8] &&
-                    !ActiveKeyBinds[9] && !ActiveKeyBinds[5])
+                if (priority5 != null && ActiveKeyBinds[(int)KeyBind.MoveInQueueOrSetPriority] &&
+                    !ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder] && !ActiveKeyBinds[(int)KeyBind.ChangeTurnBufferWithSimSpeed])
                     priority5.DoTypeClicked(true);
                 break;
             case KeyBind.SetPriorityTo_6:
-                if (priority6 != null && ActiveKeyBinds[8] &&
-                    !ActiveKeyBinds[9] && !ActiveKeyBinds[5])
+                if (priority6 != null && ActiveKeyBinds[(int)KeyBind.MoveInQueueOrSetPriority] &&
+                    !ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder] && !ActiveKeyBinds[(int)KeyBind.ChangeTurnBufferWithSimSpeed])
                     priority6.DoTypeClicked(true);
                 break;
             case KeyBind.SetPriorityTo_7:
-                if (priority7 != null && ActiveKeyBinds[8] &&
-                    !ActiveKeyBinds[9] && !ActiveKeyBinds[5])
+                if (priority7 != null && ActiveKeyBinds[(int)KeyBind.MoveInQueueOrSetPriority] &&
+                    !ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder] && !ActiveKeyBinds[(int)KeyBind.ChangeTurnBufferWithSimSpeed])
                     priority7.DoTypeClicked(true);
                 break;
             case KeyBind.SetPriorityTo_8:
-                if (priority8 != null && ActiveKeyBinds[8] &&
-                    !ActiveKeyBinds[9] && !ActiveKeyBinds[5])
+                if (priority8 != null && ActiveKeyBinds[(int)KeyBind.MoveInQueueOrSetPriority] &&
+                    !ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder] && !ActiveKeyBinds[(int)KeyBind.ChangeTurnBufferWithSimSpeed])
                     priority8.DoTypeClicked(true);
                 break;
             case KeyBind.SetPriorityTo_9:
-                if (priority9 != null && ActiveKeyBinds[8] &&
-                    !ActiveKeyBinds[9] && !ActiveKeyBinds[5])
+                if (priority9 != null && ActiveKeyBinds[(int)KeyBind.MoveInQueueOrSetPriority] &&
+                    !ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder] && !ActiveKeyBinds[(int)KeyBind.ChangeTurnBufferWithSimSpeed])
                     priority9.DoTypeClicked(true);
                 break;
             case KeyBind.OpenPlanetNotes:
@@ -677,7 +677,7 @@ public partial class Game {
                     // Slots 111 and 112 are passed on to change how the next match is cycled or
                     // selected.
                     GotoNextSelectedFromGroup(matches, localUserPlayerUnits,
-                        ActiveKeyBinds[111], ActiveKeyBinds[112]);
+                        ActiveKeyBinds[(int)KeyBind.SelectNextAddsToSelection], ActiveKeyBinds[(int)KeyBind.SelectNextSelectsAll]);
                 }
 
                 break;
@@ -699,7 +699,7 @@ public partial class Game {
                     }
 
                     GotoNextSelectedFromGroup(matches, localUserPlayerUnits,
-                        ActiveKeyBinds[111], ActiveKeyBinds[112]);
+                        ActiveKeyBinds[(int)KeyBind.SelectNextAddsToSelection], ActiveKeyBinds[(int)KeyBind.SelectNextSelectsAll]);
                 }
 
                 break;
@@ -912,7 +912,7 @@ public partial class Game {
                     }
 
                     GotoNextSelectedFromGroup(matches, localUserPlayerUnits,
-                        ActiveKeyBinds[111], ActiveKeyBinds[112]);
+                        ActiveKeyBinds[(int)KeyBind.SelectNextAddsToSelection], ActiveKeyBinds[(int)KeyBind.SelectNextSelectsAll]);
                 }
 
                 break;
@@ -928,7 +928,7 @@ public partial class Game {
                     }
 
                     GotoNextSelectedFromGroup(matches, localUserPlayerUnits,
-                        ActiveKeyBinds[111], ActiveKeyBinds[112]);
+                        ActiveKeyBinds[(int)KeyBind.SelectNextAddsToSelection], ActiveKeyBinds[(int)KeyBind.SelectNextSelectsAll]);
                 }
 
                 break;
@@ -944,7 +944,7 @@ public partial class Game {
                     }
 
                     GotoNextSelectedFromGroup(matches, localUserPlayerUnits,
-                        ActiveKeyBinds[111], ActiveKeyBinds[112]);
+                        ActiveKeyBinds[(int)KeyBind.SelectNextAddsToSelection], ActiveKeyBinds[(int)KeyBind.SelectNextSelectsAll]);
                 }
 
                 break;
@@ -960,7 +960,7 @@ public partial class Game {
                     }
 
                     GotoNextSelectedFromGroup(matches, localUserPlayerUnits,
-                        ActiveKeyBinds[111], ActiveKeyBinds[112]);
+                        ActiveKeyBinds[(int)KeyBind.SelectNextAddsToSelection], ActiveKeyBinds[(int)KeyBind.SelectNextSelectsAll]);
                 }
 
                 break;
