@@ -187,18 +187,18 @@ public partial class Game
 			// seed planets. Only the first pass below sets it again.
 			planet.HasFriendlyPathToOtherPlanet = false;
 		}
-		int num = 0;
-		int num2 = 1;
-		while (num2 > 0)
+		int hops = 0;
+		int reachedThisRound = 1;
+		while (reachedThisRound > 0)
 		{
-			num++;
-			num2 = 0;
+			hops++;
+			reachedThisRound = 0;
 			foreach (Planet item in list)
 			{
 				// Only planets on the current frontier expand, that is those whose distance equals
-				// num - 1. Obstacles and offroad planets never expand, but they can still be given
+				// hops - 1. Obstacles and offroad planets never expand, but they can still be given
 				// a distance.
-				if (item.IsObstacle || item.IsOffroad || (RequireVisibility && !item.KnownToHumans()) || (PreferFriendliness && item.ControllingPlayer > 0 && !Player.AreSameTeam(item.ControllingPlayer, PlayerToCheckFriendlinessFor)) || item.DistanceFromOtherPlanet != num - 1)
+				if (item.IsObstacle || item.IsOffroad || (RequireVisibility && !item.KnownToHumans()) || (PreferFriendliness && item.ControllingPlayer > 0 && !Player.AreSameTeam(item.ControllingPlayer, PlayerToCheckFriendlinessFor)) || item.DistanceFromOtherPlanet != hops - 1)
 				{
 					continue;
 				}
@@ -208,35 +208,35 @@ public partial class Game
 					{
 						continue;
 					}
-					linkedPlanet.DistanceFromOtherPlanet = num;
+					linkedPlanet.DistanceFromOtherPlanet = hops;
 					linkedPlanet.HasFriendlyPathToOtherPlanet = true;
-					num2++;
+					reachedThisRound++;
 				}
 			}
 		}
 		// The second pass spreads without the friendliness rule, so planets the first pass missed
 		// get a distance but no friendly-path flag. It runs at least 3 rounds past where the first
-		// pass stopped. Example: if the first pass ended with num = 5, this one keeps going until
-		// num reaches 8, even when a round reaches nothing new.
-		int num3 = num + 3;
-		num = 0;
-		num2 = 1;
-		while (num2 > 0 || num < num3)
+		// pass stopped. Example: if the first pass ended with hops = 5, this one keeps going until
+		// hops reaches 8, even when a round reaches nothing new.
+		int stopAtHops = hops + 3;
+		hops = 0;
+		reachedThisRound = 1;
+		while (reachedThisRound > 0 || hops < stopAtHops)
 		{
-			num++;
-			num2 = 0;
-			foreach (Planet item2 in list)
+			hops++;
+			reachedThisRound = 0;
+			foreach (Planet planet in list)
 			{
-				if (item2.IsObstacle || item2.IsOffroad || (RequireVisibility && !item2.KnownToHumans()) || item2.DistanceFromOtherPlanet != num - 1)
+				if (planet.IsObstacle || planet.IsOffroad || (RequireVisibility && !planet.KnownToHumans()) || planet.DistanceFromOtherPlanet != hops - 1)
 				{
 					continue;
 				}
-				foreach (Planet linkedPlanet2 in item2.LinkedPlanets)
+				foreach (Planet linkedPlanet2 in planet.LinkedPlanets)
 				{
 					if ((!RequireVisibility || linkedPlanet2.KnownToHumans()) && linkedPlanet2.DistanceFromOtherPlanet < 0)
 					{
-						linkedPlanet2.DistanceFromOtherPlanet = num;
-						num2++;
+						linkedPlanet2.DistanceFromOtherPlanet = hops;
+						reachedThisRound++;
 					}
 				}
 			}
