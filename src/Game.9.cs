@@ -470,9 +470,9 @@ else
 				}
 			}
 		}
-		bool IsShift = this.ActiveKeyBinds[129];
-		int moveType = (this.ActiveKeyBinds[130] ? 2 : (this.ActiveKeyBinds[131] ? 1 : 0));
-		int IsRightClick = (this.ActiveKeyBinds[132] ? 1 : 0);
+		bool IsShift = this.ActiveKeyBinds[(int)KeyBind.Shift];
+		int moveType = (this.ActiveKeyBinds[(int)KeyBind.OrderAsFreeRoamingDefender] ? 2 : (this.ActiveKeyBinds[(int)KeyBind.OrderAsAttackMove] ? 1 : 0));
+		int IsRightClick = (this.ActiveKeyBinds[(int)KeyBind.QueueRightClickOrder] ? 1 : 0);
 		StringBuilder group_TeleporterUsing = new StringBuilder();
 		StringBuilder disbandedGroup_TeleporterUsing = new StringBuilder();
 		StringBuilder group_NotTeleporterUsing = new StringBuilder();
@@ -1031,8 +1031,8 @@ else
 			}
 			targetBuilder.Append(attacker.FGObjectNumber);
 		}
-		int moveType = (this.ActiveKeyBinds[130] ? 2 : (this.ActiveKeyBinds[131] ? 1 : 0)); //move type
-		int modifierKeyDown = (this.ActiveKeyBinds[9] ? 1 : 0);
+		int moveType = (this.ActiveKeyBinds[(int)KeyBind.OrderAsFreeRoamingDefender] ? 2 : (this.ActiveKeyBinds[(int)KeyBind.OrderAsAttackMove] ? 1 : 0)); //move type
+		int modifierKeyDown = (this.ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder] ? 1 : 0);
 		if (groupBuilder.Length > 0)
 		{
 			GameCommand command = GameCommand.Create(GameCommandType.SetAttackTarget, false);
@@ -1072,7 +1072,7 @@ else
 	private void SendWormholeCommand(Planet DestinationPlanet, bool IsImplicitWormholeChoice)
 	{
 		List<ForegroundObject> fgplayerUnits = this.LocalCurrentPlanetNonSim.FgPlayerUnits;
-		bool modifierKeyDown = this.ActiveKeyBinds[9];
+		bool modifierKeyDown = this.ActiveKeyBinds[(int)KeyBind.QueueAttackOrWormholeOrder];
 		List<ForegroundObject> movers = new List<ForegroundObject>();
 		int slowestBoostableSpeed = 0;
 		int slowestNonBoostableSpeed = 0;
@@ -1133,7 +1133,7 @@ else
 			slowestNonBoostableSpeed = 0;
 			slowestBoostableSpeed = 0;
 		}
-		int moveType = (this.ActiveKeyBinds[130] ? 2 : (this.ActiveKeyBinds[131] ? 1 : 0));
+		int moveType = (this.ActiveKeyBinds[(int)KeyBind.OrderAsFreeRoamingDefender] ? 2 : (this.ActiveKeyBinds[(int)KeyBind.OrderAsAttackMove] ? 1 : 0));
 		if (groupBuilder.Length > 0)
 		{
 			GameCommand command = GameCommand.Create(GameCommandType.SetWormholePath, false);
