@@ -311,9 +311,9 @@ public partial class Game
 			}
 			Instance.GameSettings.Bindings.CheckKeys();
 		}
-		ShowAllSelectionCircles = ActiveKeyBinds[134];
-		ShowEnergyDisplay = ActiveKeyBinds[135];
-		ShowShipTargetingInfoDisplay = ActiveKeyBinds[136];
+		ShowAllSelectionCircles = ActiveKeyBinds[(int)KeyBind.ShowAllSelectionCircles];
+		ShowEnergyDisplay = ActiveKeyBinds[(int)KeyBind.ShowEnergyDisplay];
+		ShowShipTargetingInfoDisplay = ActiveKeyBinds[(int)KeyBind.ShowShipTargetingInfoDisplay];
 	}
 
 	private ForegroundUnitType GetTypeOfChampionSelectedIfThatIsOnlyUnitSelected()
