@@ -559,7 +559,7 @@ public partial class ForegroundObject
             return false;
 
         bool result = UnitData.Player.GalaxySettings.IsShipMovementGrouped;
-        bool heldDown = Game.Instance.ActiveKeyBinds[128];
+        bool heldDown = Game.Instance.ActiveKeyBinds[(int)KeyBind.InvertGroupMove];
         if (ControlGroup == null)
             return heldDown ? !result : result;
 
