@@ -107,7 +107,7 @@ public class KeyBindContextMenuItem : ContextMenuItem
     public override void HandleMouseover()
     {
         // The tooltip shows only while bind 189 is active.
-        if (Game.Instance.ActiveKeyBinds[189])
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.ShowContextMenuItemDescriptions])
         {
             if (this.rightClickKeyBind == KeyBind.None)
             {
