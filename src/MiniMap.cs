@@ -106,7 +106,7 @@ public class MiniMap
     public bool DrewMiniMapLastFrame = false;
     public void Render( UnityRenderer R )
     {
-        if ( this.OverridePlanet != null && !Game.Instance.ActiveKeyBinds[160] ) this.OverridePlanet = null;
+        if ( this.OverridePlanet != null && !Game.Instance.ActiveKeyBinds[(int)KeyBind.ShowHoveredPlanetOnMinimap] ) this.OverridePlanet = null;
         Planet planet = this.OverridePlanet != null ? this.OverridePlanet : (Game.Instance.ShowGalaxyView ? null : Game.Instance.LocalCurrentPlanetNonSim);
         if ( planet == null ) return;
         this.DrewMiniMapLastFrame = true;
