@@ -24,9 +24,9 @@ public class SpecialUnloadContextMenuItem : ContextMenuItem
             // Default 1. Bind 151 means effectively all, 153 means 50, 152 means 10. 153/152
             // override 151 because they are checked later.
             int AmountToTryToUnload = 1;
-            if (Game.Instance.ActiveKeyBinds[151]) AmountToTryToUnload = 99999;
-            if (Game.Instance.ActiveKeyBinds[153]) AmountToTryToUnload = 50;
-            else if (Game.Instance.ActiveKeyBinds[152]) AmountToTryToUnload = 10;
+            if (Game.Instance.ActiveKeyBinds[(int)KeyBind.SpecialUnload_UnloadAll]) AmountToTryToUnload = 99999;
+            if (Game.Instance.ActiveKeyBinds[(int)KeyBind.SpecialUnload_Unload50]) AmountToTryToUnload = 50;
+            else if (Game.Instance.ActiveKeyBinds[(int)KeyBind.SpecialUnload_Unload10]) AmountToTryToUnload = 10;
             int TransportedAvailable;
             ForegroundObjectType DesiredType = TransportedType == null ? ForegroundObjectType.None : TransportedType.Immutable.Type;
 
