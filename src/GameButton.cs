@@ -1178,7 +1178,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
             return;
           // With key bind 140 held, one unit is placed on every matching spot on the viewed planet
           // at once. Harvesters use energy capsules and exo-shields use harvesters.
-          if (shopUnitType.Immutable.CanAutoPlaceAtPlanet && Game.Instance.ActiveKeyBinds[140] && Game.Instance.LocalCurrentPlanetNonSim != null)
+          if (shopUnitType.Immutable.CanAutoPlaceAtPlanet && Game.Instance.ActiveKeyBinds[(int)KeyBind.AutoPlaceAtPlanet] && Game.Instance.LocalCurrentPlanetNonSim != null)
           {
             List<ForegroundObject> fieldListToUse = null;
             List<OtherObject> fieldToUseAsOtherObjects = null;
@@ -1226,7 +1226,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         {
           // Key bind 141 adds 5, 142 adds 10, otherwise 1. A right click makes it negative,
           // removing from the queue.
-          int queueAdjustment = Game.Instance.ActiveKeyBinds[141] ? 5 : (Game.Instance.ActiveKeyBinds[142] ? 10 : 1);
+          int queueAdjustment = Game.Instance.ActiveKeyBinds[(int)KeyBind.MetaIncreasedEffectBy5] ? 5 : (Game.Instance.ActiveKeyBinds[(int)KeyBind.MetaIncreasedEffectBy10] ? 10 : 1);
           if (!IsLeftClick)
             queueAdjustment *= -1;
           bool canBuild = false;
@@ -1406,7 +1406,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
             continue;
           // With key bind 8 held, the count is left at 0 and the fourth field gets plus or minus 1
           // instead. Otherwise the count changes by 1, 5 or 10 like a buy button.
-          if (Game.Instance.ActiveKeyBinds[ 8 ])
+          if (Game.Instance.ActiveKeyBinds[ (int)KeyBind.MoveInQueueOrSetPriority ])
           {
             GameCommand gCommand = GameCommand.Create(GameCommandType.AdjustBuyQueue, false);
             gCommand.Fill(new object[] {
@@ -1417,7 +1417,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
           }
           else
           {
-            int indexIncrement = Game.Instance.ActiveKeyBinds[141] ? 5 : (Game.Instance.ActiveKeyBinds[142] ? 10 : 1);
+            int indexIncrement = Game.Instance.ActiveKeyBinds[(int)KeyBind.MetaIncreasedEffectBy5] ? 5 : (Game.Instance.ActiveKeyBinds[(int)KeyBind.MetaIncreasedEffectBy10] ? 10 : 1);
             if (!IsLeftClick)
               indexIncrement *= -1;
             GameCommand gCommand = GameCommand.Create(GameCommandType.AdjustBuyQueue, false);
