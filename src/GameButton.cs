@@ -1554,36 +1554,28 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         }
         break;
       case GameButtonType.ShipColony:
-        Player local1 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.PopulateListboxForParentShipList( local1.ColonyShips, Language.ShipColony, false );
+        this.PopulateListboxForParentShipList( Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).ColonyShips, Language.ShipColony, false );
         break;
       case GameButtonType.ShipCommand:
-        Player local2 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.PopulateListboxForParentShipList( local2.CommandStations, Language.ShipCommand, false );
+        this.PopulateListboxForParentShipList( Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).CommandStations, Language.ShipCommand, false );
         break;
       case GameButtonType.ShipEngineer:
-        Player local3 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.PopulateListboxForParentShipList( local3.Engineers, Language.ShipEngineer, false );
+        this.PopulateListboxForParentShipList( Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).Engineers, Language.ShipEngineer, false );
         break;
       case GameButtonType.ShipMobileBuilder:
-        Player local4 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.PopulateListboxForParentShipList( local4.MobileBuilders, Language.ShipMobileBuilder, false );
+        this.PopulateListboxForParentShipList( Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).MobileBuilders, Language.ShipMobileBuilder, false );
         break;
       case GameButtonType.ShipScience:
-        Player local5 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.PopulateListboxForParentShipList( local5.ScienceLabs, Language.ShipScience, false );
+        this.PopulateListboxForParentShipList( Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).ScienceLabs, Language.ShipScience, false );
         break;
       case GameButtonType.ShipSpaceDock:
-        Player local6 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.PopulateListboxForParentShipList( local6.SpaceDocks, Language.ShipSpaceDock, false );
+        this.PopulateListboxForParentShipList( Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).SpaceDocks, Language.ShipSpaceDock, false );
         break;
       case GameButtonType.Reactors:
-        Player local7 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.PopulateListboxForParentShipList( local7.HumanReactors, Language.Reactors, false );
+        this.PopulateListboxForParentShipList( Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).HumanReactors, Language.Reactors, false );
         break;
       case GameButtonType.LowPower:
-        Player local8 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.PopulateListboxForParentShipList( local8.HumanLowPower, Language.LowPower, true );
+        this.PopulateListboxForParentShipList( Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).HumanLowPower, Language.LowPower, true );
         break;
       case GameButtonType.ConstructorQueue:
         if (this.Tag == null || !(this.Tag is ForegroundObject))
@@ -1601,8 +1593,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
           fg4.IsSelectedNonSim = false;
         break;
       case GameButtonType.ShipScouts:
-        Player local9 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.PopulateListboxForParentShipList( local9.ScoutsAndMissiles, Language.ShipScouts, false );
+        this.PopulateListboxForParentShipList( Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).ScoutsAndMissiles, Language.ShipScouts, false );
         break;
     }
     if (!(this.ClickSound != ""))
@@ -2196,40 +2187,31 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         ZenmevelGUIManager.Instance.AddLineToNextTooltip( Language.Current.GetValue("GameButton_SwitchBetweenGalaxyAndPlanetView_Tooltip"), TooltipLinePriorityType.Normal);
         break;
       case GameButtonType.ShipColony:
-        Player local1 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.ShowHoverForShipList(local1.ColonyShips, Language.ShipColony, false);
+        this.ShowHoverForShipList(Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).ColonyShips, Language.ShipColony, false);
         break;
       case GameButtonType.ShipCommand:
-        Player local2 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.ShowHoverForShipList(local2.CommandStations, Language.ShipCommand, false);
+        this.ShowHoverForShipList(Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).CommandStations, Language.ShipCommand, false);
         break;
       case GameButtonType.ShipEngineer:
-        Player local3 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.ShowHoverForShipList(local3.Engineers, Language.ShipEngineer, false);
+        this.ShowHoverForShipList(Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).Engineers, Language.ShipEngineer, false);
         break;
       case GameButtonType.ShipMobileBuilder:
-        Player local4 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.ShowHoverForShipList(local4.MobileBuilders, Language.ShipMobileBuilder, false);
+        this.ShowHoverForShipList(Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).MobileBuilders, Language.ShipMobileBuilder, false);
         break;
       case GameButtonType.ShipScience:
-        Player local5 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.ShowHoverForShipList(local5.ScienceLabs, Language.ShipScience, false);
+        this.ShowHoverForShipList(Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).ScienceLabs, Language.ShipScience, false);
         break;
       case GameButtonType.ShipSpaceDock:
-        Player local6 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.ShowHoverForShipList(local6.SpaceDocks, Language.ShipSpaceDock, false);
+        this.ShowHoverForShipList(Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).SpaceDocks, Language.ShipSpaceDock, false);
         break;
       case GameButtonType.Reactors:
-        Player local7 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.ShowHoverForShipList(local7.HumanReactors, Language.Reactors, false);
+        this.ShowHoverForShipList(Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).HumanReactors, Language.Reactors, false);
         break;
       case GameButtonType.LowPower:
-        Player local8 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.ShowHoverForShipList(local8.HumanLowPower, Language.LowPower, true);
+        this.ShowHoverForShipList(Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).HumanLowPower, Language.LowPower, true);
         break;
       case GameButtonType.ShipScouts:
-        Player local9 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-        this.ShowHoverForShipList(local9.ScoutsAndMissiles, Language.ShipScouts, false);
+        this.ShowHoverForShipList(Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).ScoutsAndMissiles, Language.ShipScouts, false);
         break;
     }
   }
@@ -2751,8 +2733,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         case GameButtonType.ShipColony:
         {
           step = 56;
-          Player local1 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-          int count = local1.ColonyShips.Count;
+          int count = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).ColonyShips.Count;
           // Group buttons turn on and off every frame from their live count, and show it with
           // thousands separators, such as "1,204".
           this.IsEnabled = count > 0;
@@ -2768,8 +2749,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         case GameButtonType.ShipCommand:
         {
           step = 58;
-          Player local1 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-          int count = local1.CommandStations.Count;
+          int count = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).CommandStations.Count;
           this.IsEnabled = count > 0;
           if ( this.IsEnabled )
           {
@@ -2783,8 +2763,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         case GameButtonType.ShipEngineer:
         {
           step = 60;
-          Player local1 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-          int count = local1.Engineers.Count;
+          int count = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).Engineers.Count;
           this.IsEnabled = count > 0;
           if ( this.IsEnabled )
           {
@@ -2798,8 +2777,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         case GameButtonType.ShipMobileBuilder:
         {
           step = 62;
-          Player local1 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-          int count = local1.MobileBuilders.Count;
+          int count = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).MobileBuilders.Count;
           this.IsEnabled = count > 0;
           if ( this.IsEnabled )
           {
@@ -2813,8 +2791,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         case GameButtonType.ShipScience:
         {
           step = 64;
-          Player local1 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-          int count = local1.ScienceLabs.Count;
+          int count = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).ScienceLabs.Count;
           this.IsEnabled = count > 0;
           if ( this.IsEnabled )
           {
@@ -2828,8 +2805,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         case GameButtonType.ShipSpaceDock:
         {
           step = 66;
-          Player local1 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-          int count = local1.SpaceDocks.Count;
+          int count = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).SpaceDocks.Count;
           this.IsEnabled = count > 0;
           if ( this.IsEnabled )
           {
@@ -2843,8 +2819,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         case GameButtonType.Reactors:
         {
           step = 68;
-          Player local1 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-          int count = local1.HumanReactors.Count;
+          int count = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).HumanReactors.Count;
           this.IsEnabled = count > 0;
           if ( this.IsEnabled )
           {
@@ -2858,8 +2833,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         case GameButtonType.LowPower:
         {
           step = 70;
-          Player local1 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-          int count = local1.HumanLowPower.Count;
+          int count = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).HumanLowPower.Count;
           this.IsEnabled = count > 0;
           if ( this.IsEnabled )
           {
@@ -2873,8 +2847,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         case GameButtonType.ShipScouts:
         {
           step = 74;
-          Player local1 = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor );
-          int count = local1.ScoutsAndMissiles.Count;
+          int count = Game.Instance.GetLocalPlayer( GetLocalPlayerCallType.WhichPlayerIsThisProcessShowingTheUIFor ).ScoutsAndMissiles.Count;
           this.IsEnabled = count > 0;
           if ( this.IsEnabled )
           {
