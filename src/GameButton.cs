@@ -26,8 +26,8 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
 
   private static GameButton.GameButtonImage[] typeImages = new GameButton.GameButtonImage[32];
   private static GameButton.GameButtonImage[] typeAltImages = new GameButton.GameButtonImage[32];
-  private static GameButton.GameButtonImage[] buyTypeImages = new GameButton.GameButtonImage[2291];
-  private static GameButton.GameButtonImage[] queueTypeImages = new GameButton.GameButtonImage[2291];
+  private static GameButton.GameButtonImage[] buyTypeImages = new GameButton.GameButtonImage[(int)ForegroundObjectType.Length];
+  private static GameButton.GameButtonImage[] queueTypeImages = new GameButton.GameButtonImage[(int)ForegroundObjectType.Length];
   private static GameButton.GameButtonImage[] techTypeImages = new GameButton.GameButtonImage[407];
   private static GameButton.GameButtonImage[] techTypeCheckedImages = new GameButton.GameButtonImage[407];
 
