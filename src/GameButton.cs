@@ -356,7 +356,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
                     break;
                   }
                   gb = Game.Instance.ButtonRows[row][col];
-                  gb.Tag = (object)shopUnitType;
+                  gb.Tag = shopUnitType;
                   gb.SecondaryTag = null;
                   gb.ParentButton = this;
                   gb.Type = GameButtonType.BuyType;
@@ -377,8 +377,8 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
                       else
                       {
                         gb = Game.Instance.ButtonRows[row][col];
-                        gb.Tag = (object)shopUnitType;
-                        gb.SecondaryTag = (object)( col - 1 );
+                        gb.Tag = shopUnitType;
+                        gb.SecondaryTag = col - 1;
                         gb.ParentButton = this;
                         gb.Type = GameButtonType.BuyType;
                       }
@@ -398,7 +398,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
                       if ( virtualTemplate.ParentShipType == shopUnitType.Immutable.Type )
                       {
                         gb = Game.Instance.ButtonRows[row][col];
-                        gb.Tag = (object)shopUnitType;
+                        gb.Tag = shopUnitType;
                         gb.SecondaryTag = -( negativeTagOffset + virtualTemplateCounter );
                         gb.ParentButton = this;
                         gb.Type = GameButtonType.BuyType;
@@ -458,7 +458,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
                       break;
                     }
                     gb = Game.Instance.ButtonRows[row][col];
-                    gb.Tag = (object)shopUnitType;
+                    gb.Tag = shopUnitType;
                     gb.SecondaryTag = null;
                     gb.ParentButton = this;
                     gb.Type = GameButtonType.BuyType;
@@ -518,7 +518,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
                     break;
                   }
                   gb = Game.Instance.ButtonRows[row][col];
-                  gb.Tag = (object) shopUnitType;
+                  gb.Tag = shopUnitType;
                   gb.SecondaryTag = null;
                   gb.ParentButton = this;
                   gb.Type = GameButtonType.BuyType;
@@ -550,13 +550,13 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
           // 1 so items never land on them.
           GameButton gButton = Game.Instance.ButtonRows[2][0];
           gButton.ParentButton = this;
-          gButton.Tag = (object) 1;
+          gButton.Tag = 1;
           gButton.SecondaryTag = null;
           gButton.Type = GameButtonType.Scroll;
           gButton.Image = Game.Instance.GetGameImage( "BuyQueuePlay", TextureWrapMode.Clamp );
           gButton = Game.Instance.ButtonRows[3][0];
           gButton.ParentButton = this;
-          gButton.Tag = (object) 3;
+          gButton.Tag = 3;
           gButton.SecondaryTag = null;
           gButton.Type = GameButtonType.Scroll;
           gButton.Image = Game.Instance.GetGameImage("BuyQueueOnce", TextureWrapMode.Clamp);
@@ -600,7 +600,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
                   if (omniUnitType.Immutable.Type != ForegroundObjectType.Fighter || omniRow <= 2)
                   {
                     gButton = Game.Instance.ButtonRows[omniRow][omniCol];
-                    gButton.Tag = (object) omniUnitType;
+                    gButton.Tag = omniUnitType;
                     gButton.SecondaryTag = null;
                     gButton.ParentButton = this;
                     gButton.Type = GameButtonType.BuyType;
@@ -614,13 +614,13 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
           }
           gButton = Game.Instance.ButtonRows[2][11];
           gButton.ParentButton = this;
-          gButton.Tag = (object) 2;
+          gButton.Tag = 2;
           gButton.SecondaryTag = null;
           gButton.Type = GameButtonType.Scroll;
           gButton.Image = Game.Instance.GetGameImage("BuyQueuePlay", TextureWrapMode.Clamp);
           gButton = Game.Instance.ButtonRows[3][11];
           gButton.ParentButton = this;
-          gButton.Tag = (object) 4;
+          gButton.Tag = 4;
           gButton.SecondaryTag = null;
           gButton.Type = GameButtonType.Scroll;
           gButton.Image = Game.Instance.GetGameImage("BuyQueueOnce", TextureWrapMode.Clamp);
@@ -736,7 +736,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
                 if (Game.Instance.ButtonRows[newRow].Length <= col)
                   break;
                 localGB = Game.Instance.ButtonRows[newRow][col];
-                localGB.Tag = (object) separatedType;
+                localGB.Tag = separatedType;
                 localGB.SecondaryTag = null;
                 localGB.Type = GameButtonType.TechType;
                 // The check mark shows techs already unlocked. Those are disabled, as are ones
@@ -766,7 +766,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
     }
     catch (Exception ex)
     {
-      ZenmevelDebugging.ZenmevelDebugLog("GameButton InitializeType exception occurred in switch statement, type: " + (object) this.type, Verbosity.Displayed);
+      ZenmevelDebugging.ZenmevelDebugLog("GameButton InitializeType exception occurred in switch statement, type: " + this.type, Verbosity.Displayed);
       // Logged with the button type, then rethrown so the caller still sees the failure.
       throw ex;
     }
@@ -977,7 +977,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
             && !typeTech.GetHasSubTypesAvailableForPlanet( Game.Instance.selectedObjs[ 0 ].CurrentPlanet ) )
             continue;
           gb = position1Set[categoryIndex];
-          gb.Tag = (object) techType;
+          gb.Tag = techType;
           gb.SecondaryTag = null;
           gb.Type = GameButtonType.TechTypeCategory;
           gb.ParentButton = this;
@@ -1048,7 +1048,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
             }
           }
           gButton = Game.Instance.ButtonRows[1][buttonIndex];
-          gButton.Tag = (object) buyCategory;
+          gButton.Tag = buyCategory;
           gButton.SecondaryTag = null;
           gButton.ParentButton = this;
           if ( category == BuyCategory.Omnipotent )
@@ -1068,7 +1068,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
             {
               Buy overflowBuy = DatabaseContent.BuyCategories[ (int)buyCategory.OverflowCategory ];
               gButton = Game.Instance.ButtonRows[1][buttonIndex];
-              gButton.Tag = (object)overflowBuy;
+              gButton.Tag = overflowBuy;
               gButton.SecondaryTag = null;
               gButton.ParentButton = this;
               gButton.Type = GameButtonType.BuyTypeCategory;
@@ -1094,14 +1094,14 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
           else
           {
             gButton = buttonRow[buttonIndex];
-            gButton.Tag = (object)firstSelected;
+            gButton.Tag = firstSelected;
             gButton.SecondaryTag = null;
             gButton.Type = GameButtonType.BuyQueueType;
             gButton.IsEnabled = true;
             ++buttonIndex;
           }
           gButton = buttonRow[buttonIndex];
-          gButton.Tag = (object)firstSelected;
+          gButton.Tag = firstSelected;
           gButton.SecondaryTag = null;
           gButton.Type = GameButtonType.BuyQueuePlayPause;
           gButton.IsEnabled = true;
@@ -1134,10 +1134,10 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
                 if (buttonIndex >= buttonRow.Length)
                   break;
                 gButton = buttonRow[buttonIndex];
-                gButton.Tag = (object)queueItem;
+                gButton.Tag = queueItem;
                 gButton.SecondaryTag = null;
                 if (queueItem.TemplateIndex != -1)
-                  gButton.SecondaryTag = (object)queueItem.TemplateIndex;
+                  gButton.SecondaryTag = queueItem.TemplateIndex;
                 gButton.Type = GameButtonType.BuyQueueItemDisplay;
                 gButton.IsEnabled = true;
               }
@@ -1155,7 +1155,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
               if (buttonIndex >= buttonRow.Length)
                 break;
               gButton = buttonRow[buttonIndex];
-              gButton.Tag = (object)fgObject2;
+              gButton.Tag = fgObject2;
               gButton.SecondaryTag = null;
               gButton.Type = GameButtonType.ConstructorQueue;
               gButton.IsEnabled = true;
@@ -1495,7 +1495,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
             }
             ++giftableCount;
           }
-          Game.Instance.PopupListbox.AddItem( new GameListboxItem( ListboxItemType.GiftShips, (object)giveablePlayer, giveablePlayer.Name + (window <= 0 ? "" : " (" + Language.Current.GetValue("CanGift") + giftableCount + " / " + window + ")") ) );
+          Game.Instance.PopupListbox.AddItem( new GameListboxItem( ListboxItemType.GiftShips, giveablePlayer, giveablePlayer.Name + (window <= 0 ? "" : " (" + Language.Current.GetValue("CanGift") + giftableCount + " / " + window + ")") ) );
         }
         GameButtonWindow gameButtonWindow = this.GetGameButtonWindow();
         ZenmevelPoint point;
@@ -1665,7 +1665,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
       Game.Instance.PopupListbox.StartAddingItems( Title, (IGameButton)this );
 
       string text = Language.BAll + " (" + numAll + ")";
-      Game.Instance.PopupListbox.AddItem( new GameListboxItem( ListboxItemType.ExecuteDelegate, ( object ) new ZenmevelProcedureDelegate( delegate
+      Game.Instance.PopupListbox.AddItem( new GameListboxItem( ListboxItemType.ExecuteDelegate, new ZenmevelProcedureDelegate( delegate
       {
         Game.Instance.PopupListbox.ClearItems();
         this.PopulateListboxForShipList( Ships, Title, null, true, true ); //all
@@ -1677,7 +1677,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         // value.
         ForegroundUnitType unitTypeForDelegate = unitType;
         text = unitType.Immutable.ShortName + " (" + GameButton.PopulateListboxForParentShipList_UnitTypeCounts[ unitType ] + ")";
-        Game.Instance.PopupListbox.AddItem( new GameListboxItem( ListboxItemType.ExecuteDelegate, ( object ) new ZenmevelProcedureDelegate( delegate
+        Game.Instance.PopupListbox.AddItem( new GameListboxItem( ListboxItemType.ExecuteDelegate, new ZenmevelProcedureDelegate( delegate
         {
           Game.Instance.PopupListbox.ClearItems();
           // A type picked from the low-power list shows only its low-power ships. From other lists
@@ -1689,14 +1689,14 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
       if ( !IsForLowPowerList )
       {
         text = Language.ParentShipListLowPower + " (" + NumLowPower + ")";
-        Game.Instance.PopupListbox.AddItem( new GameListboxItem( ListboxItemType.ExecuteDelegate, ( object ) new ZenmevelProcedureDelegate( delegate
+        Game.Instance.PopupListbox.AddItem( new GameListboxItem( ListboxItemType.ExecuteDelegate, new ZenmevelProcedureDelegate( delegate
         {
           Game.Instance.PopupListbox.ClearItems();
           this.PopulateListboxForShipList( Ships, Title, null, true, false ); //only low power
         } ), text ) );
 
         text = Language.ParentShipListNonLowPower + " (" + numNonLowPower + ")";
-        Game.Instance.PopupListbox.AddItem( new GameListboxItem( ListboxItemType.ExecuteDelegate, ( object ) new ZenmevelProcedureDelegate( delegate
+        Game.Instance.PopupListbox.AddItem( new GameListboxItem( ListboxItemType.ExecuteDelegate, new ZenmevelProcedureDelegate( delegate
         {
           Game.Instance.PopupListbox.ClearItems();
           this.PopulateListboxForShipList( Ships, Title, null, false, true ); //only non low power
@@ -1737,7 +1737,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
       if ( !AllowNonLowPower && Ship.IsBuyQueueEnabled )
         continue;
       addendumString = this.GetShipAddendumString( Ship );
-      Game.Instance.PopupListbox.AddItem( new GameListboxItem( ListboxItemType.GotoShip, ( object ) Ship, (object)this, "#" + shipNumber + ":     " 
+      Game.Instance.PopupListbox.AddItem( new GameListboxItem( ListboxItemType.GotoShip, Ship, this, "#" + shipNumber + ":     " 
           + ( Ship.CurrentPlanet == null ? ( Ship.TransportingObject != null && Ship.TransportingObject.CurrentPlanet != null ? Ship.TransportingObject.CurrentPlanet.Name : "" ) : Ship.CurrentPlanet.Name )
           + "    " + Ship.UnitData.Immutable.TypeName + (addendumString != "" ? " - " + addendumString : "") ) );
       ++shipNumber;
@@ -2165,7 +2165,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
               queueText += "\n";
             // Only the first queue item shows built/scheduled. Later items show just the scheduled
             // count.
-            queueText = queueText + DatabaseContent.FgPrototypes[(int)buyQueueItem.TypeToBuild].UnitData.Immutable.ShortName + "     (" + (isFirstItem ? buyQueueItem.NumberBuilt + "/" + (object)buyQueueItem.NumberScheduled : buyQueueItem.NumberScheduled.ToString()) + ")";
+            queueText = queueText + DatabaseContent.FgPrototypes[(int)buyQueueItem.TypeToBuild].UnitData.Immutable.ShortName + "     (" + (isFirstItem ? buyQueueItem.NumberBuilt + "/" + buyQueueItem.NumberScheduled : buyQueueItem.NumberScheduled.ToString()) + ")";
             isFirstItem = false;
             ++itemCount;
           }
