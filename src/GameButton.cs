@@ -1113,7 +1113,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
             isVisible = true;
             foreach (ForegroundObject foreground in Game.Instance.selectedObjs)
             {
-              if ((object) foreground == (object) firstSelected)
+              if (foreground == firstSelected)
                 continue;
               else if ( !firstSelected.AreBuyQueuesIdentical( foreground.BuyQueue ) )
               {
