@@ -470,7 +470,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
                 bool firstShipType = true;
                 // Each page holds 20 columns. Columns before PageOffset * 20 are counted but not
                 // placed, which shows the later page of an overflow category.
-                int ind = (int) buy.PageOffset * 20;
+                int ind = buy.PageOffset * 20;
                 int sub = 0;
                 ShipType previousType = ShipType.None;
                 bool needsToApplyColOffset = true;
@@ -1058,7 +1058,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
           // The queue goes one row below the deepest row the open category filled. With no
           // highlighted category it sits at row 3.
           if ( gButton.IsHighlighted )
-            queueRow = (int)gButton.MaxShopY;
+            queueRow = gButton.MaxShopY;
           ++buttonIndex;
           if ( buyCategory.OverflowCategory != BuyCategory.None )
           {
@@ -1073,7 +1073,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
               gButton.ParentButton = this;
               gButton.Type = GameButtonType.BuyTypeCategory;
               if ( gButton.IsHighlighted )
-                queueRow = (int)gButton.MaxShopY;
+                queueRow = gButton.MaxShopY;
               ++buttonIndex;
             }
           }
@@ -1622,7 +1622,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
         // Ships not on a planet, and not carried by a transport on a planet, are skipped, as are
         // dead ones. The same rule is used in every list and in the hover text.
         if ( (!(Ship.CurrentPlanet != null) && !(Ship.TransportingObject != null && Ship.TransportingObject.CurrentPlanet != null))
-          || (int)Ship.Health <= 0 )
+          || Ship.Health <= 0 )
           continue;
         ++numAll;
         if ( Ship.IsBuyQueueEnabled )
@@ -1728,7 +1728,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
     foreach ( ForegroundObject Ship in Ships )
     {
       if ( (!( Ship.CurrentPlanet != null ) && !( Ship.TransportingObject != null && Ship.TransportingObject.CurrentPlanet != null ) )
-        || (int) Ship.Health <= 0 )
+        || Ship.Health <= 0 )
         continue;
       if ( UnitType != null && !(Ship.UnitData == UnitType))
         continue;
@@ -1892,7 +1892,7 @@ public class GameButton : IGameButton, IBoundedSelfRenderer
     foreach (ForegroundObject Ship in Ships)
     {
       if ((!(Ship.CurrentPlanet != null) && !(Ship.TransportingObject != null && Ship.TransportingObject.CurrentPlanet != null))
-          || (int)Ship.Health <= 0)
+          || Ship.Health <= 0)
         continue;
       ++numAll;
       if (Ship.IsBuyQueueEnabled)
