@@ -21,7 +21,7 @@ public class AIPlayer
 
 	public int Team = 1;
 
-	public ForegroundUnitType[] UnitTypes = new ForegroundUnitType[2291];
+	public ForegroundUnitType[] UnitTypes = new ForegroundUnitType[(int)ForegroundObjectType.Length];
 
 	public List<Pair<AIPlot, int>> EnabledPlots = new List<Pair<AIPlot, int>>();
 
@@ -43,7 +43,7 @@ public class AIPlayer
 		AIDifficulty = p.AIDifficulty;
 		HandicapInteger = p.HandicapInteger;
 		Team = p.Team;
-		for (int i = 0; i < 2291; i++)
+		for (int i = 0; i < (int)ForegroundObjectType.Length; i++)
 		{
 			ForegroundUnitTypeImmutable foregroundUnitTypeImmutable = DatabaseContent.ImmutableUnitTypes[i];
 			if (foregroundUnitTypeImmutable != null)
