@@ -456,7 +456,7 @@ public class AISubroutineTypeData
     /// <summary>
     /// Shared scratch weights for PickUnitTypeForDrone, indexed by position in the candidate list.
     /// </summary>
-    readonly static int[] PickUnitTypeForDrone_ChanceByListIndex = new int[2291];
+    readonly static int[] PickUnitTypeForDrone_ChanceByListIndex = new int[(int)ForegroundObjectType.Length];
 
     public readonly string Name = "";
     /// <summary>
