@@ -67,7 +67,7 @@ public class AIUnitRollup
 
 	public static bool LOG_AIDEFENSIVE = false;
 
-    public int[] AlliedShipTypeCounts = new int[2291];
+    public int[] AlliedShipTypeCounts = new int[(int)ForegroundObjectType.Length];
     public int[] AlliedShipShipTypeCounts = new int[257];
 
 	public AIUnitRollup EnemyRollup = null;
