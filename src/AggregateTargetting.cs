@@ -88,7 +88,7 @@ public static class AggregateTargetting {
                 listsForPlayers = targettingLeaderListsByPlayerPlanetAndType[fgObject.UnitData.PlayerNumber] = new FastForegroundObjectDump[MAX_PLANET_COUNT][];
             FastForegroundObjectDump[] listsForPlanets = listsForPlayers[fgObject.CurrentPlanet.PlanetNumber];
             if ( listsForPlanets == null )
-                listsForPlanets = listsForPlayers[fgObject.CurrentPlanet.PlanetNumber] = new FastForegroundObjectDump[2291];
+                listsForPlanets = listsForPlayers[fgObject.CurrentPlanet.PlanetNumber] = new FastForegroundObjectDump[(int)ForegroundObjectType.Length];
             FastForegroundObjectDump listForTypes = listsForPlanets[(int)fgObject.UnitData.Immutable.Type];
             if ( listForTypes == null )
                 listForTypes = listsForPlanets[(int)fgObject.UnitData.Immutable.Type] = new FastForegroundObjectDump( STARTING_LIST_SIZE );
