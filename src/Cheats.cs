@@ -630,10 +630,10 @@ public class Cheats {
         }
       }else if (Text == Language.Current.GetValue("Cheat_SpawnAll")) {
         ForegroundObject fgo;
-        // Walks every object type index below 2291. It skips types that are not player units,
+        // Walks every object type index below ForegroundObjectType.Length. It skips types that are not player units,
         // types with no prototype, and types tied to an expansion that is not enabled. Expansion 0
         // is treated as always available.
-        for (ForegroundObjectType fgObject = ForegroundObjectType.None; (int)fgObject < 2291; fgObject++) {
+        for (ForegroundObjectType fgObject = ForegroundObjectType.None; fgObject < ForegroundObjectType.Length; fgObject++) {
           if (!DatabaseContent.FgObjectIsPlayerUnit[(int)fgObject]) continue;
           fgo = DatabaseContent.FgPrototypes[(int)fgObject];
           if (fgo == null) continue;
@@ -784,7 +784,7 @@ public class Cheats {
           BuyShip( ForegroundObjectType.Reptite, 8, Planet.PlanetNumber, LocationToSpawnOnPerhaps );
         }else if (Text == Language.Current.GetValue("Cheat_SpawnAllSpirecraft")) {
           ForegroundObject fgo;
-          for (ForegroundObjectType fgObject = ForegroundObjectType.None; (int)fgObject < 2291; fgObject++) {
+          for (ForegroundObjectType fgObject = ForegroundObjectType.None; fgObject < ForegroundObjectType.Length; fgObject++) {
             if (!DatabaseContent.FgObjectIsPlayerUnit[(int)fgObject]) continue;
             fgo = DatabaseContent.FgPrototypes[(int)fgObject];
             if (fgo == null) continue;
