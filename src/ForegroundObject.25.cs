@@ -17,7 +17,7 @@ public partial class ForegroundObject {
 	/// <summary>
 	/// Fixed-size table of per-type animators; a type's index must stay below this length.
 	/// </summary>
-	public static readonly ForegroundObjectAnimator[] TypeAnimators = new ForegroundObjectAnimator[2291];
+	public static readonly ForegroundObjectAnimator[] TypeAnimators = new ForegroundObjectAnimator[(int)ForegroundObjectType.Length];
 	public static readonly List<FarZoomIcon> AllFarZoomIcons = new List<FarZoomIcon>();
 	public static readonly Dictionary<Color, FarZoomIcon[]> ColorTypeFarZoomIcons = new Dictionary<Color, FarZoomIcon[]>();
 	public static GameImage StrongForceFieldImage = null, WeakForceFieldImage = null, CounterShotImage = null, EngineeringRangeImage = null, ShipBasedForceFieldImage = null, TemporaryInvincibilityForceFieldImage = null,
