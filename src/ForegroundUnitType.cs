@@ -9,7 +9,7 @@ using System.Linq;
 
 public class ForegroundUnitType
 {
-    private const int UnitTypeSlotCount = 2291;
+    private const int UnitTypeSlotCount = (int)ForegroundObjectType.Length;
     private const int ImpulseReactiveShotMaximumMultiplier = 2500;
 
     public Player Player;
