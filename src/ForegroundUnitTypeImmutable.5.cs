@@ -234,7 +234,7 @@ public partial class ForegroundUnitTypeImmutable {
 				ForegroundObjectType foType = (ForegroundObjectType)Enum.Parse( typeof( ForegroundObjectType ), prerequisiteStr );
 				// Parsed values outside 1..2290 are rejected, so None and anything past the valid
 				// range never become the name or description source.
-				if ( (int)foType <= 0 || (int)foType >= 2291 ) { 
+				if ( (int)foType <= 0 || (int)foType >= (int)ForegroundObjectType.Length ) { 
 					return;
 				}
                 LoadedDescriptionType = foType;
@@ -565,7 +565,7 @@ public partial class ForegroundUnitTypeImmutable {
 			string toFind = Type + "II";
 			try {
 				ForegroundObjectType bbm = (ForegroundObjectType)System.Enum.Parse( typeof( ForegroundObjectType ), toFind );
-				if ( (int)bbm <= 0 || (int) bbm >= 2291 ) { 
+				if ( (int)bbm <= 0 || (int) bbm >= (int)ForegroundObjectType.Length ) { 
 					return null;
 				}
 				ForegroundUnitType ut = DatabaseContent.UnitTypes[ (int)bbm ];
