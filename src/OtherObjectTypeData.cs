@@ -36,10 +36,10 @@ public class OtherObjectTypeData
     public bool NeedsShotData = false;
     public bool NeedsWormholeData = false;
     /// <summary>
-    /// Indexed by the ForegroundObjectType value. The fixed length of 2291 must stay larger than
+    /// Indexed by the ForegroundObjectType value. The length, ForegroundObjectType.Length, must stay larger than
     /// the highest enum value that gets stored here.
     /// </summary>
-    public static OtherObjectTypeData[] List = new OtherObjectTypeData[2291];
+    public static OtherObjectTypeData[] List = new OtherObjectTypeData[(int)ForegroundObjectType.Length];
     public OtherObjectTypeData(ForegroundObjectType Type)
     {
         this.Type = Type;
