@@ -310,10 +310,10 @@ public class PlanetUnitRollup {
     /// </summary>
     public Dictionary<int,bool> ContainedFGObjectNumbers = new Dictionary<int,bool>();
     /// <summary>
-    /// Indexed by (int)ForegroundObjectType, so every type value must be below 2291. Slots stay
+    /// Indexed by (int)ForegroundObjectType, so every type value must be below ForegroundObjectType.Length. Slots stay
     /// null until the first ally of that type is added.
     /// </summary>
-    public List<ForegroundObject>[] AlliedShipsByType = new List<ForegroundObject>[2291];
+    public List<ForegroundObject>[] AlliedShipsByType = new List<ForegroundObject>[(int)ForegroundObjectType.Length];
     /// <summary>
     /// Each slot counts down by one in Recalculate until it reaches zero. Slot 8 counts down only
     /// on the first simulation cycle of each game second.
