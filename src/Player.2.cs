@@ -95,11 +95,11 @@ public partial class Player {
     public Buy[] AIBuyCategoriesWave = new Buy[226];
     public Buy[] AIBuyCategoriesBase = new Buy[226];
     /// <summary>
-    /// UnitTypes and UnitTypeCounts are indexed by ForegroundObjectType and must share the 2291
-    /// length that ResetUnitTypes loops over.
+    /// UnitTypes and UnitTypeCounts are indexed by ForegroundObjectType and must share the length,
+    /// ForegroundObjectType.Length, that ResetUnitTypes loops over.
     /// </summary>
-    public ForegroundUnitType[] UnitTypes = new ForegroundUnitType[2291];
-    public int[] UnitTypeCounts = new int[2291];
+    public ForegroundUnitType[] UnitTypes = new ForegroundUnitType[(int)ForegroundObjectType.Length];
+    public int[] UnitTypeCounts = new int[(int)ForegroundObjectType.Length];
     public int[] ShipTypeCounts = new int[257];
 
     public int PositiveEnergy;
@@ -291,7 +291,7 @@ public partial class Player {
         //This code ONLY creates ones that I 100% know that I don't have. All others are considered uninitialized. I am doing this to get rid of
         // a lot of allocations.
         if (UnitTypes[1] == null) {
-            for (int i = 0; i < 2291; i++) {
+            for (int i = 0; i < (int)ForegroundObjectType.Length; i++) {
                 // Entries without an immutable source stay null in UnitTypes, so every reader of
                 // UnitTypes must skip nulls.
                 ForegroundUnitTypeImmutable source = DatabaseContent.ImmutableUnitTypes[i]; if (source == null) continue;
