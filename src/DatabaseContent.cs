@@ -1136,7 +1136,7 @@ public class DatabaseContent
 			row.AddCell( fg.UnitData.ArmorRating.ToString( "#,##0" ), "s27" );
 			row.AddCell( HullTypeData.Dictionary[(int)fg.UnitData.Immutable.HullType].Name, "s27" );
 			// Engine health at or above 200,000,000 is printed as Inf instead of a number.
-			row.AddCell( fg.UnitData.EngineHealth >= 200000000 ? "Inf" : fg.UnitData.EngineHealth.ToString( "#,##0" ), "s27" );
+			row.AddCell( fg.UnitData.EngineHealth >= ForegroundObject.INFINITE_ENGINE_HEALTH ? "Inf" : fg.UnitData.EngineHealth.ToString( "#,##0" ), "s27" );
 			row.AddCell( fg.UnitData.MetalCost.ToString( "#,##0" ), "s27" );
 			row.AddCell( fg.UnitData.EnergyUse.ToString( "#,##0" ), "s27" );
 			row.AddCell( fg.UnitData.Immutable.BaseShipCap.ToString( "#,##0" ), "s27" );
@@ -1242,7 +1242,7 @@ public class DatabaseContent
 			row.AddCell( fg.UnitData.MaxHealth.ToString( "#,##0" ), "s27" );
 			row.AddCell( fg.UnitData.ArmorRating.ToString( "#,##0" ), "s27" );
 			row.AddCell( HullTypeData.Dictionary[(int)fg.UnitData.Immutable.HullType].Name, "s27" );
-			row.AddCell( fg.UnitData.EngineHealth >= 200000000 ? "Inf" : fg.UnitData.EngineHealth.ToString( "#,##0" ), "s27" );
+			row.AddCell( fg.UnitData.EngineHealth >= ForegroundObject.INFINITE_ENGINE_HEALTH ? "Inf" : fg.UnitData.EngineHealth.ToString( "#,##0" ), "s27" );
 			row.AddCell( fg.UnitData.MetalCost.ToString( "#,##0" ), "s27" );
 			row.AddCell( fg.UnitData.EnergyUse.ToString( "#,##0" ), "s27" );
 			row.AddCell( fg.UnitData.Immutable.BaseShipCap.ToString( "#,##0" ), "s27" );
