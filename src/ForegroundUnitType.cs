@@ -684,7 +684,7 @@ public class ForegroundUnitType
                     + Language.Current.GetValue("UnitStatsA2")
                     + MaxHealth.ToString("#,##0")
                     + Language.Current.GetValue("UnitStatsA5")
-                    + ((EngineHealth >= 200000000) ? (Language.Current.GetValue("UnitStatsAInf"))
+                    + ((EngineHealth >= ForegroundObject.INFINITE_ENGINE_HEALTH) ? (Language.Current.GetValue("UnitStatsAInf"))
                         : (EngineHealth.ToString("#,##0")))
                     + Language.Current.GetValue("UnitStatsA3")
                     + ArmorRating.ToString("#,##0")
@@ -1245,10 +1245,10 @@ public class ForegroundUnitType
             // Unrepairable types get the infinite engine value, so they never pick up the engine
             // self-repair rate below.
             if (!CanBeRepaired)
-                EngineHealth = 200000000;
+                EngineHealth = ForegroundObject.INFINITE_ENGINE_HEALTH;
 
             if (EngineHealth > 0
-                && EngineHealth < 200000000)
+                && EngineHealth < ForegroundObject.INFINITE_ENGINE_HEALTH)
             {
                 // Engine self-repair is half the engine health per second, at least 60. Example:
                 // 300 gives 150, and 100 gives 60.
