@@ -141,7 +141,7 @@ public partial class ForegroundUnitTypeImmutable {
 			case ShipType.HumanResistanceStarbase:
 			case ShipType.HumanResistanceCombatShip:
 				AssociatedExpansion = Expansion.AncientShadows;
-				BaseEngineHealth = 200000000;
+				BaseEngineHealth = ForegroundObject.INFINITE_ENGINE_HEALTH;
 				SpeedDoesNotScaleUpWithCombatStyle = true;
 				RepairCostMultiplier = Mat.Zero;
 				IsImmuneToReclamation = true;
