@@ -122,9 +122,9 @@ public partial class Planet
         // The lower bounds depend on the scaled clipping margins; the upper bounds are fixed.
         if (PointToCheck.X < widthClippingOffset || PointToCheck.Y < heightClippingOffset)
             return false;
-        if (PointToCheck.X > 984)
+        if (PointToCheck.X > MapGenerator.GALAXY_MAP_MAX_X_BASE_COORDINATE)
             return false;
-        if (PointToCheck.Y > 726)
+        if (PointToCheck.Y > MapGenerator.GALAXY_MAP_MAX_Y_BASE_COORDINATE)
             return false;
         return true;
     }
