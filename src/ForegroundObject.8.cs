@@ -777,7 +777,7 @@ public partial class ForegroundObject
                             {
                                 // Shots with an attack range over 10000000 count as sniper damage.
                                 // All others count as non-sniper damage.
-                                if (oobj.MobileData.ShotData.ShotAttackRange > 10000000)
+                                if (oobj.MobileData.ShotData.ShotAttackRange > OtherObject.SNIPER_SHOT_RANGE_THRESHOLD)
                                 {
                                     this.SniperIncomingShotDamage += oobj.MobileData.ShotData.ShotDamage;
                                 }
