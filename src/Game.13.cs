@@ -504,12 +504,12 @@ public partial class Game
             // Planets in shuffled order get consecutive style numbers from a random start,
             // wrapping from 14000000 back to 1. Two planets share a style only if there are more
             // than 14000000 planets.
-            int currentStarfieldStyle = RandForAsteroids.NextNewOrOld(1, 14000000, UseRandomGroups);
+            int currentStarfieldStyle = RandForAsteroids.NextNewOrOld(1, Starfield.MAX_STARFIELD_INDEX, UseRandomGroups);
             foreach (Planet planet in shuffledPlanets)
             {
                 planet.StarfieldStyle = currentStarfieldStyle;
                 currentStarfieldStyle++;
-                if (currentStarfieldStyle > 14000000)
+                if (currentStarfieldStyle > Starfield.MAX_STARFIELD_INDEX)
                     currentStarfieldStyle = 1;
             }
 
