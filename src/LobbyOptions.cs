@@ -823,7 +823,7 @@ public class LobbyOptions : AbstractZenmevelWindow {
         this.SwitchToTab( LobbyOptionsWindowTab.Map, true );
 
         // Random.Next excludes the upper bound, so the style falls in 1..14000000.
-        Game.Instance.BaseStarfieldStyle = Configuration.NonSimRandom.Next( 1, 14000001 );
+        Game.Instance.BaseStarfieldStyle = Configuration.NonSimRandom.Next( 1, Starfield.MAX_STARFIELD_INDEX + 1 );
 
         this.HasInitializedSinceLastNonDraw = true;
     }
