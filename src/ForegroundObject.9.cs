@@ -85,7 +85,7 @@ public partial class ForegroundObject {
                 if (buy != null && buy.SubTypes != null && buy.SubTypes.Count > 0) {
                     ForegroundObjectType type = buy.SubTypes[Game.Instance.GameRandomSim.Next(0, buy.SubTypes.Count)];
                     // Type value 0 is treated as no unit, and nothing is created.
-                    if (type != (ForegroundObjectType)0) {
+                    if (type != ForegroundObjectType.None) {
                         for (int i = 0; i < batchSize; i++) {
                             if (Game.Instance.IsGameHostNonSim) {
                                 if (!ThisShipIsInProcessOfDying) {
@@ -172,7 +172,7 @@ public partial class ForegroundObject {
         }
 
         //Lastly, the 'per player' framework, but only for non-player areas
-        if (this.UnitData.Immutable.FoldsOutIntoOneOfThesePerPlayerInWonOffroadSpace != (ForegroundObjectType)0) {
+        if (this.UnitData.Immutable.FoldsOutIntoOneOfThesePerPlayerInWonOffroadSpace != ForegroundObjectType.None) {
             bool skipIfPlayerNumberMatches = true;
             ForegroundObjectType unitTypeToCheckFor = this.UnitData.Immutable.FoldsOutIntoOneOfThesePerPlayerInWonOffroadSpace;
 
