@@ -57,7 +57,7 @@ public partial class ForegroundObject {
                             Game.Instance.RequestGameCommand(gameCommand2);
                         } else {
                             GameCommand gameCommand = GameCommand.Create(GameCommandType.AIBuyShip, false);
-                            gameCommand.Fill(new object[] { -1, (int)AutoCreatesInside.RightItem, (int)this.UnitData.PlayerNumber, Planet.PlanetNumber, this.LocationCenter.X, this.LocationCenter.Y, -33 });
+                            gameCommand.Fill(new object[] { -1, (int)AutoCreatesInside.RightItem, this.UnitData.PlayerNumber, Planet.PlanetNumber, this.LocationCenter.X, this.LocationCenter.Y, -33 });
                             Game.Instance.RequestGameCommand(gameCommand);
                         }
                     }
@@ -94,7 +94,7 @@ public partial class ForegroundObject {
                                     Game.Instance.RequestGameCommand(gameCommand2);
                                 } else {
                                     GameCommand gameCommand = GameCommand.Create(GameCommandType.AIBuyShip, false);
-                                    gameCommand.Fill(new object[] { -1, (int)type, (int)this.UnitData.PlayerNumber, Planet.PlanetNumber, this.LocationCenter.X, this.LocationCenter.Y, -33 });
+                                    gameCommand.Fill(new object[] { -1, (int)type, this.UnitData.PlayerNumber, Planet.PlanetNumber, this.LocationCenter.X, this.LocationCenter.Y, -33 });
                                     Game.Instance.RequestGameCommand(gameCommand);
                                 }
                             }
