@@ -52,9 +52,9 @@ public partial class ForegroundObject {
                         // them at its own location on the given planet, since the host is going
                         // away. Planet is only read on this path.
                         if (!ThisShipIsInProcessOfDying) {
-                            GameCommand gameCommand2 = GameCommand.Create(GameCommandType.AutoCreateUnitInside, false);
-                            gameCommand2.Fill(new object[] { -1, this.FGObjectNumber, (int)AutoCreatesInside.RightItem });
-                            Game.Instance.RequestGameCommand(gameCommand2);
+                            GameCommand autoCreateCommand = GameCommand.Create(GameCommandType.AutoCreateUnitInside, false);
+                            autoCreateCommand.Fill(new object[] { -1, this.FGObjectNumber, (int)AutoCreatesInside.RightItem });
+                            Game.Instance.RequestGameCommand(autoCreateCommand);
                         } else {
                             GameCommand gameCommand = GameCommand.Create(GameCommandType.AIBuyShip, false);
                             gameCommand.Fill(new object[] { -1, (int)AutoCreatesInside.RightItem, this.UnitData.PlayerNumber, Planet.PlanetNumber, this.LocationCenter.X, this.LocationCenter.Y, -33 });
@@ -89,9 +89,9 @@ public partial class ForegroundObject {
                         for (int i = 0; i < batchSize; i++) {
                             if (Game.Instance.IsGameHostNonSim) {
                                 if (!ThisShipIsInProcessOfDying) {
-                                    GameCommand gameCommand2 = GameCommand.Create(GameCommandType.AutoCreateUnitInside, false);
-                                    gameCommand2.Fill(new object[] { -1, this.FGObjectNumber, (int)type });
-                                    Game.Instance.RequestGameCommand(gameCommand2);
+                                    GameCommand autoCreateCommand = GameCommand.Create(GameCommandType.AutoCreateUnitInside, false);
+                                    autoCreateCommand.Fill(new object[] { -1, this.FGObjectNumber, (int)type });
+                                    Game.Instance.RequestGameCommand(autoCreateCommand);
                                 } else {
                                     GameCommand gameCommand = GameCommand.Create(GameCommandType.AIBuyShip, false);
                                     gameCommand.Fill(new object[] { -1, (int)type, this.UnitData.PlayerNumber, Planet.PlanetNumber, this.LocationCenter.X, this.LocationCenter.Y, -33 });
