@@ -137,12 +137,12 @@ public partial class ForegroundObject
         if ( Game.Instance.IsGameHostNonSim )
         {
           GameCommand command = GameCommand.Create( GameCommandType.AIBuyShip, false );
-          command.Fill( ( int ) -1,
+          command.Fill( -1,
                         ( int ) FGUnitTypeID,
-                        ( int ) Player.Number,
-                        ( int ) Planet.PlanetNumber,
-                        ( int ) this.LocationCenter.X, ( int ) this.LocationCenter.Y,
-                        ( int ) moneyCost );
+                        Player.Number,
+                        Planet.PlanetNumber,
+                        this.LocationCenter.X, this.LocationCenter.Y,
+                        moneyCost );
           Game.Instance.RequestGameCommand( command );
         }
         
@@ -386,12 +386,12 @@ public partial class ForegroundObject
           if ( Game.Instance.IsGameHostNonSim )
           {
             GameCommand command = GameCommand.Create( GameCommandType.AIBuyShip, false );
-            command.Fill( ( int ) -1,
+            command.Fill( -1,
                           ( int ) pair.Key,
-                          ( int ) Player.Number,
-                          ( int ) Planet.PlanetNumber,
-                          ( int ) this.LocationCenter.X, ( int ) this.LocationCenter.Y,
-                          ( int ) moneyCost );
+                          Player.Number,
+                          Planet.PlanetNumber,
+                          this.LocationCenter.X, this.LocationCenter.Y,
+                          moneyCost );
             Game.Instance.RequestGameCommand( command );
           }
         }
