@@ -469,15 +469,15 @@ public class DatabaseContent
 				// Zenith and Spire flags come from the enum member names, so renaming a member
 				// changes its flag. A name containing both words counts only as Zenith. The loop
 				// stops before Length, so Length itself is never flagged.
-				ForegroundObjectType type2 = ForegroundObjectType.None;
-				while ((int)type2 < (int)ForegroundObjectType.Length)
+				ForegroundObjectType typeToCheck = ForegroundObjectType.None;
+				while ((int)typeToCheck < (int)ForegroundObjectType.Length)
 				{
-					string name = type2.ToString();
+					string name = typeToCheck.ToString();
 					if (name.Contains("Zenith"))
-						IsZenithType[(int)type2] = true;
+						IsZenithType[(int)typeToCheck] = true;
 					else if (name.Contains("Spire"))
-						IsSpireType[(int)type2] = true;
-					type2 = (ForegroundObjectType)((int)type2 + 1);
+						IsSpireType[(int)typeToCheck] = true;
+					typeToCheck = (ForegroundObjectType)((int)typeToCheck + 1);
 				}
 
 				foreach (ShipType type in SimpleShipTypes)
