@@ -470,14 +470,14 @@ public class DatabaseContent
 				// changes its flag. A name containing both words counts only as Zenith. The loop
 				// stops before Length, so Length itself is never flagged.
 				ForegroundObjectType typeToCheck = ForegroundObjectType.None;
-				while ((int)typeToCheck < (int)ForegroundObjectType.Length)
+				while (typeToCheck < ForegroundObjectType.Length)
 				{
 					string name = typeToCheck.ToString();
 					if (name.Contains("Zenith"))
 						IsZenithType[(int)typeToCheck] = true;
 					else if (name.Contains("Spire"))
 						IsSpireType[(int)typeToCheck] = true;
-					typeToCheck = (ForegroundObjectType)((int)typeToCheck + 1);
+					typeToCheck++;
 				}
 
 				foreach (ShipType type in SimpleShipTypes)
