@@ -41,6 +41,8 @@ public class LobbyScriptsTests
         // One script names a parameter the operation does not take, one has no operations node.
         File.WriteAllText( ScriptsFolder + "BrokenParameter.xml", "<LobbySetupScript Name=\"Broken parameter\" GrammarVersion=\"2\"><LobbySetupScriptOperations>\n SetNumberOfPlanets(\"forty\");\n</LobbySetupScriptOperations></LobbySetupScript>" );
         File.WriteAllText( ScriptsFolder + "BrokenNoOperations.xml", "<LobbySetupScript Name=\"Broken no operations\" GrammarVersion=\"2\"/>" );
+        // A good one whose last ';' ends the operations text.
+        File.WriteAllText( ScriptsFolder + "TightEnd.xml", "<LobbySetupScript Name=\"Tight end\" SortOrder=\"2\" GrammarVersion=\"2\"><LobbySetupScriptOperations>SetNumberOfPlanets(30);</LobbySetupScriptOperations></LobbySetupScript>" );
         long mainLog = LogLength( "ZenmevelDebugLog.log" ), scriptLog = LogLength( "LobbySetupScriptLog.log" );
         string screen;
         try
@@ -51,15 +53,19 @@ public class LobbyScriptsTests
         {
             File.Delete( ScriptsFolder + "BrokenParameter.xml" );
             File.Delete( ScriptsFolder + "BrokenNoOperations.xml" );
+            File.Delete( ScriptsFolder + "TightEnd.xml" );
         }
         try
         {
             string[] screens = screen.Split( "screen (" );
             Assert.Contains( "] 80\n", screens[1] );
             Assert.Contains( "] 777\n", screens[1] );
-            // The open list: the "none" entry once, the shipped script, neither broken one.
+            // The open list: the "none" entry once, the shipped and the good script with its
+            // operation, neither broken one.
             Assert.Equal( 2, Regex.Matches( screens[2], "NoneSelected" ).Count );
             Assert.Contains( "Small simple galaxy", screens[2] );
+            Assert.Contains( "Tight end", screens[2] );
+            Assert.Single( LobbyOptions.Instance.LobbySetupScriptSelect.GetItems().Find( s => s?.Name == "Tight end" ).LobbySetupScriptOperations );
             Assert.DoesNotContain( "Broken", screens[2] );
             Assert.Contains( "] 20\n", screens[3] );
             Assert.Contains( "MapStyle_Simple", screens[3] );
