@@ -164,7 +164,7 @@ public partial class Buy
 					break;
 				case (BuyCategory)72:
 					// The guard posts of the AI home planets, which the legacy core command posts
-					// also become (ForegroundObject.23): the AI guard posts at the core mark.
+					// also become (ForegroundObject.LoadUpgrades): the AI guard posts at the core mark.
 					AddMatching( im => im.Type.ToString().StartsWith( "AI" ) && im.Type.ToString().Contains( "GuardPost" ) && im.ShipLevel == 5 );
 					break;
 				case (BuyCategory)127:

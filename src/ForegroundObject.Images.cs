@@ -3,7 +3,7 @@ using UnityEngine;
 public partial class ForegroundObject {
 	/// <summary>
 	/// Loads the images the units draw with once, on the main thread (see the fields in
-	/// ForegroundObject.25): the mark numerals, the control group badges, the force fields, ranges
+	/// ForegroundObject.StaticFields): the mark numerals, the control group badges, the force fields, ranges
 	/// and beams.
 	/// </summary>
 	public static void InitializeImages() {

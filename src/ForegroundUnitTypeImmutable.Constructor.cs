@@ -47,14 +47,14 @@ public partial class ForegroundUnitTypeImmutable
 			else if ( LoadedDescriptionType == ForegroundObjectType.ScoutStarship )
 				ShipType = ShipType.Scout_Starship;
 			// The engineer drones and the mine layer, the rebuilder the command stations build
-			// (ForegroundObject.12), are engineers and the science labs science ships.
+			// (ForegroundObject.CommandStation), are engineers and the science labs science ships.
 			else if ( LoadedDescriptionType == ForegroundObjectType.EngineerDrone || Type == ForegroundObjectType.MineLayer )
 				ShipType = ShipType.Engineer;
 			else if ( LoadedDescriptionType == ForegroundObjectType.ScienceLab )
 				ShipType = ShipType.Science;
 			// The missile ships are the triangle's third, the cruiser ship type (DatabaseContent's
 			// towers: Fighter, Bomber, MissileShip at marks I, II, IV, Cruiser at III); the mobile
-			// builder is a constructor (Game.9) and the colony ship a colony ship (Player's ColonyShips).
+			// builder is a constructor (Game.UnitCommands) and the colony ship a colony ship (Player's ColonyShips).
 			else if ( LoadedDescriptionType == ForegroundObjectType.MissileShip )
 				ShipType = ShipType.Cruiser;
 			else if ( Type == ForegroundObjectType.MobileBuilder )
@@ -130,7 +130,7 @@ public partial class ForegroundUnitTypeImmutable
 		// Every AI type's home command station (AITypeData.HomeCommandStationType), in each mark.
 		IsAIHomeCommandStation = LoadedDescriptionType == ForegroundObjectType.OrbitalCommandStationHomeCore;
 		// The AI's command station shield guard posts, in each mark, shield the AI command station of
-		// their planet (ForegroundObject.4); the core shield generators shield the AI home command
+		// their planet (ForegroundObject.Health); the core shield generators shield the AI home command
 		// stations, which stand until the core shield network is down (InGameStatsWindow).
 		AIProvidesExternalInvincibilityForAICommandStations = LoadedDescriptionType == ForegroundObjectType.AICommandStationShieldGuardPost;
 		ProtectsCoreAIGuardPosts = typeString.StartsWith( "CoreShieldGenerator" );
@@ -182,7 +182,7 @@ public partial class ForegroundUnitTypeImmutable
 		// the scouts, the engineers and science ships (they assist, or gather knowledge on other
 		// planets: AutoExploration), the mobile builder, the colony ship, the transports, the hero ships,
 		// the starships (the AI's raid starships among them) and the mobile repair station move at the
-		// least speed the AI's ships get at normal combat pace (ForegroundObject.7), and through
+		// least speed the AI's ships get at normal combat pace (ForegroundObject.Initialization), and through
 		// wormholes; everything else stays where it is.
 		if ( DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || ShipType.ToString().EndsWith( "CombatShip" ) || IsScoutForListings ||
 			ShipType == ShipType.Engineer || ShipType == ShipType.Science || ShipType == ShipType.Constructor || ShipType == ShipType.Colony_Ship || ShipType == ShipType.Transport || IsHeroShip || IsStarship ||
@@ -197,24 +197,24 @@ public partial class ForegroundUnitTypeImmutable
 		RespondsToBraveCloakerStarshipsControl = typeString.StartsWith( "CloakerStarship" );
 		RespondsToBraveEnclaveStarshipsControl = typeString.Contains( "NeinzulEnclaveStarship" );
 		// The mobile military, the hero ships and the other starships are what the box and the
-		// select-military keys take (Game.8, Game.6); those above only where their switch is on.
+		// select-military keys take (Game.MouseClicks, Game.KeyDown); those above only where their switch is on.
 		IsMilitaryUnitForSelection = DatabaseContent.MobileMilitaryShipTypes[(int)ShipType] || IsHeroShip ||
 			IsStarship && !RespondsToBraveScoutControl && !RespondsToBraveCloakerStarshipsControl && !RespondsToBraveEnclaveStarshipsControl;
 		// What moves and is military, and the engineers (the drones and the mine layer), may roam free
 		// in defence (the auto free-roaming toggles).
 		EligibleForAutoFRDBehavior = IsMilitaryUnitForSelection || ShipType == ShipType.Engineer;
-		// The military fights: the AI's counts as attack on human planets, as threat elsewhere (Game.4).
+		// The military fights: the AI's counts as attack on human planets, as threat elsewhere (Game.SimulationCycle).
 		IsDangerousShip = IsMilitaryUnitForSelection;
 		// What is built (not the remains) counts for the built and lost statistics and for score, what
 		// the code scores for the minor factions' ships (SetShipTypeAndRelatedFields); it can be scrapped
-		// and given, but the home command station, which nothing replaces (Game.12).
+		// and given, but the home command station, which nothing replaces (Game.AddObjects).
 		EffectsLostBuiltAndScore = !typeString.Contains( "Remains" );
 		BuildScore = 203;
 		KillScore = 701;
 		CanScrap = CanGive = EffectsLostBuiltAndScore && Type != ForegroundObjectType.OrbitalCommandStationHome;
 		// The transports carry the small mobile military (not the hero ships), 50, the most the special
 		// unload takes short of all (SpecialUnloadContextMenuItem), and unload 10 a second off their
-		// side's planets in the sim's pass for exotic cases (Game.4).
+		// side's planets in the sim's pass for exotic cases (Game.SimulationCycle).
 		CanBeTransported = DatabaseContent.MobileMilitaryShipTypes[(int)ShipType];
 		if ( ShipType == ShipType.Transport )
 		{
@@ -227,7 +227,7 @@ public partial class ForegroundUnitTypeImmutable
 			ExoShieldShipType = ShipType.Resource;
 		// What moves can guard (SetGuardingObject): the garrisons that the AI's start and the
 		// tutorials set to guard a post or station stay by it rather than roam as free ships; an
-		// exo-shield guards what it is placed on (Game.12).
+		// exo-shield guards what it is placed on (Game.AddObjects).
 		CanGuard = BaseMoveSpeed > 0 || ExoShieldShipType != ShipType.None;
 		// What stays where it is is placed where the player clicks and builds itself there, in the
 		// least time a queue gives a unit (ForegroundUnitType).
@@ -257,7 +257,7 @@ public partial class ForegroundUnitTypeImmutable
 		// The engineer drones assist within a range (as the minor factions' starbases do), the
 		// mobile repair station repairs all within the same range, the types named ...Rebuilder...
 		// and the mine layer rebuild remains; these and the command stations run their own searches
-		// (Game.4).
+		// (Game.SimulationCycle).
 		RepairsAllNearby = Type == ForegroundObjectType.MobileRepairStation;
 		if ( LoadedDescriptionType == ForegroundObjectType.EngineerDrone || RepairsAllNearby )
 			EngineeringRange = 4000;

@@ -175,7 +175,7 @@ public partial class Planet
     }
 
     /// <summary>
-    /// Loads the galaxy map's planet images once, on the main thread (see the fields in Planet.5).
+    /// Loads the galaxy map's planet images once, on the main thread (see the fields in Planet.Destruction).
     /// </summary>
     public static void InitializeImages()
     {
