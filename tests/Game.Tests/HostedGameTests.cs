@@ -57,6 +57,9 @@ public class HostedGameTests
                 Assert.True( game.planets.Count( p => p.ControllingPlayer == ai.Number ) > 5 );
             }
             Assert.Equal( (FInt)9, game.players[8].AIDifficulty );
+            // One human start: an AI home's final strength is its level times the difficulty (capped at 7).
+            Planet aiHome = game.players[8].CommandStationsHome.Single().CurrentPlanet;
+            Assert.Equal( 7 * aiHome.AIDefensiveLevel, aiHome.AIStrengthLevelFinal );
             // The next lobby opens with it: the settings keep its index among the valid difficulties.
             Assert.Equal( 8, GameSettings.LoadFromDisk().LastAI1Difficulty );
             // The resource window's clock moves on with the game seconds, and the AI homes' barracks
