@@ -61,8 +61,11 @@ public class SaveLoadTests
         menuKey.Key = KeyCode.F10;
         try
         {
-            string screen = GameRun.Run( GameRun.HostAndStart +
-                "key F10\nwait 3\nclick SaveGame\nwait 3\nclick Save\nwait 3\nscreen\nclickat 910 737\nwait 2\ntype a/b\nclick Save\nwait 3\nscreen\n" +
+            GameRun.Run( GameRun.HostAndStart + "quit\n" );
+            // A hack's aftermath left on the home planet (1.5 seconds).
+            int home = Game.Instance.planets.FindIndex( p => p.OrbitalCommandStation != null && p.OrbitalCommandStation.UnitData.Player.Type == PlayerType.Player );
+            Game.Instance.planets[home].HackingResponseSecondsToDoAfterProvocationEnds = 6 / (FInt)4;
+            string screen = GameRun.Run( "key F10\nwait 3\nclick SaveGame\nwait 3\nclick Save\nwait 3\nscreen\nclickat 910 737\nwait 2\ntype a/b\nclick Save\nwait 3\nscreen\n" +
                 "key Backspace\nkey Backspace\nkey Backspace\ntype RoundTrip\nclick Save\nquit\n" );
             // Both refused names leave the window open and write nothing.
             Assert.Equal( 3, screen.Split( "WindowHeader_SaveGame" ).Length );
@@ -79,6 +82,7 @@ public class SaveLoadTests
             for ( int i = 0; i < 100 && Game.Instance.CurrentMultiStageProcessStep < 17; i++ )
                 GameRun.Run( "", 1 );
             Assert.Equal( saved, Galaxy() );
+            Assert.Equal( 6 / (FInt)4, Game.Instance.planets[home].HackingResponseSecondsToDoAfterProvocationEnds );
             Assert.Equal( savedSecond, Game.Instance.GameSecond );
             Assert.Equal( savedTurn, Game.Instance.Turn );
             // The quit is asked, and the game goes on until the AI thread takes it in: the quit
