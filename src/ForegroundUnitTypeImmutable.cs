@@ -22,12 +22,12 @@ public partial class ForegroundUnitTypeImmutable
 	/// </summary>
 	public int GetEffectiveAIPerPlanetShipCap(int OriginalTechLevelOfPlanet)
 	{
-		int num = AIPerPlanetShipCap;
-		if (IsStarship && !(num > 0))
+		int effectiveCap = AIPerPlanetShipCap;
+		if (IsStarship && !(effectiveCap > 0))
 		{
-			num = OriginalTechLevelOfPlanet;
+			effectiveCap = OriginalTechLevelOfPlanet;
 		}
-		return num;
+		return effectiveCap;
 	}
 
 	/// <summary>
@@ -737,7 +737,7 @@ public partial class ForegroundUnitTypeImmutable
 	/// </summary>
 	public void CalculateUnhittableTypes()
 	{
-		int num = 0;
+		int targetType = 0;
 		for (int i = 0; i < DatabaseContent.ImmutableUnitTypes.Length; i++)
 		{
 			ForegroundUnitTypeImmutable foregroundUnitTypeImmutable = DatabaseContent.ImmutableUnitTypes[i];
@@ -745,113 +745,113 @@ public partial class ForegroundUnitTypeImmutable
 			{
 				continue;
 			}
-			num = (int)foregroundUnitTypeImmutable.Type;
+			targetType = (int)foregroundUnitTypeImmutable.Type;
 			// Reset to false first so that a rerun does not keep stale true values from an earlier
 			// calculation.
-			UnhittableTypes[num] = false;
+			UnhittableTypes[targetType] = false;
 			if (foregroundUnitTypeImmutable.IsInvincible)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (foregroundUnitTypeImmutable.ImmuneToElectricShots && ShotIsElectric)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (foregroundUnitTypeImmutable.Bulletproof && ShotIsShell)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (foregroundUnitTypeImmutable.IsImmuneToMissiles && ShotIsMissile)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (foregroundUnitTypeImmutable.IsImmuneToDarkMatter && ShotIsDarkMatter)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (foregroundUnitTypeImmutable.IsImmuneToAntimatterBombs && ShotIsAntimatterBomb)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (foregroundUnitTypeImmutable.IsImmuneToMassDriver && ShotIsMassDriver)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (foregroundUnitTypeImmutable.IsImmuneToArtillery && ShotIsArtillery)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (foregroundUnitTypeImmutable.IsImmuneToSnipers && ShotIsSniperBlockable)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (foregroundUnitTypeImmutable.IsImmuneToBlades && ShotIsBlades)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (foregroundUnitTypeImmutable.IsImmuneToFusionCutter && ShotIsFusionCutter)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (foregroundUnitTypeImmutable.IsImmuneToAreaOfEffectDamage && (ShotIsAreaOfEffect || ExplosionsEqualsDeath) && !CanShootAOEImmuneTargetsDirectly && !IsImmuneToImmunityToAreaOfEffectDamage)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (foregroundUnitTypeImmutable.IsImmuneToLineAttackDamage && (ShotIsBeamWeapon || BeamWeaponStrengthConsumedByDoingDamage))
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (InstaKillsLowerShips && foregroundUnitTypeImmutable.ImmuneToBeingInstaKilled)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (InstaKillsCloakedShips && (!foregroundUnitTypeImmutable.HasCloaking || foregroundUnitTypeImmutable.ImmuneToBeingInstaKilled))
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (InstaKillsWarheads && foregroundUnitTypeImmutable.ShipType != global::ShipType.Launched_Missile)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (IsUnableToHitNonReclaimableShips && foregroundUnitTypeImmutable.IsImmuneToReclamation)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (IsZombieReclamator && (foregroundUnitTypeImmutable.BaseMoveSpeed <= 0 || !(foregroundUnitTypeImmutable.BaseAttackPower > 0)))
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (IsUnableToHitNonMobileMilitary && !foregroundUnitTypeImmutable.IsUnofficialMobileMilitary)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (IsUnableToHitCoreShips && !(foregroundUnitTypeImmutable.ShipLevel < 5))
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (IsUnableToHitHeroShips && foregroundUnitTypeImmutable.IsHeroShip)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (IsUnableToHitTractorImmuneShips && foregroundUnitTypeImmutable.IsImmuneToTractorBeams)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (IsUnableToHitFleetShips && foregroundUnitTypeImmutable.BaseMoveSpeed > 0 && !foregroundUnitTypeImmutable.IsStarship && !foregroundUnitTypeImmutable.IsTurret && foregroundUnitTypeImmutable.IsUnhittableByShipsThatCannotHitFleetShips)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (IsUnableToHitNonStarships && !foregroundUnitTypeImmutable.IsStarship)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (Type == ForegroundObjectType.OrbitalMassDriver && (foregroundUnitTypeImmutable.IsImmuneToMassDriver || (!foregroundUnitTypeImmutable.IsStarship && foregroundUnitTypeImmutable.ShipType != global::ShipType.Golem && foregroundUnitTypeImmutable.ShipType != global::ShipType.Guardian && foregroundUnitTypeImmutable.ShipType != global::ShipType.AISentinel && foregroundUnitTypeImmutable.ShipType != global::ShipType.Carrier)))
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 			else if (MustNeverBeAbleToFreeAIShips && foregroundUnitTypeImmutable.IsUnhittableByShipsThatShouldNotFreeAIShips)
 			{
-				UnhittableTypes[num] = true;
+				UnhittableTypes[targetType] = true;
 			}
 		}
 	}
