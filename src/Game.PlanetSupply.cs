@@ -104,8 +104,8 @@ public partial class Game
 					{
 						for (int k = 0; k < planet.LinkedPlanets.Count; k++)
 						{
-							Planet planet2 = planet.LinkedPlanets[k];
-							if (!planet2.IsDestroyed && planetUnitRollup.BasicTeamNumber == Player.PlayerToTeam(planet2.ControllingPlayer, true))
+							Planet linkedPlanet = planet.LinkedPlanets[k];
+							if (!linkedPlanet.IsDestroyed && planetUnitRollup.BasicTeamNumber == Player.PlayerToTeam(linkedPlanet.ControllingPlayer, true))
 							{
 								planetUnitRollup.PlanetHasSupply = true;
 								break;
@@ -258,23 +258,23 @@ public partial class Game
 
 	public int GetOriginalNumberOfHumanHomeworlds()
 	{
-		int num = 0;
+		int homeworldCount = 0;
 		for (int i = 0; i < planets.Count; i++)
 		{
 			Planet planet = planets[i];
 			if (!planet.IsObstacle && planet.WasOriginallyHomePlanet)
 			{
-				num++;
+				homeworldCount++;
 			}
 		}
 		// Two homeworlds are excluded from the count, and the result never goes below zero.
 		// Example: 3 homeworlds gives 1, and 1 homeworld gives 0.
-		num -= 2;
-		if (num < 0)
+		homeworldCount -= 2;
+		if (homeworldCount < 0)
 		{
-			num = 0;
+			homeworldCount = 0;
 		}
-		return num;
+		return homeworldCount;
 	}
 
 	public void CheckInput()
@@ -366,10 +366,10 @@ public partial class Game
 		if (Event.current.type == EventType.ScrollWheel)
 		{
 			// The wheel delta is negated before it is passed on. A zero delta is not forwarded.
-			float num = 0f - Event.current.delta.y;
-			if (num != 0f)
+			float wheelDelta = 0f - Event.current.delta.y;
+			if (wheelDelta != 0f)
 			{
-				Instance.MouseWheel(num);
+				Instance.MouseWheel(wheelDelta);
 			}
 		}
 		if (!Event.current.isMouse)
