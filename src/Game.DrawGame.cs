@@ -1427,14 +1427,14 @@ using UnityEngine;
                                     {
                                         bool fullPathLink = true;
                                         Planet lastPlanet = null;
-                                        foreach ( Planet planet2 in HoverPlanetPathNonSim )
+                                        foreach ( Planet pathPlanet in HoverPlanetPathNonSim )
                                         {
-                                            if ( lastPlanet != null && !lastPlanet.HumansCanSeeLinkTo( planet2 ) )
+                                            if ( lastPlanet != null && !lastPlanet.HumansCanSeeLinkTo( pathPlanet ) )
                                             {
                                                 fullPathLink = false;
                                                 break;
                                             }
-                                            lastPlanet = planet2;
+                                            lastPlanet = pathPlanet;
                                         }
                                         // A path of N planets is N-1 hops. The count is added only
                                         // when every link is visible and there is at least one
