@@ -248,9 +248,9 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow {
             }
             else
             {
-                // The flag puts '|' only between names. Each object type is listed once across all
+                // isFirstType puts '|' only between names. Each object type is listed once across all
                 // attachment points, in the order first seen.
-                bool flag = true;
+                bool isFirstType = true;
                 System.Collections.Generic.List<ForegroundObjectType> objectTypeList = new System.Collections.Generic.List<ForegroundObjectType>();
                 for (int index1 = 0; index1 < unitData.Immutable.ShipAttachmentPoints.Length; ++index1)
                 {
@@ -261,8 +261,8 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow {
                         if (!objectTypeList.Contains(allowedObjectType))
                         {
                             objectTypeList.Add(allowedObjectType);
-                            if (flag)
-                                flag = false;
+                            if (isFirstType)
+                                isFirstType = false;
                             else
                                 stringBuilder.Append('|');
                             stringBuilder.Append(allowedObjectType.ToString());
@@ -702,9 +702,9 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow {
     /// This is the same toggle as the military overload, applied to the technology sorters.
     /// </summary>
     private void UpdateComparerList(InGameStatsWindow.StatsTechnologyLineItemComparer matchingAscendingComparer, InGameStatsWindow.StatsTechnologyLineItemComparer matchingDescendingComparer) {
-        bool flag = true;
+        bool insertAscending = true;
         if (this.statsTechnologySorters.Count > 0) {
-            flag = this.statsTechnologySorters[0] != matchingAscendingComparer;
+            insertAscending = this.statsTechnologySorters[0] != matchingAscendingComparer;
             for (int index = 0; index < this.statsTechnologySorters.Count; ++index) {
                 InGameStatsWindow.StatsTechnologyLineItemComparer statsTechnologySorter = this.statsTechnologySorters[index];
                 if (statsTechnologySorter == matchingAscendingComparer || statsTechnologySorter == matchingDescendingComparer) {
@@ -713,7 +713,7 @@ public partial class InGameStatsWindow : AbstractZenmevelWindow {
                 }
             }
         }
-        if (flag) {
+        if (insertAscending) {
             this.statsTechnologySorters.Insert(0, matchingAscendingComparer);
         }
         else {
