@@ -117,12 +117,12 @@ public static class AIRouting
 			changedCount = 0;
 			for (int k = 0; k < planetCount; k++)
 			{
-				AIPlanet planet2 = workingPlanetArray_FindDistancesFromPlanets[k];
-				if (!planet2.IsObstacle && planet2.WorkingDistanceFromTargetPlanet == previousDistance)
+				AIPlanet frontierPlanet = workingPlanetArray_FindDistancesFromPlanets[k];
+				if (!frontierPlanet.IsObstacle && frontierPlanet.WorkingDistanceFromTargetPlanet == previousDistance)
 				{
-					for (int l = 0; l < planet2.LinkedPlanets.Count; l++)
+					for (int l = 0; l < frontierPlanet.LinkedPlanets.Count; l++)
 					{
-						AIPlanet neighbor = planet2.LinkedPlanets[l];
+						AIPlanet neighbor = frontierPlanet.LinkedPlanets[l];
 						if (neighbor.WorkingDistanceFromTargetPlanet < 0)
 						{
 							neighbor.WorkingDistanceFromTargetPlanet = distance;
@@ -178,14 +178,14 @@ public static class AIRouting
 			changedCount = 0;
 			for (int k = 0; k < planetCount; k++)
 			{
-				AIPlanet planet2 = workingPlanetArray_FindDistancesFromPlanets[k];
-				if (planet2.WorkingDistanceFromTargetPlanet != previousDistance || planet2.IsObstacle)
+				AIPlanet frontierPlanet = workingPlanetArray_FindDistancesFromPlanets[k];
+				if (frontierPlanet.WorkingDistanceFromTargetPlanet != previousDistance || frontierPlanet.IsObstacle)
 				{
 					continue;
 				}
-				for (int l = 0; l < planet2.LinkedPlanets.Count; l++)
+				for (int l = 0; l < frontierPlanet.LinkedPlanets.Count; l++)
 				{
-					AIPlanet neighbor = planet2.LinkedPlanets[l];
+					AIPlanet neighbor = frontierPlanet.LinkedPlanets[l];
 					if (neighbor.WorkingDistanceFromTargetPlanet >= 0)
 					{
 						continue;
