@@ -232,22 +232,22 @@ public partial class Player
 
             //compute unused metal spots for the UI
             this.LastUnusedMetal = 0;
-            Planet planet2 = null;
+            Planet planet = null;
             for ( int i = 0; i < Game.Instance.planets.Count; i++ )
             {
-                planet2 = Game.Instance.planets[i];
-                if ( planet2.ControllingPlayer != this.Number )
+                planet = Game.Instance.planets[i];
+                if ( planet.ControllingPlayer != this.Number )
                     continue;
                 
                 {
                     // Counts energy capsules with no harvester on them, for display only. A planet
                     // with more harvesters than capsules adds nothing.
-                    if ( planet2.FgEnergyCapsules.Count > planet2.FgMetalHarvesters.Count )
-                        this.LastUnusedMetal += planet2.FgEnergyCapsules.Count - planet2.FgMetalHarvesters.Count;
+                    if ( planet.FgEnergyCapsules.Count > planet.FgMetalHarvesters.Count )
+                        this.LastUnusedMetal += planet.FgEnergyCapsules.Count - planet.FgMetalHarvesters.Count;
 
                     // Adds to a game-wide total that this method never resets.
                     if ( this.Type != PlayerType.AI )
-                        Game.Instance.NumberOfHumanControlledExtractors += planet2.FgMetalHarvesters.Count;
+                        Game.Instance.NumberOfHumanControlledExtractors += planet.FgMetalHarvesters.Count;
                 }
             }
         }
