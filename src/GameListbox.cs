@@ -339,13 +339,13 @@ public class GameListboxItem
                 Game.Instance.InputMode = InputMode.FindShips;
                 Game.Instance.IsFindByShipShipType = true;
                 Game.Instance.FindShipShipType = (ShipType)this.RelatedObject;
-                Planet planet2;
+                Planet planetToReset;
                 for (int i = 0; i < Game.Instance.planets.Count; i++)
                 {
-                    planet2 = Game.Instance.planets[i];
-                    planet2.FindCount = 0;
-                    planet2.TransportFindCount = 0;
-                    planet2.IsFindSelected = true;
+                    planetToReset = Game.Instance.planets[i];
+                    planetToReset.FindCount = 0;
+                    planetToReset.TransportFindCount = 0;
+                    planetToReset.IsFindSelected = true;
                 }
                 Game.Instance.PlaySound("TabChange", SoundType.Interface);
                 break;
