@@ -262,15 +262,15 @@ public class LobbyHumanPlayerControlSet
     private string GetDefaultReservedNameForRole(HumanPlayerRole Role)
     {
         string pattern = Language.Current.GetValue("DefaultReservedNameForRole_" + Role);
-        int num = 0;
+        int nameNumber = 0;
         string testName = null;
         bool notYetUnique = true;
         // Loops until no other control set's player has the candidate name; this slot is skipped
         // so its own current name never blocks reuse.
         while (notYetUnique)
         {
-            num++;
-            testName = string.Format(pattern, num);
+            nameNumber++;
+            testName = string.Format(pattern, nameNumber);
             notYetUnique = false;
             foreach (LobbyHumanPlayerControlSet set in LobbyPlayer.Instance.HumanPlayerControlSets)
             {
