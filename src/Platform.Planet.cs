@@ -365,15 +365,15 @@ public partial class Planet
     /// </summary>
     public int GetNonOffroadWormholeCount()
     {
-        int num = 0;
+        int nonOffroadCount = 0;
         for (int i = 0; i < this.FgWormholes.Count; i++)
         {
             OtherObject otherObject = this.FgWormholes[i];
             if (otherObject.MobileData.WormholeData.WormholeEndpoint.IsOffroad)
                 continue;
-            num++;
+            nonOffroadCount++;
         }
-        return num;
+        return nonOffroadCount;
     }
 
     /// <summary>
