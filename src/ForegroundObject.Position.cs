@@ -435,13 +435,13 @@ using Zenmevel.HotM.ExternalVis;
         {
             // Index 0 is never used, so object numbers that are multiples of the array length
             // share slot 1. Images are loaded on first use and then cached.
-            int num = FGObjectNumber % CamouflageImages.Length;
-            if (num < 1) num = 1;
-            if (CamouflageImages[num] == null)
+            int imageIndex = FGObjectNumber % CamouflageImages.Length;
+            if (imageIndex < 1) imageIndex = 1;
+            if (CamouflageImages[imageIndex] == null)
             {
-                CamouflageImages[num] = Game.Instance.GetGameImage("Junk/" + num, UnityEngine.TextureWrapMode.Clamp);
+                CamouflageImages[imageIndex] = Game.Instance.GetGameImage("Junk/" + imageIndex, UnityEngine.TextureWrapMode.Clamp);
             }
-            return CamouflageImages[num];
+            return CamouflageImages[imageIndex];
         }
         #endregion Misc
 
