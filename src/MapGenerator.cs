@@ -371,14 +371,14 @@ public class MapGenerator
                     // higher-numbered end tests each link once.
                     if ( linkedPlanet.PlanetNumber > p.PlanetNumber ) continue; //只做一次
 
-                    foreach ( Planet planet2 in planets )
+                    foreach ( Planet otherPlanet in planets )
                     {
-                        if ( ( planet2 == p ) || ( planet2 == linkedPlanet ) )
+                        if ( ( otherPlanet == p ) || ( otherPlanet == linkedPlanet ) )
                             continue;
 
                         // A link is dropped when its straight segment passes through another
                         // planet's blocking circle.
-                        if ( Mat.LineIntersectsCircle( linkedPlanet.GalaxyLocationOriginalCenter, p.GalaxyLocationOriginalCenter, planet2.GalaxyLocationOriginalCenter, planet2.GalaxyBlockingRadius ) )
+                        if ( Mat.LineIntersectsCircle( linkedPlanet.GalaxyLocationOriginalCenter, p.GalaxyLocationOriginalCenter, otherPlanet.GalaxyLocationOriginalCenter, otherPlanet.GalaxyBlockingRadius ) )
                         {
                             trimList.Add( linkedPlanet );
                             break;
