@@ -65,13 +65,13 @@ public class SpecialLogic_FallenSpire
     Builder.Append(",").Append(4);
     Builder.Append(",unused");
     Builder.Append(",");
-    // The flag puts '$' only between entries. Three planets 3, 7 and 12 are written as "3$7$12",
+    // isFirstEntry puts '$' only between entries. Three planets 3, 7 and 12 are written as "3$7$12",
     // and an empty list gives an empty field.
-    bool flag = true;
+    bool isFirstEntry = true;
     for (int index = 0; index < this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Count; ++index)
     {
-      if (flag)
-        flag = false;
+      if (isFirstEntry)
+        isFirstEntry = false;
       else
         Builder.Append("$");
       Builder.Append(this.planetNumbersAlreadyAccountedForAttackWiseThisPass[index]);
