@@ -93,23 +93,23 @@ public class SpecialLogic_FallenSpire
       this.NextRawEventWaveSize = Convert.ToInt32(strArray[2]);
     // The save format version defaults to 0 when the string has fewer than four fields, so short
     // strings get every correction below.
-    int num = 0;
+    int savedVersion = 0;
     if (strArray.Length > 3)
-      num = Convert.ToInt32(strArray[3]);
+      savedVersion = Convert.ToInt32(strArray[3]);
     // Field 5 holds the '$'-separated planet numbers, and field 4 is a placeholder that is
     // skipped. An empty field 5 means no planets were accounted for, so it is not split; splitting
     // it would make Convert.ToInt32 fail on an empty string.
     if (strArray.Length > 5 && strArray[5].Length > 0)
     {
-      string[] strArray2 = strArray[5].Split('$');
-      for (int index = 0; index < strArray2.Length; ++index)
-        this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Add(Convert.ToInt32(strArray2[index]));
+      string[] planetNumberFields = strArray[5].Split('$');
+      for (int index = 0; index < planetNumberFields.Length; ++index)
+        this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Add(Convert.ToInt32(planetNumberFields[index]));
     }
     if (strArray.Length > 6)
     {
       this.AccumulatedDefenseCounter = Convert.ToInt32(strArray[6]);
     }
-    if (num == 0)
+    if (savedVersion == 0)
     {
       // Saves whose version field is 0 have both wave counters scaled by FInt.FromParts(0, 350),
       // read as 0.350. For example, 40000 becomes 14000.
@@ -131,11 +131,11 @@ public class SpecialLogic_FallenSpire
     // Saves below version 3 get their attack threshold re-capped and unneeded signal markers
     // cleared. This is deferred until the story objects exist again, in
     // CorrectForChangesFromOlderVersions.
-    if (num < 3)
+    if (savedVersion < 3)
       this.needToCheckForCorrectingOldVersionEventAttackCounter = true;
     // Saves below version 4 had no stored defense counter, so it is rebuilt from the story objects
     // on the first game second after loading.
-    if (num >= 4)
+    if (savedVersion >= 4)
       return;
     this.needToCheckForCorrectingOldVersionEventDefenseCounter = true;
   }
