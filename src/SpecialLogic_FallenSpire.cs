@@ -150,15 +150,15 @@ public class SpecialLogic_FallenSpire
     {
       // The wave size is capped at the sum of each story object's
       // AddsThisToMaximumEventAttackThreshold. With no such objects the cap is 0.
-      int num1 = 0;
+      int thresholdSum = 0;
       for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
       {
         ForegroundObject storyRelatedObject = this.StoryRelatedObjects[index];
         if (storyRelatedObject.UnitData.Immutable.AddsThisToMaximumEventAttackThreshold > 0)
-          num1 += storyRelatedObject.UnitData.Immutable.AddsThisToMaximumEventAttackThreshold;
+          thresholdSum += storyRelatedObject.UnitData.Immutable.AddsThisToMaximumEventAttackThreshold;
       }
-      if (this.NextRawEventWaveSize > num1)
-        this.NextRawEventWaveSize = num1;
+      if (this.NextRawEventWaveSize > thresholdSum)
+        this.NextRawEventWaveSize = thresholdSum;
       // A refugee-ship signal marker is kept only while a subspace receiver sits on its planet. A
       // first-city-shard signal marker is kept only while a refugee outpost sits on its planet.
       // Other markers are removed.
@@ -167,32 +167,32 @@ public class SpecialLogic_FallenSpire
         ForegroundObject storyRelatedObject = this.StoryRelatedObjects[index1];
         if (storyRelatedObject.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_RefugeeShipSignalSurveyMarker)
         {
-          bool flag = false;
+          bool receiverOnPlanet = false;
           for (int index2 = 0; index2 < this.StoryRelatedObjects.Count; ++index2)
           {
             ForegroundObject foregroundObject = this.StoryRelatedObjects[index2];
             if (foregroundObject.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_SubspaceReceiver && foregroundObject.CurrentPlanet == storyRelatedObject.CurrentPlanet)
             {
-              flag = true;
+              receiverOnPlanet = true;
               break;
             }
           }
-          if (!flag)
+          if (!receiverOnPlanet)
             storyRelatedObject.Die(DeathCause.FallenSpireObjectNoLongerNeeded, null);
         }
         if (storyRelatedObject.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_FirstCityShardSignalSurveyMarker)
         {
-          bool flag = false;
+          bool outpostOnPlanet = false;
           for (int index2 = 0; index2 < this.StoryRelatedObjects.Count; ++index2)
           {
             ForegroundObject foregroundObject = this.StoryRelatedObjects[index2];
             if (foregroundObject.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_RefugeeOutpost && foregroundObject.CurrentPlanet == storyRelatedObject.CurrentPlanet)
             {
-              flag = true;
+              outpostOnPlanet = true;
               break;
             }
           }
-          if (!flag)
+          if (!outpostOnPlanet)
             storyRelatedObject.Die(DeathCause.FallenSpireObjectNoLongerNeeded, null);
         }
       }
@@ -201,14 +201,14 @@ public class SpecialLogic_FallenSpire
     {
       // This branch runs when only the defense flag is set, that is for version 3 saves. The
       // defense counter is set to the same threshold sum the attack cap uses.
-      int num = 0;
+      int thresholdSum = 0;
       for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
       {
         ForegroundObject storyRelatedObject = this.StoryRelatedObjects[index];
         if (storyRelatedObject.UnitData.Immutable.AddsThisToMaximumEventAttackThreshold > 0)
-          num += storyRelatedObject.UnitData.Immutable.AddsThisToMaximumEventAttackThreshold;
+          thresholdSum += storyRelatedObject.UnitData.Immutable.AddsThisToMaximumEventAttackThreshold;
       }
-      this.AccumulatedDefenseCounter = num;
+      this.AccumulatedDefenseCounter = thresholdSum;
     }
   }
 
