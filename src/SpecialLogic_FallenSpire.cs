@@ -237,21 +237,21 @@ public class SpecialLogic_FallenSpire
       // advances.
       case FallenSpireStoryStage.StoryNotActive:
         this.Stage = FallenSpireStoryStage.SurveyInitialSignal;
-        int PlanetNumber1 = -1;
+        int homePlanetNumber = -1;
         ForegroundObject humanHomeCommandStation = EventAttackLogic.Instance.GetHumanHomeCommandStation();
         if (humanHomeCommandStation != null && humanHomeCommandStation.CurrentPlanet != null)
-          PlanetNumber1 = humanHomeCommandStation.CurrentPlanet.PlanetNumber;
-        if (PlanetNumber1 != -1)
+          homePlanetNumber = humanHomeCommandStation.CurrentPlanet.PlanetNumber;
+        if (homePlanetNumber != -1)
         {
-          this.SpawnMarker(ForegroundObjectType.FallenSpire_InitialSurveyMarker, PlanetNumber1);
-          JournalEntry.GenerateNewJournalEntry(JournalEntryType.FallenSpire_0_IntialSignalDetected, PlanetNumber1);
+          this.SpawnMarker(ForegroundObjectType.FallenSpire_InitialSurveyMarker, homePlanetNumber);
+          JournalEntry.GenerateNewJournalEntry(JournalEntryType.FallenSpire_0_IntialSignalDetected, homePlanetNumber);
           break;
         }
         break;
       // During the final showdown, any AI core guard posts not already being removed are destroyed
       // each second. A chat line is shown only on a second when at least one was destroyed.
       case FallenSpireStoryStage.FinalShowdown:
-        bool flag = false;
+        bool anyGuardPostDestroyed = false;
         List<ForegroundObject> protectingCoreAiGuardPostsSim = Game.Instance.LastAIProtectingCoreAIGuardPostsSim;
         int index1 = 0;
         for (int count = protectingCoreAiGuardPostsSim.Count; index1 < count; ++index1)
@@ -260,10 +260,10 @@ public class SpecialLogic_FallenSpire
           if (!foregroundObject.ToBeRemoved)
           {
             foregroundObject.Die(DeathCause.CoreShieldGenPlotNukedByEndOfFallenSpire, null);
-            flag = true;
+            anyGuardPostDestroyed = true;
           }
         }
-        if (flag)
+        if (anyGuardPostDestroyed)
         {
           string text = Configuration.ToTimespanString(Game.Instance.GameSecond) + ": " + Language.Current.GetValue("AICoreShieldNetworkDestroyed");
           ZenmevelGUIManager.Instance.AddLocalMessage(new TextLine("", text, FontType.ChatText, ColorMath.LightRed));
@@ -341,8 +341,8 @@ public class SpecialLogic_FallenSpire
           // For example, 600 human against 1000 allied qualifies, since 600 > 500.
           if (currentRollup.AIEnemyHumanStrength > (currentRollup.AIAlliedStrength >> 1))
           {
-            int num = this.GetEventAttackStrengthAdjustedByFactionIntensity(this.AccumulatedDefenseCounter);
-            EventAttackLogic.Instance.SendEventDefense(planet, num, Game.Instance.GameRandomSim);
+            int defenseStrength = this.GetEventAttackStrengthAdjustedByFactionIntensity(this.AccumulatedDefenseCounter);
+            EventAttackLogic.Instance.SendEventDefense(planet, defenseStrength, Game.Instance.GameRandomSim);
             this.AccumulatedDefenseCounter = 0;
             break;
           }
