@@ -504,14 +504,14 @@ public class SpecialLogic_FallenSpire
       // player at difficulty 10 or above and a human-plus-extra-homeworld count of at least 8.
       if (!currentProfile.CompletedAchievements.ContainsKey(AchievementType.EXP3_IHaveABadFeelingAboutThis_Bronze))
       {
-        bool flag = false;
+        bool anyAIBelowDifficulty10 = false;
         for (int index = 0; index < Game.Instance.players.Length; ++index)
         {
           Player player = Game.Instance.players[index];
           if (player != null && player.Type == PlayerType.AI && player.AIDifficulty < (FInt) 10)
-            flag = true;
+            anyAIBelowDifficulty10 = true;
         }
-        if (!flag && Game.Instance.Options.TotalHumanPlayerPlusExtraHomeworldsCount >= 8)
+        if (!anyAIBelowDifficulty10 && Game.Instance.Options.TotalHumanPlayerPlusExtraHomeworldsCount >= 8)
         {
           if (!this.SatisfiedAchievements.Contains(AchievementType.EXP3_IHaveABadFeelingAboutThis_Bronze))
             this.SatisfiedAchievements.Add(AchievementType.EXP3_IHaveABadFeelingAboutThis_Bronze);
@@ -722,15 +722,15 @@ public class SpecialLogic_FallenSpire
     if (Obj.UnitData.Immutable.GameSecondsToSurvey > 0)
     {
       ForegroundObject foregroundObject = null;
-      int num1 = Obj.UnitData.Immutable.GameSecondsToSurvey;
+      int secondsToSurvey = Obj.UnitData.Immutable.GameSecondsToSurvey;
       // Test timing divides the duration by 60 with a floor of 1, so 30 seconds becomes 1.
       if (this.UseTestTimingValues)
       {
-        num1 /= 60;
-        if (num1 < 1)
-          num1 = 1;
+        secondsToSurvey /= 60;
+        if (secondsToSurvey < 1)
+          secondsToSurvey = 1;
       }
-      if (Obj.InternalBuildPoints < num1)
+      if (Obj.InternalBuildPoints < secondsToSurvey)
       {
         for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
         {
@@ -746,7 +746,7 @@ public class SpecialLogic_FallenSpire
       }
       // A finished survey advances the story only if it matches the stage. The marker is removed
       // in every case.
-      if (Obj.InternalBuildPoints >= num1)
+      if (Obj.InternalBuildPoints >= secondsToSurvey)
       {
         switch (this.Stage)
         {
