@@ -1325,51 +1325,51 @@ public class SpecialLogic_FallenSpire
         if (Obj.CoordinatingShip == null && (Obj.CurrentCommands == null || Obj.CurrentCommands.Count <= 0 || (Obj.CurrentCommands[0] == null || Obj.CurrentCommands[0].Type != UnitCommandType.Wormhole)) && (Obj.ObjectToKill == null && Obj.CurrentRollup != null && Obj.CurrentRollup.EnemyUnits.Count > 0))
         {
           ForegroundObject attackTarget = null;
-          int num1 = 0;
-          bool flag1 = false;
-          bool flag2 = false;
+          int targetRange = 0;
+          bool targetLeadsCoordinatedShips = false;
+          bool targetAttacksCommandStation = false;
           for (int index = 0; index < Obj.CurrentRollup.EnemyUnits.Count; ++index)
           {
             ForegroundObject enemyUnit = Obj.CurrentRollup.EnemyUnits[index];
             if (!enemyUnit.UnitData.Immutable.IsInvincible && enemyUnit.UnitData.Player.Type == PlayerType.AI && (enemyUnit.UnitData.Immutable.GetIsAutoTargetable(Obj, Obj.UnitData.Player) && enemyUnit.CloakingLevel != CloakingLevel.Full && !Obj.UnitData.Immutable.UnhittableTypes[(int) enemyUnit.UnitData.Immutable.Type]))
             {
-              bool flag3 = false;
-              bool flag4 = enemyUnit.ObjectToKill != null && enemyUnit.ObjectToKill == Obj.CurrentPlanet.OrbitalCommandStation;
-              bool flag5 = enemyUnit.CoordinatedShips != null && enemyUnit.CoordinatedShips.Count > 0;
-              int num2 = Mat.VeryBasicWrongRange(Obj.LocationCenter, enemyUnit.LocationCenter);
+              bool isBetterTarget = false;
+              bool attacksCommandStation = enemyUnit.ObjectToKill != null && enemyUnit.ObjectToKill == Obj.CurrentPlanet.OrbitalCommandStation;
+              bool leadsCoordinatedShips = enemyUnit.CoordinatedShips != null && enemyUnit.CoordinatedShips.Count > 0;
+              int range = Mat.VeryBasicWrongRange(Obj.LocationCenter, enemyUnit.LocationCenter);
               // Target priority goes: units attacking this planet's command station, then units
               // leading coordinated ships, then the nearest. A candidate that loses on a higher
               // rule is skipped.
               if (attackTarget == null)
-                flag3 = true;
-              else if (flag2 != flag4)
+                isBetterTarget = true;
+              else if (targetAttacksCommandStation != attacksCommandStation)
               {
-                if (flag4)
-                  flag3 = true;
+                if (attacksCommandStation)
+                  isBetterTarget = true;
                 else
                   continue;
               }
-              if (!flag3)
+              if (!isBetterTarget)
               {
-                if (flag1 != flag5)
+                if (targetLeadsCoordinatedShips != leadsCoordinatedShips)
                 {
-                  if (flag5)
-                    flag3 = true;
+                  if (leadsCoordinatedShips)
+                    isBetterTarget = true;
                   else
                     continue;
                 }
               }
-              if (!flag3)
+              if (!isBetterTarget)
               {
-                num2 = Mat.VeryBasicWrongRange(Obj.LocationCenter, enemyUnit.LocationCenter);
-                if (num2 < num1)
-                  flag3 = true;
+                range = Mat.VeryBasicWrongRange(Obj.LocationCenter, enemyUnit.LocationCenter);
+                if (range < targetRange)
+                  isBetterTarget = true;
               }
-              if (flag3)
+              if (isBetterTarget)
               {
-                flag2 = flag4;
-                flag1 = flag5;
-                num1 = num2;
+                targetAttacksCommandStation = attacksCommandStation;
+                targetLeadsCoordinatedShips = leadsCoordinatedShips;
+                targetRange = range;
                 attackTarget = enemyUnit;
               }
             }
