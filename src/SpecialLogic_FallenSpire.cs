@@ -1447,8 +1447,8 @@ public class SpecialLogic_FallenSpire
       }
       for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
       {
-        ForegroundObject storyRelatedObject1 = this.StoryRelatedObjects[index];
-        if (!(storyRelatedObject1.CurrentPlanet != storyRelatedObject.CurrentPlanet) && (storyRelatedObject1.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_SpireHabitationCenter && !storyRelatedObject1.IsSelfBuilding))
+        ForegroundObject otherStoryObject = this.StoryRelatedObjects[index];
+        if (!(otherStoryObject.CurrentPlanet != storyRelatedObject.CurrentPlanet) && (otherStoryObject.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_SpireHabitationCenter && !otherStoryObject.IsSelfBuilding))
         {
           habCenterFoundOnPlanet = true;
           break;
