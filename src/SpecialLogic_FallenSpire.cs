@@ -1503,12 +1503,12 @@ public class SpecialLogic_FallenSpire
       return;
     // Each offset is 5000 to 49999 in size, with a random sign, so the relic appears away from the
     // planet centre on both axes. NonSimRandom is used because only the host runs this.
-    int num1 = Configuration.NonSimRandom.Next(5000, 50000);
+    int offsetX = Configuration.NonSimRandom.Next(5000, 50000);
     if (Configuration.NonSimRandom.Next(0, 2) == 1)
-      num1 = -num1;
-    int num2 = Configuration.NonSimRandom.Next(5000, 50000);
+      offsetX = -offsetX;
+    int offsetY = Configuration.NonSimRandom.Next(5000, 50000);
     if (Configuration.NonSimRandom.Next(0, 2) == 1)
-      num2 = -num2;
+      offsetY = -offsetY;
     // Player 0 receives the relic if it may be given ships; otherwise the first player in the list
     // who may.
     Player player = Game.Instance.players[0];
@@ -1525,7 +1525,7 @@ public class SpecialLogic_FallenSpire
       }
     }
     GameCommand gameCommand = GameCommand.Create(GameCommandType.AIBuyShip, false);
-    gameCommand.Fill(-1, (int) Type, player.Number, PlanetNumber, num1, num2, -33);
+    gameCommand.Fill(-1, (int) Type, player.Number, PlanetNumber, offsetX, offsetY, -33);
     Game.Instance.RequestGameCommand(gameCommand);
   }
 
