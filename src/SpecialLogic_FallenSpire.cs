@@ -1547,9 +1547,9 @@ public class SpecialLogic_FallenSpire
         EventAttackLogic.AddEntryToCompositionStringBuilder(stringBuilder, ForegroundObjectType.ImperialSpireFrigate, 64, ref counter);
         if (targetNumber < 0)
         {
-          ForegroundObject foregroundObject = null;
+          ForegroundObject targetStation = null;
           Planet targetPlanet = null;
-          bool flag = true;
+          bool targetAlreadyAccountedFor = true;
           // Super-dreadnoughts aim at the home stations of players 8 and 9, preferring a planet
           // not yet targeted this pass. If all are taken, the last one seen is used.
           for (int index = 8; index <= 9; ++index)
@@ -1560,21 +1560,21 @@ public class SpecialLogic_FallenSpire
               ForegroundObject commandStation = player.CommandStationsHome[index1];
               if (!(commandStation.CurrentPlanet == null))
               {
-                bool num = this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Contains(commandStation.CurrentPlanet.PlanetNumber);
-                if (targetPlanet == null || !num)
+                bool accountedForAttackWise = this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Contains(commandStation.CurrentPlanet.PlanetNumber);
+                if (targetPlanet == null || !accountedForAttackWise)
                 {
-                  foregroundObject = commandStation;
+                  targetStation = commandStation;
                   targetPlanet = commandStation.CurrentPlanet;
-                  flag = num;
-                  if (!flag)
+                  targetAlreadyAccountedFor = accountedForAttackWise;
+                  if (!targetAlreadyAccountedFor)
                     break;
                 }
               }
             }
           }
-          if (foregroundObject != null && targetPlanet != null)
+          if (targetStation != null && targetPlanet != null)
           {
-            targetNumber = foregroundObject.FGObjectNumber;
+            targetNumber = targetStation.FGObjectNumber;
             this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Add(targetPlanet.PlanetNumber);
             break;
           }
