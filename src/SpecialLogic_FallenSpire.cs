@@ -1629,7 +1629,7 @@ public class SpecialLogic_FallenSpire
     List<ForegroundObject> foregroundObjectList = new List<ForegroundObject>();
     if (PrimaryTarget.UnitData.Immutable.Type != ForegroundObjectType.FallenSpire_SpireCityHub)
       foregroundObjectList.Add(PrimaryTarget);
-    int num1 = 0;
+    int extraTargetsToPick = 0;
     SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.Clear();
     if (AlsoChaseSpireAndHumanSettlements)
     {
@@ -1653,7 +1653,7 @@ public class SpecialLogic_FallenSpire
               foregroundObjectList.Add(storyRelatedObject);
               continue;
             case ForegroundObjectType.FallenSpire_SpireCityHub:
-              ++num1;
+              ++extraTargetsToPick;
               continue;
             case ForegroundObjectType.FallenSpire_SpireShardReactor:
             case ForegroundObjectType.FallenSpire_SpireHabitationCenter:
@@ -1666,7 +1666,7 @@ public class SpecialLogic_FallenSpire
         }
       }
     }
-    while (num1 > 0 && SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.Count > 0)
+    while (extraTargetsToPick > 0 && SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.Count > 0)
     {
       // The list is shuffled three times before taking the last entry, and each entry is taken at
       // most once.
@@ -1675,7 +1675,7 @@ public class SpecialLogic_FallenSpire
       Configuration.Randomize<ForegroundObject>(SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList, RandomToUse);
       foregroundObjectList.Add(SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList[SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.Count - 1]);
       SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.RemoveAt(SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.Count - 1);
-      --num1;
+      --extraTargetsToPick;
     }
     SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.Clear();
     return foregroundObjectList;
