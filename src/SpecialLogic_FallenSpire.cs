@@ -1689,31 +1689,31 @@ public class SpecialLogic_FallenSpire
   private int PickAIPlanetThatHasNotBeenAccountedForFromList(List<Planet> planetList)
   {
     Planet targetPlanet = null;
-    bool flag = true;
+    bool targetAlreadyAccountedFor = true;
     for (int index = 0; index < planetList.Count; ++index)
     {
-      Planet planet2 = planetList[index];
-      if (!(planet2.OrbitalCommandStation == null) && planet2.OrbitalCommandStation.UnitData.Player.Type == PlayerType.AI)
+      Planet planet = planetList[index];
+      if (!(planet.OrbitalCommandStation == null) && planet.OrbitalCommandStation.UnitData.Player.Type == PlayerType.AI)
       {
-        bool accountedForAttackWise = this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Contains(planet2.PlanetNumber);
+        bool accountedForAttackWise = this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Contains(planet.PlanetNumber);
         if (targetPlanet == null || !accountedForAttackWise)
         {
-          targetPlanet = planet2;
-          flag = accountedForAttackWise;
-          if (!flag)
+          targetPlanet = planet;
+          targetAlreadyAccountedFor = accountedForAttackWise;
+          if (!targetAlreadyAccountedFor)
             break;
         }
       }
     }
-    int num = -1;
+    int targetNumber = -1;
     if (targetPlanet != null && targetPlanet.OrbitalCommandStation != null)
     {
-      num = targetPlanet.OrbitalCommandStation.FGObjectNumber;
+      targetNumber = targetPlanet.OrbitalCommandStation.FGObjectNumber;
       this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Add(targetPlanet.PlanetNumber);
-      if (flag)
+      if (targetAlreadyAccountedFor)
         this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Clear();
     }
-    return num;
+    return targetNumber;
   }
 
   /// <summary>
