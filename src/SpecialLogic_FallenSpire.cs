@@ -1744,14 +1744,14 @@ public class SpecialLogic_FallenSpire
 
   public int GetStoryRelatedUnitTypeCountExcludingSelfBuildingUnits(ForegroundObjectType Type)
   {
-    int num = 0;
+    int count = 0;
     for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
     {
       ForegroundObject storyRelatedObject = this.StoryRelatedObjects[index];
       if (storyRelatedObject.UnitData.Immutable.Type == Type && !storyRelatedObject.IsSelfBuilding)
-        ++num;
+        ++count;
     }
-    return num;
+    return count;
   }
 
   public void CheckForAlertsToAdd(List<IncomingWaveInfo> AlertList)
