@@ -1756,24 +1756,24 @@ public class SpecialLogic_FallenSpire
 
   public void CheckForAlertsToAdd(List<IncomingWaveInfo> AlertList)
   {
-    bool flag = MinorFactionLogic_BrokenGolems.CalculateIsSynchronizingWithCPA(false, this.AccumulatedEventWaveCounter, this.NextRawEventWaveSize);
-    if (flag)
+    bool isSynchronizingWithCPA = MinorFactionLogic_BrokenGolems.CalculateIsSynchronizingWithCPA(false, this.AccumulatedEventWaveCounter, this.NextRawEventWaveSize);
+    if (isSynchronizingWithCPA)
     {
-      int num = MinorFactionLogic_BrokenGolems.Instance.SynchronizingWithCPATargetGameSecond - Game.Instance.GameSecond;
-      if (num < 0)
-        num = 0;
-      AlertList.Add(new IncomingWaveInfo(Language.Current.GetValue("IncomingEventAttackSyncCPA") + " " + Configuration.ToMinutesString(num) + Language.Current.GetValue("IncomingEventAttack_FallenSpireRelated"), AlertsWindow.WARP_ME, Game.Instance.LocalCurrentPlanetNonSim));
+      int secondsUntilSync = MinorFactionLogic_BrokenGolems.Instance.SynchronizingWithCPATargetGameSecond - Game.Instance.GameSecond;
+      if (secondsUntilSync < 0)
+        secondsUntilSync = 0;
+      AlertList.Add(new IncomingWaveInfo(Language.Current.GetValue("IncomingEventAttackSyncCPA") + " " + Configuration.ToMinutesString(secondsUntilSync) + Language.Current.GetValue("IncomingEventAttack_FallenSpireRelated"), AlertsWindow.WARP_ME, Game.Instance.LocalCurrentPlanetNonSim));
     }
     else
     {
       // The wave alert appears from half the threshold onward, and shows progress as a percentage.
       // 7500 of 10000 shows 75%.
-      int num1 = this.NextRawEventWaveSize >> 1;
-      if (this.AccumulatedEventWaveCounter >= num1)
+      int halfWaveSize = this.NextRawEventWaveSize >> 1;
+      if (this.AccumulatedEventWaveCounter >= halfWaveSize)
       {
         // A zero threshold shows 0% rather than dividing by zero.
-        int num2 = this.NextRawEventWaveSize == 0 ? 0 : this.AccumulatedEventWaveCounter * 100 / this.NextRawEventWaveSize;
-        AlertList.Add(new IncomingWaveInfo(Language.Current.GetValue("IncomingEventAttack") + " (" + num2 + "%)" + Language.Current.GetValue("IncomingEventAttack_FallenSpireRelated"), AlertsWindow.WARP_ME, Game.Instance.LocalCurrentPlanetNonSim));
+        int percent = this.NextRawEventWaveSize == 0 ? 0 : this.AccumulatedEventWaveCounter * 100 / this.NextRawEventWaveSize;
+        AlertList.Add(new IncomingWaveInfo(Language.Current.GetValue("IncomingEventAttack") + " (" + percent + "%)" + Language.Current.GetValue("IncomingEventAttack_FallenSpireRelated"), AlertsWindow.WARP_ME, Game.Instance.LocalCurrentPlanetNonSim));
       }
     }
     for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
