@@ -1828,16 +1828,16 @@ public class SpecialLogic_FallenSpire
 
   public FInt GetSuperweaponMultiplierBasedOnCurrentState()
   {
-    int num = 0;
+    int incrementsPerMinute = 0;
     for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
     {
       ForegroundObject storyRelatedObject = this.StoryRelatedObjects[index];
       if (storyRelatedObject.UnitData.Immutable.IncrementsEventWaveCounterByThisPerMinute > 0)
-        num += storyRelatedObject.UnitData.Immutable.IncrementsEventWaveCounterByThisPerMinute;
+        incrementsPerMinute += storyRelatedObject.UnitData.Immutable.IncrementsEventWaveCounterByThisPerMinute;
     }
     // The multiplier is the summed per-minute wave increments over 4000, so 6000 gives 1.5 and no
     // contributing objects give 0.
-    FInt multiplierBasedOnCurrentState = (FInt) num / (FInt) 4000;
+    FInt multiplierBasedOnCurrentState = (FInt) incrementsPerMinute / (FInt) 4000;
     return multiplierBasedOnCurrentState;
   }
 }
