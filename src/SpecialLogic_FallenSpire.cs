@@ -721,7 +721,7 @@ public class SpecialLogic_FallenSpire
     // surveyor of CanBeSurveyedByType sits on the same planet.
     if (Obj.UnitData.Immutable.GameSecondsToSurvey > 0)
     {
-      ForegroundObject foregroundObject = null;
+      ForegroundObject surveyor = null;
       int secondsToSurvey = Obj.UnitData.Immutable.GameSecondsToSurvey;
       // Test timing divides the duration by 60 with a floor of 1, so 30 seconds becomes 1.
       if (this.UseTestTimingValues)
@@ -739,7 +739,7 @@ public class SpecialLogic_FallenSpire
           {
             ++Obj.InternalBuildPoints;
             this.SurveyableObjectsSurveyedThisGameSecond.Add(Obj);
-            foregroundObject = storyRelatedObject;
+            surveyor = storyRelatedObject;
             break;
           }
         }
@@ -992,7 +992,7 @@ public class SpecialLogic_FallenSpire
               this.Stage = FallenSpireStoryStage.FinalShowdown;
               // The fleets spawn from the surveying object when there is one, and otherwise from
               // the marker.
-              ForegroundObject exogalacticTransceiver = foregroundObject;
+              ForegroundObject exogalacticTransceiver = surveyor;
               if (exogalacticTransceiver == null)
                 exogalacticTransceiver = Obj;
               // The final showdown sends two super-dreadnought fleets at AI home stations, one
