@@ -256,10 +256,10 @@ public class SpecialLogic_FallenSpire
         int index1 = 0;
         for (int count = protectingCoreAiGuardPostsSim.Count; index1 < count; ++index1)
         {
-          ForegroundObject foregroundObject = protectingCoreAiGuardPostsSim[index1];
-          if (!foregroundObject.ToBeRemoved)
+          ForegroundObject guardPost = protectingCoreAiGuardPostsSim[index1];
+          if (!guardPost.ToBeRemoved)
           {
-            foregroundObject.Die(DeathCause.CoreShieldGenPlotNukedByEndOfFallenSpire, null);
+            guardPost.Die(DeathCause.CoreShieldGenPlotNukedByEndOfFallenSpire, null);
             anyGuardPostDestroyed = true;
           }
         }
