@@ -1813,17 +1813,17 @@ public class SpecialLogic_FallenSpire
       return null;
     if (Obj.IsSelfBuilding)
       return null;
-    ForegroundObject foregroundObject = null;
+    ForegroundObject surveyedMarker = null;
     for (int index = 0; index < this.SurveyableObjectsSurveyedThisGameSecond.Count; ++index)
     {
       ForegroundObject surveyableObject = this.SurveyableObjectsSurveyedThisGameSecond[index];
       if (!(surveyableObject.CurrentPlanet != Obj.CurrentPlanet) && surveyableObject.UnitData.Immutable.CanBeSurveyedByType == Obj.UnitData.Immutable.Type)
       {
-        foregroundObject = surveyableObject;
+        surveyedMarker = surveyableObject;
         break;
       }
     }
-    return foregroundObject == null ? null : Configuration.ToTimespanString(foregroundObject.UnitData.Immutable.GameSecondsToSurvey - foregroundObject.InternalBuildPoints);
+    return surveyedMarker == null ? null : Configuration.ToTimespanString(surveyedMarker.UnitData.Immutable.GameSecondsToSurvey - surveyedMarker.InternalBuildPoints);
   }
 
   public FInt GetSuperweaponMultiplierBasedOnCurrentState()
