@@ -65,13 +65,13 @@ public class SpecialLogic_FallenSpire
     Builder.Append(",").Append(4);
     Builder.Append(",unused");
     Builder.Append(",");
-    // The flag puts '$' only between entries. Three planets 3, 7 and 12 are written as "3$7$12",
+    // isFirstEntry puts '$' only between entries. Three planets 3, 7 and 12 are written as "3$7$12",
     // and an empty list gives an empty field.
-    bool flag = true;
+    bool isFirstEntry = true;
     for (int index = 0; index < this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Count; ++index)
     {
-      if (flag)
-        flag = false;
+      if (isFirstEntry)
+        isFirstEntry = false;
       else
         Builder.Append("$");
       Builder.Append(this.planetNumbersAlreadyAccountedForAttackWiseThisPass[index]);
@@ -93,23 +93,23 @@ public class SpecialLogic_FallenSpire
       this.NextRawEventWaveSize = Convert.ToInt32(strArray[2]);
     // The save format version defaults to 0 when the string has fewer than four fields, so short
     // strings get every correction below.
-    int num = 0;
+    int savedVersion = 0;
     if (strArray.Length > 3)
-      num = Convert.ToInt32(strArray[3]);
+      savedVersion = Convert.ToInt32(strArray[3]);
     // Field 5 holds the '$'-separated planet numbers, and field 4 is a placeholder that is
     // skipped. An empty field 5 means no planets were accounted for, so it is not split; splitting
     // it would make Convert.ToInt32 fail on an empty string.
     if (strArray.Length > 5 && strArray[5].Length > 0)
     {
-      string[] strArray2 = strArray[5].Split('$');
-      for (int index = 0; index < strArray2.Length; ++index)
-        this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Add(Convert.ToInt32(strArray2[index]));
+      string[] planetNumberFields = strArray[5].Split('$');
+      for (int index = 0; index < planetNumberFields.Length; ++index)
+        this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Add(Convert.ToInt32(planetNumberFields[index]));
     }
     if (strArray.Length > 6)
     {
       this.AccumulatedDefenseCounter = Convert.ToInt32(strArray[6]);
     }
-    if (num == 0)
+    if (savedVersion == 0)
     {
       // Saves whose version field is 0 have both wave counters scaled by FInt.FromParts(0, 350),
       // read as 0.350. For example, 40000 becomes 14000.
@@ -131,11 +131,11 @@ public class SpecialLogic_FallenSpire
     // Saves below version 3 get their attack threshold re-capped and unneeded signal markers
     // cleared. This is deferred until the story objects exist again, in
     // CorrectForChangesFromOlderVersions.
-    if (num < 3)
+    if (savedVersion < 3)
       this.needToCheckForCorrectingOldVersionEventAttackCounter = true;
     // Saves below version 4 had no stored defense counter, so it is rebuilt from the story objects
     // on the first game second after loading.
-    if (num >= 4)
+    if (savedVersion >= 4)
       return;
     this.needToCheckForCorrectingOldVersionEventDefenseCounter = true;
   }
@@ -150,15 +150,15 @@ public class SpecialLogic_FallenSpire
     {
       // The wave size is capped at the sum of each story object's
       // AddsThisToMaximumEventAttackThreshold. With no such objects the cap is 0.
-      int num1 = 0;
+      int thresholdSum = 0;
       for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
       {
         ForegroundObject storyRelatedObject = this.StoryRelatedObjects[index];
         if (storyRelatedObject.UnitData.Immutable.AddsThisToMaximumEventAttackThreshold > 0)
-          num1 += storyRelatedObject.UnitData.Immutable.AddsThisToMaximumEventAttackThreshold;
+          thresholdSum += storyRelatedObject.UnitData.Immutable.AddsThisToMaximumEventAttackThreshold;
       }
-      if (this.NextRawEventWaveSize > num1)
-        this.NextRawEventWaveSize = num1;
+      if (this.NextRawEventWaveSize > thresholdSum)
+        this.NextRawEventWaveSize = thresholdSum;
       // A refugee-ship signal marker is kept only while a subspace receiver sits on its planet. A
       // first-city-shard signal marker is kept only while a refugee outpost sits on its planet.
       // Other markers are removed.
@@ -167,32 +167,32 @@ public class SpecialLogic_FallenSpire
         ForegroundObject storyRelatedObject = this.StoryRelatedObjects[index1];
         if (storyRelatedObject.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_RefugeeShipSignalSurveyMarker)
         {
-          bool flag = false;
+          bool receiverOnPlanet = false;
           for (int index2 = 0; index2 < this.StoryRelatedObjects.Count; ++index2)
           {
             ForegroundObject foregroundObject = this.StoryRelatedObjects[index2];
             if (foregroundObject.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_SubspaceReceiver && foregroundObject.CurrentPlanet == storyRelatedObject.CurrentPlanet)
             {
-              flag = true;
+              receiverOnPlanet = true;
               break;
             }
           }
-          if (!flag)
+          if (!receiverOnPlanet)
             storyRelatedObject.Die(DeathCause.FallenSpireObjectNoLongerNeeded, null);
         }
         if (storyRelatedObject.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_FirstCityShardSignalSurveyMarker)
         {
-          bool flag = false;
+          bool outpostOnPlanet = false;
           for (int index2 = 0; index2 < this.StoryRelatedObjects.Count; ++index2)
           {
             ForegroundObject foregroundObject = this.StoryRelatedObjects[index2];
             if (foregroundObject.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_RefugeeOutpost && foregroundObject.CurrentPlanet == storyRelatedObject.CurrentPlanet)
             {
-              flag = true;
+              outpostOnPlanet = true;
               break;
             }
           }
-          if (!flag)
+          if (!outpostOnPlanet)
             storyRelatedObject.Die(DeathCause.FallenSpireObjectNoLongerNeeded, null);
         }
       }
@@ -201,14 +201,14 @@ public class SpecialLogic_FallenSpire
     {
       // This branch runs when only the defense flag is set, that is for version 3 saves. The
       // defense counter is set to the same threshold sum the attack cap uses.
-      int num = 0;
+      int thresholdSum = 0;
       for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
       {
         ForegroundObject storyRelatedObject = this.StoryRelatedObjects[index];
         if (storyRelatedObject.UnitData.Immutable.AddsThisToMaximumEventAttackThreshold > 0)
-          num += storyRelatedObject.UnitData.Immutable.AddsThisToMaximumEventAttackThreshold;
+          thresholdSum += storyRelatedObject.UnitData.Immutable.AddsThisToMaximumEventAttackThreshold;
       }
-      this.AccumulatedDefenseCounter = num;
+      this.AccumulatedDefenseCounter = thresholdSum;
     }
   }
 
@@ -237,33 +237,33 @@ public class SpecialLogic_FallenSpire
       // advances.
       case FallenSpireStoryStage.StoryNotActive:
         this.Stage = FallenSpireStoryStage.SurveyInitialSignal;
-        int PlanetNumber1 = -1;
+        int homePlanetNumber = -1;
         ForegroundObject humanHomeCommandStation = EventAttackLogic.Instance.GetHumanHomeCommandStation();
         if (humanHomeCommandStation != null && humanHomeCommandStation.CurrentPlanet != null)
-          PlanetNumber1 = humanHomeCommandStation.CurrentPlanet.PlanetNumber;
-        if (PlanetNumber1 != -1)
+          homePlanetNumber = humanHomeCommandStation.CurrentPlanet.PlanetNumber;
+        if (homePlanetNumber != -1)
         {
-          this.SpawnMarker(ForegroundObjectType.FallenSpire_InitialSurveyMarker, PlanetNumber1);
-          JournalEntry.GenerateNewJournalEntry(JournalEntryType.FallenSpire_0_IntialSignalDetected, PlanetNumber1);
+          this.SpawnMarker(ForegroundObjectType.FallenSpire_InitialSurveyMarker, homePlanetNumber);
+          JournalEntry.GenerateNewJournalEntry(JournalEntryType.FallenSpire_0_IntialSignalDetected, homePlanetNumber);
           break;
         }
         break;
       // During the final showdown, any AI core guard posts not already being removed are destroyed
       // each second. A chat line is shown only on a second when at least one was destroyed.
       case FallenSpireStoryStage.FinalShowdown:
-        bool flag = false;
+        bool anyGuardPostDestroyed = false;
         List<ForegroundObject> protectingCoreAiGuardPostsSim = Game.Instance.LastAIProtectingCoreAIGuardPostsSim;
         int index1 = 0;
         for (int count = protectingCoreAiGuardPostsSim.Count; index1 < count; ++index1)
         {
-          ForegroundObject foregroundObject = protectingCoreAiGuardPostsSim[index1];
-          if (!foregroundObject.ToBeRemoved)
+          ForegroundObject guardPost = protectingCoreAiGuardPostsSim[index1];
+          if (!guardPost.ToBeRemoved)
           {
-            foregroundObject.Die(DeathCause.CoreShieldGenPlotNukedByEndOfFallenSpire, null);
-            flag = true;
+            guardPost.Die(DeathCause.CoreShieldGenPlotNukedByEndOfFallenSpire, null);
+            anyGuardPostDestroyed = true;
           }
         }
-        if (flag)
+        if (anyGuardPostDestroyed)
         {
           string text = Configuration.ToTimespanString(Game.Instance.GameSecond) + ": " + Language.Current.GetValue("AICoreShieldNetworkDestroyed");
           ZenmevelGUIManager.Instance.AddLocalMessage(new TextLine("", text, FontType.ChatText, ColorMath.LightRed));
@@ -341,8 +341,8 @@ public class SpecialLogic_FallenSpire
           // For example, 600 human against 1000 allied qualifies, since 600 > 500.
           if (currentRollup.AIEnemyHumanStrength > (currentRollup.AIAlliedStrength >> 1))
           {
-            int num = this.GetEventAttackStrengthAdjustedByFactionIntensity(this.AccumulatedDefenseCounter);
-            EventAttackLogic.Instance.SendEventDefense(planet, num, Game.Instance.GameRandomSim);
+            int defenseStrength = this.GetEventAttackStrengthAdjustedByFactionIntensity(this.AccumulatedDefenseCounter);
+            EventAttackLogic.Instance.SendEventDefense(planet, defenseStrength, Game.Instance.GameRandomSim);
             this.AccumulatedDefenseCounter = 0;
             break;
           }
@@ -504,14 +504,14 @@ public class SpecialLogic_FallenSpire
       // player at difficulty 10 or above and a human-plus-extra-homeworld count of at least 8.
       if (!currentProfile.CompletedAchievements.ContainsKey(AchievementType.EXP3_IHaveABadFeelingAboutThis_Bronze))
       {
-        bool flag = false;
+        bool anyAIBelowDifficulty10 = false;
         for (int index = 0; index < Game.Instance.players.Length; ++index)
         {
           Player player = Game.Instance.players[index];
           if (player != null && player.Type == PlayerType.AI && player.AIDifficulty < (FInt) 10)
-            flag = true;
+            anyAIBelowDifficulty10 = true;
         }
-        if (!flag && Game.Instance.Options.TotalHumanPlayerPlusExtraHomeworldsCount >= 8)
+        if (!anyAIBelowDifficulty10 && Game.Instance.Options.TotalHumanPlayerPlusExtraHomeworldsCount >= 8)
         {
           if (!this.SatisfiedAchievements.Contains(AchievementType.EXP3_IHaveABadFeelingAboutThis_Bronze))
             this.SatisfiedAchievements.Add(AchievementType.EXP3_IHaveABadFeelingAboutThis_Bronze);
@@ -721,16 +721,16 @@ public class SpecialLogic_FallenSpire
     // surveyor of CanBeSurveyedByType sits on the same planet.
     if (Obj.UnitData.Immutable.GameSecondsToSurvey > 0)
     {
-      ForegroundObject foregroundObject = null;
-      int num1 = Obj.UnitData.Immutable.GameSecondsToSurvey;
+      ForegroundObject surveyor = null;
+      int secondsToSurvey = Obj.UnitData.Immutable.GameSecondsToSurvey;
       // Test timing divides the duration by 60 with a floor of 1, so 30 seconds becomes 1.
       if (this.UseTestTimingValues)
       {
-        num1 /= 60;
-        if (num1 < 1)
-          num1 = 1;
+        secondsToSurvey /= 60;
+        if (secondsToSurvey < 1)
+          secondsToSurvey = 1;
       }
-      if (Obj.InternalBuildPoints < num1)
+      if (Obj.InternalBuildPoints < secondsToSurvey)
       {
         for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
         {
@@ -739,14 +739,14 @@ public class SpecialLogic_FallenSpire
           {
             ++Obj.InternalBuildPoints;
             this.SurveyableObjectsSurveyedThisGameSecond.Add(Obj);
-            foregroundObject = storyRelatedObject;
+            surveyor = storyRelatedObject;
             break;
           }
         }
       }
       // A finished survey advances the story only if it matches the stage. The marker is removed
       // in every case.
-      if (Obj.InternalBuildPoints >= num1)
+      if (Obj.InternalBuildPoints >= secondsToSurvey)
       {
         switch (this.Stage)
         {
@@ -992,7 +992,7 @@ public class SpecialLogic_FallenSpire
               this.Stage = FallenSpireStoryStage.FinalShowdown;
               // The fleets spawn from the surveying object when there is one, and otherwise from
               // the marker.
-              ForegroundObject exogalacticTransceiver = foregroundObject;
+              ForegroundObject exogalacticTransceiver = surveyor;
               if (exogalacticTransceiver == null)
                 exogalacticTransceiver = Obj;
               // The final showdown sends two super-dreadnought fleets at AI home stations, one
@@ -1325,51 +1325,51 @@ public class SpecialLogic_FallenSpire
         if (Obj.CoordinatingShip == null && (Obj.CurrentCommands == null || Obj.CurrentCommands.Count <= 0 || (Obj.CurrentCommands[0] == null || Obj.CurrentCommands[0].Type != UnitCommandType.Wormhole)) && (Obj.ObjectToKill == null && Obj.CurrentRollup != null && Obj.CurrentRollup.EnemyUnits.Count > 0))
         {
           ForegroundObject attackTarget = null;
-          int num1 = 0;
-          bool flag1 = false;
-          bool flag2 = false;
+          int targetRange = 0;
+          bool targetLeadsCoordinatedShips = false;
+          bool targetAttacksCommandStation = false;
           for (int index = 0; index < Obj.CurrentRollup.EnemyUnits.Count; ++index)
           {
             ForegroundObject enemyUnit = Obj.CurrentRollup.EnemyUnits[index];
             if (!enemyUnit.UnitData.Immutable.IsInvincible && enemyUnit.UnitData.Player.Type == PlayerType.AI && (enemyUnit.UnitData.Immutable.GetIsAutoTargetable(Obj, Obj.UnitData.Player) && enemyUnit.CloakingLevel != CloakingLevel.Full && !Obj.UnitData.Immutable.UnhittableTypes[(int) enemyUnit.UnitData.Immutable.Type]))
             {
-              bool flag3 = false;
-              bool flag4 = enemyUnit.ObjectToKill != null && enemyUnit.ObjectToKill == Obj.CurrentPlanet.OrbitalCommandStation;
-              bool flag5 = enemyUnit.CoordinatedShips != null && enemyUnit.CoordinatedShips.Count > 0;
-              int num2 = Mat.VeryBasicWrongRange(Obj.LocationCenter, enemyUnit.LocationCenter);
+              bool isBetterTarget = false;
+              bool attacksCommandStation = enemyUnit.ObjectToKill != null && enemyUnit.ObjectToKill == Obj.CurrentPlanet.OrbitalCommandStation;
+              bool leadsCoordinatedShips = enemyUnit.CoordinatedShips != null && enemyUnit.CoordinatedShips.Count > 0;
+              int range = Mat.VeryBasicWrongRange(Obj.LocationCenter, enemyUnit.LocationCenter);
               // Target priority goes: units attacking this planet's command station, then units
               // leading coordinated ships, then the nearest. A candidate that loses on a higher
               // rule is skipped.
               if (attackTarget == null)
-                flag3 = true;
-              else if (flag2 != flag4)
+                isBetterTarget = true;
+              else if (targetAttacksCommandStation != attacksCommandStation)
               {
-                if (flag4)
-                  flag3 = true;
+                if (attacksCommandStation)
+                  isBetterTarget = true;
                 else
                   continue;
               }
-              if (!flag3)
+              if (!isBetterTarget)
               {
-                if (flag1 != flag5)
+                if (targetLeadsCoordinatedShips != leadsCoordinatedShips)
                 {
-                  if (flag5)
-                    flag3 = true;
+                  if (leadsCoordinatedShips)
+                    isBetterTarget = true;
                   else
                     continue;
                 }
               }
-              if (!flag3)
+              if (!isBetterTarget)
               {
-                num2 = Mat.VeryBasicWrongRange(Obj.LocationCenter, enemyUnit.LocationCenter);
-                if (num2 < num1)
-                  flag3 = true;
+                range = Mat.VeryBasicWrongRange(Obj.LocationCenter, enemyUnit.LocationCenter);
+                if (range < targetRange)
+                  isBetterTarget = true;
               }
-              if (flag3)
+              if (isBetterTarget)
               {
-                flag2 = flag4;
-                flag1 = flag5;
-                num1 = num2;
+                targetAttacksCommandStation = attacksCommandStation;
+                targetLeadsCoordinatedShips = leadsCoordinatedShips;
+                targetRange = range;
                 attackTarget = enemyUnit;
               }
             }
@@ -1447,8 +1447,8 @@ public class SpecialLogic_FallenSpire
       }
       for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
       {
-        ForegroundObject storyRelatedObject1 = this.StoryRelatedObjects[index];
-        if (!(storyRelatedObject1.CurrentPlanet != storyRelatedObject.CurrentPlanet) && (storyRelatedObject1.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_SpireHabitationCenter && !storyRelatedObject1.IsSelfBuilding))
+        ForegroundObject otherStoryObject = this.StoryRelatedObjects[index];
+        if (!(otherStoryObject.CurrentPlanet != storyRelatedObject.CurrentPlanet) && (otherStoryObject.UnitData.Immutable.Type == ForegroundObjectType.FallenSpire_SpireHabitationCenter && !otherStoryObject.IsSelfBuilding))
         {
           habCenterFoundOnPlanet = true;
           break;
@@ -1503,12 +1503,12 @@ public class SpecialLogic_FallenSpire
       return;
     // Each offset is 5000 to 49999 in size, with a random sign, so the relic appears away from the
     // planet centre on both axes. NonSimRandom is used because only the host runs this.
-    int num1 = Configuration.NonSimRandom.Next(5000, 50000);
+    int offsetX = Configuration.NonSimRandom.Next(5000, 50000);
     if (Configuration.NonSimRandom.Next(0, 2) == 1)
-      num1 = -num1;
-    int num2 = Configuration.NonSimRandom.Next(5000, 50000);
+      offsetX = -offsetX;
+    int offsetY = Configuration.NonSimRandom.Next(5000, 50000);
     if (Configuration.NonSimRandom.Next(0, 2) == 1)
-      num2 = -num2;
+      offsetY = -offsetY;
     // Player 0 receives the relic if it may be given ships; otherwise the first player in the list
     // who may.
     Player player = Game.Instance.players[0];
@@ -1525,7 +1525,7 @@ public class SpecialLogic_FallenSpire
       }
     }
     GameCommand gameCommand = GameCommand.Create(GameCommandType.AIBuyShip, false);
-    gameCommand.Fill(-1, (int) Type, player.Number, PlanetNumber, num1, num2, -33);
+    gameCommand.Fill(-1, (int) Type, player.Number, PlanetNumber, offsetX, offsetY, -33);
     Game.Instance.RequestGameCommand(gameCommand);
   }
 
@@ -1547,9 +1547,9 @@ public class SpecialLogic_FallenSpire
         EventAttackLogic.AddEntryToCompositionStringBuilder(stringBuilder, ForegroundObjectType.ImperialSpireFrigate, 64, ref counter);
         if (targetNumber < 0)
         {
-          ForegroundObject foregroundObject = null;
+          ForegroundObject targetStation = null;
           Planet targetPlanet = null;
-          bool flag = true;
+          bool targetAlreadyAccountedFor = true;
           // Super-dreadnoughts aim at the home stations of players 8 and 9, preferring a planet
           // not yet targeted this pass. If all are taken, the last one seen is used.
           for (int index = 8; index <= 9; ++index)
@@ -1560,21 +1560,21 @@ public class SpecialLogic_FallenSpire
               ForegroundObject commandStation = player.CommandStationsHome[index1];
               if (!(commandStation.CurrentPlanet == null))
               {
-                bool num = this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Contains(commandStation.CurrentPlanet.PlanetNumber);
-                if (targetPlanet == null || !num)
+                bool accountedForAttackWise = this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Contains(commandStation.CurrentPlanet.PlanetNumber);
+                if (targetPlanet == null || !accountedForAttackWise)
                 {
-                  foregroundObject = commandStation;
+                  targetStation = commandStation;
                   targetPlanet = commandStation.CurrentPlanet;
-                  flag = num;
-                  if (!flag)
+                  targetAlreadyAccountedFor = accountedForAttackWise;
+                  if (!targetAlreadyAccountedFor)
                     break;
                 }
               }
             }
           }
-          if (foregroundObject != null && targetPlanet != null)
+          if (targetStation != null && targetPlanet != null)
           {
-            targetNumber = foregroundObject.FGObjectNumber;
+            targetNumber = targetStation.FGObjectNumber;
             this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Add(targetPlanet.PlanetNumber);
             break;
           }
@@ -1629,7 +1629,7 @@ public class SpecialLogic_FallenSpire
     List<ForegroundObject> foregroundObjectList = new List<ForegroundObject>();
     if (PrimaryTarget.UnitData.Immutable.Type != ForegroundObjectType.FallenSpire_SpireCityHub)
       foregroundObjectList.Add(PrimaryTarget);
-    int num1 = 0;
+    int extraTargetsToPick = 0;
     SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.Clear();
     if (AlsoChaseSpireAndHumanSettlements)
     {
@@ -1653,7 +1653,7 @@ public class SpecialLogic_FallenSpire
               foregroundObjectList.Add(storyRelatedObject);
               continue;
             case ForegroundObjectType.FallenSpire_SpireCityHub:
-              ++num1;
+              ++extraTargetsToPick;
               continue;
             case ForegroundObjectType.FallenSpire_SpireShardReactor:
             case ForegroundObjectType.FallenSpire_SpireHabitationCenter:
@@ -1666,7 +1666,7 @@ public class SpecialLogic_FallenSpire
         }
       }
     }
-    while (num1 > 0 && SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.Count > 0)
+    while (extraTargetsToPick > 0 && SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.Count > 0)
     {
       // The list is shuffled three times before taking the last entry, and each entry is taken at
       // most once.
@@ -1675,7 +1675,7 @@ public class SpecialLogic_FallenSpire
       Configuration.Randomize<ForegroundObject>(SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList, RandomToUse);
       foregroundObjectList.Add(SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList[SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.Count - 1]);
       SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.RemoveAt(SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.Count - 1);
-      --num1;
+      --extraTargetsToPick;
     }
     SpecialLogic_FallenSpire.GetTargetsForFallenSpireEventAttack_tempList.Clear();
     return foregroundObjectList;
@@ -1689,31 +1689,31 @@ public class SpecialLogic_FallenSpire
   private int PickAIPlanetThatHasNotBeenAccountedForFromList(List<Planet> planetList)
   {
     Planet targetPlanet = null;
-    bool flag = true;
+    bool targetAlreadyAccountedFor = true;
     for (int index = 0; index < planetList.Count; ++index)
     {
-      Planet planet2 = planetList[index];
-      if (!(planet2.OrbitalCommandStation == null) && planet2.OrbitalCommandStation.UnitData.Player.Type == PlayerType.AI)
+      Planet planet = planetList[index];
+      if (!(planet.OrbitalCommandStation == null) && planet.OrbitalCommandStation.UnitData.Player.Type == PlayerType.AI)
       {
-        bool accountedForAttackWise = this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Contains(planet2.PlanetNumber);
+        bool accountedForAttackWise = this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Contains(planet.PlanetNumber);
         if (targetPlanet == null || !accountedForAttackWise)
         {
-          targetPlanet = planet2;
-          flag = accountedForAttackWise;
-          if (!flag)
+          targetPlanet = planet;
+          targetAlreadyAccountedFor = accountedForAttackWise;
+          if (!targetAlreadyAccountedFor)
             break;
         }
       }
     }
-    int num = -1;
+    int targetNumber = -1;
     if (targetPlanet != null && targetPlanet.OrbitalCommandStation != null)
     {
-      num = targetPlanet.OrbitalCommandStation.FGObjectNumber;
+      targetNumber = targetPlanet.OrbitalCommandStation.FGObjectNumber;
       this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Add(targetPlanet.PlanetNumber);
-      if (flag)
+      if (targetAlreadyAccountedFor)
         this.planetNumbersAlreadyAccountedForAttackWiseThisPass.Clear();
     }
-    return num;
+    return targetNumber;
   }
 
   /// <summary>
@@ -1744,36 +1744,36 @@ public class SpecialLogic_FallenSpire
 
   public int GetStoryRelatedUnitTypeCountExcludingSelfBuildingUnits(ForegroundObjectType Type)
   {
-    int num = 0;
+    int count = 0;
     for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
     {
       ForegroundObject storyRelatedObject = this.StoryRelatedObjects[index];
       if (storyRelatedObject.UnitData.Immutable.Type == Type && !storyRelatedObject.IsSelfBuilding)
-        ++num;
+        ++count;
     }
-    return num;
+    return count;
   }
 
   public void CheckForAlertsToAdd(List<IncomingWaveInfo> AlertList)
   {
-    bool flag = MinorFactionLogic_BrokenGolems.CalculateIsSynchronizingWithCPA(false, this.AccumulatedEventWaveCounter, this.NextRawEventWaveSize);
-    if (flag)
+    bool isSynchronizingWithCPA = MinorFactionLogic_BrokenGolems.CalculateIsSynchronizingWithCPA(false, this.AccumulatedEventWaveCounter, this.NextRawEventWaveSize);
+    if (isSynchronizingWithCPA)
     {
-      int num = MinorFactionLogic_BrokenGolems.Instance.SynchronizingWithCPATargetGameSecond - Game.Instance.GameSecond;
-      if (num < 0)
-        num = 0;
-      AlertList.Add(new IncomingWaveInfo(Language.Current.GetValue("IncomingEventAttackSyncCPA") + " " + Configuration.ToMinutesString(num) + Language.Current.GetValue("IncomingEventAttack_FallenSpireRelated"), AlertsWindow.WARP_ME, Game.Instance.LocalCurrentPlanetNonSim));
+      int secondsUntilSync = MinorFactionLogic_BrokenGolems.Instance.SynchronizingWithCPATargetGameSecond - Game.Instance.GameSecond;
+      if (secondsUntilSync < 0)
+        secondsUntilSync = 0;
+      AlertList.Add(new IncomingWaveInfo(Language.Current.GetValue("IncomingEventAttackSyncCPA") + " " + Configuration.ToMinutesString(secondsUntilSync) + Language.Current.GetValue("IncomingEventAttack_FallenSpireRelated"), AlertsWindow.WARP_ME, Game.Instance.LocalCurrentPlanetNonSim));
     }
     else
     {
       // The wave alert appears from half the threshold onward, and shows progress as a percentage.
       // 7500 of 10000 shows 75%.
-      int num1 = this.NextRawEventWaveSize >> 1;
-      if (this.AccumulatedEventWaveCounter >= num1)
+      int halfWaveSize = this.NextRawEventWaveSize >> 1;
+      if (this.AccumulatedEventWaveCounter >= halfWaveSize)
       {
         // A zero threshold shows 0% rather than dividing by zero.
-        int num2 = this.NextRawEventWaveSize == 0 ? 0 : this.AccumulatedEventWaveCounter * 100 / this.NextRawEventWaveSize;
-        AlertList.Add(new IncomingWaveInfo(Language.Current.GetValue("IncomingEventAttack") + " (" + num2 + "%)" + Language.Current.GetValue("IncomingEventAttack_FallenSpireRelated"), AlertsWindow.WARP_ME, Game.Instance.LocalCurrentPlanetNonSim));
+        int percent = this.NextRawEventWaveSize == 0 ? 0 : this.AccumulatedEventWaveCounter * 100 / this.NextRawEventWaveSize;
+        AlertList.Add(new IncomingWaveInfo(Language.Current.GetValue("IncomingEventAttack") + " (" + percent + "%)" + Language.Current.GetValue("IncomingEventAttack_FallenSpireRelated"), AlertsWindow.WARP_ME, Game.Instance.LocalCurrentPlanetNonSim));
       }
     }
     for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
@@ -1813,31 +1813,31 @@ public class SpecialLogic_FallenSpire
       return null;
     if (Obj.IsSelfBuilding)
       return null;
-    ForegroundObject foregroundObject = null;
+    ForegroundObject surveyedMarker = null;
     for (int index = 0; index < this.SurveyableObjectsSurveyedThisGameSecond.Count; ++index)
     {
       ForegroundObject surveyableObject = this.SurveyableObjectsSurveyedThisGameSecond[index];
       if (!(surveyableObject.CurrentPlanet != Obj.CurrentPlanet) && surveyableObject.UnitData.Immutable.CanBeSurveyedByType == Obj.UnitData.Immutable.Type)
       {
-        foregroundObject = surveyableObject;
+        surveyedMarker = surveyableObject;
         break;
       }
     }
-    return foregroundObject == null ? null : Configuration.ToTimespanString(foregroundObject.UnitData.Immutable.GameSecondsToSurvey - foregroundObject.InternalBuildPoints);
+    return surveyedMarker == null ? null : Configuration.ToTimespanString(surveyedMarker.UnitData.Immutable.GameSecondsToSurvey - surveyedMarker.InternalBuildPoints);
   }
 
   public FInt GetSuperweaponMultiplierBasedOnCurrentState()
   {
-    int num = 0;
+    int incrementsPerMinute = 0;
     for (int index = 0; index < this.StoryRelatedObjects.Count; ++index)
     {
       ForegroundObject storyRelatedObject = this.StoryRelatedObjects[index];
       if (storyRelatedObject.UnitData.Immutable.IncrementsEventWaveCounterByThisPerMinute > 0)
-        num += storyRelatedObject.UnitData.Immutable.IncrementsEventWaveCounterByThisPerMinute;
+        incrementsPerMinute += storyRelatedObject.UnitData.Immutable.IncrementsEventWaveCounterByThisPerMinute;
     }
     // The multiplier is the summed per-minute wave increments over 4000, so 6000 gives 1.5 and no
     // contributing objects give 0.
-    FInt multiplierBasedOnCurrentState = (FInt) num / (FInt) 4000;
+    FInt multiplierBasedOnCurrentState = (FInt) incrementsPerMinute / (FInt) 4000;
     return multiplierBasedOnCurrentState;
   }
 }
