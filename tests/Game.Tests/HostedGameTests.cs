@@ -6,8 +6,8 @@ using Xunit;
 public class HostedGameTests
 {
     // The first visit to the lobby shows a welcome popup; the click on its OK lands on empty space
-    // when it is not there.
-    private const string Host = "wait 300\nclick MainMen_btnHost\nwait 30\nclickat 1002 573\nwait 5\n";
+    // when it is not there. The first pick waits the dropdowns' pause after it, as after a pick.
+    private const string Host = "wait 300\nclick MainMen_btnHost\nwait 30\nclickat 1002 573\n" + AfterPick;
     // The lobby's dropdowns ignore a click within 200 ms (real time) of the last one opening or
     // closing, so the scripts wait some frames after each pick.
     private const string AfterPick = "wait 1500\n";
