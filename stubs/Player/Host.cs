@@ -94,6 +94,11 @@ public static class Host
                     if ( !Frame() )
                         return false;
                 return true;
+            case "sleep":
+                // sleep N: N milliseconds of real time with no frame, for what the game times by the
+                // clock rather than by frames.
+                System.Threading.Thread.Sleep( int.Parse( argument, CultureInfo.InvariantCulture ) );
+                return true;
             case "waitfor":
                 // waitfor N TEXT: frames until a control showing TEXT is drawn, at most N seconds of
                 // real time (another program may be what it waits on); each frame leaves the

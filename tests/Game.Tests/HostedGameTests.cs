@@ -9,8 +9,8 @@ public class HostedGameTests
     // when it is not there. The first pick waits the dropdowns' pause after it, as after a pick.
     private const string Host = "wait 300\nclick MainMen_btnHost\nwait 30\nclickat 1002 573\n" + AfterPick;
     // The lobby's dropdowns ignore a click within 200 ms (real time) of the last one opening or
-    // closing, so the scripts wait some frames after each pick.
-    private const string AfterPick = "wait 1500\n";
+    // closing, so the scripts wait that long after each pick.
+    private const string AfterPick = "wait 30\nsleep 250\n";
     // The lobby's escape leads back to the main menu, where the next run in this process starts.
     private const string LeaveLobby = "wait 30\nkey Escape\nwait 30\nquit\n";
 

@@ -125,9 +125,9 @@ public class LobbyScriptsTests
         }
         try
         {
-            // The engine's clock decides whether a second dropdown may open: the long wait lets it.
+            // The engine's clock decides whether a second dropdown may open: the sleep lets it.
             GameRun.Run( "wait 5\nclick MainMen_btnHost\nwait 1500\nclick ManagePlayers_HumanPlayerRole_Normal\nwait 2\n" +
-                "click ManagePlayers_HumanPlayerRole_NormalAndFreeAgent\nwait 1500\nclick NoneSelected\nwait 2\nclick Small simple galaxy\nwait 20\nquit\n" );
+                "click ManagePlayers_HumanPlayerRole_NormalAndFreeAgent\nwait 30\nsleep 250\nclick NoneSelected\nwait 2\nclick Small simple galaxy\nwait 20\nquit\n" );
             // A home beside an offroad nebula whose scenario's first stage ends before the AI's threat
             // fleet takes the home.
             Planet home = Game.Instance.planets[19];
