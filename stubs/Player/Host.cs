@@ -94,10 +94,16 @@ public static class Host
                     if ( !Frame() )
                         return false;
                 return true;
-            case "sleep":
-                // sleep N: N milliseconds of real time with no frame, for what the game times by the
-                // clock rather than by frames.
-                System.Threading.Thread.Sleep( int.Parse( argument, CultureInfo.InvariantCulture ) );
+            case "waitms":
+                // waitms N: frames for N milliseconds of real time, for what the game times by the
+                // clock rather than by frames; each frame leaves the processor a few milliseconds.
+                DateTime end = DateTime.Now.AddMilliseconds( int.Parse( argument, CultureInfo.InvariantCulture ) );
+                while ( DateTime.Now < end )
+                {
+                    if ( !Frame() )
+                        return false;
+                    System.Threading.Thread.Sleep( 5 );
+                }
                 return true;
             case "waitfor":
                 // waitfor N TEXT: frames until a control showing TEXT is drawn, at most N seconds of

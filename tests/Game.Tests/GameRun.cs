@@ -10,7 +10,7 @@ public static class GameRun
 {
     /// <summary>Hosts a game on a set map, picks the home planet and starts it.</summary>
     public const string HostAndStart =
-        "wait 5\nclick MainMen_btnHost\nwait 30\nclickat 287 928\nclick 40\nwait 5\nclickat 219 1013\n" +
+        "wait 5\nclick MainMen_btnHost\nwait 30\nwaitms 250\nclickat 287 928\nclick 40\nwait 5\nclickat 219 1013\n" +
         "key Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\n" +
         "type 12345\nwait 5\nclick GenerateMap\nwait 30\nclickat 768 333\nwait 10\nclick StartGame\nwait 200\n";
 

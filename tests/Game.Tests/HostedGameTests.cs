@@ -10,7 +10,7 @@ public class HostedGameTests
     private const string Host = "wait 300\nclick MainMen_btnHost\nwait 30\nclickat 1002 573\n" + AfterPick;
     // The lobby's dropdowns ignore a click within 200 ms (real time) of the last one opening or
     // closing, so the scripts wait that long after each pick.
-    private const string AfterPick = "wait 30\nsleep 250\n";
+    private const string AfterPick = "waitms 250\n";
     // The lobby's escape leads back to the main menu, where the next run in this process starts.
     private const string LeaveLobby = "wait 30\nkey Escape\nwait 30\nquit\n";
 

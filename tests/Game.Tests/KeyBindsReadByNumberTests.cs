@@ -7,7 +7,7 @@ public class KeyBindsReadByNumberTests
     /// <summary>Hosts a game on the 40-planet map of seed 12345 from Aosgen, whose planet view
     /// shows the command station at 960,540 and the space dock at 1760,540.</summary>
     private const string HostAndStart =
-        "wait 300\nclick MainMen_btnHost\nwait 30\nclickat 1002 573\nwait 5\nclickat 287 928\nclick 40\nwait 5\nclickat 219 1013\n" +
+        "wait 300\nclick MainMen_btnHost\nwait 30\nclickat 1002 573\nwaitms 250\nclickat 287 928\nclick 40\nwait 5\nclickat 219 1013\n" +
         "key Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\n" +
         "type 12345\nwait 5\nclick GenerateMap\nwait 10\nclickat 768 333\nwait 10\nclick StartGame\nwait 30\nmove 960 540\n";
 

@@ -47,7 +47,7 @@ public class LobbyScriptsTests
         string screen;
         try
         {
-            screen = GameRun.Run( "wait 300\nclick MainMen_btnHost\nwait 1500\nscreen\nclick NoneSelected\nwait 2\nscreen\nclick Small simple galaxy\nwait 20\nscreen\nclick Exit\nwait 5\n", 2200 );
+            screen = GameRun.Run( "wait 300\nclick MainMen_btnHost\nwait 1500\nwaitms 250\nscreen\nclick NoneSelected\nwait 2\nscreen\nclick Small simple galaxy\nwait 20\nscreen\nclick Exit\nwait 5\n", 2200 );
         }
         finally
         {
@@ -125,9 +125,9 @@ public class LobbyScriptsTests
         }
         try
         {
-            // The engine's clock decides whether a second dropdown may open: the sleep lets it.
-            GameRun.Run( "wait 5\nclick MainMen_btnHost\nwait 1500\nclick ManagePlayers_HumanPlayerRole_Normal\nwait 2\n" +
-                "click ManagePlayers_HumanPlayerRole_NormalAndFreeAgent\nwait 30\nsleep 250\nclick NoneSelected\nwait 2\nclick Small simple galaxy\nwait 20\nquit\n" );
+            // The engine's clock decides whether a second dropdown may open: the waitms lets it.
+            GameRun.Run( "wait 5\nclick MainMen_btnHost\nwait 1500\nwaitms 250\nclick ManagePlayers_HumanPlayerRole_Normal\nwait 2\n" +
+                "click ManagePlayers_HumanPlayerRole_NormalAndFreeAgent\nwaitms 250\nclick NoneSelected\nwait 2\nclick Small simple galaxy\nwait 20\nquit\n" );
             // A home beside an offroad nebula whose scenario's first stage ends before the AI's threat
             // fleet takes the home.
             Planet home = Game.Instance.planets[19];

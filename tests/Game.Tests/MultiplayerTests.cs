@@ -94,7 +94,7 @@ public class MultiplayerTests
                 "waitfor 60 MainMen_btnJoin\nclick MainMen_btnJoin\nwaitfor 120 |Lobby\nclick |Lobby\nwaitfor 60 12345\nwait 60\n" +
                 "click Exit\nwaitfor 60 MainMen_btnJoin\nclick MainMen_btnJoin\nwait 30\nwaitfor 120 |Lobby\nclick |Lobby\nwaitfor 60 12345\nwait 60\n" +
                 "clickat 282 223\nwait 10\nclickat 1673 214\nclickat 1684 764\ntype hello from joiner\nclick Send\n" +
-                "waitfor 120 TrialRemaining\nwaitfor 60 in game from host\nkey Return\nwait 5\ntype in game from joiner\nclick Send\nwait 240\nscreen\nquit\n" );
+                "waitfor 120 TrialRemaining\nwaitfor 60 in game from host\nkey Return\nwait 5\ntype in game from joiner\nclick Send\nwaitms 3000\nscreen\nquit\n" );
             ProcessStartInfo start = new ProcessStartInfo( "dotnet" );
             start.ArgumentList.Add( typeof( Host ).Assembly.Location );
             start.ArgumentList.Add( "--script" );
@@ -104,11 +104,11 @@ public class MultiplayerTests
             string joined = "";
 
             RunOnPort( port,
-                "waitfor 60 MainMen_btnHost\nclick MainMen_btnHost\nwait 30\nclickat 1002 573\nwait 5\n" +
+                "waitfor 60 MainMen_btnHost\nclick MainMen_btnHost\nwait 30\nclickat 1002 573\nwaitms 250\n" +
                 "clickat 287 928\nclick 40\nwait 5\nclickat 219 1013\n" +
                 "key Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\n" +
                 "type 12345\nwait 5\nclick GenerateMap\nwait 30\nwaitfor 120 JoinerTrialPlayer\nclickat 768 333\nwaitfor 120 Joiner: hello from joiner\nscreen\nclickat 1673 184\nwait 10\nclick StartGame\n" +
-                "waitfor 120 TrialRemaining\nwait 30\nkey Return\nwait 5\ntype in game from host\nclick Send\nwaitfor 60 in game from joiner\nscreen\nwait 300\n" +
+                "waitfor 120 TrialRemaining\nwait 30\nkey Return\nwait 5\ntype in game from host\nclick Send\nwaitfor 60 in game from joiner\nscreen\nwaitms 3500\n" +
                 "click GameButton_OpenStatsWindow\nwaitfor 60 Score_NotConn\nscreen\nquit\n",
                 delegate
                 {
