@@ -104,7 +104,7 @@ public class MultiplayerTests
             string joined = "";
 
             RunOnPort( port,
-                "waitfor 60 MainMen_btnHost\nclick MainMen_btnHost\nwait 30\nclickat 1002 573\nwaitms 250\n" +
+                "waitfor 60 MainMen_btnHost\nclick MainMen_btnHost\nwait 30\nclickat 1002 573\nwait 5\n" +
                 "clickat 287 928\nclick 40\nwait 5\nclickat 219 1013\n" +
                 "key Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\n" +
                 "type 12345\nwait 5\nclick GenerateMap\nwait 30\nwaitfor 120 JoinerTrialPlayer\nclickat 768 333\nwaitfor 120 Joiner: hello from joiner\nscreen\nclickat 1673 184\nwait 10\nclick StartGame\n" +
