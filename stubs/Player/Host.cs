@@ -96,28 +96,14 @@ public static class Host
                 return true;
             case "waitms":
                 // waitms N: frames for N milliseconds of real time, for what the game times by the
-                // clock rather than by frames; each frame leaves the processor a few milliseconds.
-                DateTime end = DateTime.Now.AddMilliseconds( int.Parse( argument, CultureInfo.InvariantCulture ) );
-                while ( DateTime.Now < end )
-                {
-                    if ( !Frame() )
-                        return false;
-                    System.Threading.Thread.Sleep( 5 );
-                }
-                return true;
+                // clock rather than by frames.
+                return FramesUntil( DateTime.Now.AddMilliseconds( int.Parse( argument, CultureInfo.InvariantCulture ) ), () => false );
             case "waitfor":
                 // waitfor N TEXT: frames until a control showing TEXT is drawn, at most N seconds of
-                // real time (another program may be what it waits on); each frame leaves the
-                // processor a few milliseconds.
+                // real time (another program may be what it waits on).
                 int split = argument.IndexOf( ' ' );
-                DateTime until = DateTime.Now.AddSeconds( double.Parse( argument.Substring( 0, split ), CultureInfo.InvariantCulture ) );
-                while ( !GUI.Drawn.Exists( c => c.Text.Contains( argument.Substring( split + 1 ) ) ) && DateTime.Now < until )
-                {
-                    if ( !Frame() )
-                        return false;
-                    System.Threading.Thread.Sleep( 5 );
-                }
-                return true;
+                return FramesUntil( DateTime.Now.AddSeconds( double.Parse( argument.Substring( 0, split ), CultureInfo.InvariantCulture ) ),
+                    () => GUI.Drawn.Exists( c => c.Text.Contains( argument.Substring( split + 1 ) ) ) );
             case "click":
                 return Click( argument );
             case "clickat":
@@ -235,6 +221,19 @@ public static class Host
 
     /// <summary>One frame: Update, OnGUI for Layout, the given events and Repaint, then OnPostRender.
     /// False once the run is over.</summary>
+    /// <summary>Runs frames until Done holds or the real time Until has come; each frame leaves the
+    /// processor a few milliseconds. False when the game quit.</summary>
+    private static bool FramesUntil( DateTime Until, Func<bool> Done )
+    {
+        while ( !Done() && DateTime.Now < Until )
+        {
+            if ( !Frame() )
+                return false;
+            System.Threading.Thread.Sleep( 5 );
+        }
+        return true;
+    }
+
     private static bool Frame( params UnityEngine.Event[] events )
     {
         if ( IsDone() )
