@@ -326,9 +326,9 @@ public partial class Game
                 {
                     case InputMode.Normal:
                         Planet endpoint = null;
-                        // Wormholes are only checked when this key is held. Without it, a click
-                        // over a wormhole is handled as a plain map click.
-                        if (this.ActiveKeyBinds[(int)KeyBind.k_RightClickOnWormholeStillSelectsUnits])
+                        // Wormholes are checked unless this key is held. With it, a click over a
+                        // wormhole is handled as a plain map click.
+                        if (!this.ActiveKeyBinds[(int)KeyBind.k_RightClickOnWormholeStillSelectsUnits])
                         {
                             //Handle wormholes
                             foreach (OtherObject wormhole in this.LocalCurrentPlanetNonSim.FgWormholes)
