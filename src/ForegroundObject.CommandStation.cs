@@ -155,7 +155,7 @@ public partial class ForegroundObject
             if (engyCounted < engy1)
             {
                 newUnit = UnitData.Player.UnitTypes[103];
-                if (newUnit.GetShipCapRemaining(CurrentPlanet) > 0 && newUnit.EnergyUse == 0 || newUnit.EnergyUse < UnitData.Player.GetNetEnergyMinusBuffer())
+                if (newUnit.GetShipCapRemaining(CurrentPlanet) > 0 && (newUnit.EnergyUse == 0 || newUnit.EnergyUse < UnitData.Player.GetNetEnergyMinusBuffer()))
                 {
                     GameCommand command = GameCommand.Create(GameCommandType.PlaceNewShip, false);
                     command.Fill(-1, this.FGObjectNumber, 103, UnitData.PlayerNumber, CurrentPlanet.PlanetNumber, LocationCenter.X, LocationCenter.Y, 1, 0, 1);
@@ -165,7 +165,7 @@ public partial class ForegroundObject
             if (engy2Counted < engy2)
             {
                 newUnit = UnitData.Player.UnitTypes[292];
-                if (newUnit.GetShipCapRemaining(CurrentPlanet) > 0 && newUnit.EnergyUse == 0 || newUnit.EnergyUse < UnitData.Player.GetNetEnergyMinusBuffer())
+                if (newUnit.GetShipCapRemaining(CurrentPlanet) > 0 && (newUnit.EnergyUse == 0 || newUnit.EnergyUse < UnitData.Player.GetNetEnergyMinusBuffer()))
                 {
                     GameCommand command = GameCommand.Create(GameCommandType.PlaceNewShip, false);
                     command.Fill(-1, this.FGObjectNumber, 292, UnitData.PlayerNumber, CurrentPlanet.PlanetNumber, LocationCenter.X, LocationCenter.Y, 1, 0, 1);
@@ -175,7 +175,7 @@ public partial class ForegroundObject
             if (engy3Counted < engy3)
             {
                 newUnit = UnitData.Player.UnitTypes[298];
-                if (newUnit.GetShipCapRemaining(CurrentPlanet) > 0 && newUnit.EnergyUse == 0 || newUnit.EnergyUse < UnitData.Player.GetNetEnergyMinusBuffer())
+                if (newUnit.GetShipCapRemaining(CurrentPlanet) > 0 && (newUnit.EnergyUse == 0 || newUnit.EnergyUse < UnitData.Player.GetNetEnergyMinusBuffer()))
                 {
                     GameCommand command = GameCommand.Create(GameCommandType.PlaceNewShip, false);
                     command.Fill(-1, this.FGObjectNumber, 298, UnitData.PlayerNumber, CurrentPlanet.PlanetNumber, LocationCenter.X, LocationCenter.Y, 1, 0, 1);
@@ -185,7 +185,7 @@ public partial class ForegroundObject
             if (rebuildCounted < rebuild)
             {
                 newUnit = UnitData.Player.UnitTypes[(int)ForegroundObjectType.MineLayer];
-                if (newUnit.GetShipCapRemaining(CurrentPlanet) > 0 && newUnit.EnergyUse == 0 || newUnit.EnergyUse < UnitData.Player.GetNetEnergyMinusBuffer())
+                if (newUnit.GetShipCapRemaining(CurrentPlanet) > 0 && (newUnit.EnergyUse == 0 || newUnit.EnergyUse < UnitData.Player.GetNetEnergyMinusBuffer()))
                 {
                     GameCommand command = GameCommand.Create(GameCommandType.PlaceNewShip, false);
                     command.Fill(-1, this.FGObjectNumber, (int)ForegroundObjectType.MineLayer, UnitData.PlayerNumber, CurrentPlanet.PlanetNumber, LocationCenter.X, LocationCenter.Y, 1, 0, 1);
@@ -266,7 +266,7 @@ public partial class ForegroundObject
                         else
                             unitToBuild = UnitData.Player.UnitTypes[81];
 
-                        if (unitToBuild.GetShipCapRemaining(CurrentPlanet) > 0 && unitToBuild.EnergyUse == 0 || unitToBuild.EnergyUse < UnitData.Player.GetNetEnergyMinusBuffer())
+                        if (unitToBuild.GetShipCapRemaining(CurrentPlanet) > 0 && (unitToBuild.EnergyUse == 0 || unitToBuild.EnergyUse < UnitData.Player.GetNetEnergyMinusBuffer()))
                         {
                             OtherObject target;
                             for (int i = 0; i < CurrentPlanet.FgEnergyCapsules.Count; i++)
