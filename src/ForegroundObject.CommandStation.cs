@@ -1012,7 +1012,7 @@ public partial class ForegroundObject
                     // When two boosters meet, the higher level one does the cloaking. At the same
                     // level, the one with the lower object number does it, so the pair never cloak
                     // each other.
-                    if (boostTarget.UnitData.Immutable.ShipLevel < UnitData.Immutable.ShipLevel && boostTarget.UnitData.Immutable.CloakingBoosterCount > 0)
+                    if (boostTarget.UnitData.Immutable.ShipLevel > UnitData.Immutable.ShipLevel && boostTarget.UnitData.Immutable.CloakingBoosterCount > 0)
                         continue; //don't boost the owned ship if it itself has boosts and we are of lower level
                 }
                 if (this.FGObjectNumber > boostTarget.FGObjectNumber && boostTarget.UnitData.Immutable.ShipLevel == UnitData.Immutable.ShipLevel && boostTarget.UnitData.Immutable.CloakingBoosterCount > 0)
