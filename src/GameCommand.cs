@@ -2357,8 +2357,6 @@ public struct GameCommand
                         return;
                     if ( toAttack.Health <= 0 || toAttack.ToBeRemoved ) //may have been dead and removed since we started the request
                         return;
-                    if ( !isAttackMove )
-                        return;
 
                     ForegroundObject fgObject2;
                     foreach ( string stringID in stringIDs )
