@@ -99,8 +99,8 @@ public partial class OffroadScenario
     {
       if (this._Stage == value)
         return;
-      // The completion checks run before _Stage is assigned, so they see the old stage. Each
-      // timestamp is recorded once and then kept.
+      this._Stage = value;
+      // The completion checks see the new stage. Each timestamp is recorded once and then kept.
       if (this.GameSecondConcluded == -1)
       {
         if (this.GetHasBeenCompletedSuccessfully() || this.GetHasBeenCompletedUnsuccessfully())
@@ -109,7 +109,6 @@ public partial class OffroadScenario
       // Records the first move out of NotActive. Later stage changes leave it alone.
       if (this.GameSecondStarted == -1 && value != OffroadScenarioStage.NotActive)
         this.GameSecondStarted = Game.Instance.GameSecond;
-      this._Stage = value;
     }
   }
 
