@@ -505,8 +505,8 @@ public partial class Planet
 
     public bool DoesAITeamHaveDangerousShipHere()
     {
-        // Counts only the part of the AI's dangerous units beyond those held in cold storage.
-        return this.TeamUnits[(int)planetUnitRollupIndex.ForHuman].EnemyDangerousUnits.Count > this.FgColdStorageDangerousUnits.Count;
+        // Active and cold-storage dangerous units both count.
+        return this.TeamUnits[(int)planetUnitRollupIndex.ForHuman].EnemyDangerousUnits.Count + this.FgColdStorageDangerousUnits.Count > 0;
     }
 
 	public long GetDangerousAIShipCount(bool UseStrengthRating)
@@ -526,7 +526,7 @@ public partial class Planet
 		}
 		else
 		{
-            // Active and cold-storage dangerous units are added together here, unlike the check in
+            // Active and cold-storage dangerous units are added together here, as in
             // DoesAITeamHaveDangerousShipHere.
             return this.TeamUnits[(int)planetUnitRollupIndex.ForHuman].EnemyDangerousUnits.Count + this.FgColdStorageDangerousUnits.Count;
 		}
