@@ -761,7 +761,7 @@ public partial class Planet
 
     /// <summary>
     /// The original AI tech level is raised to at least 1. Core AI planets, and original homeworlds
-    /// held by slot 8 or above, are forced to 4.
+    /// held by slot 8 or above, are forced to 4. AI types with high tech levels get one more, up to 4.
     /// </summary>
     public int GetReinforcementTechLevel(Player player)
     {
@@ -780,16 +780,16 @@ public partial class Planet
                     .Add(aiTechLevel.ToString())
                     .Add(Environment.NewLine);
             }
-            if (player.AITypeData.GetsHighTechLevels && aiTechLevel < 4)
+        }
+        if (player.AITypeData.GetsHighTechLevels && aiTechLevel < 4)
+        {
+            //bump it even higher
+            aiTechLevel++;
+            if (Game.Instance.GameSettings.EnableReinforcementLogging)
             {
-                //bump it even higher
-                aiTechLevel++;
-                if (Game.Instance.GameSettings.EnableReinforcementLogging)
-                {
-                    Player.tempBuffer_ReinforcementsLoggingMainThread.Add("since player's AITypeData has the GetsHighTechLevels flag, AITechLevel = ")
-                        .Add(aiTechLevel.ToString())
-                        .Add(Environment.NewLine);
-                }
+                Player.tempBuffer_ReinforcementsLoggingMainThread.Add("since player's AITypeData has the GetsHighTechLevels flag, AITechLevel = ")
+                    .Add(aiTechLevel.ToString())
+                    .Add(Environment.NewLine);
             }
         }
         return aiTechLevel;
