@@ -129,15 +129,11 @@ public class TextScenarioOperation
 
 	/// <summary>
 	/// Reads fields in exactly the order SerializeTo writes them, so both methods must change
-	/// together. A type of None returns null, and a null child still gets added to its parent's
-	/// list.
+	/// together.
 	/// </summary>
 	public static TextScenarioOperation DeserializeFrom(ZenmevelDeserializationBuffer InputBuffer, int FromWorldSerializationVersion)
 	{
 		TextScenarioOperationType type = (TextScenarioOperationType)InputBuffer.ReadInt32();
-		// When this returns null, the rest of the record is left unread.
-		if (type == TextScenarioOperationType.None)
-			return null;
 
 		TextScenarioOperation op = Create(type);
 		op.TargetVariableName = InputBuffer.ReadString();
