@@ -392,9 +392,9 @@ public class ThreatFleetLogic
             }
             else
             {
-                // Half of the AI strength on the planet is credited against the humans: with human
-                // 700, AI 400 and an attackable limit of 500, 700 - 200 = 500 is accepted.
-                if (planet.LastHumanMilitaryStrengthSim - planet.LastAIMilitaryStrengthSim / 2 
+                // Half of the AI attacking and threat strength on the planet is credited against the
+                // humans: with human 700, AI 400 and an attackable limit of 500, 700 - 200 = 500 is accepted.
+                if (planet.LastHumanMilitaryStrengthSim - ( planet.AttackingShipsStrengthSim + planet.LastThreatShipsStrengthSim ) / 2 
                      <= humanStrengthMustBeThisLowToBeAttackable)
                 {
                     if (Game.Instance.GameSettings.EnableAdvancedLogging)
