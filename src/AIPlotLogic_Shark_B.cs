@@ -36,8 +36,8 @@ public class AIPlotLogic_Shark_B {
 
     // Nothing is written into the buffer between this clear and the log check below, so under the
     // current body this method always ends here or with an empty buffer.
-    int FirstIntensity = Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlot.Shark];
-    int SecondIntensity = Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlot.Shark];
+    int FirstIntensity = Game.Instance.Options.FirstAIPlayerPlots[9];
+    int SecondIntensity = Game.Instance.Options.SecondAIPlayerPlots[9];
     if (FirstIntensity + SecondIntensity <= 0) return;
 
     if (Game.Instance.GameSettings.EnableAdvancedLogging && tempLogging_SharkBuffer.GetLength() > 0)
@@ -56,18 +56,18 @@ public class AIPlotLogic_Shark_B {
   public void ProcessDeathOf(ForegroundObject Unit) {
     tempLogging_SharkBuffer.Clear();
 
-    // Both multipliers come from the same plot data entry, one per AI player; if both are zero or
+    // Both multipliers come from this plot's entry (9), one per AI player; if both are zero or
     // less the death has no effect and nothing is logged.
-    FInt FirstMultiplier = AIPlotData.Dictionary[(int)AIPlot.Shark].GetAIPlotIntensityMultiplier(8);
-    FInt SecondMultiplier = AIPlotData.Dictionary[(int)AIPlot.Shark].GetAIPlotIntensityMultiplier(9);
+    FInt FirstMultiplier = AIPlotData.Dictionary[9].GetAIPlotIntensityMultiplier(8);
+    FInt SecondMultiplier = AIPlotData.Dictionary[9].GetAIPlotIntensityMultiplier(9);
     if (FirstMultiplier <= 0 && SecondMultiplier <= 0)
       return;
 
     if (Game.Instance.GameSettings.EnableAdvancedLogging) {
       // These lines always end up in the log file when advanced logging is on, because the buffer
       // is then non-empty even if neither region below applies.
-      tempLogging_SharkBuffer.Add("First AI Player Intensity:").Add(Game.Instance.Options.FirstAIPlayerPlots[(int)AIPlot.Shark]).Add(" so has multiplier:").Add(FirstMultiplier.ReadableString).Add(".").Add(Environment.NewLine);
-      tempLogging_SharkBuffer.Add("Second AI Player Intensity:").Add(Game.Instance.Options.SecondAIPlayerPlots[(int)AIPlot.Shark]).Add(" so has multiplier:").Add(SecondMultiplier.ReadableString).Add(".").Add(Environment.NewLine);
+      tempLogging_SharkBuffer.Add("First AI Player Intensity:").Add(Game.Instance.Options.FirstAIPlayerPlots[9]).Add(" so has multiplier:").Add(FirstMultiplier.ReadableString).Add(".").Add(Environment.NewLine);
+      tempLogging_SharkBuffer.Add("Second AI Player Intensity:").Add(Game.Instance.Options.SecondAIPlayerPlots[9]).Add(" so has multiplier:").Add(SecondMultiplier.ReadableString).Add(".").Add(Environment.NewLine);
     }
 
     #region OnDeathTriggersExoOfThisBudgetTimesAIPIfSharkPlotIsOn
