@@ -758,7 +758,8 @@ public partial class ForegroundObject
 					bool this_one_is_a_match = false;
 					if(hopPlanet.OrbitalCommandStation != null)
 					{
-						if (findAllyPlanet)
+						// An AI ally's allies are the AI's planets, as in the route check above.
+						if (findAllyPlanet != (UnitData.Immutable.MinorFactionStance == MinorFactionStance.AIAlly))
 							this_one_is_a_match = hopPlanet.OrbitalCommandStation.UnitData.Player.Type != PlayerType.AI;
 						else
 							this_one_is_a_match = hopPlanet.OrbitalCommandStation.UnitData.Player.Type == PlayerType.AI;
