@@ -686,6 +686,8 @@ public partial class Planet
                     else
                         playerToConsult = humanForSalvageIncome;
                 }
+                else if (IgnoreStationAndUseReprocessor)
+                    playerToConsult = Killer.UnitData.Player;
                 else
                     playerToConsult = this.OrbitalCommandStation.UnitData.Player;
                 FInt diffBonus;
