@@ -52,10 +52,11 @@ public class ScrapAndTransportTests
             Planet asce = Game.Instance.planets.Single( p => p.Name == "Asce" );
             PlayUntil( "clickat " + at.X + " " + at.Y + "\nwait 5\nclickat 120 1029\nwait 5\nclick ContextMenu_OpenGalaxyMap\nwait 5\nclickat 729 448 right\nwait 5\nclickat 729 448\nwait 5\n",
                 () => transport.CurrentPlanet == asce );
-            // The view is brought over the transport, as the player would scroll it.
+            // The view is brought over the transport, as the player would scroll it. It sits on the
+            // wormhole it came through, where a click travels back, so it is taken in a box.
             Game.Instance.SetViewportCenter( transport.LocationCenter.X, transport.LocationCenter.Y );
             ForegroundObject[] riders = transport.TransportObjects.ToArray();
-            PlayUntil( "clickat 960 540\nwait 2\nkey U\nwait 5\n", () => transport.TransportObjects.Count == 0 );
+            PlayUntil( "drag 660 240 1260 840\nwait 2\nkey U\nwait 5\n", () => transport.TransportObjects.Count == 0 );
             Assert.All( riders, f => Assert.Same( asce, f.CurrentPlanet ) );
             // Each ship set down is sent to a slot of its own on the ring about the transport.
             ZenmevelPoint[] spots = riders.Select( f => f.DestinationPoint.IsPointEmpty() ? f.LocationCenter : f.DestinationPoint ).ToArray();
