@@ -148,7 +148,8 @@ public class PlayTests
 
     /// <summary>
     /// A ship sent to a neighbouring AI planet from the galaxy map goes through the wormhole, and
-    /// the right button on an enemy there makes it that ship's target.
+    /// the right button on an enemy there makes it that ship's target; a click on the wormhole home
+    /// in the planet view goes back there.
     /// </summary>
     [Fact]
     public void AShipSentThroughAWormholeAttacksTheEnemyPointedAt()
@@ -158,12 +159,15 @@ public class PlayTests
             GameRun.Run( HostAndStart + "clickat 1760 540\n" + BuyFirstItem + "quit\n" );
             GameRun.RunUntil( () => UnitsOf( ForegroundObjectType.Fighter ).Length == 1 );
             ForegroundObject fighter = UnitsOf( ForegroundObjectType.Fighter ).Single();
+            Planet home = Game.Instance.LocalCurrentPlanetNonSim;
             // The global bar's third button opens the map menu; Asce shows at 729,448 on the galaxy map.
             GameRun.Play( "drag 1600 400 1900 700\nwait 5\nclickat 120 1029\nwait 5\nclick ContextMenu_OpenGalaxyMap\nwait 5\nclickat 729 448 right\nwait 5\nquit\n" );
             Planet asce = Game.Instance.planets.Single( p => p.Name == "Asce" );
             GameRun.RunUntil( () => fighter.CurrentPlanet == asce );
 
-            GameRun.Play( "clickat 729 448\nwait 5\ndrag 900 480 1020 600\nwait 5\nquit\n" );
+            // The fighter sits on the wormhole it came through, where a press travels back, so the
+            // box starts off it.
+            GameRun.Play( "clickat 729 448\nwait 5\ndrag 660 240 1260 840\nwait 5\nquit\n" );
             Assert.Same( asce, Game.Instance.LocalCurrentPlanetNonSim );
             Assert.True( fighter.IsSelectedNonSim );
             // One that can be attacked: not the command station that a shield guard post makes invincible.
@@ -172,6 +176,12 @@ public class PlayTests
             Game.Instance.SetViewportCenter( enemy.LocationCenter.X, enemy.LocationCenter.Y );
             GameRun.Play( "clickat 960 540 right\nwait 5\nquit\n" );
             GameRun.RunUntil( () => fighter.CurrentCommands != null && fighter.CurrentCommands.Any( c => c.Type == UnitCommandType.Attack && c.TargetObject == enemy ) );
+
+            // A click on the wormhole back, in the planet view, takes the view home.
+            OtherObject back = asce.FgWormholes.Single( w => w.MobileData.WormholeData.WormholeEndpoint == home );
+            Game.Instance.SetViewportCenter( back.LocationCenter.X, back.LocationCenter.Y );
+            GameRun.Play( "clickat 960 540\nwait 5\nquit\n" );
+            Assert.Same( home, Game.Instance.LocalCurrentPlanetNonSim );
         }
         finally
         {
